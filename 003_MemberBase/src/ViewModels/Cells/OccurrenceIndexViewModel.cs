@@ -1,0 +1,19 @@
+using App.Platform.Models.Payloads.Occurrences;
+using App.Platform.Models.Payloads.Preferences.Settings;
+using App.Platform.Services.PreferenceService;
+using App.Platform.Services.SettingsService;
+using App.Platform.ViewModels;
+using Plugin.Calendars.Abstractions;
+
+namespace Member.Base.ViewModels.Cells
+{
+    /// <summary>
+    /// List cell for an occurrence, built with no model.
+    /// </summary>
+    public class OccurrenceIndexViewModel : ElementViewModel
+    {
+        public OccurrenceIndexViewModel()
+        {
+        }
+    }
+}

@@ -1,0 +1,38 @@
+using Brasalia.Core.Api.Models.Serialize.MemberBundle;
+using Member.Base.Models.Member;
+using System.Collections.Generic;
+using App.Platform.ViewModels;
+using System.Windows.Input;
+using Brasalia.Core.Api.Models.APIClient.MemberBundle;
+using Brasalia.Core.Api.Models.Forms.MemberBundle;
+using App.Platform.Ioc;
+using App.Platform.Services.PreferenceService;
+using App.Platform.Services.SettingsService;
+using Plugin.Calendars.Abstractions;
+using Xamarin.Forms;
+using App.Platform.Models;
+using Member.Base.Pages.Workouts;
+using App.Platform.Models.Payloads.Preferences.Settings;
+
+namespace Member.Base.ViewModels.Cells
+{
+    /// <summary>
+    /// Cell for a workout category holding its workouts; IsAll defaults to true.
+    /// </summary>
+    public class WorkoutCategoryViewModel : ElementViewModel
+    {
+        public bool SeeAll { get; set; }
+
+        public ICommand OpenCategoryCommand { get; set; }
+
+        public List<WorkoutViewModel> WorkoutsItems { get; set; }
+
+        public bool IsAll { get; set; } = true;
+
+        public WorkoutCategoryViewModel()
+        {
+         
+        }
+
+    }
+}

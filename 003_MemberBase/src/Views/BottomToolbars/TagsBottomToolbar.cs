@@ -1,0 +1,59 @@
+using System.Linq;
+using App.Platform.Forms.Controls;
+using App.Platform.Ioc;
+using App.Platform.Services.Info;
+using App.Platform.Services.Navigation;
+using App.Platform.Services.SettingsService;
+using App.Platform.Services.Time;
+using Brasalia.Core.Api.Models.Schedule.Session;
+using Brasalia.Core.Api.Models.Serialize.Client;
+using Brasalia.Core.Api.Tags;
+using Member.Base.Api.Clients.Schedules;
+using Member.Base.Api.Models.Serialize.Schedule;
+using Member.Base.Api.Models.Serialize.Service;
+using Member.Base.Pages.Schedule;
+using Member.Base.Pages.ServicePackage;
+using Member.Base.ViewModels.Views.Bookings;
+using Member.Base.Views;
+using Xamarin.Forms;
+
+namespace Member.Base.Views.BottomToolbars
+{
+    /// <summary>
+    /// Toolbar whose left button opens a list of all tags and whose title shows the current tag.
+    /// </summary>
+    public class TagsBottomToolbar : BottomToolbar
+    {
+        public System.Action OnTagChanged;
+
+        public TagsBottomToolbar()
+            :base()
+        {
+            LeftButton.Command = new Command(ShowBottomMenu);
+            LeftButton.IsVisible = true;
+            // Null-safe here, so the title is empty when there are no tags yet.
+            TitleLabel.Text = Resolver.Resolve<IRuntimeSettingsService>().Tags?.Current?.Name;
+        }
+
+        protected async void ShowBottomMenu()
+        {
+            var submenuItems = Resolver.Resolve<IRuntimeSettingsService>().Tags.All.Select(tag => new Submenu.SubmenuItem
+            {
+                Title = tag.Name,
+                StyleClass = tag.Name == Resolver.Resolve<IRuntimeSettingsService>().Tags.Current.Name ? "SubmenuItemButtonSelected" : "SubmenuItemButton",
+                Command = new Command(() => TagChanged(tag))
+            }).ToList();
+
+            await new Submenu { Entries = submenuItems }.ShowAsync();
+        }
+
+        protected void TagChanged(CombinedTag tag)
+        {
+            Resolver.Resolve<IRuntimeSettingsService>().Tags.Current = tag;
+            // The title is read back from the stored current tag after the change.
+            TitleLabel.Text = Resolver.Resolve<IRuntimeSettingsService>().Tags.Current.Name;
+
+            OnTagChanged?.Invoke();
+        }
+    }
+}
