@@ -1,6 +1,7 @@
 using System.Net;
 
 using Brasalia.Core.Api.Models.Serialize.Announcement;
+using Brasalia.Core.Api.Models.Serialize.Error;
 
 using Newtonsoft.Json;
 

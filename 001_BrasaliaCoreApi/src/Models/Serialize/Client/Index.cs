@@ -1,0 +1,38 @@
+using Newtonsoft.Json;
+
+namespace Brasalia.Core.Api.Models.Serialize.Client
+{
+    /// <summary>
+    /// A client linked to the signed-in user.
+    /// </summary>
+    public class Index
+    {
+        #region Id
+
+        [JsonProperty(PropertyName = @"id")]
+        public long Id { get; set; }
+
+        #endregion
+
+        #region Name
+
+        [JsonProperty(PropertyName = @"name")]
+        public string Name { get; set; }
+
+        #endregion
+
+        #region Email
+
+        [JsonProperty(PropertyName = @"email")]
+        public string Email { get; set; }
+
+        #endregion
+
+        #region ImageUrl
+
+        [JsonProperty(PropertyName = @"image_url")]
+        public string ImageUrl { get; set; }
+
+        #endregion
+    }
+}

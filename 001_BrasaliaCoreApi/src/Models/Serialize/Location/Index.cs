@@ -1,0 +1,48 @@
+using Newtonsoft.Json;
+
+namespace Brasalia.Core.Api.Models.Serialize.Location
+{
+    /// <summary>
+    /// A club location; the "All Clubs" entry has Id -1.
+    /// </summary>
+    public class Index
+    {
+        #region Id
+
+        [JsonProperty(PropertyName = @"id")]
+        public long Id { get; set; }
+
+        #endregion
+
+        #region Name
+
+        [JsonProperty(PropertyName = @"name")]
+        public string Name { get; set; }
+
+        #endregion
+
+        #region ShortCode
+
+        [JsonProperty(PropertyName = @"short_code")]
+        public string ShortCode { get; set; }
+
+        #endregion
+
+        #region RegionId
+
+        [JsonProperty(PropertyName = @"region_id")]
+        public long? RegionId { get; set; }
+
+        #endregion
+
+        #region RealId
+
+        /// <summary>
+        /// Id to send to the server: null for the "All Clubs" entry.
+        /// </summary>
+        [JsonIgnore]
+        public long? RealId => Id > 0 ? Id : (long?)null;
+
+        #endregion
+    }
+}
