@@ -38,15 +38,6 @@ namespace SkiaSharp.Views.Forms
             }
         }
 
-        /// <summary>Sends a touch to the view, as the platform does when a finger meets it.</summary>
-        public void SendTouch(SKTouchEventArgs e)
-        {
-            if (EnableTouchEvents)
-            {
-                OnTouch(e);
-            }
-        }
-
         protected virtual void OnPaintSurface(SKPaintSurfaceEventArgs e)
         {
         }
