@@ -1,0 +1,139 @@
+// Stands in for the phone's Xamarin.Forms start-up (Forms.Init and the activity that hosts the app).
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+namespace Stubs.Platform
+{
+    /// <summary>Sets up Xamarin.Forms on one headless UI thread, runs work there and waits for the app to settle.</summary>
+    public static class Headless
+    {
+        #region - Fields
+
+        static readonly ConcurrentQueue<Exception> _errors = new();
+        static HeadlessPlatformServices _services;
+
+        #endregion
+
+        #region - Properties
+
+        /// <summary>The UI thread.</summary>
+        public static UiThread Ui { get; private set; }
+
+        /// <summary>The pages on screen.</summary>
+        public static PageTracker Pages { get; private set; }
+
+        /// <summary>The open alerts, action sheets and prompts.</summary>
+        public static Dialogs Dialogs { get; private set; }
+
+        /// <summary>The app's HTTP requests in flight.</summary>
+        public static HttpWatch Http { get; private set; }
+
+        /// <summary>How long the UI thread must stay idle, with no request in flight, before the app counts as settled.</summary>
+        public static int QuietMilliseconds { get; set; } = 300;
+
+        /// <summary>The longest a settle waits.</summary>
+        public static int SettleTimeoutMilliseconds { get; set; } = 10000;
+
+        #endregion
+
+        #region - Public methods
+
+        /// <summary>Sets up the platform once: services, system resources, phone idiom, dialogs.</summary>
+        public static void Start()
+        {
+            if (Ui != null)
+                return;
+            Ui = new UiThread();
+            Ui.Error += e =>
+            {
+                _errors.Enqueue(e);
+                Console.Error.WriteLine("! unhandled on the UI thread: " + e);
+            };
+            Http = new HttpWatch();
+            Device.PlatformServices = _services = new HeadlessPlatformServices(Ui);
+            DependencyService.Register<ISystemResourcesProvider, HeadlessSystemResources>();
+            Device.SetIdiom(TargetIdiom.Phone);
+            Dialogs = new Dialogs();
+            Pages = new PageTracker();
+        }
+
+        /// <summary>Creates the app on the UI thread, starts it (OnStart) and waits until it settles.</summary>
+        public static Application Launch(Func<Application> create)
+        {
+            Start();
+            var app = Invoke(() =>
+            {
+                var created = create();
+                Application.Current = created;
+                created.SendStart();
+                return created;
+            });
+            Settle();
+            return app;
+        }
+
+        /// <summary>Runs the action on the UI thread and waits; its exception is rethrown here.</summary>
+        public static void Invoke(Action action) => Ui.Send(_ => action(), null);
+
+        /// <summary>Runs the function on the UI thread and returns its result.</summary>
+        public static T Invoke<T>(Func<T> func)
+        {
+            T result = default;
+            Ui.Send(_ => result = func(), null);
+            return result;
+        }
+
+        /// <summary>Starts the async work on the UI thread and waits until it ends (not from the UI thread).</summary>
+        public static void Run(Func<Task> work) => Invoke(work).GetAwaiter().GetResult();
+
+        /// <summary>Starts the async work on the UI thread and waits for its result (not from the UI thread).</summary>
+        public static T Run<T>(Func<Task<T>> work) => Invoke(work).GetAwaiter().GetResult();
+
+        /// <summary>Waits until the UI thread is idle, no request is in flight and no animation runs; false on time-out.</summary>
+        public static bool Settle()
+        {
+            var deadline = Environment.TickCount64 + SettleTimeoutMilliseconds;
+            while (Environment.TickCount64 < deadline)
+            {
+                var changed = false;
+                using (var done = new ManualResetEventSlim())
+                {
+                    Ui.PostQuiet(() =>
+                    {
+                        try { changed = Pages.Sync(Application.Current); }
+                        catch (Exception e) { _errors.Enqueue(e); }
+                        finally { done.Set(); }
+                    });
+                    if (!done.Wait((int)Math.Max(0, deadline - Environment.TickCount64)))
+                        return false;
+                }
+                if (changed)
+                    Ui.Touch();
+                else if (!Ui.IsBusy && Ui.QuietFor >= QuietMilliseconds && Http.InFlight == 0
+                    && _services.Ticker?.IsRunning != true && ThreadPool.PendingWorkItemCount == 0)
+                    return true;
+                Thread.Sleep(20);
+            }
+            return false;
+        }
+
+        /// <summary>Reads the screen as it is now.</summary>
+        public static Screen Capture() => Invoke(() => Screen.Capture(Pages, Dialogs));
+
+        /// <summary>Returns and forgets the exceptions thrown on the UI thread since the last call.</summary>
+        public static IList<Exception> TakeErrors()
+        {
+            var list = new List<Exception>();
+            while (_errors.TryDequeue(out var e))
+                list.Add(e);
+            return list;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,108 @@
+// Stands in for the phone's UI thread: one thread running a message loop, and its SynchronizationContext.
+using System;
+using System.Collections.Concurrent;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+
+namespace Stubs.Platform
+{
+    /// <summary>One thread that runs posted work in order; awaits on it come back to it.</summary>
+    public sealed class UiThread : SynchronizationContext
+    {
+        #region - Fields
+
+        readonly BlockingCollection<(SendOrPostCallback Callback, object State, bool Counts)> _queue = new();
+        readonly Thread _thread;
+        int _running;
+        long _lastActivity = Environment.TickCount64;
+
+        #endregion
+
+        #region - Constructors
+
+        public UiThread()
+        {
+            _thread = new Thread(Loop) { IsBackground = true, Name = "UI" };
+            _thread.Start();
+        }
+
+        #endregion
+
+        #region - Properties
+
+        /// <summary>True on the UI thread.</summary>
+        public bool IsCurrent => Thread.CurrentThread == _thread;
+
+        /// <summary>True while work is queued or running.</summary>
+        public bool IsBusy => _queue.Count > 0 || Volatile.Read(ref _running) > 0;
+
+        /// <summary>Milliseconds since the last work item (other than animation frames) ran.</summary>
+        public long QuietFor => Environment.TickCount64 - Interlocked.Read(ref _lastActivity);
+
+        /// <summary>Gets exceptions thrown by work on the UI thread (an app would crash on them).</summary>
+        public event Action<Exception> Error;
+
+        #endregion
+
+        #region - Public methods
+
+        public override void Post(SendOrPostCallback d, object state) => _queue.Add((d, state, true));
+
+        /// <summary>Posts work that does not count as app activity (animation frames, the harness's own checks).</summary>
+        public void PostQuiet(Action action) => _queue.Add((_ => action(), null, false));
+
+        public override void Send(SendOrPostCallback d, object state)
+        {
+            if (IsCurrent)
+            {
+                d(state);
+                return;
+            }
+            Exception error = null;
+            using var done = new ManualResetEventSlim();
+            _queue.Add((s =>
+            {
+                try { d(s); }
+                catch (Exception e) { error = e; }
+                finally { done.Set(); }
+            }, state, true));
+            done.Wait();
+            if (error != null)
+                ExceptionDispatchInfo.Throw(error);
+        }
+
+        public override SynchronizationContext CreateCopy() => this;
+
+        /// <summary>Marks now as app activity.</summary>
+        public void Touch() => Interlocked.Exchange(ref _lastActivity, Environment.TickCount64);
+
+        #endregion
+
+        #region - Private methods
+
+        void Loop()
+        {
+            SetSynchronizationContext(this);
+            foreach (var item in _queue.GetConsumingEnumerable())
+            {
+                Interlocked.Increment(ref _running);
+                try
+                {
+                    item.Callback(item.State);
+                }
+                catch (Exception e)
+                {
+                    Error?.Invoke(e);
+                }
+                finally
+                {
+                    if (item.Counts)
+                        Touch();
+                    Interlocked.Decrement(ref _running);
+                }
+            }
+        }
+
+        #endregion
+    }
+}
