@@ -60,6 +60,7 @@ namespace Stubs.Platform
             Device.SetIdiom(TargetIdiom.Phone);
             Dialogs = new Dialogs();
             Pages = new PageTracker();
+            Device.Info = new HeadlessDeviceInfo(Pages.ScreenSize);
         }
 
         /// <summary>Creates the app on the UI thread, starts it (OnStart) and waits until it settles.</summary>

@@ -72,7 +72,21 @@ namespace Stubs.Platform
             _ => 14
         };
 
-        public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new(new Size(0, 0));
+        /// <summary>A rough native size: text about 8 units a character on 20-unit lines, controls 48 high, others 0.</summary>
+        public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint)
+        {
+            var text = view switch
+            {
+                Label label => label.FormattedText?.ToString() ?? label.Text,
+                Button button => button.Text,
+                InputView input => input.Text ?? (input as Entry)?.Placeholder ?? (input as Editor)?.Placeholder,
+                _ => null
+            };
+            var width = Math.Min(widthConstraint, (text?.Length ?? 0) * 8 + (view is Label ? 0 : 32));
+            var lines = view is Label && width > 0 ? Math.Ceiling((text?.Length ?? 0) * 8 / width) : 1;
+            var height = view is Label ? 20 * lines : view is Button or InputView or Picker or DatePicker or TimePicker ? 48 : 0;
+            return new SizeRequest(new Size(view is Label or Button or InputView ? width : 0, height));
+        }
 
         public IIsolatedStorageFile GetUserStoreForApplication() => _storage;
 

@@ -21,6 +21,8 @@ namespace Stubs.Platform
                 var line = input.ReadLine();
                 if (line == null)
                     break;
+                if (input != Console.In || Console.IsInputRedirected)
+                    output.WriteLine(line);
                 var shown = commands.Execute(line);
                 if (shown != null)
                     output.WriteLine(shown);

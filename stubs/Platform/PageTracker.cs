@@ -31,6 +31,8 @@ namespace Stubs.Platform
 
             var shown = new List<Page>();
             AddShown(root.Navigation.ModalStack.LastOrDefault() ?? root, shown);
+            foreach (var page in shown)
+                Enable(page);
             var changed = !shown.SequenceEqual(_shown);
             var old = _shown;
             _shown = shown;
@@ -44,6 +46,18 @@ namespace Stubs.Platform
                     page.SendAppearing();
             }
             return changed;
+        }
+
+        /// <summary>Gives the views of a page on screen their (stand-in) native views, so they measure and lay out.</summary>
+        static void Enable(Element element)
+        {
+            foreach (var child in ((IElementController)element).LogicalChildren)
+                if (child is VisualElement visual && child is not Page)
+                {
+                    if (!visual.IsPlatformEnabled)
+                        visual.IsPlatformEnabled = true;
+                    Enable(child);
+                }
         }
 
         static IEnumerable<Page> All(Page page) =>
