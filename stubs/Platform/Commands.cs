@@ -52,9 +52,17 @@ namespace Stubs.Platform
                 return message;
             if (!Headless.Settle())
                 message = (message == null ? "" : message + "\n") + "(still busy after " + Headless.SettleTimeoutMilliseconds + " ms)";
+            try
+            {
+                Screen = Headless.Capture();
+            }
+            catch (Exception e)
+            {
+                message = (message == null ? "" : message + "\n") + "! the screen could not be read: " + e.Message;
+                Console.Error.WriteLine(e);
+            }
             foreach (var error in Headless.TakeErrors())
                 message = (message == null ? "" : message + "\n") + "! " + error.GetType().Name + ": " + error.Message;
-            Screen = Headless.Capture();
             return (message == null ? "" : message + "\n") + Screen;
         }
 
@@ -226,7 +234,7 @@ namespace Stubs.Platform
         static void Focus(Element element, bool focused)
         {
             if (element is VisualElement visual)
-                ((IElementController)visual).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, focused);
+                Headless.Pages.Focus(visual, focused);
         }
 
         #endregion

@@ -49,17 +49,14 @@ namespace Stubs.Platform
             if (Ui != null)
                 return;
             Ui = new UiThread();
-            Ui.Error += e =>
-            {
-                _errors.Enqueue(e);
-                Console.Error.WriteLine("! unhandled on the UI thread: " + e);
-            };
+            Ui.Error += Report;
             Http = new HttpWatch();
             Device.PlatformServices = _services = new HeadlessPlatformServices(Ui);
             DependencyService.Register<ISystemResourcesProvider, HeadlessSystemResources>();
             Device.SetIdiom(TargetIdiom.Phone);
             Dialogs = new Dialogs();
             Pages = new PageTracker();
+            Pages.Error += Report;
             Device.Info = new HeadlessDeviceInfo(Pages.ScreenSize);
         }
 
@@ -107,7 +104,7 @@ namespace Stubs.Platform
                     Ui.PostQuiet(() =>
                     {
                         try { changed = Pages.Sync(Application.Current); }
-                        catch (Exception e) { _errors.Enqueue(e); }
+                        catch (Exception e) { Report(e); }
                         finally { done.Set(); }
                     });
                     if (!done.Wait((int)Math.Max(0, deadline - Environment.TickCount64)))
@@ -133,6 +130,16 @@ namespace Stubs.Platform
             while (_errors.TryDequeue(out var e))
                 list.Add(e);
             return list;
+        }
+
+        #endregion
+
+        #region - Private methods
+
+        static void Report(Exception e)
+        {
+            _errors.Enqueue(e);
+            Console.Error.WriteLine("! unhandled on the UI thread: " + e);
         }
 
         #endregion

@@ -1,4 +1,5 @@
 // Stands in for the phone's page renderers: enables pages, sizes them to the screen and sends Appearing/Disappearing.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
@@ -9,6 +10,10 @@ namespace Stubs.Platform
     public class PageTracker
     {
         List<Page> _shown = new();
+        VisualElement _focused;
+
+        /// <summary>Gets what the app's code throws while pages come and go (an app would crash on it).</summary>
+        public event Action<Exception> Error;
 
         /// <summary>The screen's size in device-independent units.</summary>
         public Size ScreenSize { get; set; } = new(412, 846);
@@ -37,27 +42,50 @@ namespace Stubs.Platform
             var old = _shown;
             _shown = shown;
             foreach (var page in Enumerable.Reverse(old).Where(p => !shown.Contains(p)))
-                page.SendDisappearing();
+                Safely(page.SendDisappearing);
             foreach (var page in shown)
             {
                 if (page.Bounds.Size != ScreenSize)
-                    page.Layout(new Rectangle(Point.Zero, ScreenSize));
+                    Safely(() => page.Layout(new Rectangle(Point.Zero, ScreenSize)));
                 if (!old.Contains(page))
-                    page.SendAppearing();
+                    Safely(page.SendAppearing);
             }
             return changed;
         }
 
-        /// <summary>Gives the views of a page on screen their (stand-in) native views, so they measure and lay out.</summary>
-        static void Enable(Element element)
+        /// <summary>Moves the focus, as touching a field or the app's Focus()/Unfocus() does (Focused / Unfocused).</summary>
+        public void Focus(VisualElement element, bool focused)
         {
-            foreach (var child in ((IElementController)element).LogicalChildren)
+            if (focused && _focused != null && _focused != element)
+                Focus(_focused, false);
+            ((IElementController)element).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, focused);
+            _focused = focused ? element : _focused == element ? null : _focused;
+        }
+
+        /// <summary>Gives the views of a page on screen their (stand-in) native views, so they measure, lay out and take focus.</summary>
+        void Enable(Element element)
+        {
+            foreach (var child in ((IElementController)element).LogicalChildren.ToList())
                 if (child is VisualElement visual && child is not Page)
                 {
                     if (!visual.IsPlatformEnabled)
+                    {
                         visual.IsPlatformEnabled = true;
+                        visual.FocusChangeRequested += (_, e) =>
+                        {
+                            Focus(visual, e.Focus);
+                            e.Result = true;
+                        };
+                    }
                     Enable(child);
                 }
+        }
+
+        /// <summary>Runs the app's code for one page; what it throws goes to <see cref="Error"/>, and the other pages go on.</summary>
+        void Safely(Action action)
+        {
+            try { action(); }
+            catch (Exception e) { Error?.Invoke(e); }
         }
 
         static IEnumerable<Page> All(Page page) =>

@@ -377,7 +377,7 @@ namespace Stubs.Platform
         {
             if (element is not View view || !view.IsEnabled)
                 return null;
-            var taps = view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
+            var taps = view.GestureRecognizers.OfType<TapGestureRecognizer>().Where(t => t.NumberOfTapsRequired <= 1).ToList();
             return taps.Count == 0 ? null : () => taps.ForEach(t => t.SendTapped(view));
         }
 
@@ -390,7 +390,7 @@ namespace Stubs.Platform
         static bool IsPopup(Element element)
         {
             for (var type = element.GetType(); type != null && type != typeof(View); type = type.BaseType)
-                if (type.Name.Contains("Popup"))
+                if (type.Name.Contains("popup", StringComparison.OrdinalIgnoreCase))
                     return true;
             return false;
         }
