@@ -9,6 +9,7 @@ namespace Stubs.Platform
     {
         readonly UiThread _ui;
         Timer _timer;
+        int _framePending;
 
         public HeadlessTicker(UiThread ui) => _ui = ui;
 
@@ -17,7 +18,15 @@ namespace Stubs.Platform
 
         protected override void EnableTimer()
         {
-            _timer ??= new Timer(_ => _ui.PostQuiet(() => SendSignals()), null, 16, 16);
+            _timer ??= new Timer(_ =>
+            {
+                if (Interlocked.Exchange(ref _framePending, 1) == 0)
+                    _ui.PostQuiet(() =>
+                    {
+                        _framePending = 0;
+                        SendSignals();
+                    });
+            }, null, 16, 16);
         }
 
         protected override void DisableTimer()

@@ -116,8 +116,7 @@ namespace Stubs.Platform
             if (!_inPopup && IsPopup(element))
             {
                 _inPopup = true;
-                _sections.Insert(_sections.Count, ("popup " + element.GetType().Name, new List<ScreenLine>()));
-                Walk(element, _sections[^1].Lines, null, "");
+                Walk(element, AddSection("popup " + element.GetType().Name), null, "");
                 _inPopup = false;
                 return;
             }
@@ -208,7 +207,7 @@ namespace Stubs.Platform
                     for (var i = 0; i < group.Count; i++)
                     {
                         var (groupIndex, index, cell) = (g, i, group[i]);
-                        WalkItem(lines, indent, () => WalkCell(cell, lines, () => list.NotifyRowTapped(groupIndex, index, cell), indent), cell);
+                        WalkItem(lines, () => WalkCell(cell, lines, () => list.NotifyRowTapped(groupIndex, index, cell), indent));
                     }
                 }
             }
@@ -217,7 +216,7 @@ namespace Stubs.Platform
                 for (var i = 0; i < items.Count; i++)
                 {
                     var (index, cell) = (i, items[i]);
-                    WalkItem(lines, indent, () => WalkCell(cell, lines, () => list.NotifyRowTapped(index, cell), indent), cell);
+                    WalkItem(lines, () => WalkCell(cell, lines, () => list.NotifyRowTapped(index, cell), indent));
                 }
             }
             WalkHeader(list.Footer, list.FooterTemplate, lines, indent);
@@ -259,12 +258,13 @@ namespace Stubs.Platform
             {
                 if (view is GroupableItemsView { IsGrouped: true } grouped && item is IEnumerable group)
                 {
-                    WalkHeader(null, grouped.GroupHeaderTemplate == null ? null : Template(view, group, grouped.GroupHeaderTemplate, shown), lines, indent, group);
+                    if (grouped.GroupHeaderTemplate != null)
+                        Walk(Template(view, group, grouped.GroupHeaderTemplate, shown), lines, null, indent);
                     foreach (var inner in group.Cast<object>().Where(i => i != null))
-                        WalkItem(lines, indent, () => WalkTemplated(view, inner, lines, indent, shown), inner);
+                        WalkItem(lines, () => WalkTemplated(view, inner, lines, indent, shown));
                 }
                 else
-                    WalkItem(lines, indent, () => WalkTemplated(view, item, lines, indent, shown), item);
+                    WalkItem(lines, () => WalkTemplated(view, item, lines, indent, shown));
             }
             WalkHeader(structured?.Footer, structured?.FooterTemplate, lines, indent);
             if (ItemViews.TryGetValue(view, out var cache))
@@ -286,7 +286,7 @@ namespace Stubs.Platform
             var position = Math.Clamp(carousel.Position, 0, items.Count - 1);
             Add(lines, $"< {position + 1}/{items.Count} >", carousel, null, indent);
             var shown = new HashSet<object>();
-            WalkItem(lines, indent, () => WalkTemplated(carousel, items[position], lines, indent, shown), items[position]);
+            WalkItem(lines, () => WalkTemplated(carousel, items[position], lines, indent, shown));
         }
 
         void WalkTemplated(ItemsView view, object item, List<ScreenLine> lines, string indent, HashSet<object> shown)
@@ -326,28 +326,26 @@ namespace Stubs.Platform
         }
 
         /// <summary>A header, footer or empty view: a view, a template for an object, or text.</summary>
-        void WalkHeader(object header, object template, List<ScreenLine> lines, string indent, object context = null)
+        void WalkHeader(object header, DataTemplate template, List<ScreenLine> lines, string indent)
         {
-            if (template is View made)
-                Walk(made, lines, null, indent);
-            else if (header is View view)
+            if (header is View view)
                 Walk(view, lines, null, indent);
-            else if (template is DataTemplate dataTemplate && (header ?? context) != null)
+            else if (template != null && header != null)
             {
-                var content = dataTemplate.CreateContent();
+                var content = template.CreateContent();
                 var created = content as View ?? (content as ViewCell)?.View;
                 if (created != null)
                 {
-                    created.BindingContext = header ?? context;
+                    created.BindingContext = header;
                     Walk(created, lines, null, indent);
                 }
             }
-            else if (header != null && header is not View)
+            else if (header != null)
                 Add(lines, header.ToString(), null, null, indent);
         }
 
         /// <summary>Walks one item of a list and marks its lines as one item.</summary>
-        static void WalkItem(List<ScreenLine> lines, string indent, Action walk, object item)
+        static void WalkItem(List<ScreenLine> lines, Action walk)
         {
             var start = lines.Count;
             walk();
