@@ -10,7 +10,7 @@ namespace Stubs.Platform
     /// <summary>Runs one command line against the app, waits until it settles and returns what the screen then shows.</summary>
     public class Commands
     {
-        /// <summary>The commands, for `help`.</summary>
+        /// <summary>The commands, shown at the start and for an unknown command.</summary>
         public const string Help = "screen | tap <text> | tap #<n> | type #<n> <text>[\\n] | pick #<n> <item> | answer <button or text> | back | menu | wait <seconds> | quit";
 
         /// <summary>The screen last shown; `#n` numbers refer to it.</summary>
