@@ -111,6 +111,11 @@ namespace App.Platform.Services.DatabaseService
             }
         }
 
+        /// <summary>
+        /// Runs the block on the value and returns its result.
+        /// </summary>
+        private static TResult Let<T, TResult>(this T value, System.Func<T, TResult> block) => block(value);
+
         private static readonly object Locker = new object();
     }
 }

@@ -30,7 +30,7 @@ namespace Brasalia.Core.Api.Models.Versions.Check
             [EnumMember(Value = @"none")]
             None,
             [EnumMember(Value = @"ios")]
-            Ios,
+            IPhoneOS,
             [EnumMember(Value = @"android")]
             Android
         }

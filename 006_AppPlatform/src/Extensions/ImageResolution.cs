@@ -1,0 +1,15 @@
+namespace App.Platform.Extensions
+{
+    /// <summary>
+    /// Sizes in which the server's images can be fetched.
+    /// </summary>
+    public enum ImageResolution
+    {
+        Original,
+        R24,
+        R36,
+        R48,
+        R256,
+        R512
+    }
+}

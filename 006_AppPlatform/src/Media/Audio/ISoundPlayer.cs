@@ -1,0 +1,25 @@
+using System.Reflection;
+using System.Threading.Tasks;
+
+namespace App.Platform.Media.Audio
+{
+    /// <summary>
+    /// Plays short sounds from files or embedded resources.
+    /// </summary>
+    public interface ISoundPlayer
+    {
+        Task<bool> PlayFileAsync(string filename, bool duck);
+
+        Task<bool> PlayResourceAsync(string resourceName);
+
+        Task<bool> PlayResourceAsync(string resourceName, Assembly assembly);
+
+        bool SoundIsDisabled();
+
+        void StopAllSounds();
+
+        void PauseAllSounds();
+
+        void ResumeAllSounds();
+    }
+}

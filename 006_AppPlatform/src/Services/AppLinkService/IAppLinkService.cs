@@ -1,0 +1,10 @@
+namespace App.Platform.Services.AppLinkService
+{
+    /// <summary>
+    /// Opens the page an app link or push notification points to.
+    /// </summary>
+    public interface IAppLinkService
+    {
+        void OpenLink(AppLinkData data);
+    }
+}

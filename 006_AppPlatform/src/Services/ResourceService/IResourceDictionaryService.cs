@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+using Xamarin.Forms;
+
+namespace App.Platform.Services.ResourceService
+{
+    /// <summary>
+    /// Loads the embedded style dictionaries and reads and sets app-wide resources.
+    /// </summary>
+    public interface IResourceDictionaryService
+    {
+        void ApplyStylesFromEmbedded(ResourceDictionary dictionary, IEnumerable<string> collection);
+
+        T GetGlobalResource<T>(string key, T defaultValue = default(T));
+
+        void SetGlobalResource(string key, object value);
+    }
+}
