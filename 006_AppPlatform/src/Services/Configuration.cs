@@ -1,7 +1,5 @@
 using App.Platform.Exceptions;
 using App.Platform.Ioc;
-using Brasalia.Core.Api.Extensions;
-using Brasalia.Core.Api.Utils;
 using Newtonsoft.Json;
 using System.IO;
 

@@ -17,6 +17,7 @@ using Xamarin.Essentials;
 using Brasalia.Core.Api.Fields;
 using Polly.Retry;
 using Brasalia.Core.Api;
+using Brasalia.Core.Api.Models.Serialize.Error;
 using App.Platform.Ioc;
 using App.Platform.Providers;
 using App.Platform.Services;

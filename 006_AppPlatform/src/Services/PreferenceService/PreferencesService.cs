@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Auth = Brasalia.Core.Api.Models.Serialize.Club.Auth;
+using ContentProviderCategory = Brasalia.Core.Api.Models.Serialize.ContentProviderCategory;
 
 namespace App.Platform.Services.PreferenceService
 {
