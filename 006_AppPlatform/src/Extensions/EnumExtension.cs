@@ -4,12 +4,12 @@ using System.Runtime.Serialization;
 
 namespace App.Platform.Extensions
 {
-    public class EnumExtension
+    public static class EnumExtension
     {
         /// <summary>
         /// Every member of T needs exactly one EnumMember attribute, otherwise Single throws.
         /// </summary>
-        public static string ToEnumString<T>(T type) where T : Enum
+        public static string ToEnumString<T>(this T type) where T : Enum
         {
             var enumType = typeof(T);
             var name = Enum.GetName(enumType, type);

@@ -5,7 +5,7 @@ namespace App.Platform.Services
     /// </summary>
     public interface IConfiguration
     {
-        string BaseUrl { get; }
+        string BaseUrl { get; set; }
 
         string AccessControlSecureKey { get; }
 

@@ -50,7 +50,7 @@ namespace App.Platform.Services.Navigation
 
         Task<TPage> SetRootAsync<TPage>(Type pageType, Action<TPage> lambda = null, object parameter = null, RootNavigationType type = RootNavigationType.None) where TPage : ContentPage;
 
-        Task<TPage> SwitchToAsync<TPage>(Action<TPage> lambda) where TPage : ContentPage;
+        Task<TPage> SwitchToAsync<TPage>(Action<TPage> lambda = null) where TPage : ContentPage;
 
         Task<TPage> SwitchToAsync<TIntent, TPage>(TIntent parameter) where TPage : ContentPage;
 

@@ -13,6 +13,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using ContentPage = App.Platform.Forms.Pages.ContentPage;
 using NavigationPage = App.Platform.Forms.Pages.NavigationPage;
+using Application = Xamarin.Forms.Application;
 
 namespace App.Platform.Services.Navigation
 {

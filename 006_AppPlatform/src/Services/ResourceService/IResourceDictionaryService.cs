@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
 
@@ -9,6 +10,8 @@ namespace App.Platform.Services.ResourceService
     public interface IResourceDictionaryService
     {
         void ApplyStylesFromEmbedded(ResourceDictionary dictionary, IEnumerable<string> collection);
+
+        void ApplyStylesFromEmbedded(ResourceDictionary dictionary, Type pageType);
 
         T GetGlobalResource<T>(string key, T defaultValue = default(T));
 

@@ -17,6 +17,7 @@ using App.Platform.Utils;
 using Brasalia.Core.Api.Models.Sessions.Auth;
 using Brasalia.Core.Api.Models.Sessions.SwitchAccount;
 using Xamarin.Essentials;
+using Request = Brasalia.Core.Api.Models.Sessions.SwitchAccount.Request;
 
 namespace App.Platform.Services.SettingsService
 {

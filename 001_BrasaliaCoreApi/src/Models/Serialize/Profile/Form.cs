@@ -29,6 +29,23 @@ namespace Brasalia.Core.Api.Models.Serialize.Profile
 
         #endregion
 
+        #region HomeLocationId
+
+        [JsonProperty(PropertyName = @"home_location_id")]
+        public long? HomeLocationId { get; set; }
+
+        #endregion
+
+        #region StrikeOutTill
+
+        /// <summary>
+        /// Until when the member may not book; null when there is no ban.
+        /// </summary>
+        [JsonProperty(PropertyName = @"strike_out_till")]
+        public System.DateTime? StrikeOutTill { get; set; }
+
+        #endregion
+
         #region WalletEnabled
 
         [JsonProperty(PropertyName = @"wallet_enabled")]
