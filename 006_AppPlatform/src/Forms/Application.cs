@@ -39,6 +39,8 @@ using Xamarin.Forms;
 
 namespace App.Platform.Forms
 {
+    using Stripe = App.Platform.Services.PaymentsService.Stripe;
+
     public abstract class Application : Xamarin.Forms.Application, IDependencyRegistrator
     {
         public event Action<object> OnApplicationStarted = a => { };
