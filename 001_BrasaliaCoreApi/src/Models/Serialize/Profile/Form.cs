@@ -36,16 +36,6 @@ namespace Brasalia.Core.Api.Models.Serialize.Profile
 
         #endregion
 
-        #region StrikeOutTill
-
-        /// <summary>
-        /// Until when the member may not book; null when there is no ban.
-        /// </summary>
-        [JsonProperty(PropertyName = @"strike_out_till")]
-        public System.DateTime? StrikeOutTill { get; set; }
-
-        #endregion
-
         #region WalletEnabled
 
         [JsonProperty(PropertyName = @"wallet_enabled")]
