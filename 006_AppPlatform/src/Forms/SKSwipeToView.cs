@@ -11,7 +11,7 @@ namespace App.Platform.Forms
     /// Hosts a content view with an optional transparent touch layer on top of it. Swiping slides
     /// an actions panel in from the right; a tap while the panel is visible slides it back out.
     /// </summary>
-    public class SKSwipeToView : Grid
+    public class SwipeToView : Grid
     {
         public event EventHandler Swiped;
         public event EventHandler Tapped;
@@ -28,7 +28,7 @@ namespace App.Platform.Forms
         /// </summary>
         public Func<View> GetActionsView;
 
-        public SKSwipeToView()
+        public SwipeToView()
         {
             // Empty handlers let Swiped and Tapped be raised without a null check.
             this.Swiped = (o, e) => { }; // noop
@@ -40,7 +40,7 @@ namespace App.Platform.Forms
             };
         }
 
-        public SKSwipeToView(View contents, bool touchEnable = true)
+        public SwipeToView(View contents, bool touchEnable = true)
         {
             this.Swiped = (o, e) => { }; // noop
             this.Tapped = (o, e) => { }; // noop

@@ -14,7 +14,7 @@ namespace App.Platform.Forms.Helpers
 {
 	public static class NavigableElementHelper
 	{
-		public static void SetStyleClass(this NavigableElement element, string classNames)
+		public static T SetStyleClass<T>(this T element, string classNames) where T : NavigableElement
 		{
 			// A null StyleClass is replaced by a new list holding just this class.
 			if (element.StyleClass == null)
@@ -36,6 +36,13 @@ namespace App.Platform.Forms.Helpers
 					};
 				}
 			}
+
+			return element;
+		}
+
+		public static T WithStyleClass<T>(this T element, string classNames) where T : NavigableElement
+		{
+			return element.SetStyleClass(classNames);
 		}
 
 		public static void AddStyleClass(this NavigableElement element, string className)

@@ -11,7 +11,7 @@ namespace App.Platform.Forms.Pages.Auth
     using App.Platform.Services.SettingsService;
     using Brasalia.Core.Api.Models.Sessions.Auth;
     using Services.Navigation;
-    using BasePage = BaseAsyncContentPageWithIntent<Intents.EmptyIntent>;
+    using BasePage = BaseAsyncContentPageWithIntent<EmptyIntent>;
     using App.Platform.Providers;
 
 	public partial class BaseLoginPage : BasePage, ILoginPage

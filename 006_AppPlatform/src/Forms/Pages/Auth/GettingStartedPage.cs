@@ -3,9 +3,8 @@ namespace App.Platform.Forms.Pages.Auth
     using App.Platform.Ioc;
     using Xamarin.Forms;
     using App.Platform.Services.PreferenceService;
-    using Intents;
     using App.Platform.Forms.Helpers;
-	using BasePage = Pages.BaseAsyncContentPageWithIntent<Intents.EmptyIntent>;
+	using BasePage = Pages.BaseAsyncContentPageWithIntent<EmptyIntent>;
 
     /// <summary>
     /// Landing page whose only action completes it with a true result.
