@@ -6,7 +6,6 @@ using System.Net;
 using System.Threading.Tasks;
 using App.Platform.Api.Controllers;
 using App.Platform.Api.Controllers.Users;
-using App.Platform.Api.Models.Versions;
 using App.Platform.Api.Network;
 using App.Platform.Forms.Pages;
 using App.Platform.Forms.Pages.Commitment;

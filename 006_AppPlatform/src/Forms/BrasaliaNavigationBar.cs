@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using App.Platform.Disposable;
 using App.Platform.Forms.Controls;
 using App.Platform.Forms.Helpers;
-using App.Platform.Managers.Navigation;
-using App.Platform.Types;
 using Xamarin.Forms;
 
 namespace App.Platform.Forms

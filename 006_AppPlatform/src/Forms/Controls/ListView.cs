@@ -4,6 +4,10 @@ namespace App.Platform.Forms.Controls
 {
     public class ListView : Xamarin.Forms.ListView
     {
+        public ListView()
+        {
+        }
+
         public ListView(ListViewCachingStrategy cachingStrategy) : base(cachingStrategy)
         {
         }

@@ -59,7 +59,7 @@ namespace App.Platform.Forms.Controls
             PhotoImage = new Image { Source = "change_image_icon", VerticalOptions = LayoutOptions.Center, HorizontalOptions = LayoutOptions.Center, WidthRequest = size, HeightRequest = size };
 
             
-            Children.Add(ImageControl);
+            Children.Add(ImageControl, (Constraint)null);
             
 
             Command = new Command(SelectAttachment);

@@ -5,9 +5,7 @@ using Xamarin.Forms;
 using App.Platform.Ioc;
 using App.Platform.Services.ResourceService;
 using App.Platform.Services.Navigation;
-using App.Platform.Services.Threading;
 using App.Platform.Providers;
-using App.Platform.Cachers;
 using App.Platform.Forms.Controls;
 
 namespace App.Platform.Forms.Helpers

@@ -1,11 +1,8 @@
-using App.Platform.Alerts;
 using App.Platform.Exceptions;
-using App.Platform.Exceptions.Base;
 using App.Platform.Extensions;
 using App.Platform.Forms.Controls;
 using App.Platform.Forms.Effects;
 using App.Platform.Forms.Helpers;
-using App.Platform.Tracking;
 using App.Platform.Utils;
 using System;
 using System.Collections;

@@ -1,9 +1,7 @@
 using App.Platform.Exceptions;
-using App.Platform.Exceptions.Base;
 using App.Platform.Forms.Helpers;
 using App.Platform.Ioc;
 using App.Platform.Localization;
-using App.Platform.Tracking;
 using Xamarin.Forms;
 using Device = Xamarin.Forms.Device;
 

@@ -5,6 +5,7 @@ using App.Platform.Forms.Pages;
 using App.Platform.Ioc;
 using App.Platform.Services.ResourceService;
 using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Page = Xamarin.Forms.Page;
 

@@ -42,7 +42,7 @@ namespace App.Platform.Forms.Pages.Auth
             base.OnAppearing();
 
             //Check if there is a new version
-            await Resolver.Resolve<Application>().CheckForNewVersion();
+            await Resolver.Resolve<Forms.Application>().CheckForNewVersion();
 
             if (ShouldTryAutoLogin)
                 await TryAutoLoginAsync();
@@ -109,6 +109,14 @@ namespace App.Platform.Forms.Pages.Auth
             }
             
             return response;
+        }
+
+        public virtual void LockScreen()
+        {
+        }
+
+        public virtual void UnlockScreen()
+        {
         }
     }
 }

@@ -1,4 +1,3 @@
-using App.Platform.Forms.Extensions;
 using App.Platform.Ioc;
 using App.Platform.Models;
 using Xamarin.Forms;

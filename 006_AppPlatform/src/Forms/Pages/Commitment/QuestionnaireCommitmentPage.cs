@@ -12,7 +12,6 @@ using App.Platform.Ioc;
 using App.Platform.Api.Controllers.Benchmarks;
 using App.Platform.Services.SettingsService;
 using Brasalia.Core.Api.Models.Benchmarks.Create;
-using App.Platform.Tasks.Logout;
 using static Brasalia.Core.Api.Models.Benchmarks.Create.Request;
 using static Brasalia.Core.Api.Models.Serialize.Norm.Show;
 using static Brasalia.Core.Api.Models.Serialize.Norm.Show.OptionsHash;

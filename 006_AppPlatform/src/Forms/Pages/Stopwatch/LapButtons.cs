@@ -2,7 +2,7 @@ using System;
 using App.Platform.Ioc;
 using App.Platform.Localization;
 using App.Platform.Media.Audio;
-using App.Platform.Utils.Session;
+using static App.Platform.Utils.Session;
 using Xamarin.Forms;
 
 namespace App.Platform.Forms.Pages.Stopwatch

@@ -1,5 +1,4 @@
 using App.Platform.Utils;
-using Brasalia.Core.Public.Extensions;
 using Xamarin.Forms;
 
 namespace App.Platform.Forms.Pages.Stopwatch
