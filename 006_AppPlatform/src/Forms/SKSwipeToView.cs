@@ -28,6 +28,11 @@ namespace App.Platform.Forms
         /// </summary>
         public Func<View> GetActionsView;
 
+        /// <summary>
+        /// Runs after Tapped, on a tap that does not just close the actions panel.
+        /// </summary>
+        public Action ActionViewTapped { get; set; }
+
         public SwipeToView()
         {
             // Empty handlers let Swiped and Tapped be raised without a null check.
@@ -186,6 +191,7 @@ namespace App.Platform.Forms
             }
 
             this.Tapped(this, new EventArgs());
+            ActionViewTapped?.Invoke();
         }
     }
 }

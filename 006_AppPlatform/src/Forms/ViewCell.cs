@@ -13,6 +13,8 @@ namespace App.Platform.Forms
 
         public TintImage ArrowImage { get; set; }
 
+        public Label NameLabel { get; set; }
+
         public object Model { get; set; }
 
         protected override void OnBindingContextChanged()
