@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace App.Platform.Forms.Controls
+{
+    public class ExtendedStackLayout : StackLayout
+    {
+    }
+}
