@@ -277,7 +277,7 @@ namespace App.Platform.Forms.Pages
             // The pop comes before the waiter resumes, so the awaiting code sees this page already
             // gone.
             if (isPopBack)
-                NavigationService.PopAsync(useAnimation: false);
+                NavigationService.PopAsync(animated: false);
 
             ResultTcs?.SetResult(result);
         }
