@@ -11,7 +11,7 @@ namespace App.Platform.Forms.Pages.Auth
     using App.Platform.Services.SettingsService;
     using Brasalia.Core.Api.Models.Sessions.Auth;
     using Services.Navigation;
-    using BasePage = BaseAsyncContentPageWithIntent<Intents.EmptyIntent>;
+    using BasePage = BaseAsyncContentPageWithIntent<EmptyIntent>;
     using App.Platform.Providers;
 
 	public partial class BaseLoginPage : BasePage, ILoginPage
@@ -42,7 +42,7 @@ namespace App.Platform.Forms.Pages.Auth
             base.OnAppearing();
 
             //Check if there is a new version
-            await Resolver.Resolve<Application>().CheckForNewVersion();
+            await Resolver.Resolve<Forms.Application>().CheckForNewVersion();
 
             if (ShouldTryAutoLogin)
                 await TryAutoLoginAsync();
@@ -109,6 +109,14 @@ namespace App.Platform.Forms.Pages.Auth
             }
             
             return response;
+        }
+
+        public virtual void LockScreen()
+        {
+        }
+
+        public virtual void UnlockScreen()
+        {
         }
     }
 }
