@@ -1,7 +1,6 @@
 using Brasalia.Core.Api;
 using Newtonsoft.Json;
 using Member.Base.Api.Models.Serialize;
-using Member.Base.Api.Models.Serialize.Member;
 using Member.Base.Api.Models.Serialize.Order;
 using Member.Base.Api.Models.Serialize.ServicePackage;
 using Member.Base.Api.Models.Serialize.Service;

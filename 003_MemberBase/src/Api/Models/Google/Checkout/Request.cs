@@ -1,0 +1,10 @@
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+
+namespace Member.Base.Api.Models.Google.Checkout
+{
+    public class Request : Brasalia.Core.Api.RequestMessage
+    {
+    }
+}

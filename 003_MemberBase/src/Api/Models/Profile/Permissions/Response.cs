@@ -1,0 +1,10 @@
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+
+namespace Member.Base.Api.Models.Profile.Permissions
+{
+    public class Response : Brasalia.Core.Api.ResponseMessage
+    {
+    }
+}

@@ -1,0 +1,13 @@
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+
+namespace Member.Base.Api.Models.Serialize.ClientServicePackage
+{
+    /// <summary>
+    /// A package the member owns, with its pause dates.
+    /// </summary>
+    public class Show : Index
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+
+namespace Member.Base.Api.Models.Shop.Payments.Stripe.Checkout
+{
+    public class Response : Brasalia.Core.Api.ResponseMessage
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+
+namespace Member.Base.Api.Models.Shop.Subscribe
+{
+    public class Response : Brasalia.Core.Api.ResponseMessage
+    {
+        [JsonProperty("payment_intent")]
+        public Member.Base.Api.Models.PaymentIntent PaymentIntent { get; set; }
+    }
+}
