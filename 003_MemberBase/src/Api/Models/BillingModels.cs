@@ -61,5 +61,7 @@ namespace Member.Base.Api.Models
         SpreedlyGlobalpayments = 12,
         [EnumMember(Value = "cash")]
         Cash = 13,
+        [EnumMember(Value = "atlantic_net")]
+        AtlanticNet = 14,
     }
 }

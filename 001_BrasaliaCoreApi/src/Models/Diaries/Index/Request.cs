@@ -4,7 +4,13 @@ using System.Collections.Generic;
 
 namespace Brasalia.Core.Api.Models.Diaries.Index
 {
-    public class Request : Brasalia.Core.Api.RequestMessage
+    public class Request : RequestMessage
     {
+        #region UnifiedFilters
+
+        [JsonProperty(PropertyName = @"unified_filters")]
+        public UnifiedFiltersHash UnifiedFilters { get; set; }
+
+        #endregion
     }
 }

@@ -4,7 +4,13 @@ using System.Collections.Generic;
 
 namespace Brasalia.Core.Api.Models.Diaries.Show
 {
-    public class Request : Brasalia.Core.Api.RequestMessage
+    public class Request : RequestMessage
     {
+        #region Diary
+
+        [JsonProperty(PropertyName = @"diary")]
+        public Serialize.Diary.Diary Diary { get; set; }
+
+        #endregion
     }
 }

@@ -4,7 +4,13 @@ using System.Collections.Generic;
 
 namespace Brasalia.Core.Api.Models.Diaries.Show
 {
-    public class Response : Brasalia.Core.Api.ResponseMessage
+    public class Response : ResponseMessage
     {
+        #region Diary
+
+        [JsonProperty(PropertyName = @"diary")]
+        public Serialize.Diary.Index Diary { get; set; }
+
+        #endregion
     }
 }

@@ -1,5 +1,7 @@
 using Newtonsoft.Json;
 using SQLite;
+using System;
+using System.Runtime.Serialization;
 
 namespace Brasalia.Core.Api.Models.Serialize.Announcement
 {
@@ -37,6 +39,43 @@ namespace Brasalia.Core.Api.Models.Serialize.Announcement
 
         [JsonProperty(PropertyName = @"description")]
         public string Description { get; set; }
+
+        #endregion
+
+        #region SubTitle
+
+        [JsonProperty(PropertyName = @"sub_title")]
+        public string SubTitle { get; set; }
+
+        #endregion
+
+        #region Kind
+
+        [JsonProperty(PropertyName = @"kind")]
+        public KindEnum Kind { get; set; }
+
+        #endregion
+
+        #region Timestamp
+
+        [JsonProperty(PropertyName = @"timestamp")]
+        public DateTime Timestamp { get; set; }
+
+        #endregion
+
+        #region KindEnum
+
+        public enum KindEnum
+        {
+            [EnumMember(Value = "video")]
+            Video,
+            [EnumMember(Value = "image")]
+            Image,
+            [EnumMember(Value = "web")]
+            Web,
+            [EnumMember(Value = "document")]
+            Document,
+        }
 
         #endregion
     }

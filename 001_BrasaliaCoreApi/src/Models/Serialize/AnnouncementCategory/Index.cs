@@ -39,5 +39,12 @@ namespace Brasalia.Core.Api.Models.Serialize.AnnouncementCategory
         public string Description { get; set; }
 
         #endregion
+
+        #region LogoUrl
+
+        [JsonProperty(PropertyName = @"logo_url")]
+        public string LogoUrl { get; set; }
+
+        #endregion
     }
 }

@@ -44,5 +44,19 @@ namespace Brasalia.Core.Api.Models.Serialize.Location
         public long? RealId => Id > 0 ? Id : (long?)null;
 
         #endregion
+
+        #region ParentId
+
+        [JsonProperty(PropertyName = @"parent_id")]
+        public long? ParentId { get; set; }
+
+        #endregion
+
+        #region Hidden
+
+        [JsonProperty(PropertyName = @"hidden")]
+        public bool Hidden { get; set; }
+
+        #endregion
     }
 }

@@ -6,5 +6,7 @@ namespace Member.Base.Api.Models.NotificationSettingsSet.Update
 {
     public class Response : Brasalia.Core.Api.ResponseMessage
     {
+        [JsonProperty("notification_settings_set")]
+        public Member.Base.Api.Models.Serialize.NotificationSettingsSet.Form NotificationSettingsSet { get; set; }
     }
 }

@@ -6,5 +6,7 @@ namespace Member.Base.Api.Models.Profile.SubscribeCalendar
 {
     public class Request : Brasalia.Core.Api.RequestMessage
     {
+        [JsonProperty("force")]
+        public bool? Force { get; set; }
     }
 }
