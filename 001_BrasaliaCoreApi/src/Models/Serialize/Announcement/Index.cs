@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using SQLite;
 using System;
+using System.Collections.Generic;
 using System.Runtime.Serialization;
 
 namespace Brasalia.Core.Api.Models.Serialize.Announcement
@@ -76,6 +77,20 @@ namespace Brasalia.Core.Api.Models.Serialize.Announcement
             [EnumMember(Value = "document")]
             Document,
         }
+
+        #endregion
+
+        #region Name
+
+        [JsonProperty(PropertyName = @"name")]
+        public string Name { get; set; }
+
+        #endregion
+
+        #region Tags
+
+        [JsonProperty(PropertyName = @"tags")]
+        public List<Tag.Index> Tags { get; set; }
 
         #endregion
     }

@@ -9,13 +9,6 @@ namespace Brasalia.Core.Api.Models.Serialize.Announcement
     [Table("Announcement_Show")]
     public class Show : Index
     {
-        #region Name
-
-        [JsonProperty(PropertyName = @"name")]
-        public string Name { get; set; }
-
-        #endregion
-
         #region ContentUrl
 
         [JsonProperty(PropertyName = @"content_url")]

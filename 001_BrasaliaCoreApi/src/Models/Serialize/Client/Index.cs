@@ -34,5 +34,12 @@ namespace Brasalia.Core.Api.Models.Serialize.Client
         public string ImageUrl { get; set; }
 
         #endregion
+
+        #region Initials
+
+        [JsonProperty(PropertyName = @"initials")]
+        public string Initials { get; set; }
+
+        #endregion
     }
 }

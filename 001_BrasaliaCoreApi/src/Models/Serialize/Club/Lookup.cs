@@ -27,5 +27,12 @@ namespace Brasalia.Core.Api.Models.Serialize.Club
         public string ImageUrl { get; set; }
 
         #endregion
+
+        #region Title
+
+        [JsonProperty(PropertyName = @"title")]
+        public string Title { get; set; }
+
+        #endregion
     }
 }

@@ -15,6 +15,8 @@ namespace Brasalia.Core.Api.Models.Serialize.ContentProviderCategory
         [EnumMember(Value = @"video")]
         Video,
         [EnumMember(Value = @"workout")]
-        Workout
+        Workout,
+        [EnumMember(Value = @"service")]
+        Service,
     }
 }

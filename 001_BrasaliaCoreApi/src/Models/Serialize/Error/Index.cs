@@ -112,28 +112,5 @@ namespace Brasalia.Core.Api.Models.Serialize.Error
             [EnumMember(Value = @"confirmation")]
             Confirmation
         }
-
-        #region Options
-
-        [JsonProperty(PropertyName = @"options")]
-        public OptionsHash Options { get; set; }
-
-        #endregion
-
-        #region OptionsHash
-
-        /// <summary>
-        /// Extra data of an error that needs a further step, such as a card's 3-D Secure check.
-        /// </summary>
-        public class OptionsHash
-        {
-            [JsonProperty(PropertyName = @"payment_intent_token")]
-            public string PaymentIntentToken { get; set; }
-
-            [JsonProperty(PropertyName = @"stripe_url")]
-            public string StripeUrl { get; set; }
-        }
-
-        #endregion
     }
 }

@@ -58,5 +58,12 @@ namespace Brasalia.Core.Api.Models.Serialize.Location
         public bool Hidden { get; set; }
 
         #endregion
+
+        #region DirectoryIsEnabled
+
+        [JsonProperty(PropertyName = @"directory_is_enabled")]
+        public bool DirectoryIsEnabled { get; set; }
+
+        #endregion
     }
 }

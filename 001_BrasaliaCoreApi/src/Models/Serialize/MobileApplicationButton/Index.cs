@@ -51,6 +51,13 @@ namespace Brasalia.Core.Api.Models.Serialize.MobileApplicationButton
 
         #endregion
 
+        #region ButtonIconUrl
+
+        [JsonProperty(PropertyName = @"button_icon_url")]
+        public string ButtonIconUrl { get; set; }
+
+        #endregion
+
         #region ServiceCategory
 
         [JsonProperty(PropertyName = @"service_category")]

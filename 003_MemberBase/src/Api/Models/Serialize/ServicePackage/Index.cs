@@ -73,11 +73,6 @@ namespace Member.Base.Api.Models.Serialize.ServicePackage
 
         public class ServicePackageServiceHash
         {
-            [JsonProperty("service_id")]
-            public long ServiceId { get; set; }
-
-            [JsonProperty("credits")]
-            public long Credits { get; set; }
         }
     }
 }

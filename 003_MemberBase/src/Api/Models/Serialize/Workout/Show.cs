@@ -4,7 +4,15 @@ using System.Collections.Generic;
 
 namespace Member.Base.Api.Models.Serialize.Workout
 {
-    public class Show
+    /// <summary>
+    /// A workout with its exercises.
+    /// </summary>
+    public class Show : Index
     {
+        [JsonProperty("video_url")]
+        public string VideoUrl { get; set; }
+
+        [JsonProperty("excercises")]
+        public List<Excercise.Show> Excercises { get; set; }
     }
 }

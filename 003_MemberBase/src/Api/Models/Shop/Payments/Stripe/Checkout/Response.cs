@@ -7,7 +7,7 @@ namespace Member.Base.Api.Models.Shop.Payments.Stripe.Checkout
     public class Response : Brasalia.Core.Api.ResponseMessage
     {
         [JsonProperty("errors")]
-        public List<Brasalia.Core.Api.Models.Serialize.Error.Index> Errors { get; set; }
+        public List<Member.Base.Api.Models.Serialize.Error.StripeErrorIndex> Errors { get; set; }
 
         [JsonProperty("order")]
         public Member.Base.Api.Models.Serialize.Order.Purchased Order { get; set; }
