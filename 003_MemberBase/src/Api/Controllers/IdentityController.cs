@@ -29,7 +29,7 @@ namespace Member.Base.Api.Controllers
 
         public async Task<Models.Identities.Response> IdentitiesAsync(
             Models.Identities.Request request = null,
-            CancellationTokenSource cts = null)
+            CancellationTokenSource cancellationToken = null)
         {
             if (request is null)
             {
@@ -37,7 +37,7 @@ namespace Member.Base.Api.Controllers
             }
             var path = $"/api/unified/identity.json";
             return await ServiceClient.SendAsync<Models.Identities.Request, Models.Identities.Response>(path,
-                HttpMethod.Get, request, cts);                
+                HttpMethod.Get, request, cancellationToken);                
         }        
 
         public async Task<Models.Identities.Create.Response> CreateAsync(

@@ -41,5 +41,12 @@ namespace Brasalia.Core.Api.Models.Serialize.Client
         public string Initials { get; set; }
 
         #endregion
+
+        #region HashedPermissions
+
+        [JsonProperty(PropertyName = @"hashed_permissions")]
+        public HashedPermissions HashedPermissions { get; set; }
+
+        #endregion
     }
 }

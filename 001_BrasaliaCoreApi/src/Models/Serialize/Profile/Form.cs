@@ -33,7 +33,7 @@ namespace Brasalia.Core.Api.Models.Serialize.Profile
         #region WalletEnabled
 
         [JsonProperty(PropertyName = @"wallet_enabled")]
-        public bool WalletEnabled { get; set; }
+        public bool? WalletEnabled { get; set; }
 
         #endregion
 
@@ -259,6 +259,13 @@ namespace Brasalia.Core.Api.Models.Serialize.Profile
             [JsonProperty(PropertyName = @"title")]
             public string Title { get; set; }
         }
+
+        #endregion
+
+        #region HashedPermissions
+
+        [JsonProperty(PropertyName = @"hashed_permissions")]
+        public Client.HashedPermissions HashedPermissions { get; set; }
 
         #endregion
     }

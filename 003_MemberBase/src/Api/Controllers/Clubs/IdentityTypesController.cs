@@ -19,7 +19,7 @@ namespace Member.Base.Api.Controllers.Clubs
 		/// </returns>
 		public async Task<Member.Base.Api.Models.Clubs.IdentityTypes.Response> IdentityTypesAsync(
 			Member.Base.Api.Models.Clubs.IdentityTypes.Request request = null,
-			CancellationTokenSource cts = null)
+			CancellationTokenSource cancellationToken = null)
 		{
 			// A null request becomes an empty one, which leaves the usual headers in place.
 			if (request == null)
@@ -31,7 +31,7 @@ namespace Member.Base.Api.Controllers.Clubs
 
 			// The caller's cancellation source is forwarded so a slow identity type lookup can be
 			// abandoned; no cached flag is passed.
-			return await ServiceClient.SendAsync<Member.Base.Api.Models.Clubs.IdentityTypes.Request, Member.Base.Api.Models.Clubs.IdentityTypes.Response>(path, HttpMethod.Get, request, cts);
+			return await ServiceClient.SendAsync<Member.Base.Api.Models.Clubs.IdentityTypes.Request, Member.Base.Api.Models.Clubs.IdentityTypes.Response>(path, HttpMethod.Get, request, cancellationToken);
 		}
 
 		#endregion
