@@ -88,23 +88,7 @@ namespace Brasalia.Core.Api.Models.Serialize.Club
         #region WalletSettings
 
         [JsonProperty(PropertyName = @"wallet_settings")]
-        public WalletSettingsHash WalletSettings { get; set; }
-
-        #endregion
-
-        #region WalletSettingsHash
-
-        /// <summary>
-        /// Whether the club runs wallets, and the name it gives them.
-        /// </summary>
-        public class WalletSettingsHash
-        {
-            [JsonProperty(PropertyName = @"wallet_enabled")]
-            public bool WalletEnabled { get; set; }
-
-            [JsonProperty(PropertyName = @"wallet_name")]
-            public string WalletName { get; set; }
-        }
+        public WalletSettings WalletSettings { get; set; }
 
         #endregion
     }
