@@ -93,5 +93,19 @@ namespace Brasalia.Core.Api.Models.Serialize.Announcement
         public List<Tag.Index> Tags { get; set; }
 
         #endregion
+
+        #region ThumbnailUrl
+
+        [JsonProperty(PropertyName = @"thumbnail_url")]
+        public string ThumbnailUrl { get; set; }
+
+        #endregion
+
+        #region Starred
+
+        [JsonProperty(PropertyName = @"starred")]
+        public bool Starred { get; set; }
+
+        #endregion
     }
 }

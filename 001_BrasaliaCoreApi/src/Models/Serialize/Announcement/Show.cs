@@ -15,19 +15,5 @@ namespace Brasalia.Core.Api.Models.Serialize.Announcement
         public string ContentUrl { get; set; }
 
         #endregion
-
-        #region ThumbnailUrl
-
-        [JsonProperty(PropertyName = @"thumbnail_url")]
-        public string ThumbnailUrl { get; set; }
-
-        #endregion
-
-        #region Starred
-
-        [JsonProperty(PropertyName = @"starred")]
-        public bool Starred { get; set; }
-
-        #endregion
     }
 }

@@ -46,5 +46,12 @@ namespace Brasalia.Core.Api.Models.Serialize.AnnouncementCategory
         public string LogoUrl { get; set; }
 
         #endregion
+
+        #region Starred
+
+        [JsonProperty(PropertyName = @"starred")]
+        public bool Starred { get; set; }
+
+        #endregion
     }
 }

@@ -65,5 +65,22 @@ namespace Brasalia.Core.Api.Models.Serialize.Location
         public bool DirectoryIsEnabled { get; set; }
 
         #endregion
+
+        #region ParentName
+
+        [JsonProperty(PropertyName = @"parent_name")]
+        public string ParentName { get; set; }
+
+        #endregion
+
+        #region NameCode
+
+        /// <summary>
+        /// Name with the short code, for pickers: "Main Club (MC)".
+        /// </summary>
+        [JsonIgnore]
+        public string NameCode => string.IsNullOrEmpty(ShortCode) ? Name : $"{Name} ({ShortCode})";
+
+        #endregion
     }
 }

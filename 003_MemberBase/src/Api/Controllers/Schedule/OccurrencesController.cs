@@ -137,7 +137,7 @@ namespace Member.Base.Api.Controllers.Schedule
         /// Copies the server's membership and waiting state back onto the caller's list item, but
         /// only on success, so a failed call leaves it unchanged.
         /// </summary>
-        public async Task<ActionResponse> PerformActionAsync(Api.Models.Serialize.Occurrence.Index occurrence, Api.Models.Serialize.Occurrence.Action action, ClientModel onBehalfOf)
+        public async Task<ActionResponse> PerformActionAsync(Api.Models.Serialize.Occurrence.Index occurrence, Api.Models.Serialize.Occurrence.Action action, ClientModel onBehalfOf = null)
         {
             // The list model passes no spot id, so joins from a list never pick a room map spot.
             var response = await PerformActionAsync(occurrence.Id, occurrence.LockVersion, action, onBehalfOf);

@@ -46,7 +46,7 @@ namespace Member.Base.Api.Models.Serialize.Directory
         public bool LinkToScheduleEnabled { get; set; }
 
         [JsonProperty("link_to_pdf_enabled")]
-        public bool LinkToPdfEnabled { get; set; }
+        public bool? LinkToPdfEnabled { get; set; }
 
         [JsonProperty("schedule_pdf_url")]
         public string SchedulePdfUrl { get; set; }

@@ -15,6 +15,9 @@ namespace Member.Base.Api.Models.Serialize.Service
         [JsonProperty("service_title")]
         public string ServiceTitle { get; set; }
 
+        [JsonProperty("short_name")]
+        public string ShortName { get; set; }
+
         [JsonProperty("duration_in_hours")]
         public long DurationInHours { get; set; }
 

@@ -48,10 +48,16 @@ namespace Member.Base.Api.Models.Serialize.Workout
         public List<Brasalia.Core.Api.Models.Serialize.Tag.Index> Tags { get; set; }
 
         /// <summary>
+        /// Total time in whole minutes.
+        /// </summary>
+        [JsonIgnore]
+        public long TotalTimeInMins => TotalTime.GetValueOrDefault() / 60;
+        
+        /// <summary>
         /// Total time in whole minutes, as display text.
         /// </summary>
         [JsonIgnore]
-        public string TotalTimeInMinsTimeString => $"{TotalTime.GetValueOrDefault() / 60} min";
+        public string TotalTimeInMinsTimeString => $"{TotalTimeInMins} min";
         
         /// <summary>
         /// True when every sound the workout's timer plays is in the file cache.
