@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace Member.Base.Api.Models.Occurrences.Index
 {
     /// <summary>
-    /// Occurrence list query; null filters are left out by the server.
+    /// Occurrence list query: paging, filters and the client it is for.
     /// </summary>
     public class Request : Brasalia.Core.Api.RequestMessage
     {

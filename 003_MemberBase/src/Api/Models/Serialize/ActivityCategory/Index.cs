@@ -4,6 +4,9 @@ using System.Collections.Generic;
 
 namespace Member.Base.Api.Models.Serialize.ActivityCategory
 {
+    /// <summary>
+    /// An activity category of services.
+    /// </summary>
     public class Index
     {
         [JsonProperty("id")]
@@ -11,5 +14,8 @@ namespace Member.Base.Api.Models.Serialize.ActivityCategory
 
         [JsonProperty("name")]
         public string Name { get; set; }
+
+        [JsonProperty("short_name")]
+        public string ShortName { get; set; }
     }
 }

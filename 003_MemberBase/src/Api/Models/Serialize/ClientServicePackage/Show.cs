@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace Member.Base.Api.Models.Serialize.ClientServicePackage
 {
     /// <summary>
-    /// A package the member owns, with its pause dates.
+    /// A package the member owns, as its details page shows it.
     /// </summary>
     public class Show : Index
     {
