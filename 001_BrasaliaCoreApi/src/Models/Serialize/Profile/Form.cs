@@ -268,12 +268,5 @@ namespace Brasalia.Core.Api.Models.Serialize.Profile
         public Client.HashedPermissions HashedPermissions { get; set; }
 
         #endregion
-
-        #region HomeLocationId
-
-        [JsonProperty(PropertyName = @"home_location_id")]
-        public long? HomeLocationId { get; set; }
-
-        #endregion
     }
 }
