@@ -44,5 +44,43 @@ namespace Brasalia.Core.Api.Models.Serialize.Location
         public long? RealId => Id > 0 ? Id : (long?)null;
 
         #endregion
+
+        #region ParentId
+
+        [JsonProperty(PropertyName = @"parent_id")]
+        public long? ParentId { get; set; }
+
+        #endregion
+
+        #region Hidden
+
+        [JsonProperty(PropertyName = @"hidden")]
+        public bool Hidden { get; set; }
+
+        #endregion
+
+        #region DirectoryIsEnabled
+
+        [JsonProperty(PropertyName = @"directory_is_enabled")]
+        public bool DirectoryIsEnabled { get; set; }
+
+        #endregion
+
+        #region ParentName
+
+        [JsonProperty(PropertyName = @"parent_name")]
+        public string ParentName { get; set; }
+
+        #endregion
+
+        #region NameCode
+
+        /// <summary>
+        /// Name with the short code, for pickers: "Main Club (MC)".
+        /// </summary>
+        [JsonIgnore]
+        public string NameCode => string.IsNullOrEmpty(ShortCode) ? Name : $"{Name} ({ShortCode})";
+
+        #endregion
     }
 }
