@@ -3,12 +3,12 @@ using System.Linq;
 
 namespace App.Platform.Api
 {
-    public class RequestHelper
+    public static class RequestHelper
     {
         /// <summary>
         /// Empty or null input becomes null, which callers use to leave the filter out.
         /// </summary>
-        public static long[] NullOrArray(IEnumerable<long> ids)
+        public static long[] NullOrArray(this IEnumerable<long> ids)
         {
             var array = ids?.ToArray();
             return array == null || array.Length == 0 ? null : array;

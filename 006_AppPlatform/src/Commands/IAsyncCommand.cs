@@ -1,4 +1,3 @@
-using System.Threading.Tasks;
 using System.Windows.Input;
 
 namespace App.Platform.Commands
@@ -8,9 +7,6 @@ namespace App.Platform.Commands
     /// </summary>
     public interface IAsyncCommand : ICommand
     {
-        Task ExecuteAsync();
-
-        bool CanExecute();
     }
 
     /// <summary>
@@ -18,8 +14,5 @@ namespace App.Platform.Commands
     /// </summary>
     public interface IAsyncCommand<T> : ICommand
     {
-        Task ExecuteAsync(T parameter);
-
-        bool CanExecute(T parameter);
     }
 }

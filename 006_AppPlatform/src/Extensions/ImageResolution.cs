@@ -10,6 +10,14 @@ namespace App.Platform.Extensions
         R36,
         R48,
         R256,
-        R512
+        R512,
+
+        // Names some callers use, for the sizes above.
+        Regular = R512,
+        Normal = R512,
+        Medium = R256,
+        Half = R256,
+        Large = Original,
+        high = Original
     }
 }

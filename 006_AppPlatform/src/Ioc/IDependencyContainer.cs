@@ -15,15 +15,9 @@ namespace App.Platform.Ioc
 
         IDependencyContainer Register<T, TImpl>() where T : class where TImpl : class, T;
 
-        IDependencyContainer Register(Type type, Type impl);
-
-        IDependencyContainer RegisterSingle(Type type);
-
         IDependencyContainer RegisterSingle<T>(T instance) where T : class;
 
         IDependencyContainer RegisterSingle<T, TImpl>() where T : class where TImpl : class, T;
-
-        IDependencyContainer RegisterSingle(Type type, Type impl);
 
         IDependencyContainer RegisterCollection<T, TImpl>() where T : class where TImpl : class, T;
 

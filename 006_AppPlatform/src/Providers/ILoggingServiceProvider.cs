@@ -19,8 +19,6 @@ namespace App.Platform.Providers
         /// </summary>
         string GetLogsBackup();
 
-        void ClearLogs();
-
         void SetUserId(string userId);
     }
 }

@@ -17,7 +17,7 @@ namespace App.Platform.ViewModels
             }
         }
         
-        public static T GetModelFromObject<T>(object model) where T : class
+        public static T GetModelFromObject<T>(this object model) where T : class
         {
             try
             {

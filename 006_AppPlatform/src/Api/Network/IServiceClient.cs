@@ -18,7 +18,7 @@ namespace App.Platform.Api.Network
 
         string Token { get; }
 
-        CookieContainer CookieContainer { get; set; }
+        CookieContainer CookieContainer { get; }
 
         void ResetClient();
 
@@ -29,10 +29,7 @@ namespace App.Platform.Api.Network
         Task<DataResponseModel<TResultMessage>> SendAsync<TResultMessage>(string path, HttpMethod method, CancellationTokenSource cts = null)
             where TResultMessage : ResponseMessage;
 
-        Task<DataResponseModel<TResultMessage>> SendAsyncNew<TRequestMessage, TResultMessage>(string path, HttpMethod method, TRequestMessage requestMessage, CancellationTokenSource cts = null, bool cached = false)
-            where TResultMessage : ResponseMessage;
-
-        Task<TResultMessage> SendAsync<TRequestMessage, TResultMessage>(string path, HttpMethod method, TRequestMessage requestMessage, CancellationTokenSource cts = null, bool cached = false)
+        Task<TResultMessage> SendAsync<TRequestMessage, TResultMessage>(string path, HttpMethod method, TRequestMessage message, CancellationTokenSource cts = null, bool cached = false)
             where TResultMessage : ResponseMessage;
     }
 }

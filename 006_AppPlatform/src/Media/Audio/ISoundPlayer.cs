@@ -1,4 +1,3 @@
-using System.Reflection;
 using System.Threading.Tasks;
 
 namespace App.Platform.Media.Audio
@@ -11,10 +10,6 @@ namespace App.Platform.Media.Audio
         Task<bool> PlayFileAsync(string filename, bool duck);
 
         Task<bool> PlayResourceAsync(string resourceName);
-
-        Task<bool> PlayResourceAsync(string resourceName, Assembly assembly);
-
-        bool SoundIsDisabled();
 
         void StopAllSounds();
 

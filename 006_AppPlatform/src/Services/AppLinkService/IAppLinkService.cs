@@ -6,5 +6,10 @@ namespace App.Platform.Services.AppLinkService
     public interface IAppLinkService
     {
         void OpenLink(AppLinkData data);
+
+        /// <summary>
+        /// Opens the link received last, once the member may see it.
+        /// </summary>
+        void OpenLastLink();
     }
 }

@@ -34,6 +34,8 @@ namespace App.Platform.Services.PreferenceService
 
         Permissions Permissions { get; set; }
 
+        void Save(string key, object value);
+
         void LogOut();
     }
 }
