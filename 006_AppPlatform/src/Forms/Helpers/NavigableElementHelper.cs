@@ -5,16 +5,14 @@ using Xamarin.Forms;
 using App.Platform.Ioc;
 using App.Platform.Services.ResourceService;
 using App.Platform.Services.Navigation;
-using App.Platform.Services.Threading;
 using App.Platform.Providers;
-using App.Platform.Cachers;
 using App.Platform.Forms.Controls;
 
 namespace App.Platform.Forms.Helpers
 {
 	public static class NavigableElementHelper
 	{
-		public static void SetStyleClass(this NavigableElement element, string classNames)
+		public static T SetStyleClass<T>(this T element, string classNames) where T : NavigableElement
 		{
 			// A null StyleClass is replaced by a new list holding just this class.
 			if (element.StyleClass == null)
@@ -36,6 +34,13 @@ namespace App.Platform.Forms.Helpers
 					};
 				}
 			}
+
+			return element;
+		}
+
+		public static T WithStyleClass<T>(this T element, string classNames) where T : NavigableElement
+		{
+			return element.SetStyleClass(classNames);
 		}
 
 		public static void AddStyleClass(this NavigableElement element, string className)

@@ -34,5 +34,19 @@ namespace Brasalia.Core.Api.Models.Serialize.Client
         public string ImageUrl { get; set; }
 
         #endregion
+
+        #region Initials
+
+        [JsonProperty(PropertyName = @"initials")]
+        public string Initials { get; set; }
+
+        #endregion
+
+        #region HashedPermissions
+
+        [JsonProperty(PropertyName = @"hashed_permissions")]
+        public HashedPermissions HashedPermissions { get; set; }
+
+        #endregion
     }
 }
