@@ -1,8 +1,7 @@
 using Debug = System.Diagnostics.Debug;
 using App.Platform.Api.Controllers.Stats;
 using Member.Base.Api.Models.Serialize.Workout;
-using Brasalia.Core.Api.Models.Stats.Create.Request;
-using Brasalia.Core.Api.Models.Stats.Create.Request.Session;
+using static Brasalia.Core.Api.Models.Stats.Create.Request;
 
 
 namespace Member.Base

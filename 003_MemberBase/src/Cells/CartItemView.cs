@@ -6,6 +6,7 @@ using App.Platform.Forms.Helpers;
 using App.Platform.Ioc;
 using Member.Base.Api.Models.Serialize.ContentProviderProduct;
 using Xamarin.Forms;
+using Index = Member.Base.Api.Models.Serialize.ContentProviderProduct.Index;
 
 namespace Member.Base.Cells
 {
@@ -121,7 +122,7 @@ namespace Member.Base.Cells
                         Children =
                         {
                             Bind(new Label { FontAttributes = FontAttributes.Bold }, "Name", Label.TextProperty),
-                            _regularView = new StackLayout
+                            (_regularView = new StackLayout
                             {
                                 StyleClass = new[] { "CartItemCellStackLayoutStackLayoutStackLayout" },
                                 Children =
@@ -149,13 +150,13 @@ namespace Member.Base.Cells
                                                 Children =
                                                 {
                                                     new Label { Text = Localization.CartPage.ItemQuantity },
-                                                    _quantity = Bind(
+                                                    (_quantity = Bind(
                                                         new Label
                                                         {
                                                             StyleClass = new[] { "CartItemCellLabelValue" }
                                                         },
                                                         "Quantity",
-                                                        Label.TextProperty) as Label
+                                                        Label.TextProperty) as Label)
                                                 }
                                             }
                                         }
@@ -166,19 +167,19 @@ namespace Member.Base.Cells
                                         Children =
                                         {
                                             new Label { Text = Localization.CartPage.ItemTotalPrice, FontAttributes = FontAttributes.Bold },
-                                            _totalPrice = Bind(
+                                            (_totalPrice = Bind(
                                                 new Label
                                                 {
                                                     StyleClass = new[] { "CartItemCellLabelValue" },
                                                     FontAttributes = FontAttributes.Bold
                                                 },
                                                 "TotalPrice",
-                                                Label.TextProperty) as Label
+                                                Label.TextProperty) as Label)
                                         }
                                     }
                                 }
-                            },
-                            _editView = new StackLayout
+                            }),
+                            (_editView = new StackLayout
                             {
                                 StyleClass = new[] { "CartItemCellStackLayoutStackLayoutStackLayout" },
                                 IsVisible = false,
@@ -208,14 +209,14 @@ namespace Member.Base.Cells
                                                 Text = Localization.CartPage.ItemQuantity,
                                                 FontAttributes = FontAttributes.Bold
                                             },
-                                            _editQuantity = Bind(
+                                            (_editQuantity = Bind(
                                                 new Label { FontAttributes = FontAttributes.Bold },
                                                 "Quantity",
-                                                Label.TextProperty) as Label
+                                                Label.TextProperty) as Label)
                                         }
                                     }
                                 }
-                            }
+                            })
                         }
                     }
                 }

@@ -3,9 +3,9 @@ using Xamarin.Forms;
 using App.Platform.Forms;
 using Member.Base.Api.Models.Serialize.Trainer;
 using App.Platform.Ioc;
-using Member.Base.Managers;
 using App.Platform.Forms.Controls;
 using App.Platform.Extensions;
+using Index = Member.Base.Api.Models.Serialize.Trainer.Index;
 
 namespace Member.Base.Cells
 {

@@ -5,6 +5,7 @@ using Member.Base.Api.Models.Serialize.Trainer;
 using App.Platform.Ioc;
 using App.Platform.Forms.Controls;
 using App.Platform.Extensions;
+using Index = Member.Base.Api.Models.Serialize.Trainer.Index;
 
 namespace Member.Base.Cells
 {

@@ -2,7 +2,6 @@ using App.Platform.Ioc;
 using App.Platform.Services.PreferenceService;
 using Brasalia.Core.Api.Models.Forms.MemberBundle;
 using Brasalia.Core.Api.Models.Serialize.MemberBundle;
-using Member.Base.Models.Member;
 using Newtonsoft.Json;
 
 namespace Member.Base.Services

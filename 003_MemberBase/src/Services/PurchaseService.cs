@@ -23,7 +23,6 @@ using Member.Base.Api.Models.Serialize.Purchase;
 using Member.Base.Api.Models.Serialize.ServicePackage;
 using Member.Base.Api.Models.Shop.Purchase;
 using Member.Base.Api.Models.Shop.Subscribe;
-using Member.Base.Extensions;
 using Member.Base.Helpers;
 using Member.Base.Pages.Payment;
 using Member.Base.Pages.ServicePackage;

@@ -1,7 +1,6 @@
 using System;
 
 using App.Platform.Forms.Controls;
-using Member.Base.Services.ErrorService;
 using Member.Base.Pages.Announcement;
 
 using App.Platform.Commands;
@@ -15,6 +14,7 @@ using Brasalia.Core.Api.Models.Serialize.Club;
 using Xamarin.Forms;
 
 using App.Platform.Extensions;
+using Index = Brasalia.Core.Api.Models.Serialize.AnnouncementCategory.Index;
 
 namespace Member.Base.Views
 {

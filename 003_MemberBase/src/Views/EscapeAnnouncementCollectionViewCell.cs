@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 
 using App.Platform.Forms.Controls;
-using Member.Base.Services.ErrorService;
 using Member.Base.Pages.Announcement;
 
 using App.Platform.Commands;
@@ -16,6 +15,7 @@ using Brasalia.Core.Api.Models.Serialize.Club;
 using Xamarin.Forms;
 
 using App.Platform.Extensions;
+using Index = Brasalia.Core.Api.Models.Serialize.Announcement.Index;
 
 namespace Member.Base.Views
 {

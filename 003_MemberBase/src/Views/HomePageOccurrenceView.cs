@@ -16,6 +16,7 @@ using Member.Base.Pages.Schedule;
 using Member.Base.Views.Schedule;
 using Xamarin.Forms;
 using OccurrenceAction = Member.Base.Api.Models.Serialize.Occurrence.Action;
+using Index = Member.Base.Api.Models.Serialize.Occurrence.Index;
 
 namespace Member.Base.Views
 {

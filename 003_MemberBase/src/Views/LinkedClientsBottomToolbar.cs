@@ -3,10 +3,10 @@ using System.Linq;
 using App.Platform.Ioc;
 using App.Platform.Services.SettingsService;
 using Brasalia.Core.Api.Models.Serialize.Client;
-using Member.Base.Utils;
 
 // ReSharper disable once RedundantUsingDirective
 using Xamarin.Forms;
+using Index = Brasalia.Core.Api.Models.Serialize.Client.Index;
 
 namespace Member.Base.Views
 {

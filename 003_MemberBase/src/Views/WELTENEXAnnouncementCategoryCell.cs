@@ -3,6 +3,7 @@ using App.Platform.Forms;
 using App.Platform.Forms.Controls;
 using Brasalia.Core.Api.Models.Serialize.AnnouncementCategory;
 using Xamarin.Forms;
+using Index = Brasalia.Core.Api.Models.Serialize.AnnouncementCategory.Index;
 
 namespace Member.Base.Views
 {

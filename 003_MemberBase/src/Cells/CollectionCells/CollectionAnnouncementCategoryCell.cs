@@ -15,6 +15,7 @@ using App.Platform.Extensions;
 using App.Platform.Ioc;
 using Member.Base.Views;
 using Member.Base.Api.Controllers.Tags;
+using Index = Brasalia.Core.Api.Models.Serialize.AnnouncementCategory.Index;
 
 namespace Member.Base.Cells.CollectionCells
 {

@@ -6,6 +6,7 @@ using App.Platform.Forms.Helpers;
 using App.Platform.Ioc;
 using Brasalia.Core.Api.Models.Serialize.Announcement;
 using Xamarin.Forms;
+using Index = Brasalia.Core.Api.Models.Serialize.Announcement.Index;
 
 namespace Member.Base.Cells.CollectionCells
 {

@@ -6,6 +6,7 @@ using App.Platform.ViewModels;
 using Member.Base.Api.Models.Serialize.Occurrence;
 using System;
 using Xamarin.Forms;
+using Index = Member.Base.Api.Models.Serialize.Occurrence.Index;
 
 namespace Member.Base.Cells.CollectionCells
 {

@@ -11,6 +11,7 @@ using Member.Base.Services;
 using System;
 using System.Windows.Input;
 using Xamarin.Forms;
+using Index = Member.Base.Api.Models.Serialize.ServicePackage.Index;
 
 namespace Member.Base.Cells.CollectionCells
 {

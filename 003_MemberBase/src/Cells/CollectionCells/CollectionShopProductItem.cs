@@ -10,6 +10,7 @@ using Member.Base.Api.Models.Stars.Touch;
 using Member.Base.Views;
 using System;
 using Xamarin.Forms;
+using Index = Member.Base.Api.Models.Serialize.ContentProviderProduct.Index;
 
 namespace Member.Base.Cells.CollectionCells
 {

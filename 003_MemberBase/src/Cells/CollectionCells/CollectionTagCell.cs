@@ -6,6 +6,7 @@ using App.Platform.Ioc;
 using Member.Base.Views;
 using Brasalia.Core.Api.Models.Serialize.Tag;
 using Xamarin.Forms;
+using Index = Brasalia.Core.Api.Models.Serialize.Tag.Index;
 
 namespace Member.Base.Cells.CollectionCells
 {

@@ -5,7 +5,7 @@ using App.Platform.Forms.Helpers;
 using App.Platform.Ioc;
 using App.Platform.Extensions;
 using Member.Base.Api.Controllers.Tags;
-using Brasalia.Core.Api.Models.Stats.Create.Request.TickHash;
+using static Brasalia.Core.Api.Models.Stats.Create.Request.TickHash;
 using Member.Base.Api.Controllers.Offline;
 using Member.Base.Api.Models.Serialize.Workout;
 using Member.Base.Api.Models.Stars.Touch;

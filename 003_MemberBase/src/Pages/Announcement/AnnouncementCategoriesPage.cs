@@ -18,7 +18,6 @@ using App.Platform.Forms.Pages.Tables;
 using App.Platform.Forms.Controls;
 using App.Platform.Ioc;
 using App.Platform.Services.SettingsService;
-using Member.Base.Cells.DetailCells;
 using App.Platform.Services.LauncherService;
 using App.Platform.Forms.Views.Fields;
 using App.Platform.Forms.Helpers;

@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Brasalia.Core.Api.Models.Serialize.AnnouncementCategory;
 using Brasalia.Core.Api.Models.Serialize.Tag;
-using Brasalia.Core.Api.Tags;
+using static Brasalia.Core.Api.Tags;
 using App.Platform.Api.Models;
 using Member.Base.Api.Controllers.Tags;
 using Member.Base.Api.Models.Tags;

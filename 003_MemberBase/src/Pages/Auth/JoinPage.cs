@@ -18,6 +18,7 @@ using Xamarin.Forms;
 using Device = Xamarin.Forms.Device;
 using LocationsIndex = Brasalia.Core.Api.Models.Locations.Index;
 using PlatformApplication = App.Platform.Forms.Application;
+using Index = Brasalia.Core.Api.Models.Serialize.Location.Index;
 
 namespace Member.Base.Pages.Auth
 {

@@ -4,8 +4,6 @@ using App.Platform.Extensions;
 using App.Platform.Forms.Pages;
 using App.Platform.Ioc;
 using App.Platform.Services.LauncherService;
-using Member.Base.Extensions;
-using Member.Base.Models.Process;
 using App.Platform.Forms.Helpers;
 using App.Platform;
 

@@ -4,6 +4,7 @@ using App.Platform.Ioc;
 using Member.Base.Views;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Member.Base.Pages.Club;
 
 namespace Member.Base.Pages.Content
 {

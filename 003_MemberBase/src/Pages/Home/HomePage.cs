@@ -8,9 +8,8 @@ using App.Platform.Forms;
 using App.Platform.Services.Cache;
 using Brasalia.Core.Api.Models.Serialize.Club;
 using Member.Base.Pages.Settings;
-using Member.Base.Rest;
-using Member.Base.Utils;
 using Xamarin.Forms;
+using NavigationPage = Xamarin.Forms.NavigationPage;
 
 namespace Member.Base.Pages.Home
 {

@@ -17,7 +17,7 @@ using Member.Base.Pages.Feedback;
 using Member.Base.Pages.Home;
 using Member.Base.Pages.Services;
 using Member.Base.Pages.Trainers;
-using Member.Base.Views.Submenu;
+using static Member.Base.Views.Submenu;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

@@ -2,7 +2,6 @@ using System;
 using App.Platform.Forms.Pages;
 using App.Platform.Ioc;
 using App.Platform.Services.Navigation;
-using Member.Base.Pages.Schedule.CalendarSchedule;
 using Xamarin.Forms;
 using ContentPage = App.Platform.Forms.Pages.ContentPage;
 

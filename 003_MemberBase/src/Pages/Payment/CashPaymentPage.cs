@@ -1,7 +1,6 @@
 using App.Platform.Forms.Controls;
 using App.Platform.Ioc;
 using Brasalia.Core.Api.Models.Serialize.Order;
-using Member.Base.ViewModels.Messages;
 using Xamarin.Forms;
 using App.Platform.Commands;
 using System.Threading.Tasks;

@@ -9,9 +9,7 @@ using Member.Base.Api.Models;
 using Member.Base.Api.Models.Serialize.Order;
 using Member.Base.Api.Models.Shop.Payments.Stripe.Confirm;
 using Member.Base.Api.Models.User;
-using Member.Base.Pages.Movies;
 using Member.Base.Pages.Settings;
-using Member.Base.Services.LocalizationService;
 using Member.Base.Views;
 using System;
 using System.Linq;
@@ -20,6 +18,7 @@ using Member.Base.Api.Controllers.Shop.Payments;
 using Member.Base.Api.Models.Serialize;
 using Stripe;
 using Xamarin.Forms;
+using PaymentIntent = Member.Base.Api.Models.PaymentIntent;
 
 namespace Member.Base.Pages.Payment
 {

@@ -26,8 +26,6 @@ using Member.Base.Api.Models.Serialize.Trainer;
 using Member.Base.Api.Models.ServicePackageCategoryOrderings;
 using Member.Base.Api.Models.Trainers;
 using Member.Base.Cells.CollectionCells;
-using Member.Base.CollectionViews;
-using Member.Base.Controls;
 using Member.Base.Headers;
 using Member.Base.Pages.ServicePackage;
 using Member.Base.Pages.Services;

@@ -1,13 +1,11 @@
 using System;
 using System.Linq;
-using System.Web.Services;
 using Xamarin.Forms;
 using Xamarin.Essentials;
 using System.Threading.Tasks;
 using Member.Base.Api;
 using Member.Base.Api.Models.Appointments.Create;
 using Member.Base.Pages.ServicePackage;
-using Member.Base.Resources.Localizations;
 using Member.Base.Api.Models.Serialize.Trainer;
 using TimeSlot = Member.Base.Api.Models.Serialize.TimeSlot;
 using Member.Base.Api.Controllers.Schedule;

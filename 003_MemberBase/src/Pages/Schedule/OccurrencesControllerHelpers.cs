@@ -3,7 +3,6 @@ using App.Platform.Ioc;
 using App.Platform.Localization;
 using Member.Base.Api.Controllers.Schedule;
 using Member.Base.Pages.Services;
-using Member.Base.Utils;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;

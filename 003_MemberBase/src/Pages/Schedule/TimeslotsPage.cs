@@ -19,8 +19,6 @@ using Member.Base.Api.Models.Serialize.TimeSlot;
 using Member.Base.Api.Models.Serialize.TrainerActivity;
 using Member.Base.Cells.CollectionCells;
 using Member.Base.Headers;
-using Member.Base.Strings;
-using Member.Base.Utils;
 using Member.Base.Views;
 using Member.Base.Views.BottomToolbars;
 using Xamarin.Essentials;

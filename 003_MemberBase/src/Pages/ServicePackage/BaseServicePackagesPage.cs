@@ -10,7 +10,6 @@ using Member.Base.Api.Controllers.Users;
 using Member.Base.Api.Models;
 using Member.Base.Api.Models.Serialize.Order;
 using Member.Base.Cells.CollectionCells;
-using Member.Base.Resources.Localizations;
 using Member.Base.Services;
 using System.Collections.Generic;
 using System.Linq;

@@ -17,6 +17,7 @@ using Newtonsoft.Json;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Index = Member.Base.Api.Models.Serialize.ActivityCategory.Index;
 
 namespace Member.Base.Pages.Services
 {

@@ -4,7 +4,6 @@ using App.Platform.Services.SettingsService;
 using Member.Base.Api.Controllers.Services;
 using Member.Base.Api.Models.Services.Index;
 using Member.Base.Cells;
-using Member.Base.Resources.Localizations;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;

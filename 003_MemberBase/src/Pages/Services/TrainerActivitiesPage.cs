@@ -6,7 +6,6 @@ using Member.Base.Api.Models.Serialize.Trainer;
 using Member.Base.Api.Models.TrainerActivities.Index;
 using Member.Base.Cells.CollectionCells;
 using Member.Base.Pages.Schedule;
-using Member.Base.Resources.Localizations;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;

@@ -3,7 +3,6 @@ using Brasalia.Core.Api;
 using Member.Base.Api.Controllers.Accounts;
 using Member.Base.Api.Models;
 using Member.Base.Api.Models.Serialize.Member;
-using Member.Base.ViewModels;
 using Brasalia.Core.Extensions;
 using Brasalia.Core.ViewModel;
 

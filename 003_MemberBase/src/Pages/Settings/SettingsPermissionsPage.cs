@@ -17,6 +17,7 @@ using Member.Base.Api.Models.Serialize.NotificationSettingsSet;
 using Member.Base.Headers;
 using Xamarin.Forms;
 using PlatformProfileController = App.Platform.Api.Controllers.Users.ProfileController;
+using Index = Member.Base.Api.Models.Serialize.NotificationSettingsSet.Index;
 
 namespace Member.Base.Pages.Settings
 {

@@ -4,7 +4,6 @@ using App.Platform.Ioc;
 using Brasalia.Core.Api.Models.Serialize.ContentProviderCategory;
 using Member.Base.Api.Controllers.Shop.Products;
 using Member.Base.Api.Models.ContentProviderCategories.Index;
-using Member.Base.Pages.Base;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;

@@ -11,6 +11,7 @@ using Member.Base.Api.Models.Shop.Cart.AddItem;
 using Member.Base.Api.Models.Serialize.Shop.Cart.AddItem;
 using System.Threading.Tasks;
 using App.Platform.Utils;
+using Index = Member.Base.Api.Models.Serialize.ContentProviderProduct.Index;
 
 namespace Member.Base.Pages.Shop {
 	/// <summary>

@@ -9,6 +9,7 @@ using Member.Base.Cells.CollectionCells;
 using Xamarin.Forms;
 using System.Linq;
 using System.Threading.Tasks;
+using Index = Member.Base.Api.Models.Serialize.ContentProviderProduct.Index;
 
 namespace Member.Base.Pages.Shop {
 	[Provides(typeof(ShopProductsPage))]

@@ -7,7 +7,6 @@ using Member.Base.Api.Models.Shop.EditAddresses;
 using Member.Base.Api.Models.Shop.Payment.AddCard;
 using Member.Base.Api.Models.Shop.Payment.Remove;
 using Member.Base.Api.Models.Shop.Payment.RemoveCard;
-using Member.Base.Core;
 using Member.Base.Pages.Settings;
 using Stripe;
 using Xamarin.Forms;

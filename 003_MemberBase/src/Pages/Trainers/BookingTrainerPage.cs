@@ -26,7 +26,6 @@ using Member.Base.Api.Controllers.Reservations;
 using Member.Base.Api.Models.Serialize.Club;
 using Member.Base.Pages.ServicePackage;
 using Member.Base.Api.Models.Serialize.Booking;
-using Member.Base.Forms.Pop_Ups;
 
 
 namespace Member.Base.Pages.Trainers
@@ -346,7 +345,7 @@ namespace Member.Base.Pages.Trainers
                 // and the booking event has been reported.
                 await DisplayAlert(Localization.BookTimeslotPage.SuccessfullBookingAlert);
 
-                await Resolver.Resolve<ReviewForms.Forms.RateMe>().EventSuccessfullBooking();
+                await Resolver.Resolve<RateMe>().EventSuccessfullBooking();
 
                 NavigationService.SetDetailPage<Schedule.MySchedulePage>();
             }

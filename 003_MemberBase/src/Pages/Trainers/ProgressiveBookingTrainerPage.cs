@@ -9,7 +9,6 @@ using Member.Base.Api.Models.ServicePackages.Index;
 using Member.Base.Pages.Feedback;
 using Member.Base.Pages.ServicePackage;
 using Member.Base.Pages.Services;
-using Plugin.Calendars.Abstractions;
 using Xamarin.Forms;
 
 namespace Member.Base.Pages.Trainers

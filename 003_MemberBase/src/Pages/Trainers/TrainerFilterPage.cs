@@ -11,8 +11,8 @@ using Member.Base.Api.Models.Serialize.Trainer;
 using Member.Base.Api.Models.Trainers.Index;
 using Member.Base.Cells;
 using Member.Base.Views.BottomToolbars;
-using Member.Base.Views.ContentViews;
 using Xamarin.Forms;
+using Index = Member.Base.Api.Models.Serialize.Trainer.Index;
 
 namespace Member.Base.Pages.Trainers
 {

@@ -9,7 +9,6 @@ using Member.Base.Api.Controllers.Users;
 using Member.Base.Api.Models.Serialize.Trainer;
 using Member.Base.Api.Models.Trainers.Index;
 using Member.Base.Cells.CollectionCells;
-using Member.Base.Logic;
 using Member.Base.Pages.Trainers;
 using Member.Base.Views.BottomToolbars;
 using System;

@@ -3,7 +3,6 @@ using Xamarin.Forms;
 using App.Platform.Forms.Controls;
 using App.Platform.Ioc;
 using App.Platform.Forms.Pages;
-using Member.Base.Cells.Interfaces.Forms;
 using System.Collections.Generic;
 using System.Net;
 using Member.Base.Api.Models.Serialize.Workout;

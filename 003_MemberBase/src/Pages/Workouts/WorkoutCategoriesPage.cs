@@ -6,7 +6,6 @@ using Brasalia.Core.Api.Models.Serialize.Club;
 using Member.Base.Api.Controllers.Media;
 using Member.Base.Api.Models.WorkoutCategories.Index;
 using Member.Base.Cells.CollectionCells;
-using Member.Base.Interfaces;
 using Xamarin.Forms;
 
 namespace Member.Base.Pages.Workouts

@@ -21,7 +21,7 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using static Member.Base.Pages.Profile.FriendsTimelinePage;
-using Brasalia.Core.Api.Models.Stats.Create.Request;
+using static Brasalia.Core.Api.Models.Stats.Create.Request;
 using App.Platform.Api.Controllers.Stats;
 using Index = Member.Base.Api.Models.Serialize.Workout.Index;
 

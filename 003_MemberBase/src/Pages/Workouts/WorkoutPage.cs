@@ -1,14 +1,12 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Brasalia.Core.Api.Models.Stats.Create.Request;
+using static Brasalia.Core.Api.Models.Stats.Create.Request;
 using Member.Base.Api.Controllers.Media;
 using App.Platform.Api.Controllers.Stats;
 using Member.Base.Api.Models.Serialize.Workout;
 using Member.Base.Api.Models.Workouts.Show;
-using Member.Base.Models.MediaQueue;
 using Member.Base.Models.Settings;
-using Member.Base.Pages.PersonalRecords.Gym;
 using Member.Base.Services;
 using Member.Base.Services.SettingsService;
 using App.Platform.Extensions;

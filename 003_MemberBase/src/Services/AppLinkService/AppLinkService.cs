@@ -50,7 +50,6 @@ using Member.Base.Pages.Announcement;
 using Member.Base.Pages.Club;
 using Member.Base.Pages.Feedback;
 using Member.Base.Pages.Home;
-using Member.Base.Pages.ReleaseNote;
 using Member.Base.Pages.Schedule;
 using Member.Base.Pages.ServicePackage;
 using Member.Base.Pages.Services;
@@ -66,6 +65,7 @@ using ServiceCategoryIndex = Brasalia.Core.Api.Models.Serialize.ServiceCategory.
 using ContentProviderCategoryIndex = Brasalia.Core.Api.Models.Serialize.ContentProviderCategory.Index;
 using AnnouncementCategoryIndex = Brasalia.Core.Api.Models.Serialize.AnnouncementCategory.Index;
 using ClubLookup = Brasalia.Core.Api.Models.Serialize.Club.Lookup;
+using NavigationPage = Xamarin.Forms.NavigationPage;
 
 
 namespace Member.Base.Services.AppLinkService

@@ -19,6 +19,7 @@ using App.Platform.Models.Settings;
 using App.Platform.Utils;
 using System;
 using static System.TimeZoneInfo;
+using Session = Brasalia.Core.Api.Session;
 
 namespace Member.Base.Services.SettingsService
 {

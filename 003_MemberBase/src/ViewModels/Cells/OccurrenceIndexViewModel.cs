@@ -3,7 +3,6 @@ using App.Platform.Models.Payloads.Preferences.Settings;
 using App.Platform.Services.PreferenceService;
 using App.Platform.Services.SettingsService;
 using App.Platform.ViewModels;
-using Plugin.Calendars.Abstractions;
 
 namespace Member.Base.ViewModels.Cells
 {

@@ -1,5 +1,4 @@
 using Brasalia.Core.Api.Models.Serialize.MemberBundle;
-using Member.Base.Models.Member;
 using System.Collections.Generic;
 using App.Platform.ViewModels;
 using System.Windows.Input;
@@ -8,7 +7,6 @@ using Brasalia.Core.Api.Models.Forms.MemberBundle;
 using App.Platform.Ioc;
 using App.Platform.Services.PreferenceService;
 using App.Platform.Services.SettingsService;
-using Plugin.Calendars.Abstractions;
 using Xamarin.Forms;
 using App.Platform.Models;
 using Member.Base.Pages.Workouts;

@@ -7,13 +7,14 @@ using App.Platform.Ioc;
 using App.Platform.Services.SettingsService;
 using Brasalia.Core.Api;
 using Brasalia.Core.Api.Models.Serialize.Location;
-using Brasalia.Core.Api.Tags;
+using static Brasalia.Core.Api.Tags;
 using ActivityCategory = Member.Base.Api.Models.Serialize.ActivityCategory;
 using Client = Brasalia.Core.Api.Models.Serialize.Client;
 using Region = Brasalia.Core.Api.Models.Serialize.Region;
 using Service = Member.Base.Api.Models.Serialize.Service;
 using Trainer = Member.Base.Api.Models.Serialize.Trainer;
 using Xamarin.Forms;
+using Index = Brasalia.Core.Api.Models.Serialize.Location.Index;
 
 namespace Member.Base.Views.BottomToolbars
 {

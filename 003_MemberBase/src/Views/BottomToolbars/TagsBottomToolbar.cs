@@ -7,13 +7,12 @@ using App.Platform.Services.SettingsService;
 using App.Platform.Services.Time;
 using Brasalia.Core.Api.Models.Schedule.Session;
 using Brasalia.Core.Api.Models.Serialize.Client;
-using Brasalia.Core.Api.Tags;
+using static Brasalia.Core.Api.Tags;
 using Member.Base.Api.Clients.Schedules;
 using Member.Base.Api.Models.Serialize.Schedule;
 using Member.Base.Api.Models.Serialize.Service;
 using Member.Base.Pages.Schedule;
 using Member.Base.Pages.ServicePackage;
-using Member.Base.ViewModels.Views.Bookings;
 using Member.Base.Views;
 using Xamarin.Forms;
 

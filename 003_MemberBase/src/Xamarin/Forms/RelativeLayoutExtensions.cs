@@ -1,11 +1,9 @@
-using Member.Base.Pages.Foundation;
 using Member.Base.Services;
 using System;
 using Xamarin.Forms;
 using App.Platform.Forms.Pages;
 using Localize = Member.Base.Pages.Foundation.Localization;
 using static App.Platform.UIConfig.Auth;
-using Plugin.Calendars.Abstractions;
 using Brasalia.Core.Api.Models.Clubs;
 using App.Platform.Forms.Pages.Commitment;
 using static App.Platform.UIConfig;

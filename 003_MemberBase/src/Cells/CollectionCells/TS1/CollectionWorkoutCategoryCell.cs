@@ -9,6 +9,7 @@ using App.Platform.Forms.Helpers;
 using App.Platform.Ioc;
 using App.Platform.ViewModels;
 using Xamarin.Forms;
+using Index = Member.Base.Api.Models.Serialize.WorkoutCategory.Index;
 
 namespace Member.Base.Cells.CollectionCells.TS1
 {

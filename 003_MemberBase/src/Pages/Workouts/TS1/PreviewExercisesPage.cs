@@ -5,6 +5,7 @@ using Member.Base.Cells.CollectionCells;
 using Member.Base.Cells.CollectionCells.TS1;
 using Member.Base.ViewModels.Cells;
 using Xamarin.Forms;
+using CollectionPreviewExerciseCell = Member.Base.Cells.CollectionCells.TS1.CollectionPreviewExerciseCell;
 
 namespace Member.Base.Pages.Workouts.TS1
 {

@@ -4,7 +4,6 @@ using App.Platform.Forms.Helpers;
 using App.Platform.Ioc;
 using App.Platform.Services.ResourceService;
 using App.Platform.Utils;
-using Member.Base.Model;
 using Brasalia.Core.Api.Models.Serialize.User;
 using Brasalia.Core.Api.Models.Serialize.Tag;
 using System.Linq;

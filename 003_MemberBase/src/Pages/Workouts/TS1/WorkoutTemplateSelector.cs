@@ -3,6 +3,7 @@ using App.Platform.Ioc;
 using Member.Base.ViewModels.Cells;
 using Member.Base.Cells.CollectionCells;
 using Member.Base.Cells.CollectionCells.TS1;
+using CollectionWorkoutCell = Member.Base.Cells.CollectionCells.TS1.CollectionWorkoutCell;
 
 namespace Member.Base.Pages.Workouts.TS1
 {

@@ -13,7 +13,6 @@ using Member.Base.Cells.CollectionCells.TS1;
 using Member.Base.Helpers;
 using App.Platform.Utils;
 using App.Platform.Forms.Helpers;
-using Member.Base.Model;
 
 namespace Member.Base.Pages.Workouts.TS1
 {

@@ -6,12 +6,8 @@ using App.Platform.Logging;
 using App.Platform.Utils;
 using Brasalia.Core.Api.Models.Parameters.Tags;
 using Member.Base.Api.Models.Serialize.Workout;
-using Member.Base.Cells.Views.TS1;
-using Member.Base.Controllers.Workout;
-using Member.Base.Pages.Benefits;
 using Xamarin.Forms;
 using App.Platform.Forms.Helpers;
-using Member.Base.Cells.Views;
 using Member.Base.Api.Models.Parameters.Tags;
 using Member.Base.Api.Controllers.Workouts;
 

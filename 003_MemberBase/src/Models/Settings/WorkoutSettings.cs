@@ -1,0 +1,23 @@
+using System.Collections.Generic;
+using Newtonsoft.Json;
+using SQLite;
+
+namespace Member.Base.Models.Settings
+{
+    /// <summary>
+    /// A workout's saved music choice, keyed by the workout id.
+    /// </summary>
+    [Table("WorkoutSettings")]
+    public class WorkoutSettings
+    {
+        [PrimaryKey]
+        public long Id { get; set; }
+
+        /// <summary>
+        /// The song ids as JSON text.
+        /// </summary>
+        public string SongIdsBlobbed { get; set; }
+
+        public List<string> SongIds => SongIdsBlobbed == null ? null : JsonConvert.DeserializeObject<List<string>>(SongIdsBlobbed);
+    }
+}
