@@ -4,7 +4,7 @@ using App.Platform.Ioc;
 using App.Platform.Utils;
 using App.Platform.Content.Assets.Fonts;
 using App.Platform.ViewModels;
-using Member.Base.Api.Models.Serialize.TimeSlot;
+using TimeSlot = Member.Base.Api.Models.Serialize.TimeSlot;
 using Xamarin.Forms;
 using System;
 

@@ -3,7 +3,7 @@ using App.Platform.Forms.Helpers;
 using App.Platform.Ioc;
 using App.Platform.Utils;
 using App.Platform.Content.Assets.Fonts;
-using Member.Base.Api.Models.Serialize.TrainerActivity;
+using TrainerActivity = Member.Base.Api.Models.Serialize.TrainerActivity;
 using Xamarin.Forms;
 
 namespace Member.Base.Cells.CollectionCells

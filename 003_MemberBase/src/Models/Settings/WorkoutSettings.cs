@@ -18,6 +18,11 @@ namespace Member.Base.Models.Settings
         /// </summary>
         public string SongIdsBlobbed { get; set; }
 
-        public List<string> SongIds => SongIdsBlobbed == null ? null : JsonConvert.DeserializeObject<List<string>>(SongIdsBlobbed);
+        [Ignore]
+        public List<string> SongIds
+        {
+            get => SongIdsBlobbed == null ? null : JsonConvert.DeserializeObject<List<string>>(SongIdsBlobbed);
+            set => SongIdsBlobbed = value == null ? null : JsonConvert.SerializeObject(value);
+        }
     }
 }

@@ -115,6 +115,13 @@ namespace Member.Base.Pages.Menu
         }
 
         /// <summary>
+        /// Fills ItemsList; the menu pages of the apps add their rows here.
+        /// </summary>
+        protected virtual void SetupMenuItems()
+        {
+        }
+
+        /// <summary>
         /// Builds one row view per item; the tap command gets its item through the "." binding,
         /// which is the row's binding context.
         /// </summary>

@@ -22,6 +22,7 @@ using System.Security.Cryptography;
 using App.Platform.Forms.Helpers;
 using App.Platform.Forms.Effects;
 using Member.Base.ViewModels.Views;
+using Forms = App.Platform.Forms;
 
 namespace Member.Base.Pages.Scan
 {

@@ -13,6 +13,7 @@ using Member.Base.Api.Models.ClientServicePackages.UnpauseInstallments;
 using Xamarin.Forms;
 using ServicePackagesShow = Member.Base.Api.Models.Services.Show;
 using ClientServicePackagesShow = Member.Base.Api.Models.Serialize.ClientServicePackage.Show; 
+using Ioc = App.Platform.Ioc;
 namespace Member.Base.Pages.ServicePackage
 {
     /// <summary>

@@ -3,6 +3,7 @@ using App.Platform.Forms.Controls;
 using App.Platform.Ioc;
 using App.Platform.Services.SettingsService;
 using App.Platform.Extensions;
+using Ioc = App.Platform.Ioc;
 
 namespace Member.Base.Pages.Services
 {

@@ -24,6 +24,7 @@ using Member.Base.Views;
 using Newtonsoft.Json;
 using Xamarin.Forms;
 using ExcerciseModel = Member.Base.Api.Models.Serialize.Excercise.Show;
+using Ioc = App.Platform.Ioc;
 
 namespace Member.Base.Pages.Workouts
 {
