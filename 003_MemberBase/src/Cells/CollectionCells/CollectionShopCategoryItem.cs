@@ -9,6 +9,7 @@ using Member.Base.Api.Models.Stars.Touch;
 using Member.Base.Views;
 using System;
 using Xamarin.Forms;
+using Index = Brasalia.Core.Api.Models.Serialize.ContentProviderCategory.Index;
 
 namespace Member.Base.Cells.CollectionCells
 {

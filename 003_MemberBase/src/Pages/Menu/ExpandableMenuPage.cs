@@ -20,6 +20,7 @@ using Member.Base.Pages.Trainers;
 using static Member.Base.Views.Submenu;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Settings = Brasalia.Core.Api.Models.Serialize.Club.Settings;
 
 namespace Member.Base.Pages.Menu
 {

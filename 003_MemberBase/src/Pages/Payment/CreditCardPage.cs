@@ -30,6 +30,7 @@ using System.Threading.Tasks;
 using Brasalia.Core.Api.Models.Serialize.CreditCard;
 using Member.Base.Api.Models.Serialize;
 using Xamarin.Forms;
+using ProfileController = App.Platform.Api.Controllers.Users.ProfileController;
 
 namespace Member.Base.Pages.Payment
 {

@@ -47,8 +47,8 @@ namespace Member.Base.Pages.Schedule
             var toolbar = new RollersBottomToolbar();
             // Both pickers call ReloadContent when moved, so each change requests the schedule
             // again.
-            toolbar.WithLocations(false, onPickerMoved: ReloadContent, addDefaultLocation: true);
-            toolbar.WithLinkedClients(onPickerMoved: ReloadContent);
+            toolbar.WithLocations(false, onUpdate: ReloadContent, isNullLocationAllowed: true);
+            toolbar.WithLinkedClients(onUpdate: ReloadContent);
 
             // Build runs after both pickers are added and before the toolbar is assigned.
             toolbar.Build();

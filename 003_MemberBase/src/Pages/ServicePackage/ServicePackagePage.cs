@@ -74,7 +74,8 @@ namespace Member.Base.Pages.ServicePackage
 			this.ServiceImage = new Image
             {
                 Aspect = Aspect.AspectFill
-			}.WithStyleClass("PreviewImage").SourceFromCache(Resolver.Resolve<IRuntimeSettingsService>().Session.CurrentClubSettings?.TrainerDefaultCoverWallUrl);
+			}.WithStyleClass("PreviewImage");
+			this.ServiceImage.SourceFromCache(Resolver.Resolve<IRuntimeSettingsService>().Session.CurrentClubSettings?.TrainerDefaultCoverWallUrl);
 
 			this.TitleLabel = new Label()
 				.WithStyleClass("TitleLabelStyle");

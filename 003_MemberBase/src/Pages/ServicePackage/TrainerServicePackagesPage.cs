@@ -43,9 +43,10 @@ namespace Member.Base.Pages.ServicePackage
             if (RuntimeSettings.Session.CurrentClubSettings?.WalletSettings?.WalletEnabled == true)
             {
                 (this.BottomToolbar as RollersBottomToolbar).WithValues(
-                    getAll: () => this.PaymentOptions.ToList(),
-                    getCurrent: () => this.PaymentOption,
-                    setter: OnPaymentOptionChanged);
+                    valuesGetter: () => this.PaymentOptions.ToList(),
+                    selectedGetter: () => this.PaymentOption,
+                    nullValueAlias: null,
+                    onUpdate: OnPaymentOptionChanged);
             }
 
 			base.SetupBottomBar();

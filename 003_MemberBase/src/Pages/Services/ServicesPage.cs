@@ -54,7 +54,7 @@ namespace Member.Base.Pages.Services
             // The location picker reloads the list on change, so the LocationId filter in
             // PrepareRequest is applied again.
             BottomToolbar = new Views.BottomToolbars.RollersBottomToolbar()
-                .WithLocations(others: false, reload: ReloadContent, null)
+                .WithLocations(isLocked: false, onUpdate: ReloadContent, null)
                 .WithLinkedClients().Build();
         }
 

@@ -35,7 +35,7 @@ namespace Member.Base.Pages.Services
         protected override void SetupBottomBar()
         {
             BottomToolbar = new Views.BottomToolbars.RollersBottomToolbar()
-                .WithLocations()
+                .WithLocations(false)
                 .WithLinkedClients(ReloadContent).Build();
         }
 

@@ -20,6 +20,7 @@ using App.Platform.Forms.Helpers;
 using App.Platform.Services.PaymentsService;
 using Brasalia.Core.Api.Fields;
 using Xamarin.Forms.Internals;
+using ProfileController = App.Platform.Api.Controllers.Users.ProfileController;
 
 namespace Member.Base.Pages.Settings
 {

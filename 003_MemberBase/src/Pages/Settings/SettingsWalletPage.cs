@@ -16,6 +16,7 @@ using App.Platform.Api.Controllers.Users;
 using App.Platform.Forms.Helpers;
 using App.Platform.Forms;
 using Brasalia.Core.Api;
+using ProfileController = App.Platform.Api.Controllers.Users.ProfileController;
 
 namespace Member.Base.Pages.Settings
 {

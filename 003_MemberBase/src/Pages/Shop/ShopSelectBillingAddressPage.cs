@@ -36,7 +36,7 @@ namespace Member.Base.Pages.Shop {
 					// This is a separate if, not an else, so it reads the Intent of the page the
 					// command belongs to.
 					if (Intent.Type == EditBillingAddressIntentType.Shipping)
-						await NavigationService.SwitchToAsync<ShopIntent, FinalCartPage>(ShopIntent);
+						await NavigationService.SwitchToAsync<ShopIntent, FinalCartPage>(BaseShopPage.ShopIntent);
 				})
 			};
 		}

@@ -26,6 +26,7 @@ using Member.Base.Api.Controllers.Reservations;
 using Member.Base.Api.Models.Serialize.Club;
 using Member.Base.Pages.ServicePackage;
 using Member.Base.Api.Models.Serialize.Booking;
+using System.Collections.Generic;
 
 
 namespace Member.Base.Pages.Trainers

@@ -48,7 +48,7 @@ namespace Member.Base.Pages.Trainers
         protected override void SetupBottomBar()
         {
             BottomToolbar = new RollersBottomToolbar()
-                .WithLocations(true, backLocation: null, logoLocation:null)
+                .WithLocations(true, onUpdate: null, labelSelector:null)
                 .WithLinkedClients(null)
                 .Build();
         }

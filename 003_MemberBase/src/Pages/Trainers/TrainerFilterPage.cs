@@ -84,7 +84,7 @@ namespace Member.Base.Pages.Trainers
         protected override void SetupBottomBar()
         {
             BottomToolbar = new RollersBottomToolbar()
-                .WithLocations(true, backLocation: null, logoLocation: null)
+                .WithLocations(true, onUpdate: null, labelSelector: null)
                 .Build();
         }
 
