@@ -20,7 +20,6 @@ using Member.Base.Pages.Trainers;
 using static Member.Base.Views.Submenu;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Settings = Brasalia.Core.Api.Models.Serialize.Club.Settings;
 
 namespace Member.Base.Pages.Menu
 {
@@ -55,7 +54,7 @@ namespace Member.Base.Pages.Menu
         
             // Settings may be null; each social button is then hidden, since the null-conditional
             // yields a null URL.
-            Settings settings = Resolver.Resolve<IRuntimeSettingsService> ().Session.CurrentClubSettings;
+            Brasalia.Core.Api.Models.Serialize.Club.Settings settings = Resolver.Resolve<IRuntimeSettingsService> ().Session.CurrentClubSettings;
 
             PoweredByBrasaliaLogo = new TintImage { StyleClass = new[] {"PoweredByBrasalia"} };
             FacebookButton = new TintImage

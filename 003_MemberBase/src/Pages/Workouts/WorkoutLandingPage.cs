@@ -23,6 +23,7 @@ using Xamarin.Forms.Xaml;
 using static Member.Base.Pages.Profile.FriendsTimelinePage;
 using static Brasalia.Core.Api.Models.Stats.Create.Request;
 using App.Platform.Api.Controllers.Stats;
+using App.Platform.Forms.Helpers;
 using Index = Member.Base.Api.Models.Serialize.Workout.Index;
 
 namespace Member.Base.Pages.Workouts

@@ -11,6 +11,7 @@ using Member.Base.Api.Models.Workouts.Index;
 using Member.Base.Cells.CollectionCells;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Index = Member.Base.Api.Models.Workouts.Index;
 
 namespace Member.Base.Pages.Workouts
 {

@@ -26,7 +26,7 @@ namespace Member.Base.Views.BottomToolbars
         public System.Action OnTagChanged;
 
         public TagsBottomToolbar()
-            :base()
+            :base(null, null)
         {
             LeftButton.Command = new Command(ShowBottomMenu);
             LeftButton.IsVisible = true;

@@ -14,6 +14,7 @@ using Member.Base.ViewModels.Cells;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
+using Index = Member.Base.Api.Models.Workouts.Index;
 
 namespace Member.Base.Pages.Workouts.TS1
 {
