@@ -12,7 +12,7 @@ namespace Member.Base.Helpers
         /// <summary>
         /// The tags of the given category, in list order; none for a null list.
         /// </summary>
-        public static List<Index> GetSpecificTagsByCategory(List<Index> tags, long categoryId)
+        public static List<Index> GetSpecificTagsByCategory(this List<Index> tags, long categoryId)
         {
             return tags?.Where(x => x.TagCategory?.Id == categoryId).ToList() ?? new List<Index>();
         }

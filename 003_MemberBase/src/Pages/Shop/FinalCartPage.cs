@@ -236,7 +236,7 @@ namespace Member.Base.Pages.Shop
 		/// </summary>
 		private async void OnBuyClicked()
 		{
-			var purchaseService = Resolver.Resolve<Services.PurchaseService>();
+			var purchaseService = Resolver.Resolve<Base.Services.PurchaseService>();
 			var navigation = Resolver.Resolve<INavigationService>();
 			purchaseService.SuccessCallback = async order =>
 			{

@@ -20,7 +20,6 @@ using App.Platform.Utils;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static Member.Base.Pages.Profile.FriendsTimelinePage;
 using static Brasalia.Core.Api.Models.Stats.Create.Request;
 using App.Platform.Api.Controllers.Stats;
 using App.Platform.Forms.Helpers;

@@ -2,7 +2,6 @@ using Member.Base.Services;
 using System;
 using Xamarin.Forms;
 using App.Platform.Forms.Pages;
-using Localize = Member.Base.Pages.Foundation.Localization;
 using static App.Platform.UIConfig.Auth;
 using Brasalia.Core.Api.Models.Clubs;
 using App.Platform.Forms.Pages.Commitment;
