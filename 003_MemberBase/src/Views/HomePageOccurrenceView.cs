@@ -48,6 +48,19 @@ namespace Member.Base.Views
         protected StackLayout NextOccurrenceContent { get; set; }
         protected StackLayout NoNextOccurrenceContent { get; set; }
 
+        /// <summary>
+        /// Creates the labels and the action view that SetupView places.
+        /// </summary>
+        public HomePageOccurrenceView()
+        {
+            _localization = Resolver.Resolve<Localization>();
+            DateLabel = new Label { StyleClass = new[] { "HomePageOccurrenceViewSwipeToViewLabelDate" } };
+            ServiceLabel = new Label { StyleClass = new[] { "HomePageOccurrenceViewSwipeToViewLabelService" } };
+            LocationLabel = new Label { StyleClass = new[] { "HomePageOccurrenceViewSwipeToViewLabelLocation" } };
+            WaitListPositionLabel = new Label { StyleClass = new[] { "HomePageOccurrenceViewSwipeToViewLabelWaitList" }, IsVisible = false };
+            ActionView = new ActionView<Index>(false);
+        }
+
 		/// <summary>
 		/// Call once before LoadNextOccurrence; that method dereferences the layouts built here. A
 		/// null or empty title adds no title row.
