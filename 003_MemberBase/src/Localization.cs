@@ -1,5 +1,4 @@
 using App.Platform.Localization;
-using Brasalia.Core.Models;
 
 using System.Collections.Generic;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using App.Platform.Forms.FSS.Renderers;
 using App.Platform.Forms.Helpers;
-using App.Platform.Forms.Services.Views;
 using App.Platform.Ioc;
 using Brasalia.Core.Api.Models.Serialize.Announcement;
 using Xamarin.Forms;

@@ -1,7 +1,5 @@
 using App.Platform.Ioc;
 using App.Platform.Services.PreferenceService;
-using Brasalia.Core.Api.Models.Forms.MemberBundle;
-using Brasalia.Core.Api.Models.Serialize.MemberBundle;
 using Newtonsoft.Json;
 
 namespace Member.Base.Services

@@ -10,7 +10,6 @@ using System;
 using Brasalia.Core.Api.Models.Serialize.Club;
 using App.Platform.Ioc;
 using App.Platform.Services.PreferenceService;
-using App.Platform.Services.TranslationService;
 using App.Platform.Forms.Pages.Commitment;
 using App.Platform.Forms.Pages.Stopwatch;
 using App.Platform.Services.SettingsService;

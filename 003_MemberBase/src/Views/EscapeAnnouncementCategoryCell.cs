@@ -4,7 +4,6 @@ using App.Platform.Forms.Controls;
 using Member.Base.Pages.Announcement;
 
 using App.Platform.Commands;
-using App.Platform.Controls;
 using App.Platform.Ioc;
 using App.Platform.Services.Navigation;
 

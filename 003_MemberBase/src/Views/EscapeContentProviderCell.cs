@@ -3,9 +3,7 @@ using System.Windows.Input;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
-using App.Platform.Analytics;
 using App.Platform.Commands;
-using App.Platform.Controls;
 using App.Platform.Extensions;
 using App.Platform.Ioc;
 using App.Platform.Services.Navigation;

@@ -7,13 +7,9 @@ using Member.Base.Pages.Workouts;
 using static Member.Base.Pages.Workouts.PreviewExercisesPage;
 using Xamarin.Forms;
 using App.Platform.Api.Controllers.Stats;
-using App.Platform.Api.Downloader;
-using App.Platform.Api.Downloader.Controllers.Download;
-using App.Platform.Cache;
 using App.Platform.Commands;
 using App.Platform.Extensions;
 using App.Platform.Ioc;
-using Subscribe = App.Platform.Messaging.PubSub.Subscribe;
 
 namespace Member.Base.Views
 {

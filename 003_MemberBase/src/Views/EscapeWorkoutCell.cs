@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Member.Base.Api.ApiController;
-using Member.Base.Api.Controllers.Downloader;
 using Member.Base.Api.Controllers.Tags;
-using Member.Base.Api.Exceptions;
-using Member.Base.Api.Models.Serialize.ContentProvider;
 using Member.Base.Api.Models.Serialize.ContentProviderProduct;
 using Member.Base.Api.Models.Serialize.Workout;
 using Brasalia.Core.Api.Models.Stats.Create;
@@ -13,13 +9,9 @@ using Member.Base.Pages.Workouts;
 using static Member.Base.Pages.Workouts.PreviewExercisesPage;
 using Xamarin.Forms;
 using App.Platform.Api.Controllers.Stats;
-using App.Platform.Api.Downloader;
-using App.Platform.Api.Downloader.Controllers.Download;
-using App.Platform.Cache;
 using App.Platform.Commands;
 using App.Platform.Extensions;
 using App.Platform.Ioc;
-using Subscribe = App.Platform.Messaging.PubSub.Subscribe;
 using App.Platform.Services.Navigation;
 using Index = Member.Base.Api.Models.Serialize.Workout.Index;
 

@@ -5,7 +5,6 @@ using App.Platform.Forms;
 using App.Platform.Ioc;
 using App.Platform.Providers;
 using App.Platform.Services.Navigation;
-using App.Platform.Services.Notification;
 using App.Platform.Services.SettingsService;
 using App.Platform.Utils;
 using Member.Base.Api.Controllers.Schedule;

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Input;
 using App.Platform;
-using App.Platform.Api.Helpers;
 using App.Platform.Commands;
 using App.Platform.Forms;
 using App.Platform.Forms.Pages;

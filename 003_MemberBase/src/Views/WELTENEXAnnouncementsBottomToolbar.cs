@@ -1,5 +1,4 @@
 using System;
-using Brasalia.Core.Api.Models.Members.Session;
 using Xamarin.Forms;
 
 namespace Member.Base.Views

@@ -1,15 +1,9 @@
 using System;
-using App.Platform.Application;
 using App.Platform.Forms;
-using App.Platform.Forms.Cells.Announcements;
 using App.Platform.Forms.Controls;
-using App.Platform.Forms.Controls.Announcements;
 using App.Platform.Forms.Helpers;
-using App.Platform.Forms.Managers;
-using App.Platform.Forms.Renderers;
 using Brasalia.Core.Api.Models.Serialize.AnnouncementCategory;
 using Xamarin.Forms;
-using App.Platform.Forms.FSS.Styles;
 using App.Platform.Forms.FSS;
 using App.Platform.Extensions;
 using App.Platform.Ioc;

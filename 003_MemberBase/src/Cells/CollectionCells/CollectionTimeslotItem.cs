@@ -2,7 +2,6 @@ using App.Platform.Forms;
 using App.Platform.Forms.Helpers;
 using App.Platform.Ioc;
 using App.Platform.Utils;
-using App.Platform.Content.Assets.Fonts;
 using App.Platform.ViewModels;
 using TimeSlot = Member.Base.Api.Models.Serialize.TimeSlot;
 using Xamarin.Forms;

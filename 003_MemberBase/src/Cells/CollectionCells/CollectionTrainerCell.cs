@@ -1,4 +1,3 @@
-using App.Platform.Content.Assets.Fonts;
 using App.Platform.Forms;
 using App.Platform.Forms.Controls;
 using App.Platform.Forms.Helpers;

@@ -6,7 +6,6 @@ using App.Platform.Ioc;
 using App.Platform.Extensions;
 using Member.Base.Api.Controllers.Tags;
 using static Brasalia.Core.Api.Models.Stats.Create.Request.TickHash;
-using Member.Base.Api.Controllers.Offline;
 using Member.Base.Api.Models.Serialize.Workout;
 using Member.Base.Api.Models.Stars.Touch;
 using Member.Base.Views;

@@ -5,20 +5,16 @@ using Xamarin.Forms;
 using Brasalia.Core.Api.Models.Serialize.AnnouncementCategory;
 using Brasalia.Core.Api.Models.Serialize.Tag;
 using static Brasalia.Core.Api.Tags;
-using App.Platform.Api.Models;
 using Member.Base.Api.Controllers.Tags;
 using Member.Base.Api.Models.Tags;
 using Member.Base.Cells.CollectionCells;
 using App.Platform.Commands;
 using App.Platform.Extensions;
-using App.Platform.Forms.Pages.Content;
-using App.Platform.Forms.Views.Fields;
 using App.Platform.Ioc;
 using App.Platform.Services.SettingsService;
 using Member.Base.Views;
 using Xamarin.Essentials;
 using App.Platform;
-using Member.Base.Api.Controllers.Announcements;
 using Member.Base.Api.Models.Announcements;
 
 namespace Member.Base.Pages.Announcement

@@ -9,7 +9,6 @@ using App.Platform.Forms.Pages;
 using App.Platform.Ioc;
 using App.Platform.Services.Navigation;
 using Brasalia.Core.Api;
-using Brasalia.Core.Api.Extensions;
 using Brasalia.Core.Api.Models;
 using Brasalia.Core.Api.Models.Serialize.Location;
 using Member.Base.Api.Controllers;

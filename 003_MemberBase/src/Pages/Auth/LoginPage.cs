@@ -1,12 +1,9 @@
 using Xamarin.Forms;
-using App.Platform.Api.Models;
 using App.Platform.Commands;
 using App.Platform.Extensions;
 using App.Platform.Forms.Pages.Auth;
-using App.Platform.Forms.Views.Fields;
 using App.Platform.Ioc;
 using App.Platform.Services.SettingsService;
-using Member.Base.Api.Models.Sessions.Create;
 using App.Platform;
 using System;
 

@@ -1,20 +1,12 @@
 using Xamarin.Forms;
-using App.Platform.Api.Models;
-using App.Platform.Api.Models.Account.OAuth;
-using Member.Base.Api.Controllers.Accounts;
 using App.Platform.Commands;
 using App.Platform.Extensions;
 using App.Platform.Forms.Controls;
 using App.Platform.Forms.Pages.Auth;
-using App.Platform.Forms.Views.Fields;
 using App.Platform.Ioc;
-using App.Platform.Models.PlatformExceptions;
 using App.Platform.Services;
 using App.Platform.Services.LauncherService;
-using App.Platform.Services.ScannerService;
 using App.Platform.Services.SettingsService;
-using Member.Base.Api.Models.Sessions.Create;
-using App.Platform.Forms.Services.PopupService.Messages;
 using App.Platform;
 
 namespace Member.Base.Pages.Auth

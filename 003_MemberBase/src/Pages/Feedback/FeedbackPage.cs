@@ -1,9 +1,7 @@
 using App.Platform;
-using App.Platform.Cell;
 using App.Platform.Ioc;
 using App.Platform.Extensions;
 using App.Platform.Forms.Pages;
-using App.Platform.Services.LocalizationService;
 using App.Platform.Services.LauncherService;
 using Xamarin.Forms;
 using Xamarin.Essentials;

@@ -8,7 +8,6 @@ using App.Platform.Ioc;
 using App.Platform.Services.SettingsService;
 using App.Platform.ViewModels;
 using Expandable;
-using Brasalia.Core.Api.Models.Extensions;
 using Brasalia.Core.Api.Models.Serialize.Club;
 using Brasalia.Core.Api.Models.Serialize.Location;
 using Brasalia.Core.Api.Models.Serialize.Region;

@@ -2,7 +2,6 @@ using App.Platform.Forms.Helpers;
 using App.Platform.Forms.Pages;
 using App.Platform.Ioc;
 using App.Platform.Services;
-using App.Platform.Services.Cache;
 using App.Platform.Services.Navigation;
 using App.Platform.Services.SettingsService;
 using Brasalia.Core.Api.Models.MobileApplications.Settings;

@@ -1,6 +1,5 @@
 using App.Platform.Forms.Controls;
 using App.Platform.Ioc;
-using Brasalia.Core.Api.Models.Serialize.Order;
 using Xamarin.Forms;
 using App.Platform.Commands;
 using System.Threading.Tasks;

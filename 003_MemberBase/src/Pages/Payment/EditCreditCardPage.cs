@@ -8,7 +8,6 @@ using App.Platform.Services.PaymentsService;
 using Member.Base.Api.Models;
 using Member.Base.Api.Models.Serialize.Order;
 using Member.Base.Api.Models.Shop.Payments.Stripe.Confirm;
-using Member.Base.Api.Models.User;
 using Member.Base.Pages.Settings;
 using Member.Base.Views;
 using System;

@@ -1,6 +1,5 @@
 using System;
 using App.Platform.Ioc;
-using App.Platform.Navigation;
 using App.Platform.Forms.Pages;
 using App.Platform.Services;
 using App.Platform.ViewModels;

@@ -9,7 +9,6 @@ using App.Platform.Forms.Controls;
 using App.Platform.Api;
 using Member.Base.Api.Models;
 using App.Platform.Commands;
-using App.Platform.Api.Exceptions;
 using App.Platform;
 using Member.Base.Services;
 using Member.Base.Api.Models.Serialize.Bundle;
@@ -23,7 +22,6 @@ using Member.Base.Api.Models.ServicePackages.Show;
 using Member.Base.Pages.Schedule;
 using Member.Base.Pages.Trainers;
 using Member.Base.Api.Models.Serialize.ServicePackage;
-using Brasalia.Core.Api.Controllers.Payments;
 
 namespace Member.Base.Pages.ServicePackage
 {

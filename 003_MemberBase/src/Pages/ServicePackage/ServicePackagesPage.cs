@@ -1,6 +1,5 @@
 using App.Platform.Api.Controllers;
 using App.Platform.Api;
-using App.Platform.Controls;
 using App.Platform.Forms.Pages;
 using App.Platform.Forms;
 using App.Platform.Ioc;
@@ -14,15 +13,11 @@ using Xamarin.Forms;
 using System.Linq;
 using App.Platform.Forms.Controls;
 using System;
-using App.Platform.Forms.Cells;
 using App.Platform.Commands;
 using Member.Base.Services;
 using App.Platform;
-using Member.Base.Api.Controllers.Bundles;
-using Member.Base.Api.Models.Serialize.ModelBase;
 using Member.Base.Api.Models.Bundles.Index;
 using Member.Base.Views.BottomToolbars;
-using App.Platform.Api.Exceptions;
 using Member.Base.Pages.Trainers;
 
 namespace Member.Base.Pages.ServicePackage

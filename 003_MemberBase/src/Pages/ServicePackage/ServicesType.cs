@@ -1,5 +1,4 @@
 using Member.Base.Pages.Shop;
-using Brasalia.Core.Extensions;
 
 namespace Member.Base.Pages.ServicePackage
 {

@@ -10,14 +10,12 @@ using Member.Base.Api.Models.QueryParams;
 using Xamarin.Forms;
 using System.Linq;
 using System;
-using App.Platform.Forms.Cells;
 using App.Platform.Commands;
 using Member.Base.Services;
 using System.Threading.Tasks;
 using App.Platform;
 using Member.Base.Api.Models.Serialize.Trainer;
 using Member.Base.Views.BottomToolbars;
-using App.Platform.Api.Exceptions;
 
 namespace Member.Base.Pages.ServicePackage
 {

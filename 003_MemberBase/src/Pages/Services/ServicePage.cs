@@ -9,11 +9,7 @@ using App.Platform.Forms.Controls;
 using App.Platform.Commands;
 using App.Platform;
 using App.Platform.Ioc;
-using App.Platform.Forms.ViewModels;
-using App.Platform.Services.ColorService;
-using App.Platform.Services.LocalizationService;
 using App.Platform.Services.SettingsService;
-using App.Platform.Services.TelemetryService;
 using System;
 using Member.Base.Api.Controllers.Tags;
 

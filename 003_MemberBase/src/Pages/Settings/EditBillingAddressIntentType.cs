@@ -1,10 +1,6 @@
 using Xamarin.Forms;
 using Brasalia.Core.Api;
-using Member.Base.Api.Controllers.Accounts;
 using Member.Base.Api.Models;
-using Member.Base.Api.Models.Serialize.Member;
-using Brasalia.Core.Extensions;
-using Brasalia.Core.ViewModel;
 
 namespace Member.Base.Pages.Settings
 {

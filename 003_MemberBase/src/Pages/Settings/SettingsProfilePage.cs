@@ -29,7 +29,7 @@ namespace Member.Base.Pages.Settings
     /// LoadPageAsync, bound in OnPageLoaded and sent back by the toolbar Save command.
     /// </summary>
     [Provides(typeof(SettingsProfilePage))]
-    public class SettingsProfilePage : App.Platform.Forms.Pages.AsyncContentPageWithIntent<App.Platform.Forms.Pages.EmptyIntent>
+    public class SettingsProfilePage : AsyncContentPageWithIntent<App.Platform.Forms.Pages.EmptyIntent>
     {
         /// <summary>
         /// Locale the server returned, kept aside while Model.Locale holds the UI language so Save

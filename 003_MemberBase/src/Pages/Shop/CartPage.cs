@@ -4,7 +4,6 @@ using App.Platform.Forms.Pages;
 using App.Platform.Ioc;
 using App.Platform.Services.SettingsService;
 using Brasalia.Core.Api.Models.Serialize.DeliveryAddress;
-using Member.Base.Api.Controllers.ContentProviders;
 using Member.Base.Api.Models.Serialize.ContentProviderProduct;
 using Member.Base.Cells.CollectionCells;
 using Member.Base.Pages.Settings;

@@ -1,4 +1,3 @@
-using App.Platform.Forms.Grid;
 using App.Platform.Forms.Pages;
 using App.Platform.Ioc;
 using Brasalia.Core.Api.Models.Serialize.ContentProviderCategory;

@@ -21,11 +21,7 @@ using Xamarin.Forms;
 using static App.Platform.Forms.Controls.PickImageControl;
 using Member.Base.Api.Controllers.Clubs;
 using Member.Base.Api.Models.Clubs;
-using Member.Base.Api.Models.Serialize.BookingLimits;
-using Member.Base.Api.Controllers.Reservations;
-using Member.Base.Api.Models.Serialize.Club;
 using Member.Base.Pages.ServicePackage;
-using Member.Base.Api.Models.Serialize.Booking;
 using System.Collections.Generic;
 
 

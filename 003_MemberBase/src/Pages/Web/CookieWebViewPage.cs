@@ -6,9 +6,6 @@ using App.Platform.Forms.Pages;
 using System.Collections.Generic;
 using System.Net;
 using Member.Base.Api.Models.Serialize.Workout;
-using Member.Base.Api.Controllers.Workouts;
-using App.Platform.Forms.Controls.ModelView;
-using App.Platform.Forms.Extensions;
 using App.Platform.Forms.Helpers;
 
 namespace Member.Base.Pages.Web

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Brasalia.Core.Api.Models.Serialize.User;
-using Member.Base.Api.Controllers.Invitation;
 using Member.Base.Api.Controllers.Media;
 using Member.Base.Api.Controllers.Shop;
 using Member.Base.Api.Controllers.Tags;

@@ -1,5 +1,3 @@
-using App.Platform.Models.Payloads.Occurrences;
-using App.Platform.Models.Payloads.Preferences.Settings;
 using App.Platform.Services.PreferenceService;
 using App.Platform.Services.SettingsService;
 using App.Platform.ViewModels;

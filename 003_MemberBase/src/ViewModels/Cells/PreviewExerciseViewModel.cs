@@ -1,8 +1,5 @@
 using App.Platform.Models;
 using App.Platform.ViewModels;
-using Brasalia.Core.Api.Models.Forms.API.MemberBundle.ExerciseCustomization;
-using Brasalia.Core.Api.Models.Serialize.MemberBundle;
-using Brasalia.Core.Api.Models.Serialize.MemberBundle.WorkoutRelation;
 using System.Windows.Input;
 
 namespace Member.Base.ViewModels.Cells

@@ -1,5 +1,4 @@
 using App.Platform.ViewModels;
-using Brasalia.Core.Api.Models.Serialize.ServicePackages;
 using System;
 using System.Collections.Generic;
 

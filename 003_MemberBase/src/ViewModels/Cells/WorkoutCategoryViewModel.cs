@@ -1,16 +1,12 @@
-using Brasalia.Core.Api.Models.Serialize.MemberBundle;
 using System.Collections.Generic;
 using App.Platform.ViewModels;
 using System.Windows.Input;
-using Brasalia.Core.Api.Models.APIClient.MemberBundle;
-using Brasalia.Core.Api.Models.Forms.MemberBundle;
 using App.Platform.Ioc;
 using App.Platform.Services.PreferenceService;
 using App.Platform.Services.SettingsService;
 using Xamarin.Forms;
 using App.Platform.Models;
 using Member.Base.Pages.Workouts;
-using App.Platform.Models.Payloads.Preferences.Settings;
 
 namespace Member.Base.ViewModels.Cells
 {

@@ -1,5 +1,4 @@
 using App.Platform.ViewModels;
-using Brasalia.Core.Api.Models.Serialize.MemberBundle;
 using System.Windows.Input;
 
 namespace Member.Base.ViewModels.Cells

@@ -1,15 +1,10 @@
 using System.Linq;
 using App.Platform.Forms.Controls;
 using App.Platform.Ioc;
-using App.Platform.Services.Info;
 using App.Platform.Services.Navigation;
 using App.Platform.Services.SettingsService;
-using App.Platform.Services.Time;
-using Brasalia.Core.Api.Models.Schedule.Session;
 using Brasalia.Core.Api.Models.Serialize.Client;
 using static Brasalia.Core.Api.Tags;
-using Member.Base.Api.Clients.Schedules;
-using Member.Base.Api.Models.Serialize.Schedule;
 using Member.Base.Api.Models.Serialize.Service;
 using Member.Base.Pages.Schedule;
 using Member.Base.Pages.ServicePackage;

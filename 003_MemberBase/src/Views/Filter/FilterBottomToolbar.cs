@@ -9,7 +9,6 @@ using App.Platform.Forms.Popups;
 using App.Platform.Ioc;
 using App.Platform.Services.Navigation;
 using App.Platform.Services.SettingsService;
-using App.Platform.Services.Theme;
 using App.Platform.Utils;
 using Expandable;
 using Brasalia.Core.Api;

@@ -2,10 +2,8 @@ using Member.Base.Services;
 using System;
 using Xamarin.Forms;
 using App.Platform.Forms.Pages;
-using static App.Platform.UIConfig.Auth;
 using Brasalia.Core.Api.Models.Clubs;
 using App.Platform.Forms.Pages.Commitment;
-using static App.Platform.UIConfig;
 
 namespace Xamarin.Forms
 {

@@ -2,7 +2,6 @@ using System.Linq;
 using Member.Base.Api.Models.Serialize.Trainer;
 using App.Platform.Extensions;
 using App.Platform.Forms.Controls;
-using App.Platform.Forms.Extensions;
 using App.Platform.Forms.Helpers;
 using App.Platform.Ioc;
 using Xamarin.Forms;

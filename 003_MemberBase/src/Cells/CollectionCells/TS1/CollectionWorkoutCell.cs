@@ -1,9 +1,7 @@
 using Member.Base.Api.Controllers.Tags;
 using Member.Base.Helpers;
 using App.Platform.Api.Controllers.Stats;
-using App.Platform.Forms.Base.Cells;
 using App.Platform.Forms.Controls;
-using App.Platform.Forms.Extensions;
 using App.Platform.Forms.Helpers;
 using App.Platform.Ioc;
 using App.Platform.Services.ResourceService;

@@ -8,7 +8,6 @@ using App.Platform.Ioc;
 using App.Platform.Extensions;
 using Member.Base.Headers;
 using Member.Base.Views;
-using App.Platform.Content.Assets.Fonts;
 
 namespace Member.Base.Cells.CollectionCells.TS1
 {

@@ -1,23 +1,16 @@
 using System;
 using Xamarin.Forms;
-using App.Platform.Forms.Models;
 using App.Platform.Forms.Controls;
 using Xamarin.Essentials;
 using App.Platform.Forms.Helpers;
 using App.Platform.Ioc;
 using Member.Base.Api.Models.Serialize.Workout;
-using Brasalia.Core.Api.Models.Serialize.Media;
-using Brasalia.Core.Api.Models.Serialize.UserProfile;
 using Brasalia.Core.Api.Models.Serialize.Tag;
 using Member.Base.Api;
-using Member.Base.Api.Models.Parameters.Body;
 using App.Platform.Forms.Pages;
 using App.Platform.Utils;
 using Member.Base.ViewModels.Cells;
-using App.Platform.Forms.Cells.ViewCells;
-using App.Platform.Forms.Cells;
 using Member.Base.Api.Controllers.Tags;
-using Brasalia.Core.Api.Models.Parameters.Tags;
 
 namespace Member.Base.Pages.Workouts.TS1
 {

@@ -1,15 +1,8 @@
-using Member.Base.Api.Models.Parameters.Workouts;
-using App.Platform.Forms.Cells;
-using App.Platform.Forms.Cells.ViewCells;
 using App.Platform.Forms.Pages;
-using App.Platform.Logging;
 using App.Platform.Utils;
-using Brasalia.Core.Api.Models.Parameters.Tags;
 using Member.Base.Api.Models.Serialize.Workout;
 using Xamarin.Forms;
 using App.Platform.Forms.Helpers;
-using Member.Base.Api.Models.Parameters.Tags;
-using Member.Base.Api.Controllers.Workouts;
 
 namespace Member.Base.Pages.Workouts.TS1
 {
