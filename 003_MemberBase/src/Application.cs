@@ -33,6 +33,8 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using App.Platform.Api.Controllers;
 using LoginPage = App.Platform.Forms.Pages.Auth.LoginPage;
+using MobileApplicationSection = Brasalia.Core.Api.Models.Serialize.MobileApplicationSection;
+using MobileApplicationWorkout = Brasalia.Core.Api.Models.Serialize.MobileApplicationWorkout;
 
 namespace Member.Base
 {

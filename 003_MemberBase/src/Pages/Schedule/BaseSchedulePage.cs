@@ -40,6 +40,7 @@ using App.Platform.Utils;
 using App.Platform.ViewModels;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using App.Platform;
 using Occurrence = Member.Base.Api.Models.Serialize.Occurrence.Index;
 using Service = Member.Base.Api.Models.Serialize.Service.Index;
 using ActivityCategory = Member.Base.Api.Models.Serialize.ActivityCategory.Index;
