@@ -29,6 +29,14 @@ namespace Program.Tests.MemberBase
     {
         private class AlertPage : BaseAsyncContentPageWithIntent<EmptyIntent>
         {
+            /// <summary>
+            /// As on a phone, the page is on screen, so its alerts are sent at once.
+            /// </summary>
+            public AlertPage()
+            {
+                IsPlatformEnabled = true;
+            }
+
             protected override void SetupUI()
             {
             }
