@@ -59,7 +59,7 @@ namespace Member.Base.Cells
             // image source.
             if (image.Contains(".svg"))
             {
-                Resolver.Resolve<ImageProperty<IIcon>>().Apply(Image, Aspect.Fill, image, size: default, color: default);
+                Resolver.Resolve<ImageProperty<IIcon>>().Apply(Image, Aspect.Fill, image);
             }
             else
             {

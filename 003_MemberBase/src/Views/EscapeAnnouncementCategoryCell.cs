@@ -76,7 +76,7 @@ namespace Member.Base.Views
                 TitleLabel.Text = announcementCategory.Title;
 
                 if (!String.IsNullOrEmpty(announcementCategory.LogoUrl))
-                    BackgroundImage.SourceFromCache(announcementCategory.LogoUrl, ImageResolution: ImageResolution.high);
+                    BackgroundImage.SourceFromCache(announcementCategory.LogoUrl, resolution: ImageResolution.high);
 
                 UpdateStyles(announcementCategory);
             }

@@ -76,7 +76,7 @@ namespace Member.Base.Views
                 GrayTitleLabel.Text = "  " + announcement.Name;
 
                 if (!String.IsNullOrEmpty(announcement.ThumbnailUrl))
-                    BackgroundImage.SourceFromCache(announcement.ThumbnailUrl, ImageResolution: ImageResolution.high);
+                    BackgroundImage.SourceFromCache(announcement.ThumbnailUrl, resolution: ImageResolution.high);
 
                 UpdateStyles(announcement);
             }

@@ -44,7 +44,7 @@ namespace Member.Base.Views
                 TitleLabel.Text = workoutCategory.Title;
 
                 if (!String.IsNullOrEmpty(workoutCategory.ImageUrl))
-                    BackgroundImage.SourceFromCache(workoutCategory.ImageUrl, ImageResolution: ImageResolution.high);
+                    BackgroundImage.SourceFromCache(workoutCategory.ImageUrl, resolution: ImageResolution.high);
 
                 UpdateStyles(workoutCategory);
             }

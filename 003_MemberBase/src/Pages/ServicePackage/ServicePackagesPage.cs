@@ -42,7 +42,7 @@ namespace Member.Base.Pages.ServicePackage
                         // The filter page hands back the chosen trainer, and the list is reloaded
                         // with it as the filter.
                         await this.NavigationService.NavigateToAsync<TrainerFilterPage>(
-                            bind: page => page.Callback = trainer =>
+                            lambda: page => page.Callback = trainer =>
                             {
                                 this.Trainer = trainer;
                                 ReloadContent();
