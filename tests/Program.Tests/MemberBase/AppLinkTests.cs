@@ -24,8 +24,10 @@ namespace Program.Tests.MemberBase
     /// AppLinkService: the page a link from a push message or an e-mail opens.
     /// </summary>
     [Collection("Resolver")]
-    public class AppLinkTests
+    public class AppLinkTests : IDisposable
     {
+        private readonly IDisposable _container;
+
         private readonly List<Type> _opened = new List<Type>();
         private readonly ServiceCategories _serviceCategories = new ServiceCategories();
         private RememberMe _rememberMe = new RememberMe { Login = "member@club.example" };
@@ -33,7 +35,7 @@ namespace Program.Tests.MemberBase
 
         public AppLinkTests()
         {
-            TestRegistrator.Use(c =>
+            _container = TestRegistrator.Use(c =>
             {
                 c.RegisterSingle(Fake<IBasePreferences>.Create(("get_RememberMe", _ => _rememberMe)));
                 c.RegisterSingle(Fake<INavigationService>.Create());
@@ -89,6 +91,11 @@ namespace Program.Tests.MemberBase
 
             Assert.Empty(_opened);
             Assert.Null(_service.Model);
+        }
+
+        public void Dispose()
+        {
+            _container.Dispose();
         }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -25,8 +26,10 @@ namespace Program.Tests.MemberBase
     /// Every localized text here is its own property name, so the alert names the text it used.
     /// </summary>
     [Collection("Resolver")]
-    public class BookingMessagesTests
+    public class BookingMessagesTests : IDisposable
     {
+        private readonly IDisposable _container;
+
         private class AlertPage : BaseAsyncContentPageWithIntent<EmptyIntent>
         {
             /// <summary>
@@ -52,7 +55,7 @@ namespace Program.Tests.MemberBase
                 property.SetValue(texts, property.Name);
             }
 
-            TestRegistrator.Use(c =>
+            _container = TestRegistrator.Use(c =>
             {
                 c.RegisterSingle(new Localization { OccurrencePage = texts });
                 c.RegisterSingle(Fake<INavigationService>.Create());
@@ -149,6 +152,12 @@ namespace Program.Tests.MemberBase
                 ("AddedToWaitList", "ClientAgeViolatedWarning"),
                 ("AddedToWaitList", "SpotUnavailableWarning")
             }, _alerts);
+        }
+
+        public void Dispose()
+        {
+            MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
+            _container.Dispose();
         }
     }
 }

@@ -56,14 +56,18 @@ namespace Program.Tests.MemberBase
 
     /// <summary>
     /// Puts the given registrations into a fresh app container, as the platform does at start.
+    /// Disposing it puts the earlier registrator back. Tests that use it share the "Resolver"
+    /// collection, so they never run beside each other.
     /// </summary>
-    public class TestRegistrator : IDependencyRegistrator
+    public class TestRegistrator : IDependencyRegistrator, IDisposable
     {
         private readonly Action<IDependencyContainer> _register;
+        private readonly IDependencyRegistrator _previous;
 
-        private TestRegistrator(Action<IDependencyContainer> register)
+        private TestRegistrator(Action<IDependencyContainer> register, IDependencyRegistrator previous)
         {
             _register = register;
+            _previous = previous;
         }
 
         public void RegisterTypes(IDependencyContainer c)
@@ -71,9 +75,17 @@ namespace Program.Tests.MemberBase
             _register(c);
         }
 
-        public static void Use(Action<IDependencyContainer> register)
+        public static IDisposable Use(Action<IDependencyContainer> register)
         {
-            Resolver.PlatformRegistrator = new TestRegistrator(register);
+            var registrator = new TestRegistrator(register, Resolver.PlatformRegistrator);
+            Resolver.PlatformRegistrator = registrator;
+            Resolver.Invalidate();
+            return registrator;
+        }
+
+        public void Dispose()
+        {
+            Resolver.PlatformRegistrator = _previous;
             Resolver.Invalidate();
         }
     }

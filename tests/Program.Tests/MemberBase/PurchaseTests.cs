@@ -34,8 +34,10 @@ namespace Program.Tests.MemberBase
     /// the payment page it opens for the payment layouts the club offers.
     /// </summary>
     [Collection("Resolver")]
-    public class PurchaseTests
+    public class PurchaseTests : IDisposable
     {
+        private readonly IDisposable _container;
+
         private readonly Dictionary<string, object> _replies = new Dictionary<string, object>();
         private readonly Dictionary<string, object> _requests = new Dictionary<string, object>();
         private readonly List<Type> _paymentPages = new List<Type>();
@@ -72,7 +74,7 @@ namespace Program.Tests.MemberBase
                 ("get_LinkedClients", _ => linkedClients),
                 ("get_Locations", _ => locations));
 
-            TestRegistrator.Use(c =>
+            _container = TestRegistrator.Use(c =>
             {
                 c.RegisterSingle(localization);
                 c.RegisterSingle<App.Platform.Localization.ILocalization>(localization);
@@ -222,6 +224,11 @@ namespace Program.Tests.MemberBase
                 }
                 return type == typeof(Task) ? Task.CompletedTask : null;
             }
+        }
+
+        public void Dispose()
+        {
+            _container.Dispose();
         }
     }
 }
