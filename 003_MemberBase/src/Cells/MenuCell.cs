@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using App.Platform.Forms.FSS.Renderers;
 using App.Platform.Forms.Helpers;
-using App.Platform.Forms.Services.Views;
 using App.Platform.Ioc;
 using Brasalia.Core.Api.Models.Serialize.Announcement;
 using Xamarin.Forms;
@@ -60,7 +59,7 @@ namespace Member.Base.Cells
             // image source.
             if (image.Contains(".svg"))
             {
-                Resolver.Resolve<ImageProperty<IIcon>>().Apply(Image, Aspect.Fill, image, size: default, color: default);
+                Resolver.Resolve<ImageProperty<IIcon>>().Apply(Image, Aspect.Fill, image);
             }
             else
             {

@@ -1,11 +1,9 @@
 using System;
 
 using App.Platform.Forms.Controls;
-using Member.Base.Services.ErrorService;
 using Member.Base.Pages.Announcement;
 
 using App.Platform.Commands;
-using App.Platform.Controls;
 using App.Platform.Ioc;
 using App.Platform.Services.Navigation;
 
@@ -15,6 +13,7 @@ using Brasalia.Core.Api.Models.Serialize.Club;
 using Xamarin.Forms;
 
 using App.Platform.Extensions;
+using Index = Brasalia.Core.Api.Models.Serialize.AnnouncementCategory.Index;
 
 namespace Member.Base.Views
 {
@@ -77,7 +76,7 @@ namespace Member.Base.Views
                 TitleLabel.Text = announcementCategory.Title;
 
                 if (!String.IsNullOrEmpty(announcementCategory.LogoUrl))
-                    BackgroundImage.SourceFromCache(announcementCategory.LogoUrl, ImageResolution: ImageResolution.high);
+                    BackgroundImage.SourceFromCache(announcementCategory.LogoUrl, resolution: ImageResolution.high);
 
                 UpdateStyles(announcementCategory);
             }

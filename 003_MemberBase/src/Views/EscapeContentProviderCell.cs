@@ -3,9 +3,7 @@ using System.Windows.Input;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
-using App.Platform.Analytics;
 using App.Platform.Commands;
-using App.Platform.Controls;
 using App.Platform.Extensions;
 using App.Platform.Ioc;
 using App.Platform.Services.Navigation;
@@ -46,7 +44,7 @@ namespace Member.Base.Views
                 TitleLabel.Text = workoutCategory.Title;
 
                 if (!String.IsNullOrEmpty(workoutCategory.ImageUrl))
-                    BackgroundImage.SourceFromCache(workoutCategory.ImageUrl, ImageResolution: ImageResolution.high);
+                    BackgroundImage.SourceFromCache(workoutCategory.ImageUrl, resolution: ImageResolution.high);
 
                 UpdateStyles(workoutCategory);
             }

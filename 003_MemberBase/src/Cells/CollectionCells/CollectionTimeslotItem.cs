@@ -2,9 +2,8 @@ using App.Platform.Forms;
 using App.Platform.Forms.Helpers;
 using App.Platform.Ioc;
 using App.Platform.Utils;
-using App.Platform.Content.Assets.Fonts;
 using App.Platform.ViewModels;
-using Member.Base.Api.Models.Serialize.TimeSlot;
+using TimeSlot = Member.Base.Api.Models.Serialize.TimeSlot;
 using Xamarin.Forms;
 using System;
 

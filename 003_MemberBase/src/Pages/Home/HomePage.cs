@@ -2,15 +2,12 @@ using App.Platform.Forms.Pages;
 using App.Platform.Ioc;
 using Member.Base.Views;
 using Brasalia.Core.Api.Models;
-using Device = App.Platform.Services.SettingsService.Device;
 using Version = System.Version;
 using App.Platform.Forms;
-using App.Platform.Services.Cache;
 using Brasalia.Core.Api.Models.Serialize.Club;
 using Member.Base.Pages.Settings;
-using Member.Base.Rest;
-using Member.Base.Utils;
 using Xamarin.Forms;
+using NavigationPage = Xamarin.Forms.NavigationPage;
 
 namespace Member.Base.Pages.Home
 {

@@ -8,7 +8,6 @@ using App.Platform.Ioc;
 using App.Platform.Services.SettingsService;
 using App.Platform.ViewModels;
 using Expandable;
-using Brasalia.Core.Api.Models.Extensions;
 using Brasalia.Core.Api.Models.Serialize.Club;
 using Brasalia.Core.Api.Models.Serialize.Location;
 using Brasalia.Core.Api.Models.Serialize.Region;
@@ -17,7 +16,7 @@ using Member.Base.Pages.Feedback;
 using Member.Base.Pages.Home;
 using Member.Base.Pages.Services;
 using Member.Base.Pages.Trainers;
-using Member.Base.Views.Submenu;
+using static Member.Base.Views.Submenu;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
@@ -54,7 +53,7 @@ namespace Member.Base.Pages.Menu
         
             // Settings may be null; each social button is then hidden, since the null-conditional
             // yields a null URL.
-            Settings settings = Resolver.Resolve<IRuntimeSettingsService> ().Session.CurrentClubSettings;
+            Brasalia.Core.Api.Models.Serialize.Club.Settings settings = Resolver.Resolve<IRuntimeSettingsService> ().Session.CurrentClubSettings;
 
             PoweredByBrasaliaLogo = new TintImage { StyleClass = new[] {"PoweredByBrasalia"} };
             FacebookButton = new TintImage

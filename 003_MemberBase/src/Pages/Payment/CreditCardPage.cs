@@ -11,22 +11,12 @@ using Member.Base.Api.Controllers.Shop.Payments;
 using Member.Base.Api.Controllers.Users;
 using Member.Base.Api.Models;
 using Member.Base.Api.Models.CreditCards.Update;
-using Member.Base.Api.Models.Localization;
 using Member.Base.Api.Models.Profile;
-using Member.Base.Api.Models.Serialize.Localization;
 using Member.Base.Api.Models.Serialize.Order;
-using Member.Base.Api.Models.Serialize.Plan;
-using Member.Base.Api.Models.Serialize.ShopItem;
 using Member.Base.Api.Models.Shop.Payments.Stripe.Checkout;
 using Member.Base.Api.Models.Shop.Payments.Stripe.Confirm;
-using Member.Base.Api.Models.User;
-using Member.Base.Pages.Movies;
-using Member.Base.Pages.Sectors;
-using Member.Base.Pages.ServiceCampaign;
 using Member.Base.Pages.Settings;
 using Member.Base.Pages.Shop;
-using Member.Base.Providers;
-using Member.Base.Services.LocalizationService;
 using Member.Base.Views;
 using Stripe;
 using System;
@@ -35,6 +25,7 @@ using System.Threading.Tasks;
 using Brasalia.Core.Api.Models.Serialize.CreditCard;
 using Member.Base.Api.Models.Serialize;
 using Xamarin.Forms;
+using ProfileController = App.Platform.Api.Controllers.Users.ProfileController;
 
 namespace Member.Base.Pages.Payment
 {

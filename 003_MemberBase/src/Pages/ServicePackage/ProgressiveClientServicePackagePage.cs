@@ -3,16 +3,15 @@ using System.Linq;
 using System.Threading.Tasks;
 using App.Platform.Extensions;
 using App.Platform.Forms.Controls;
-using App.Platform.Forms.ViewCells;
 using App.Platform.Ioc;
 using App.Platform.Services.SettingsService;
-using Brasalia.Core.Reflection;
 using Member.Base.Api.Controllers.Services;
 using Member.Base.Api.Models.ClientServicePackages.PauseInstallments;
 using Member.Base.Api.Models.ClientServicePackages.UnpauseInstallments;
 using Xamarin.Forms;
 using ServicePackagesShow = Member.Base.Api.Models.Services.Show;
 using ClientServicePackagesShow = Member.Base.Api.Models.Serialize.ClientServicePackage.Show; 
+using Ioc = App.Platform.Ioc;
 namespace Member.Base.Pages.ServicePackage
 {
     /// <summary>

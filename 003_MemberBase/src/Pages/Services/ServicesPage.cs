@@ -4,7 +4,6 @@ using App.Platform.Services.SettingsService;
 using Member.Base.Api.Controllers.Services;
 using Member.Base.Api.Models.Services.Index;
 using Member.Base.Cells;
-using Member.Base.Resources.Localizations;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -55,7 +54,7 @@ namespace Member.Base.Pages.Services
             // The location picker reloads the list on change, so the LocationId filter in
             // PrepareRequest is applied again.
             BottomToolbar = new Views.BottomToolbars.RollersBottomToolbar()
-                .WithLocations(others: false, reload: ReloadContent, null)
+                .WithLocations(isLocked: false, onUpdate: ReloadContent, null)
                 .WithLinkedClients().Build();
         }
 

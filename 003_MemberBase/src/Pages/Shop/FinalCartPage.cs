@@ -1,24 +1,15 @@
 using App.Platform;
 using App.Platform.Api.Controllers.Users;
 using App.Platform.Commands;
-using App.Platform.Forms.Cells;
 using App.Platform.Forms.Helpers;
 using App.Platform.Forms.Pages;
-using App.Platform.Forms.Validators;
 using App.Platform.Ioc;
 using App.Platform.Services.Navigation;
 using App.Platform.Utils;
-using Brasalia.Core.Api.Models.Eager.Profile;
 using Brasalia.Core.Api.Models.Serialize.Profile;
 using Member.Base.Api.Controllers.Lookups;
-using Member.Base.Api.Controllers.Shop.Orders;
-using Member.Base.Api.Controllers.Widgets;
 using Member.Base.Cells;
-using Member.Base.Pages.Base;
-using Member.Base.Pages.MembershipCard;
 using Member.Base.Pages.Settings;
-using Member.Base.Partials.Views;
-using Member.Base.Renderers;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
@@ -240,7 +231,7 @@ namespace Member.Base.Pages.Shop
 		/// </summary>
 		private async void OnBuyClicked()
 		{
-			var purchaseService = Resolver.Resolve<Services.PurchaseService>();
+			var purchaseService = Resolver.Resolve<Base.Services.PurchaseService>();
 			var navigation = Resolver.Resolve<INavigationService>();
 			purchaseService.SuccessCallback = async order =>
 			{

@@ -3,11 +3,6 @@ using App.Platform.Forms.Pages;
 using App.Platform.Ioc;
 using App.Platform.Utils;
 using Member.Base.Api.Controllers.Shop;
-using Member.Base.Api.Models.Shop.EditAddresses;
-using Member.Base.Api.Models.Shop.Payment.AddCard;
-using Member.Base.Api.Models.Shop.Payment.Remove;
-using Member.Base.Api.Models.Shop.Payment.RemoveCard;
-using Member.Base.Core;
 using Member.Base.Pages.Settings;
 using Stripe;
 using Xamarin.Forms;
@@ -37,7 +32,7 @@ namespace Member.Base.Pages.Shop {
 					// This is a separate if, not an else, so it reads the Intent of the page the
 					// command belongs to.
 					if (Intent.Type == EditBillingAddressIntentType.Shipping)
-						await NavigationService.SwitchToAsync<ShopIntent, FinalCartPage>(ShopIntent);
+						await NavigationService.SwitchToAsync<ShopIntent, FinalCartPage>(BaseShopPage.ShopIntent);
 				})
 			};
 		}

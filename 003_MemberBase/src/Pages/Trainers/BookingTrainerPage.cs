@@ -21,12 +21,8 @@ using Xamarin.Forms;
 using static App.Platform.Forms.Controls.PickImageControl;
 using Member.Base.Api.Controllers.Clubs;
 using Member.Base.Api.Models.Clubs;
-using Member.Base.Api.Models.Serialize.BookingLimits;
-using Member.Base.Api.Controllers.Reservations;
-using Member.Base.Api.Models.Serialize.Club;
 using Member.Base.Pages.ServicePackage;
-using Member.Base.Api.Models.Serialize.Booking;
-using Member.Base.Forms.Pop_Ups;
+using System.Collections.Generic;
 
 
 namespace Member.Base.Pages.Trainers
@@ -346,7 +342,7 @@ namespace Member.Base.Pages.Trainers
                 // and the booking event has been reported.
                 await DisplayAlert(Localization.BookTimeslotPage.SuccessfullBookingAlert);
 
-                await Resolver.Resolve<ReviewForms.Forms.RateMe>().EventSuccessfullBooking();
+                await Resolver.Resolve<RateMe>().EventSuccessfullBooking();
 
                 NavigationService.SetDetailPage<Schedule.MySchedulePage>();
             }

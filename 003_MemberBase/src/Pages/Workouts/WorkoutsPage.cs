@@ -5,12 +5,13 @@ using System.Threading.Tasks;
 using App.Platform.Api;
 using App.Platform.Ioc;
 using Member.Base.Api.Controllers.Media;
-using Member.Base.Api.Models.Serialize.Workout;
-using Member.Base.Api.Models.Serialize.WorkoutCategory;
+using Workout = Member.Base.Api.Models.Serialize.Workout;
+using WorkoutCategory = Member.Base.Api.Models.Serialize.WorkoutCategory;
 using Member.Base.Api.Models.Workouts.Index;
 using Member.Base.Cells.CollectionCells;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Index = Member.Base.Api.Models.Workouts.Index;
 
 namespace Member.Base.Pages.Workouts
 {

@@ -6,16 +6,15 @@ using App.Platform.Api;
 using App.Platform.Ioc;
 using App.Platform.Utils;
 using Member.Base.Api.Controllers.Media;
-using Member.Base.Api.Models.Serialize.Workout;
-using Member.Base.Api.Models.Serialize.WorkoutCategory;
+using Workout = Member.Base.Api.Models.Serialize.Workout;
+using WorkoutCategory = Member.Base.Api.Models.Serialize.WorkoutCategory;
 using Member.Base.Api.Models.Workouts.Index;
 using Member.Base.Cells;
-using Member.Base.Enums;
-using Member.Base.Pages.Challenges;
 using Member.Base.ViewModels.Cells;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
+using Index = Member.Base.Api.Models.Workouts.Index;
 
 namespace Member.Base.Pages.Workouts.TS1
 {
