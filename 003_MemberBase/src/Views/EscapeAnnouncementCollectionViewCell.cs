@@ -2,11 +2,9 @@ using System;
 using System.Windows;
 
 using App.Platform.Forms.Controls;
-using Member.Base.Services.ErrorService;
 using Member.Base.Pages.Announcement;
 
 using App.Platform.Commands;
-using App.Platform.Controls;
 using App.Platform.Ioc;
 using App.Platform.Services.Navigation;
 
@@ -16,6 +14,7 @@ using Brasalia.Core.Api.Models.Serialize.Club;
 using Xamarin.Forms;
 
 using App.Platform.Extensions;
+using Index = Brasalia.Core.Api.Models.Serialize.Announcement.Index;
 
 namespace Member.Base.Views
 {

@@ -2,21 +2,14 @@ using System.Windows.Input;
 using Member.Base.Api.Controllers.Tags;
 using Member.Base.Api.Models.Serialize.WorkoutCategory;
 using Brasalia.Core.Api.Models.Stats.Create;
-using Member.Base.Pages.Help;
 using Member.Base.Pages.Services;
 using Member.Base.Pages.Workouts;
-using Member.Base.Pages.Workouts.PreviewExercisesPage;
-using Member.Base.Tools;
-using Member.Base.Users;
+using static Member.Base.Pages.Workouts.PreviewExercisesPage;
 using Xamarin.Forms;
 using App.Platform.Api.Controllers.Stats;
-using App.Platform.Api.Downloader;
-using App.Platform.Api.Downloader.Controllers.Download;
-using App.Platform.Cache;
 using App.Platform.Commands;
 using App.Platform.Extensions;
 using App.Platform.Ioc;
-using Subscribe = App.Platform.Messaging.PubSub.Subscribe;
 
 namespace Member.Base.Views
 {

@@ -5,7 +5,6 @@ using App.Platform.Forms;
 using App.Platform.Ioc;
 using App.Platform.Providers;
 using App.Platform.Services.Navigation;
-using App.Platform.Services.Notification;
 using App.Platform.Services.SettingsService;
 using App.Platform.Utils;
 using Member.Base.Api.Controllers.Schedule;
@@ -16,6 +15,7 @@ using Member.Base.Pages.Schedule;
 using Member.Base.Views.Schedule;
 using Xamarin.Forms;
 using OccurrenceAction = Member.Base.Api.Models.Serialize.Occurrence.Action;
+using Index = Member.Base.Api.Models.Serialize.Occurrence.Index;
 
 namespace Member.Base.Views
 {
@@ -46,6 +46,19 @@ namespace Member.Base.Views
         public Label WaitListPositionLabel { get; set; }
         protected StackLayout NextOccurrenceContent { get; set; }
         protected StackLayout NoNextOccurrenceContent { get; set; }
+
+        /// <summary>
+        /// Creates the labels and the action view that SetupView places.
+        /// </summary>
+        public HomePageOccurrenceView()
+        {
+            _localization = Resolver.Resolve<Localization>();
+            DateLabel = new Label { StyleClass = new[] { "HomePageOccurrenceViewSwipeToViewLabelDate" } };
+            ServiceLabel = new Label { StyleClass = new[] { "HomePageOccurrenceViewSwipeToViewLabelService" } };
+            LocationLabel = new Label { StyleClass = new[] { "HomePageOccurrenceViewSwipeToViewLabelLocation" } };
+            WaitListPositionLabel = new Label { StyleClass = new[] { "HomePageOccurrenceViewSwipeToViewLabelWaitList" }, IsVisible = false };
+            ActionView = new ActionView<Index>(false);
+        }
 
 		/// <summary>
 		/// Call once before LoadNextOccurrence; that method dereferences the layouts built here. A

@@ -9,7 +9,6 @@ using App.Platform.Forms.Pages;
 using App.Platform.Ioc;
 using App.Platform.Services.Navigation;
 using Brasalia.Core.Api;
-using Brasalia.Core.Api.Extensions;
 using Brasalia.Core.Api.Models;
 using Brasalia.Core.Api.Models.Serialize.Location;
 using Member.Base.Api.Controllers;
@@ -18,6 +17,7 @@ using Xamarin.Forms;
 using Device = Xamarin.Forms.Device;
 using LocationsIndex = Brasalia.Core.Api.Models.Locations.Index;
 using PlatformApplication = App.Platform.Forms.Application;
+using Index = Brasalia.Core.Api.Models.Serialize.Location.Index;
 
 namespace Member.Base.Pages.Auth
 {

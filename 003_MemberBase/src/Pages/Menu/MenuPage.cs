@@ -2,7 +2,6 @@ using App.Platform.Forms.Helpers;
 using App.Platform.Forms.Pages;
 using App.Platform.Ioc;
 using App.Platform.Services;
-using App.Platform.Services.Cache;
 using App.Platform.Services.Navigation;
 using App.Platform.Services.SettingsService;
 using Brasalia.Core.Api.Models.MobileApplications.Settings;
@@ -16,17 +15,15 @@ using Member.Base.Pages.Schedule;
 using Member.Base.Pages.Settings;
 using Member.Base.Pages.Shop;
 using Member.Base.Pages.Workouts;
-using Member.Base.Rest;
-using Member.Base.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
 using Brasalia.Core.Api.Models.Serialize.ServiceCategory;
-using Member.Base.Pages.Schedule.CalendarSchedule;
 using Member.Base.Pages.ServicePackage;
 using Xamarin.Forms;
 using App.Platform.Forms.Pages.Stopwatch;
+using Xamarin.Essentials;
 using Button = Xamarin.Forms.Button;
 using ContentPage = App.Platform.Forms.Pages.ContentPage;
 using Index = Brasalia.Core.Api.Models.Serialize.MobileApplicationWorkout.Index;
@@ -114,6 +111,13 @@ namespace Member.Base.Pages.Menu
                     NavigationService.SetDetailPage<SettingsPage>();
                 })
             };
+        }
+
+        /// <summary>
+        /// Fills ItemsList; the menu pages of the apps add their rows here.
+        /// </summary>
+        protected virtual void SetupMenuItems()
+        {
         }
 
         /// <summary>

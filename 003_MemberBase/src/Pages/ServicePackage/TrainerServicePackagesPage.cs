@@ -10,14 +10,12 @@ using Member.Base.Api.Models.QueryParams;
 using Xamarin.Forms;
 using System.Linq;
 using System;
-using App.Platform.Forms.Cells;
 using App.Platform.Commands;
 using Member.Base.Services;
 using System.Threading.Tasks;
 using App.Platform;
 using Member.Base.Api.Models.Serialize.Trainer;
 using Member.Base.Views.BottomToolbars;
-using App.Platform.Api.Exceptions;
 
 namespace Member.Base.Pages.ServicePackage
 {
@@ -43,9 +41,10 @@ namespace Member.Base.Pages.ServicePackage
             if (RuntimeSettings.Session.CurrentClubSettings?.WalletSettings?.WalletEnabled == true)
             {
                 (this.BottomToolbar as RollersBottomToolbar).WithValues(
-                    getAll: () => this.PaymentOptions.ToList(),
-                    getCurrent: () => this.PaymentOption,
-                    setter: OnPaymentOptionChanged);
+                    valuesGetter: () => this.PaymentOptions.ToList(),
+                    selectedGetter: () => this.PaymentOption,
+                    nullValueAlias: null,
+                    onUpdate: OnPaymentOptionChanged);
             }
 
 			base.SetupBottomBar();

@@ -2,12 +2,8 @@ using System;
 using System.Threading.Tasks;
 using App.Platform;
 using App.Platform.Forms.Pages;
-using App.Platform.Forms.ViewModels;
 using App.Platform.Ioc;
-using App.Platform.Services.ColorService;
-using App.Platform.Services.LocalizationService;
 using App.Platform.Services.SettingsService;
-using App.Platform.Services.TelemetryService;
 using Member.Base.Api.Controllers.Services;
 using Member.Base.Api.Models.ActivityCategories.Index;
 using Member.Base.Api.Models.Serialize.ActivityCategory;
@@ -17,6 +13,7 @@ using Newtonsoft.Json;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Index = Member.Base.Api.Models.Serialize.ActivityCategory.Index;
 
 namespace Member.Base.Pages.Services
 {

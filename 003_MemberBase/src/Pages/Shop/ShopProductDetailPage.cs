@@ -5,12 +5,9 @@ using App.Platform.Forms.Helpers;
 using System.Linq;
 using Member.Base.Api.Controllers.Tags;
 using Member.Base.Api.Models.Serialize.ContentProviderProduct;
-using Member.Base.Api.Controllers.Shop.Cart;
-using Member.Base.Api.Models.Serialize.Shop.Cart;
-using Member.Base.Api.Models.Shop.Cart.AddItem;
-using Member.Base.Api.Models.Serialize.Shop.Cart.AddItem;
 using System.Threading.Tasks;
 using App.Platform.Utils;
+using Index = Member.Base.Api.Models.Serialize.ContentProviderProduct.Index;
 
 namespace Member.Base.Pages.Shop {
 	/// <summary>

@@ -3,13 +3,9 @@ using Xamarin.Forms;
 using App.Platform.Forms.Controls;
 using App.Platform.Ioc;
 using App.Platform.Forms.Pages;
-using Member.Base.Cells.Interfaces.Forms;
 using System.Collections.Generic;
 using System.Net;
 using Member.Base.Api.Models.Serialize.Workout;
-using Member.Base.Api.Controllers.Workouts;
-using App.Platform.Forms.Controls.ModelView;
-using App.Platform.Forms.Extensions;
 using App.Platform.Forms.Helpers;
 
 namespace Member.Base.Pages.Web

@@ -8,25 +8,17 @@ using App.Platform.Commands;
 using App.Platform.Extensions;
 using App.Platform.Forms;
 using App.Platform.Forms.Controls;
-using App.Platform.Forms.Extensions;
 using App.Platform.Forms.Helpers;
-using App.Platform.Forms.Parsers;
 using App.Platform.Ioc;
 using App.Platform.Media.Audio;
 using App.Platform.Services.SettingsService;
 using App.Platform.Utils;
-using Member.Base.Api.Dispatchers;
-using Member.Base.Api.Dispatchers.Return;
 using Member.Base.Api.Models;
-using Member.Base.Api.Models.Serialize.ClubMedia.Show;
-using Member.Base.Api.Models.Serialize.Excercise.ShowParams;
-using Member.Base.Audio.Presentation;
-using Member.Base.Resources.Presentation.Interfaces;
-using Member.Base.Services.Api;
 using Member.Base.Views;
 using Newtonsoft.Json;
 using Xamarin.Forms;
 using ExcerciseModel = Member.Base.Api.Models.Serialize.Excercise.Show;
+using Ioc = App.Platform.Ioc;
 
 namespace Member.Base.Pages.Workouts
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Brasalia.Core.Api.Models.Serialize.User;
-using Member.Base.Api.Controllers.Invitation;
 using Member.Base.Api.Controllers.Media;
 using Member.Base.Api.Controllers.Shop;
 using Member.Base.Api.Controllers.Tags;
@@ -20,9 +19,9 @@ using App.Platform.Utils;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static Member.Base.Pages.Profile.FriendsTimelinePage;
-using Brasalia.Core.Api.Models.Stats.Create.Request;
+using static Brasalia.Core.Api.Models.Stats.Create.Request;
 using App.Platform.Api.Controllers.Stats;
+using App.Platform.Forms.Helpers;
 using Index = Member.Base.Api.Models.Serialize.Workout.Index;
 
 namespace Member.Base.Pages.Workouts

@@ -5,8 +5,6 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using App.Platform.Api;
 using App.Platform.Api.Controllers.Stats;
-using App.Platform.Api.Controllers.User;
-using App.Platform.Forms.Models.Auth;
 using App.Platform.Forms.Pages;
 using App.Platform.Forms.Pages.Auth;
 using App.Platform.Forms.Pages.Documents;
@@ -17,11 +15,9 @@ using App.Platform.Services.Navigation;
 using App.Platform.Services.PreferenceService;
 using App.Platform.Services.SettingsService;
 using Brasalia.Core.Api.Models.Serialize;
-using Brasalia.Core.Api.Models.Serialize.Client.Link;
 using Member.Base.Api;
 using Member.Base.Api.Controllers;
 using Member.Base.Api.Controllers.Media;
-using Member.Base.Api.Controllers.Others;
 using Member.Base.Api.Controllers.Schedule;
 using Member.Base.Api.Controllers.Services;
 using Member.Base.Api.Controllers.Shop.Products;
@@ -31,11 +27,7 @@ using Member.Base.Api.Models.AnnouncementCategories;
 using Member.Base.Api.Models.Appointments;
 using Member.Base.Api.Models.ContentProviderProducts;
 using Member.Base.Api.Models.Directories;
-using Member.Base.Api.Models.ReleaseNote;
 using Member.Base.Api.Models.Serialize;
-using Member.Base.Api.Models.Serialize.AnnouncementCategory;
-using Member.Base.Api.Models.Serialize.Client;
-using Member.Base.Api.Models.Serialize.ContentProviderCategory;
 using Member.Base.Api.Models.Serialize.ContentProviderProduct;
 using Member.Base.Api.Models.Serialize.PaymentTransaction;
 using Member.Base.Api.Models.Serialize.ServicePackage;
@@ -50,7 +42,6 @@ using Member.Base.Pages.Announcement;
 using Member.Base.Pages.Club;
 using Member.Base.Pages.Feedback;
 using Member.Base.Pages.Home;
-using Member.Base.Pages.ReleaseNote;
 using Member.Base.Pages.Schedule;
 using Member.Base.Pages.ServicePackage;
 using Member.Base.Pages.Services;
@@ -66,6 +57,7 @@ using ServiceCategoryIndex = Brasalia.Core.Api.Models.Serialize.ServiceCategory.
 using ContentProviderCategoryIndex = Brasalia.Core.Api.Models.Serialize.ContentProviderCategory.Index;
 using AnnouncementCategoryIndex = Brasalia.Core.Api.Models.Serialize.AnnouncementCategory.Index;
 using ClubLookup = Brasalia.Core.Api.Models.Serialize.Club.Lookup;
+using NavigationPage = Xamarin.Forms.NavigationPage;
 
 
 namespace Member.Base.Services.AppLinkService

@@ -1,19 +1,13 @@
 using System.Linq;
 using App.Platform.Forms.Controls;
 using App.Platform.Ioc;
-using App.Platform.Services.Info;
 using App.Platform.Services.Navigation;
 using App.Platform.Services.SettingsService;
-using App.Platform.Services.Time;
-using Brasalia.Core.Api.Models.Schedule.Session;
 using Brasalia.Core.Api.Models.Serialize.Client;
-using Brasalia.Core.Api.Tags;
-using Member.Base.Api.Clients.Schedules;
-using Member.Base.Api.Models.Serialize.Schedule;
+using static Brasalia.Core.Api.Tags;
 using Member.Base.Api.Models.Serialize.Service;
 using Member.Base.Pages.Schedule;
 using Member.Base.Pages.ServicePackage;
-using Member.Base.ViewModels.Views.Bookings;
 using Member.Base.Views;
 using Xamarin.Forms;
 
@@ -27,7 +21,7 @@ namespace Member.Base.Views.BottomToolbars
         public System.Action OnTagChanged;
 
         public TagsBottomToolbar()
-            :base()
+            :base(null, null)
         {
             LeftButton.Command = new Command(ShowBottomMenu);
             LeftButton.IsVisible = true;

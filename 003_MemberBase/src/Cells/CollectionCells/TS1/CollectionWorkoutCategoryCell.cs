@@ -2,13 +2,12 @@ using System;
 using Member.Base.Api.Models.Serialize.WorkoutCategory;
 using Member.Base.Helpers;
 using Member.Base.ViewModels.Cells;
-using App.Platform.Forms.Base.Cells;
 using App.Platform.Forms.Controls;
-using App.Platform.Forms.Extensions;
 using App.Platform.Forms.Helpers;
 using App.Platform.Ioc;
 using App.Platform.ViewModels;
 using Xamarin.Forms;
+using Index = Member.Base.Api.Models.Serialize.WorkoutCategory.Index;
 
 namespace Member.Base.Cells.CollectionCells.TS1
 {
