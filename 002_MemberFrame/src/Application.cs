@@ -11,6 +11,7 @@ using Member.Base.Cells.CollectionCells;
 using Member.Base.Cells.CollectionCells.Frame1;
 using Member.Base.Pages.Announcement;
 using Member.Base.Pages.Club;
+using Member.Base.Pages.Content;
 using Member.Base.Pages.Home;
 using Member.Frame.Pages.Home;
 using Xamarin.Forms;
@@ -51,7 +52,7 @@ namespace Member.Frame
             RegisterProgressivePages(c);
 
             /* Home page */
-            c.Register<HomePage, ProgressiveHomePage>();
+            c.Register<HomePage, Pages.Home.ProgressiveHomePage>();
 
             /* Announcement page */
             AnnouncementPage.ShouldShowStarButtonInToolbar = true;

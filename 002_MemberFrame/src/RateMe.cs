@@ -1,5 +1,4 @@
 using App.Platform.Ioc;
-using App.Platform.Services.DialogService;
 using App.Platform.Services.SettingsService;
 using Member.Base;
 

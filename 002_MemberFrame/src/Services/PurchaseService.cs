@@ -5,8 +5,6 @@ using App.Platform.Services.Navigation;
 using App.Platform.Services.SettingsService;
 using Member.Base;
 using Member.Base.Api.Controllers.Settings;
-using Member.Base.Api.Models.Orders.Create;
-using Member.Base.Extensions;
 using Member.Base.Popups;
 using Member.Base.Services;
 using Xamarin.Forms;

@@ -5,6 +5,7 @@ using App.Platform.Ioc;
 using App.Platform.Utils;
 using App.Platform.ViewModels;
 using Member.Base.Api.Models.Serialize.ClientServicePackage;
+using Index = Member.Base.Api.Models.Serialize.ClientServicePackage.Index;
 using Xamarin.Forms;
 
 namespace Member.Frame.Cells.CollectionCells

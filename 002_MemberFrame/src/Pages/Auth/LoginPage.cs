@@ -1,4 +1,3 @@
-using App.Platform.Domain.Enums.Auth;
 using App.Platform.Ioc;
 using Member.Base.Pages.Auth;
 

@@ -1,25 +1,18 @@
 using System;
 using System.Threading.Tasks;
 using App.Platform.Api;
-using App.Platform.Domain.Analytics;
-using App.Platform.Domain.Extensions;
 using App.Platform.Extensions;
 using App.Platform.Forms.Helpers;
 using App.Platform.Ioc;
+using Ioc = App.Platform.Ioc;
 using App.Platform.Services.AnalyticsService;
-using App.Platform.Services.EventTickerBackgroundService;
 using App.Platform.Services.ResourceService;
 using App.Platform.Services.SettingsService;
-using Brasalia.Core.Api.Models.Serialize.LocationSchedule;
-using Brasalia.Core.Api.Models.Serialize.Package.PackageCommitment;
-using Brasalia.Core.Api.Models.Serialize.Schedule;
 using Member.Base;
 using Member.Base.Helpers;
 using Member.Base.Pages.Auth;
 using Member.Base.Pages.Schedule;
 using Member.Base.Pages.Settings;
-using Member.Base.Pages.Tours;
-using Member.Base.ViewModels.Auth;
 using Member.Base.Views;
 using Member.Frame.Extensions;
 using Xamarin.Forms;
@@ -59,7 +52,7 @@ namespace Member.Frame.Pages.Home
             // it with the member's own photo.
             _previewImage.SourceFromCache(
                 Ioc.Resolver.Resolve<IRuntimeSettingsService>().Session.CurrentClubSettings?.ClientDefaultCoverWallUrl,
-                imageResolution: ImageResolution.Half);
+                resolution: ImageResolution.Half);
         }
 
         protected override void SetupLayout()
@@ -116,7 +109,7 @@ namespace Member.Frame.Pages.Home
                     photo,
                     Ioc.Resolver.Resolve<IRuntimeSettingsService>().Session.CurrentClubSettings
                         ?.ClientDefaultCoverWallUrl,
-                    imageResolution: ImageResolution.Half);
+                    resolution: ImageResolution.Half);
             }
         }
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Windows.Input;
-using Member.Base.Pages.EditCard;
 using Member.Base.Popups;
 using App.Platform.Commands;
 using App.Platform.Ioc;

@@ -1,33 +1,21 @@
 using System.Collections.Generic;
 using System.Linq;
-using App.Platform.Events;
 using App.Platform.Extensions;
 using App.Platform.Ioc;
 using App.Platform.Localization;
 using App.Platform.Services.AnalyticsService;
-using App.Platform.Services.AnalyticsService.Events;
-using App.Platform.Services.DataService;
-using App.Platform.Services.NavigationService;
 using App.Platform.Services.SettingsService;
-using Member.Base.Extensions;
 using Member.Base.Api.Models;
-using Member.Base.Api.Models.Member;
-using Member.Base.Api.Models.Serialize.MemberCredit;
 using Member.Base.Pages;
-using Member.Base.Pages.MemberCredits;
 using Member.Base.Pages.Menu;
-using Member.Base.Pages.Profile;
 using Member.Base.Services;
 using Brasalia.Core.Api;
 using Xamarin.Forms;
 
 
 using Member.Base.Pages.Web;
-using Member.Base.Views.Submenu;
+using static Member.Base.Views.Submenu;
 
-using Member.Base.Api.Models.Schedule.Index;
-using Member.Base.Api.Models.Schedule.Search;
-using Member.Base.Api.Models.Services.InterestType;
 using Member.Base.Pages.Schedule;
 using Member.Base.Cells;
 using App.Platform.Forms.Pages;

@@ -4,26 +4,21 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using App.Platform.Api;
-using App.Platform.Cg.Collections;
 using App.Platform.Extensions;
 using App.Platform.Forms;
 using App.Platform.Forms.Controls;
 using App.Platform.Forms.Controls.BottomToolbars;
 using App.Platform.Forms.Effects;
 using App.Platform.Forms.Helpers;
-using App.Platform.Interfaces;
 using App.Platform.Ioc;
-using App.Platform.Messaging;
 using App.Platform.Services.DatabaseService;
 using App.Platform.Services.SettingsService;
 using App.Platform.Utils;
 using App.Platform.ViewModels;
 using Brasalia.Core.Api.Models.Serialize.Tag;
-using Brasalia.Core.Exceptions;
 using Member.Base;
 using Member.Base.Api.Controllers.Services;
 using Member.Base.Api.Controllers.Users;
-using Member.Base.Assets.Resources.Localization;
 using Member.Base.Cells.CollectionCells;
 using Member.Base.Helpers;
 using Member.Base.Pages.Schedule;
@@ -421,7 +416,7 @@ namespace Member.Frame.Pages.Schedule
             purchaseService.SuccessCallback = async order =>
                 {
                     await
-                        NavigationService.PopToAsync(page => page is Member.Base.Pages.Schedule.ClubSchedulePage, animate: false);
+                        NavigationService.PopToAsync(page => page is Member.Base.Pages.Schedule.ClubSchedulePage, animated: false);
                     OnOccurrenceAction(occurrence, action);
                 };
             await purchaseService.OneClickPurchase(occurrence.ServiceId, occurrence.TrainerId);
@@ -639,7 +634,7 @@ namespace Member.Frame.Pages.Schedule
             BottomToolbar = toolbar;
         }
 
-        View GetFilterItemView(string styleClass = nameof(WithValuesItemView))
+        View GetFilterItemView(string styleClass = "WithValuesItemView")
         {
             var grid = new Grid();
 
@@ -648,7 +643,7 @@ namespace Member.Frame.Pages.Schedule
             label.SetBinding(Label.TextProperty, "Name");
 
             var icon = new Image();
-            icon.SetStyleClass(nameof(WithValuesItemViewArrow));
+            icon.SetStyleClass("WithValuesItemViewArrow");
 
             grid.Children.Add(label);
             grid.Children.Add(icon);

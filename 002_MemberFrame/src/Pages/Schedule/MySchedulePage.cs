@@ -8,7 +8,6 @@ using Member.Base.Helpers;
 using Member.Base.Pages.Schedule;
 using Brasalia.Core.Api;
 using System.Threading.Tasks;
-using Member.Base.Pages.Cost;
 using Xamarin.Forms;
 
 namespace Member.Frame.Pages.Schedule

@@ -1,7 +1,6 @@
 using App.Platform.Commands;
 using App.Platform.Forms.CollectionItems;
 using App.Platform.Ioc;
-using Member.Base.Commands;
 using Member.Base.Pages.ServicePackage;
 using Member.Base.Pages.Settings;
 using Member.Base.Pages.Web;

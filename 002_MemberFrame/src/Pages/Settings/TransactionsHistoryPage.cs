@@ -1,11 +1,7 @@
 using System.Threading.Tasks;
-using App.Platform.Extensions.Color;
 using App.Platform.Forms.Pages.Documents;
 using App.Platform.Ioc;
 using Member.Base;
-using Member.Base.Api.Controllers.Members;
-using Member.Base.Api.Helpers.Quips;
-using Member.Base.Api.Models.Members.TransactionsHistory;
 using Member.Base.Api.Models.Serialize.PaymentTransaction;
 using Member.Base.Cells.CollectionCells;
 using Member.Frame.Cells.CollectionCells;

@@ -28,7 +28,7 @@ namespace App.Platform.Services.Navigation
 
         Task PopToRootAsync(bool forceReload = false, bool animated = true);
 
-        Task PopAsync(bool forceReload = false, bool animated = true);
+        Task PopAsync(bool forceReload = false, bool animated = true, bool isModal = false);
 
         Task PopToAsync(Func<Page, bool> callback, bool forceReload = false, bool animated = true);
 
@@ -40,11 +40,13 @@ namespace App.Platform.Services.Navigation
 
         Task<TPage> NavigateToAsync<TPage>(bool animated = true) where TPage : ContentPage;
 
-        Task<TPage> NavigateToAsync<TPage>(Action<TPage> lambda, bool animated = true) where TPage : ContentPage;
+        Task<TPage> NavigateToAsync<TPage>(Action<TPage> bind, bool animated = true, bool isModal = false, bool isNavigationStackRoot = false) where TPage : ContentPage;
 
         Task<TPage> NavigateToAsync<TIntent, TPage>(Action<TPage> lambda = null, TIntent parameter = default, bool animated = true) where TPage : ContentPage;
 
         Task<TPage> NavigateToAsync<TIntent, TPage>(TIntent parameter = default, bool animated = true) where TPage : ContentPage;
+
+        Task<TPage> NavigateToAsync<TIntent, TPage>(TIntent parameter, bool setAsRoot, bool animated = true) where TPage : ContentPage;
 
         Task<TPage> SetRootAsync<TPage>(Action<TPage> lambda = null, object parameter = null, RootNavigationType type = RootNavigationType.None) where TPage : ContentPage;
 

@@ -97,9 +97,12 @@ namespace App.Platform.Services.Navigation
 			return InternalPopToAsync(toRoot: true, forceReload: forceReload, animated: animated);
 		}
 
-		public Task PopAsync(bool forceReload = false, bool animated = true)
+		/// <summary>
+		/// isModal pops only the top modal; otherwise a modal, if any, still goes first.
+		/// </summary>
+		public Task PopAsync(bool forceReload = false, bool animated = true, bool isModal = false)
 		{
-			return InternalPopToAsync(forceReload: forceReload, animated: animated);
+			return isModal ? PopModalAsync(animated) : InternalPopToAsync(forceReload: forceReload, animated: animated);
 		}
 
 		#endregion
@@ -161,9 +164,9 @@ namespace App.Platform.Services.Navigation
 			return InternalNavigateToAsync<EmptyIntent, TPage>(typeof(TPage), animated: animated);
 		}
 
-		public Task<TPage> NavigateToAsync<TPage>(Action<TPage> lambda, bool animated = true) where TPage : ContentPage
+		public Task<TPage> NavigateToAsync<TPage>(Action<TPage> bind, bool animated = true, bool isModal = false, bool isNavigationStackRoot = false) where TPage : ContentPage
 		{
-			return InternalNavigateToAsync<EmptyIntent, TPage>(typeof(TPage), lambda, animated: animated);
+			return InternalNavigateToAsync<EmptyIntent, TPage>(typeof(TPage), bind, animated: animated, isModal: isModal, isNavigationStackRoot: isNavigationStackRoot);
 		}
 
 		public Task<TPage> NavigateToAsync<TIntent, TPage>(Action<TPage> lambda = null, TIntent parameter = default, bool animated = true) where TPage : ContentPage
@@ -174,6 +177,11 @@ namespace App.Platform.Services.Navigation
 		public Task<TPage> NavigateToAsync<TIntent, TPage>(TIntent parameter = default, bool animated = true) where TPage : ContentPage
 		{
 			return InternalNavigateToAsync<TIntent, TPage>(typeof(TPage), parameter: parameter, animated: animated);
+		}
+
+		public Task<TPage> NavigateToAsync<TIntent, TPage>(TIntent parameter, bool setAsRoot, bool animated = true) where TPage : ContentPage
+		{
+			return InternalNavigateToAsync<TIntent, TPage>(typeof(TPage), parameter: parameter, animated: animated, setAsRoot: setAsRoot);
 		}
 
 		#endregion
@@ -348,8 +356,13 @@ namespace App.Platform.Services.Navigation
 			}
 		}
 
+		/// <summary>
+		/// isModal shows the page as a modal; setAsRoot shows it as the root of its own navigation
+		/// over the current pages, which stay beneath; isNavigationStackRoot removes the pages beneath it.
+		/// </summary>
 		async Task<TPage> InternalNavigateToAsync<TIntent, TPage>(
-			Type pageType, Action<TPage> lambda = null, TIntent parameter = default, bool animated = true) where TPage : ContentPage
+			Type pageType, Action<TPage> lambda = null, TIntent parameter = default, bool animated = true,
+			bool isModal = false, bool setAsRoot = false, bool isNavigationStackRoot = false) where TPage : ContentPage
 		{
 			// Create page
 			var page = (TPage)Resolver.Resolve(pageType);
@@ -359,9 +372,21 @@ namespace App.Platform.Services.Navigation
 			(page as IAsyncPage)?.SetIntent(parameter);
 
 			// Open page
-			if (MainNavigation != null)
+			if (MainNavigation != null && (isModal || setAsRoot))
+			{
+				await MainNavigation.PushModalAsync(isModal ? page : new NavigationPage(page, NavigationBarLeftButton.Back), animated);
+			}
+			else if (MainNavigation != null)
 			{
 				await NavigationHelper.PushWithActionAsync(MainNavigation, page, animated);
+				if (isNavigationStackRoot)
+				{
+					foreach (var beneath in MainNavigation.NavigationStack.Where(x => x != page).ToArray())
+					{
+						MainNavigation.RemovePage(beneath);
+						(beneath as IAsyncPage)?.Destroy();
+					}
+				}
 			}
 			else
 			{

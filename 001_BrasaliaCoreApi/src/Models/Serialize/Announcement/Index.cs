@@ -107,5 +107,19 @@ namespace Brasalia.Core.Api.Models.Serialize.Announcement
         public bool Starred { get; set; }
 
         #endregion
+
+        #region SourceUrl
+
+        [JsonProperty(PropertyName = @"source_url")]
+        public string SourceUrl { get; set; }
+
+        #endregion
+
+        #region AnnouncementImageUrl
+
+        [JsonProperty(PropertyName = @"announcement_image_url")]
+        public string AnnouncementImageUrl { get; set; }
+
+        #endregion
     }
 }
