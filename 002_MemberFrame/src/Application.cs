@@ -13,7 +13,7 @@ using Member.Base.Pages.Announcement;
 using Member.Base.Pages.Club;
 using Member.Base.Pages.Content;
 using Member.Base.Pages.Home;
-using Member.Frame.Pages.Home;
+using ProgressiveHomePage = Member.Frame.Pages.Home.ProgressiveHomePage;
 using Xamarin.Forms;
 
 namespace Member.Frame
@@ -52,7 +52,7 @@ namespace Member.Frame
             RegisterProgressivePages(c);
 
             /* Home page */
-            c.Register<HomePage, Pages.Home.ProgressiveHomePage>();
+            c.Register<HomePage, ProgressiveHomePage>();
 
             /* Announcement page */
             AnnouncementPage.ShouldShowStarButtonInToolbar = true;
