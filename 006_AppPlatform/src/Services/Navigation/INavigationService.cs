@@ -40,7 +40,7 @@ namespace App.Platform.Services.Navigation
 
         Task<TPage> NavigateToAsync<TPage>(bool animated = true) where TPage : ContentPage;
 
-        Task<TPage> NavigateToAsync<TPage>(Action<TPage> bind, bool animated = true, bool isModal = false, bool isNavigationStackRoot = false) where TPage : ContentPage;
+        Task<TPage> NavigateToAsync<TPage>(Action<TPage> lambda, bool animated = true, bool isModal = false, bool isNavigationStackRoot = false) where TPage : ContentPage;
 
         Task<TPage> NavigateToAsync<TIntent, TPage>(Action<TPage> lambda = null, TIntent parameter = default, bool animated = true) where TPage : ContentPage;
 

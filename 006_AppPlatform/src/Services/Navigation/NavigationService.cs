@@ -164,9 +164,9 @@ namespace App.Platform.Services.Navigation
 			return InternalNavigateToAsync<EmptyIntent, TPage>(typeof(TPage), animated: animated);
 		}
 
-		public Task<TPage> NavigateToAsync<TPage>(Action<TPage> bind, bool animated = true, bool isModal = false, bool isNavigationStackRoot = false) where TPage : ContentPage
+		public Task<TPage> NavigateToAsync<TPage>(Action<TPage> lambda, bool animated = true, bool isModal = false, bool isNavigationStackRoot = false) where TPage : ContentPage
 		{
-			return InternalNavigateToAsync<EmptyIntent, TPage>(typeof(TPage), bind, animated: animated, isModal: isModal, isNavigationStackRoot: isNavigationStackRoot);
+			return InternalNavigateToAsync<EmptyIntent, TPage>(typeof(TPage), lambda, animated: animated, isModal: isModal, isNavigationStackRoot: isNavigationStackRoot);
 		}
 
 		public Task<TPage> NavigateToAsync<TIntent, TPage>(Action<TPage> lambda = null, TIntent parameter = default, bool animated = true) where TPage : ContentPage
