@@ -11,8 +11,9 @@ using Member.Base.Cells.CollectionCells;
 using Member.Base.Cells.CollectionCells.Frame1;
 using Member.Base.Pages.Announcement;
 using Member.Base.Pages.Club;
+using Member.Base.Pages.Content;
 using Member.Base.Pages.Home;
-using Member.Frame.Pages.Home;
+using ProgressiveHomePage = Member.Frame.Pages.Home.ProgressiveHomePage;
 using Xamarin.Forms;
 
 namespace Member.Frame
