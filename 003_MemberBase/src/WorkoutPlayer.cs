@@ -163,7 +163,7 @@ namespace Member.Base
             {
                 if (this.CurrentExerciseIndex + 1 < Workout.Excercises.Count)
                 {
-                    StatsController.TrackWorkoutEvent(TickHash.OperationNameEnum.WorkoutEndExercise, Workout.Id, CurrentExerciseIndex);
+                    StatsController.TrackWorkoutEvent(TickHash.OperationNameEnum.ExerciseEnd, Workout.Id, CurrentExerciseIndex);
                     if (DebugLog) Debug.WriteLine("");
                     if (DebugLog) Debug.WriteLine($"NEXT");
                     NextExercise();
@@ -177,7 +177,7 @@ namespace Member.Base
                     // finished ExercisePlayer.
                     OnDone();
                     this.ExercisePlayer = null;
-                    StatsController.TrackWorkoutEvent(TickHash.OperationNameEnum.WorkoutEndWorkout, Workout.Id);
+                    StatsController.TrackWorkoutEvent(TickHash.OperationNameEnum.WorkoutEnd, Workout.Id);
                 }
             };
 

@@ -109,7 +109,7 @@ namespace Member.Base.Views
                 // Only favouriting is tracked; removing a favourite sends no stats event.
                 if (workout.Starred)
                 {
-                    StatsController.TrackWorkoutEvent(Brasalia.Core.Api.Models.Stats.Create.Request.TickHash.OperationNameEnum.WorkoutFavourited, workout.Id);
+                    StatsController.TrackWorkoutEvent(Brasalia.Core.Api.Models.Stats.Create.Request.TickHash.OperationNameEnum.AddFavorite, workout.Id);
                 }
             }
         }

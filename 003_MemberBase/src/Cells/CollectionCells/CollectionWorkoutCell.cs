@@ -111,7 +111,7 @@ namespace Member.Base.Cells.CollectionCells
                 UpdateStyles(workout);
                 if (workout.Starred)
                 {
-                    StatsController.TrackWorkoutEvent(OperationNameEnum.WorkoutFavoriteMarked, workout.Id);
+                    StatsController.TrackWorkoutEvent(OperationNameEnum.AddFavorite, workout.Id);
                 }
             }
         }

@@ -351,7 +351,7 @@ namespace Member.Base.Pages.Settings
                                     // The id comes from the previously saved push, not from
                                     // currentPush, so when savedNotification is null this line
                                     // throws and the outer catch drops the whole save.
-                                    StatsController.TrackPushNotificationEvent(Brasalia.Core.Api.Models.Stats.Create.Request.TickHash.OperationNameEnum.ChangeLocalNotifications, savedNotification.CommunicationId);
+                                    StatsController.TrackPushNotificationEvent(Brasalia.Core.Api.Models.Stats.Create.Request.TickHash.OperationNameEnum.Disable, savedNotification.CommunicationId);
                                 }
                             }
                         }

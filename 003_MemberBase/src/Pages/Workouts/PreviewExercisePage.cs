@@ -75,7 +75,7 @@ namespace Member.Base.Pages.Workouts
             // The workoutEnded event is sent only when the page is left some way other than the
             // next-exercise bar.
             if (!_isNext)
-                StatsController.TrackWorkoutEvent(TickHash.OperationNameEnum.workoutEnded, Workout.Id);
+                StatsController.TrackWorkoutEvent(TickHash.OperationNameEnum.WorkoutEnd, Workout.Id);
 
             base.OnDisappearing();
         }
@@ -278,7 +278,7 @@ namespace Member.Base.Pages.Workouts
             var num = Workout.Excercises.IndexOf(Intent);
             // IndexOf is zero-based, so the tracked number is one-based. The first exercise is
             // sent as 1. An exercise not found in the list gives -1 and is sent as 0.
-            StatsController.TrackWorkoutEvent(TickHash.OperationNameEnum.workoutExercisePreview, Workout.Id, num + 1);      
+            StatsController.TrackWorkoutEvent(TickHash.OperationNameEnum.PreviewExercise, Workout.Id, num + 1);      
 
             return base.LoadPageAsync();
         }

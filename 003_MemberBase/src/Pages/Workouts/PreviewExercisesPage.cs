@@ -97,7 +97,7 @@ namespace Member.Base.Pages.Workouts
             // finishes after the user has left is not counted.
             if (Navigation?.NavigationStack?.LastOrDefault() == this) // If fully loaded and page is visible
             {
-                StatsController.TrackWorkoutEvent(Brasalia.Core.Api.Models.Stats.Create.Request.TickHash.OperationNameEnum.WorkoutOpened, Intent.Workout.Id);
+                StatsController.TrackWorkoutEvent(Brasalia.Core.Api.Models.Stats.Create.Request.TickHash.OperationNameEnum.Open, Intent.Workout.Id);
             }
         }
         protected override void SetupLoadedLayout()

@@ -65,7 +65,7 @@ namespace Member.Base.Pages.Workouts
         {
             if (status == VideoNetworksStatus.Playing)
             {
-                StatsController.TrackWorkoutEvent(Brasalia.Core.Api.Models.Stats.Create.Request.TickHash.OperationNameEnum.WorkoutStarted, Model.Id);
+                StatsController.TrackWorkoutEvent(Brasalia.Core.Api.Models.Stats.Create.Request.TickHash.OperationNameEnum.Start, Model.Id);
             }
             else if (status == VideoNetworksStatus.Ended)
             {
@@ -76,7 +76,7 @@ namespace Member.Base.Pages.Workouts
                     // Percent is a 0 to 1 fraction truncated to whole percent, so 0.457 is sent as
                     // 45.
                     var percentSeen = (int) (VideoView.Percent * 100);
-                    StatsController.TrackWorkoutEvent(Brasalia.Core.Api.Models.Stats.Create.Request.TickHash.OperationNameEnum.WorkoutQuitted, Model.Id, percentSeen);
+                    StatsController.TrackWorkoutEvent(Brasalia.Core.Api.Models.Stats.Create.Request.TickHash.OperationNameEnum.WorkoutEnd, Model.Id, percentSeen);
                 }
             }
         }

@@ -225,7 +225,7 @@ namespace Member.Base.Pages.Workouts
             if (Navigation?.NavigationStack?.LastOrDefault() == this)
             {
                 var user = Resolver.Resolve<IRuntimeSettingsService>().Session.CurrentUser;
-                StatsController.TrackWorkoutEvent(TickHash.OperationNameEnum.WorkoutViewed , Workout.Id);
+                StatsController.TrackWorkoutEvent(TickHash.OperationNameEnum.View , Workout.Id);
                 // The user is read from the runtime session. A null CurrentUser here throws on
                 // user.Id.
                 Resolver.Resolve<IAnalyticsServiceProvider>().TrackEvent(GetType().Name, ToEventDictionary(user.Id, Workout.Id, Workout.CategoryName, Workout.Title));

@@ -95,7 +95,7 @@ namespace Member.Base.Pages.Workouts
             // Ticks the player once per second, 1000 ms.
             _timer = new RepeatingTimer(1000, WorkoutPlayer.Tick);
 
-            StatsController.TrackWorkoutEvent(TickHash.OperationNameEnum.WorkoutStarted, Model.Id);
+            StatsController.TrackWorkoutEvent(TickHash.OperationNameEnum.Start, Model.Id);
         }
 
         protected override void OnDisappearing()
@@ -160,7 +160,7 @@ namespace Member.Base.Pages.Workouts
 
             // The skip is recorded with the index after NextExercise has moved on.
             StatsController.TrackWorkoutEvent(
-                TickHash.OperationNameEnum.WorkoutExerciseSkipped,
+                TickHash.OperationNameEnum.Skip,
                 Model.Id,
                 WorkoutPlayer.CurrentExerciseIndex
             );

@@ -85,13 +85,13 @@ namespace Member.Base.Services.AppLinkService
         public void ReceivePush(App.Platform.Services.AppLinkService.AppLinkData data)
         {
             Resolver.Resolve<IPreferencesService>().Save(AppPrefs.LAST_PUSH_NOTIFICATION, data);
-            StatsController.TrackPushNotificationEvent(Brasalia.Core.Api.Models.Stats.Create.Request.TickHash.OperationNameEnum.ReceivePushTick, data.CommunicationId);
+            StatsController.TrackPushNotificationEvent(Brasalia.Core.Api.Models.Stats.Create.Request.TickHash.OperationNameEnum.Receive, data.CommunicationId);
         }
 
         public void OpenPush(App.Platform.Services.AppLinkService.AppLinkData data)
         {
             Resolver.Resolve<IPreferencesService>().Save(AppPrefs.LAST_PUSH_NOTIFICATION, data);
-            StatsController.TrackPushNotificationEvent(Brasalia.Core.Api.Models.Stats.Create.Request.TickHash.OperationNameEnum.OpenPushTick, data.CommunicationId);
+            StatsController.TrackPushNotificationEvent(Brasalia.Core.Api.Models.Stats.Create.Request.TickHash.OperationNameEnum.Open, data.CommunicationId);
             OpenLink(data);
         }
 

@@ -143,7 +143,7 @@ namespace Member.Base.Cells.CollectionCells.TS1
                     // Only starring is tracked; unstarring sends no stats event.
                     if(workout.Starred)
                     {
-                        StatsController.TrackWorkoutEvent(OperationNameEnum.WorkoutStar, workout.Id);
+                        StatsController.TrackWorkoutEvent(OperationNameEnum.AddFavorite, workout.Id);
                     }
                 }
             }
