@@ -403,7 +403,7 @@ namespace Member.Base.Pages.Settings
 
                 if (needRefresh) {
                     await proceedLoginTask;
-                    Resolver.Resolve<App.Platform.Forms.Application>().ShowRootPage();
+                    ((Application)Resolver.Resolve<App.Platform.Forms.Application>()).ShowRootPage();
                 }
             }
             catch(Exception e) {
