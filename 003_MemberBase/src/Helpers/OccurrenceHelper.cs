@@ -1,3 +1,6 @@
+using System;
+using System.Linq;
+using System.Linq.Expressions;
 using App.Platform.Ioc;
 using App.Platform.Services.DatabaseService;
 using Xamarin.Forms;
@@ -6,37 +9,32 @@ using ServiceColor = Member.Base.Api.Models.Serialize.Service.Color;
 namespace Member.Base.Helpers
 {
     /// <summary>
-    /// Brand colours for classes, service categories and tags, from the colours the app sync
-    /// saved locally (Member.Frame Application.InitialAppSync).
+    /// Brand colours of activity categories, service categories and tags, from the colours the app
+    /// sync saved locally (Member.Frame Application.InitialAppSync).
     /// </summary>
     public static class OccurrenceHelper
     {
         public static Color GetActivityCategoryColor(long activityCategoryId, Color defaultColor = default)
         {
-            return GetColor(activityCategoryId, defaultColor);
+            return GetColor(x => x.ActivityCategoryId == activityCategoryId, defaultColor);
         }
 
         public static Color GetServiceCategoryColor(long serviceCategoryId)
         {
-            return GetColor(serviceCategoryId, Color.Default);
+            return GetColor(x => x.ServiceCategoryId == serviceCategoryId, Color.Default);
         }
 
         public static Color GetTagColor(long? tagId)
         {
-            return GetColor(tagId, Color.Default);
+            return tagId == null ? Color.Default : GetColor(x => x.TagId == tagId, Color.Default);
         }
 
         /// <summary>
-        /// The saved colour with this id, or defaultColor when none is saved.
+        /// The first saved colour matching the filter, or defaultColor when none is saved.
         /// </summary>
-        private static Color GetColor(long? id, Color defaultColor)
+        private static Color GetColor(Expression<Func<ServiceColor, bool>> filter, Color defaultColor)
         {
-            if (id == null)
-            {
-                return defaultColor;
-            }
-
-            var color = Resolver.Resolve<IRepository>().Get<ServiceColor>(id.Value);
+            var color = Resolver.Resolve<IRepository>().GetAll(filter).FirstOrDefault();
             return string.IsNullOrEmpty(color?.Hex) ? defaultColor : Color.FromHex(color.Hex);
         }
     }
