@@ -14,6 +14,15 @@ namespace Member.Base.Api.Models.Serialize.Service
         [PrimaryKey]
         public long Id { get; set; }
 
+        [JsonProperty("activity_category_id")]
+        public long? ActivityCategoryId { get; set; }
+
+        [JsonProperty("service_category_id")]
+        public long? ServiceCategoryId { get; set; }
+
+        [JsonProperty("tag_id")]
+        public long? TagId { get; set; }
+
         [JsonProperty("color")]
         public string Hex { get; set; }
     }
