@@ -89,7 +89,11 @@ namespace Brasalia.Core.Api.Models.Serialize.Announcement
 
         #region Tags
 
+        /// <summary>
+        /// The other side of the tags' many-to-many, through the same join rows.
+        /// </summary>
         [JsonProperty(PropertyName = @"tags")]
+        [SQLiteNetExtensions.Attributes.ManyToMany(typeof(Tag.TagAnnouncementJoin))]
         public List<Tag.Index> Tags { get; set; }
 
         #endregion
