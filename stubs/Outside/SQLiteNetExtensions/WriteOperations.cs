@@ -55,7 +55,7 @@ namespace SQLiteNetExtensions.Extensions
 
             var type = element.GetType();
             connection.InsertOrReplace(element, type);
-            var key = connection.GetMapping(type).PK.GetValue(element);
+            var key = connection.GetMapping(type).PK?.GetValue(element);
 
             foreach (var relation in ManyToManyRelation.Of(connection, type))
             {
@@ -82,7 +82,7 @@ namespace SQLiteNetExtensions.Extensions
             }
 
             var type = element.GetType();
-            var key = connection.GetMapping(type).PK.GetValue(element);
+            var key = connection.GetMapping(type).PK?.GetValue(element);
             foreach (var relation in ManyToManyRelation.Of(connection, type))
             {
                 if (recursive && relation.Cascades(CascadeOperation.CascadeDelete))

@@ -25,7 +25,7 @@ namespace Member.Base.Services.SettingsService
 {
     public class UserConfigService : App.Platform.Services.SettingsService.UserConfigService
     {
-        public UserConfigService(IRuntimeSettingsService runtimeSettings, Application application, IServiceClient serviceClient, IPushNotificationService pushNotification, ILocalization localization, INavigationService navigation, IBasePreferences basePreferences) : base(runtimeSettings, application, serviceClient, pushNotification, localization, navigation, basePreferences)
+        public UserConfigService(IRuntimeSettingsService runtimeSettings, App.Platform.Forms.Application application, IServiceClient serviceClient, IPushNotificationService pushNotification, ILocalization localization, INavigationService navigation, IBasePreferences basePreferences) : base(runtimeSettings, application, serviceClient, pushNotification, localization, navigation, basePreferences)
         {
         }
 

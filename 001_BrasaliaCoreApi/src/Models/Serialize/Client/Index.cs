@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using SQLite;
 
 namespace Brasalia.Core.Api.Models.Serialize.Client
 {
@@ -10,6 +11,7 @@ namespace Brasalia.Core.Api.Models.Serialize.Client
         #region Id
 
         [JsonProperty(PropertyName = @"id")]
+        [PrimaryKey]
         public long Id { get; set; }
 
         #endregion
@@ -45,6 +47,7 @@ namespace Brasalia.Core.Api.Models.Serialize.Client
         #region HashedPermissions
 
         [JsonProperty(PropertyName = @"hashed_permissions")]
+        [Ignore]
         public HashedPermissions HashedPermissions { get; set; }
 
         #endregion

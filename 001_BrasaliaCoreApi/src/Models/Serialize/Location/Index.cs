@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using SQLite;
 
 namespace Brasalia.Core.Api.Models.Serialize.Location
 {
@@ -10,6 +11,7 @@ namespace Brasalia.Core.Api.Models.Serialize.Location
         #region Id
 
         [JsonProperty(PropertyName = @"id")]
+        [PrimaryKey]
         public long Id { get; set; }
 
         #endregion
