@@ -108,7 +108,7 @@ namespace Member.Base
                 startHomePage = typeof(HomePage);
             }
 
-            NavigationService.SetRootAsync<App.Platform.Forms.Pages.ContentPage>(startHomePage, null, homePageIntent, RootNavigationType.None);
+            NavigationService.SetRootAsync<App.Platform.Forms.Pages.ContentPage>(startHomePage, null, homePageIntent, RootNavigationType.FlyoutPage);
         }
 
         public override async Task InitialAppSync()
