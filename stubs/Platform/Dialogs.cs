@@ -20,6 +20,12 @@ namespace Stubs.Platform
             MessagingCenter.Subscribe<Page, PromptArguments>(this, Page.PromptSignalName, (_, a) => Open(a));
         }
 
+        /// <summary>Drops the open dialogs, as a restart of the app does.</summary>
+        public void Clear()
+        {
+            lock (_open) _open.Clear();
+        }
+
         /// <summary>The dialog on top (AlertArguments, ActionSheetArguments or PromptArguments), or null.</summary>
         public object Pending
         {

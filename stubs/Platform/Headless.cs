@@ -64,6 +64,7 @@ namespace Stubs.Platform
         public static Application Launch(Func<Application> create)
         {
             Start();
+            Dialogs.Clear();
             var app = Invoke(() =>
             {
                 var created = create();

@@ -21,7 +21,8 @@ namespace Stubs.Platform.Services
         {
             if (!string.IsNullOrEmpty(BaseUrl))
             {
-                c.RegisterSingle<IConfiguration>(new Configuration { BaseUrl = BaseUrl });
+                HostConfiguration.BaseUrlOverride = BaseUrl;
+                c.RegisterSingle<IConfiguration, HostConfiguration>();
             }
             c.RegisterSingle<IDevice, HeadlessDevice>();
             c.RegisterSingle<IFileUtils, HeadlessDevice>();

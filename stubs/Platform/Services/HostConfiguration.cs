@@ -1,0 +1,16 @@
+// Stands in for nothing on the phone: the host's --base-url points the app's Configuration.json at another server.
+using App.Platform.Services;
+
+namespace Stubs.Platform.Services
+{
+    /// <summary>Configuration.json as the app reads it, with BaseUrl replaced when the host was given one.</summary>
+    public class HostConfiguration : Configuration
+    {
+        public static string BaseUrlOverride { get; set; }
+
+        public HostConfiguration()
+        {
+            BaseUrl = BaseUrlOverride ?? BaseUrl;
+        }
+    }
+}

@@ -1,0 +1,86 @@
+using System;
+using System.IO;
+using System.Linq;
+using App.Platform.Ioc;
+using Stubs.Platform;
+using Stubs.Platform.Services;
+using Stubs.Server;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Program.Tests.Jobs
+{
+    /// <summary>
+    /// The club's server stand-in on a free loopback port, started once for the job tests.
+    /// </summary>
+    public class ClubServerFixture : IDisposable
+    {
+        public ClubServerFixture()
+        {
+            (Server, Url, Data) = ClubServer.Start();
+        }
+
+        public Microsoft.AspNetCore.Builder.WebApplication Server { get; }
+
+        public string Url { get; }
+
+        public ClubData Data { get; }
+
+        public void Dispose() => Server.StopAsync().GetAwaiter().GetResult();
+    }
+
+    [CollectionDefinition("App")]
+    public class AppCollection : ICollectionFixture<ClubServerFixture>
+    {
+    }
+
+    /// <summary>
+    /// The app started as the host starts it (the real Member.Frame.Application on the headless platform), driven
+    /// with the host's text commands.
+    /// </summary>
+    public class Phone
+    {
+        readonly Commands _commands = new Commands();
+
+        /// <summary>Starts the app; a new install gets an empty app-data folder, else the last one's data stays.</summary>
+        public static Phone Start(ClubServerFixture server, bool newInstall = true)
+        {
+            if (newInstall)
+            {
+                Environment.SetEnvironmentVariable("PROGRAM_APP_DATA", Directory.CreateTempSubdirectory("program-app-").FullName);
+            }
+            Resolver.Invalidate();
+            Resolver.PlatformRegistrator = new PlatformRegistrator { BaseUrl = server.Url };
+            Headless.Launch(() => new Member.Frame.Application());
+            var phone = new Phone();
+            phone.Do("screen");
+            return phone;
+        }
+
+        public Screen Screen => _commands.Screen;
+
+        public string Do(string command)
+        {
+            var shown = _commands.Execute(command);
+            Assert.Empty(Headless.TakeErrors());
+            return shown;
+        }
+
+        /// <summary>From the getting-started page to the home page (or the account page) with these credentials.</summary>
+        public string SignIn(string email, string password)
+        {
+            Do("tap Get started");
+            Type("Email", email);
+            Type("Password", password);
+            return Do("tap Sign in");
+        }
+
+        /// <summary>Types into the entry whose placeholder starts the line, e.g. "[Email: ...]".</summary>
+        public string Type(string placeholder, string text)
+        {
+            var line = Screen.Lines.First(l => l.Text.StartsWith("[" + placeholder, StringComparison.OrdinalIgnoreCase));
+            return Do($"type #{line.Number} {text}");
+        }
+    }
+}
