@@ -11,7 +11,7 @@ namespace Stubs.Platform
     public class Commands
     {
         /// <summary>The commands, shown at the start and for an unknown command.</summary>
-        public const string Help = "screen | tap <text> | tap #<n> | type #<n> <text>[\\n] | pick #<n> <item> | answer <button or text> | back | menu | wait <seconds> | quit";
+        public const string Help = "screen | tap <text> | tap #<n> | type #<n> <text>[\\n] | pick #<n> <item> | answer <button or text> | back | menu | link <url> | wait <seconds> | quit";
 
         /// <summary>The screen last shown; `#n` numbers refer to it.</summary>
         public Screen Screen { get; private set; }
@@ -38,6 +38,7 @@ namespace Stubs.Platform
                     "answer" => Headless.Invoke(() => Headless.Dialogs.Answer(argument)) ? null : "no dialog button '" + argument + "'",
                     "back" => Back(),
                     "menu" => Menu(),
+                    "link" => Link(argument),
                     "wait" => Wait(argument),
                     "quit" => Stop(),
                     _ => "unknown command; commands: " + Help
@@ -186,6 +187,14 @@ namespace Stubs.Platform
             flyout.IsPresented = !flyout.IsPresented;
             return null;
         });
+
+        /// <summary>A link that opens the app, handed over as the Android head does (OnAppLinkRequestReceived).</summary>
+        static string Link(string argument)
+        {
+            var uri = new Uri(argument);
+            Headless.Invoke(() => Application.Current.SendOnAppLinkRequestReceived(uri));
+            return null;
+        }
 
         static string Wait(string argument)
         {
