@@ -48,6 +48,9 @@ namespace Stubs.Server
         public static JsonObject Profile(ClubData data, JsonObject user)
         {
             var result = Nodes.Pick(user, "id", "first_name", "last_name", "email", "locale", "default_location_id", "home_location_id", "alt_id", "access_pin");
+            foreach (var key in AccountApi.ProfileFields)
+                result[key] = Nodes.Copy(user[key]);
+            result["is_billing_as_shipping"] = (bool?)user["is_billing_as_shipping"] ?? false;
             result["name"] = Name(user);
             result["wallet_enabled"] = (bool?)user["wallet_enabled"] ?? false;
             result["image"] = Nodes.Copy(user["image_url"]);
