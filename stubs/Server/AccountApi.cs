@@ -20,11 +20,13 @@ namespace Stubs.Server
         {
             routes.Put("/users/profile.json", true, UpdateProfile);
             routes.Put("/sessions/change_password.json", true, ChangePassword);
+            routes.Post("/benchmarks.json", true, CreateBenchmark);
         }
 
         /// <summary>
         /// Saves the profile {user: Form}: the name (split into first and last name) and the changeable fields it
-        /// carries. A blank name, an unknown location or country is refused with the errors under "user".
+        /// carries; a home location chosen ends a pending choice of home club. A blank name, an unknown location or
+        /// country is refused with the errors under "user".
         /// </summary>
         static Reply UpdateProfile(Call call)
         {
@@ -44,6 +46,8 @@ namespace Stubs.Server
             user["last_name"] = space < 0 ? "" : name[(space + 1)..].Trim();
             foreach (var key in ProfileFields.Where(form.ContainsKey))
                 user[key] = Nodes.Copy(form[key]);
+            if ((long?)user["home_location_id"] != null)
+                Confirm(call, "select_home_club_on_reactivate");
             return Reply.Ok(new JsonObject { ["user"] = Shapes.Profile(call.Data, user) });
         }
 
@@ -66,10 +70,43 @@ namespace Stubs.Server
                 return UserErrors("password_confirmation", "confirmation", "Password confirmation doesn't match.");
 
             identity["password"] = password;
-            foreach (var confirmation in call.Data.All("confirmations").Where(x => (long?)x["user_id"] == call.Session.UserId
-                && (string)x["actual_confirmation_type"] == "temporary_password_whilst_active"))
-                confirmation["confirmed"] = true;
+            Confirm(call, "temporary_password_whilst_active");
             return Reply.Ok(new JsonObject { ["user"] = new JsonObject() });
+        }
+
+        /// <summary>
+        /// Keeps the member's answers to a questionnaire {benchmark: {date, user_id, set_id, benchmark_values}} in
+        /// "benchmarks"; answers for another user, or for a norm not of the set, are refused.
+        /// </summary>
+        static Reply CreateBenchmark(Call call)
+        {
+            if (call.Json["benchmark"] is not JsonObject benchmark)
+                return Reply.Error(422, "Benchmark can't be blank.", "benchmark", "blank");
+            if ((long?)benchmark["user_id"] != call.Session.UserId)
+                return Reply.Error(403, "Answers can only be given for yourself.", "user_id", "invalid");
+            var setId = (long?)benchmark["set_id"];
+            var norms = call.Data.All("confirmations").Select(x => x["norm_set"] as JsonObject)
+                .FirstOrDefault(x => x != null && (long?)x["id"] == setId)?["norms"] as JsonArray;
+            if (norms == null)
+                return Reply.Error(422, "No such questionnaire.", "set_id", "invalid");
+            var normIds = norms.Select(x => (long?)x?["id"]).ToList();
+            var values = benchmark["benchmark_values"] as JsonArray ?? new JsonArray();
+            if (values.Any(x => !normIds.Contains((long?)x?["norm_id"])))
+                return Reply.Error(422, "An answer is not for a question of this questionnaire.", "norm_id", "invalid");
+
+            var stored = (JsonObject)Nodes.Copy(benchmark);
+            stored["id"] = call.Data.All("benchmarks").Select(x => (long)x["id"]).DefaultIfEmpty(600).Max() + 1;
+            call.Data.Root["benchmarks"] ??= new JsonArray();
+            call.Data.Root["benchmarks"].AsArray().Add(stored);
+            return Reply.Ok(new JsonObject { ["benchmark"] = Nodes.Copy(stored) });
+        }
+
+        /// <summary>The user's confirmations of this type are done (their page made the change they ask for).</summary>
+        static void Confirm(Call call, string actualType)
+        {
+            foreach (var confirmation in call.Data.All("confirmations").Where(x => (long?)x["user_id"] == call.Session.UserId
+                && (string)x["actual_confirmation_type"] == actualType))
+                confirmation["confirmed"] = true;
         }
 
         /// <summary>A refusal (422) with one error on a field, under "user" as the app's forms read it, and at the top.</summary>

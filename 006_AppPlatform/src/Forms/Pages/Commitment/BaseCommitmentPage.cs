@@ -101,6 +101,12 @@ namespace App.Platform.Forms.Pages.Commitment
             });
         }
 
+        /// <summary>
+        /// The phone's back button leaves the page showing: the navigation service swallows it on
+        /// commitment pages, before any result is set.
+        /// </summary>
+        protected override bool OnBackButtonPressed() => NavigationService.OnBackButtonPressed();
+
         protected virtual void DeclineEula()
         {
             SetForResult(false);
