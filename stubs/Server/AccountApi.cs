@@ -95,7 +95,7 @@ namespace Stubs.Server
                 return Reply.Error(422, "An answer is not for a question of this questionnaire.", "norm_id", "invalid");
 
             var stored = (JsonObject)Nodes.Copy(benchmark);
-            stored["id"] = call.Data.All("benchmarks").Select(x => (long)x["id"]).DefaultIfEmpty(600).Max() + 1;
+            stored["id"] = SettingsApi.NextId(call.Data, "benchmarks");
             call.Data.Root["benchmarks"] ??= new JsonArray();
             call.Data.Root["benchmarks"].AsArray().Add(stored);
             return Reply.Ok(new JsonObject { ["benchmark"] = Nodes.Copy(stored) });

@@ -61,6 +61,7 @@ namespace Stubs.Server
             UsersApi.Map(routes);
             AppApi.Map(routes);
             AccountApi.Map(routes);
+            SettingsApi.Map(routes);
             app.MapFallback("{**path}", context => routes.Dispatch(context, false, call =>
                 Reply.Error(404, $"No route for {context.Request.Method} {context.Request.Path}.")));
             return app;

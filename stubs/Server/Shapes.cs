@@ -41,6 +41,7 @@ namespace Stubs.Server
         {
             var result = Nodes.Pick(user, "id", "email", "image_url");
             result["name"] = Name(user);
+            result["hashed_permissions"] = SettingsApi.Permissions(user);
             return result;
         }
 
@@ -51,6 +52,7 @@ namespace Stubs.Server
             foreach (var key in AccountApi.ProfileFields)
                 result[key] = Nodes.Copy(user[key]);
             result["is_billing_as_shipping"] = (bool?)user["is_billing_as_shipping"] ?? false;
+            result["hashed_permissions"] = SettingsApi.Permissions(user);
             result["name"] = Name(user);
             result["wallet_enabled"] = (bool?)user["wallet_enabled"] ?? false;
             result["image"] = Nodes.Copy(user["image_url"]);

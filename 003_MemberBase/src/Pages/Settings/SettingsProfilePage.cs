@@ -298,11 +298,11 @@ namespace Member.Base.Pages.Settings
             townItem.ValueEntry.SetBinding(Entry.TextProperty, nameof(Form.Town));
             postcodeItem.ValueEntry.SetBinding(Entry.TextProperty, nameof(Form.Postcode));
 
-            // Bound to the cell itself, not the Model, and one way only, so choosing a country
-            // here does not write back into the form.
+            // Bound to the Model's country one way only, so choosing a country here does not
+            // write back into the form.
             var binding = new Binding // Read only
             {
-                Source = CountryCell,
+                Source = Model,
                 Path = "CountryId",
                 Mode = BindingMode.OneWay
             };
