@@ -1,4 +1,5 @@
-// Stands in for nothing on the phone: the host's --base-url points the app's Configuration.json at another server.
+// Stands in for nothing on the phone: the host's --base-url points the app's Configuration.json at another server,
+// and Stripe.net's client at the card-payment stand-in beside that server (never at Stripe).
 using App.Platform.Services;
 
 namespace Stubs.Platform.Services
@@ -11,6 +12,8 @@ namespace Stubs.Platform.Services
         public HostConfiguration()
         {
             BaseUrl = BaseUrlOverride ?? BaseUrl;
+            global::Stripe.StripeConfiguration.ApiKey = Stripe?.Key;
+            global::Stripe.StripeConfiguration.StripeClient = new global::Stripe.StripeClient("sk_test_standin", apiBase: BaseUrl.TrimEnd('/') + "/stripe");
         }
     }
 }

@@ -19,11 +19,8 @@ namespace Stubs.Platform.Services
 
         public void RegisterTypes(IDependencyContainer c)
         {
-            if (!string.IsNullOrEmpty(BaseUrl))
-            {
-                HostConfiguration.BaseUrlOverride = BaseUrl;
-                c.RegisterSingle<IConfiguration, HostConfiguration>();
-            }
+            HostConfiguration.BaseUrlOverride = string.IsNullOrEmpty(BaseUrl) ? null : BaseUrl;
+            c.RegisterSingle<IConfiguration, HostConfiguration>();
             c.RegisterSingle<IDevice, HeadlessDevice>();
             c.RegisterSingle<IFileUtils, HeadlessDevice>();
             c.RegisterSingle<IDeviceInfo, HeadlessDeviceId>();
