@@ -62,6 +62,8 @@ namespace Stubs.Server
             AppApi.Map(routes);
             AccountApi.Map(routes);
             SettingsApi.Map(routes);
+            ShopApi.Map(routes);
+            StripeStandIn.Map(app);
             app.MapFallback("{**path}", context => routes.Dispatch(context, false, call =>
                 Reply.Error(404, $"No route for {context.Request.Method} {context.Request.Path}.")));
             return app;
