@@ -1,11 +1,12 @@
 using System.Linq;
 using System.Text.Json.Nodes;
+using Stubs.Server;
 using Xunit;
 
 namespace Program.Tests.Jobs
 {
     /// <summary>
-    /// J46, J47, J51 and J52 (shared/notes/jobs.md): the member's settings, from the app's start through the menu.
+    /// J46, J47, J48, J51 and J52 (shared/notes/jobs.md): the member's settings, from the app's start through the menu.
     /// </summary>
     [Collection("App")]
     public class SettingsJobsTests
@@ -101,6 +102,56 @@ namespace Program.Tests.Jobs
             finally
             {
                 _server.Data.Find("identities", 1)["password"] = "anna123";
+            }
+        }
+
+        [Fact]
+        public void J48_a_member_saves_the_billing_address_as_shipping_and_a_declined_card_shows_the_error()
+        {
+            try
+            {
+                var phone = OpenSettings("anna@club.example", "anna123", null, "BILLING");
+                phone.Do("tap Billing address");
+                phone.Type("Street and number", "1 High Street");
+                phone.Do("tap Country");
+                phone.Do("tap Ireland");
+                phone.Do("tap Done");
+                phone.Do("tap Save");
+                Assert.Contains("Your address has been saved.", phone.Screen.Dialog);
+                phone.Do("answer OK");
+                phone.Do("back");
+                phone.Do("tap Shipping address");
+                phone.Do($"pick #{phone.Screen.Lines.First(l => l.Text.Contains("Switch:")).Number} on");
+                phone.Do("tap Save");
+                phone.Do("answer OK");
+                Assert.Equal(true, (bool?)User(101)["is_billing_as_shipping"]);
+                Assert.Equal("1 High Street", (string)User(101)["delivery_address"]["address1"]);
+                Assert.Equal(602, (long?)User(101)["delivery_address"]["country_id"]);
+
+                phone.Do("back");
+                Assert.Equal(2, phone.Screen.Lines.Count(l => l.Text.Contains("1 High Street")));
+                foreach (var (line, text) in new[] { (5, "4242"), (6, "4242"), (7, "4242"), (8, "4242"), (10, "12"), (11, "30"), (12, "123") })
+                    phone.Do($"type #{line} {text}");
+                phone.Do("tap Save");
+                Assert.Contains("Your card could not be updated.", phone.Screen.Dialog);
+                phone.Do("answer OK");
+                Assert.Null(User(101)["credit_card"]);
+
+                StripeStandIn.AcceptCards = true;
+                phone.Do("tap Save");
+                Assert.Contains("Your card has been updated.", phone.Screen.Dialog);
+                phone.Do("answer OK");
+                Assert.NotNull(User(101)["credit_card"]);
+
+                phone.Do("type #11");
+                phone.Do("tap Save");
+                Assert.Contains("Your card could not be updated.", phone.Screen.Dialog);
+            }
+            finally
+            {
+                StripeStandIn.AcceptCards = false;
+                foreach (var key in new[] { "address1", "country_id", "delivery_address", "is_billing_as_shipping", "credit_card" })
+                    User(101).Remove(key);
             }
         }
 
