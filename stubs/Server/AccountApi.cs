@@ -13,7 +13,7 @@ namespace Stubs.Server
         {
             "title", "sex", "dob", "mobile_no", "phone_no", "work_no", "address1", "address2", "address3", "town",
             "postcode", "country_id", "locale", "default_location_id", "home_location_id", "is_billing_as_shipping",
-            "delivery_address"
+            "delivery_address", "wallet_enabled"
         };
 
         public static void Map(Routes routes)
