@@ -13,8 +13,8 @@ namespace App.Platform.Forms
 
 		public CollectionViewCell ()
 		{
-			// SetupUI is virtual and runs from the base constructor, before any field initialiser
-			// or constructor body of a subclass.
+			// SetupUI is virtual and runs from the base constructor: after the field initialisers
+			// of a subclass, before its constructor body.
 			SetupUI();
 		}
 

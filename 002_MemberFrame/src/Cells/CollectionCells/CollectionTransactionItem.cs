@@ -11,26 +11,20 @@ namespace Member.Frame.Cells.CollectionCells
     public class CollectionTransactionItem : Member.Base.Cells.CollectionCells.CollectionTransactionItem
     {
         /// <summary>
-        /// Created in the constructor so they exist before SetupUI adds them to the grid.
+        /// Created by their initialisers, which run before the base constructor calls SetupUI, so
+        /// they exist before SetupUI adds them to the grid.
         /// </summary>
-        public Label TransactionId { get; }
-
-        public Label Date { get; }
-
-        public CollectionTransactionItem()
+        public Label TransactionId { get; } = new Label
         {
-            TransactionId = new Label
-            {
-                StyleClass = new[] { "TransactionCell" + nameof(StackLayout) + nameof(Label) },
-                HorizontalTextAlignment = TextAlignment.Start
-            };
+            StyleClass = new[] { "TransactionCell" + nameof(StackLayout) + nameof(Label) },
+            HorizontalTextAlignment = TextAlignment.Start
+        };
 
-            Date = new Label
-            {
-                StyleClass = new[] { "TransactionCell" + nameof(StackLayout) + nameof(Label) },
-                HorizontalTextAlignment = TextAlignment.End
-            };
-        }
+        public Label Date { get; } = new Label
+        {
+            StyleClass = new[] { "TransactionCell" + nameof(StackLayout) + nameof(Label) },
+            HorizontalTextAlignment = TextAlignment.End
+        };
 
         protected override void SetupUI()
         {

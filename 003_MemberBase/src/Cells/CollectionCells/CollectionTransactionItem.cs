@@ -24,13 +24,13 @@ namespace Member.Base.Cells.CollectionCells
             get { return _localization ?? (_localization = Resolver.Resolve<Localization>()); }
         }
 
-        public Label Name { get; }
-        public Label Quantity { get; }
-        public Label Total { get; }
+        public Label Name { get; } = new Label {StyleClass = new[] {"TransactionCellStackLayoutLabel"}};
+        public Label Quantity { get; } = new Label {StyleClass = new[] {"TransactionCellStackLayoutLabel"} };
+        public Label Total { get; } = new Label {StyleClass = new[] {"TransactionCellStackLayoutLabel"}};
 
         /// <summary>
-        /// The labels are created in the constructor, so they exist before they are placed in the
-        /// layout here.
+        /// The labels are created by their initialisers, which run before the base constructor
+        /// calls this, so they exist before they are placed in the layout here.
         /// </summary>
         protected override void SetupUI()
         {
@@ -67,13 +67,6 @@ namespace Member.Base.Cells.CollectionCells
                 // A null total leaves the label showing only the "Total" caption.
                 Total.Text = $"{Localization.TransactionsHistoryPage.Total} {money.Total?.PrettyPrice1()}";
             }
-        }
-
-        public CollectionTransactionItem()
-        {
-            Name = new Label {StyleClass = new[] {"TransactionCellStackLayoutLabel"}};
-            Quantity = new Label {StyleClass = new[] {"TransactionCellStackLayoutLabel"} };
-            Total = new Label {StyleClass = new[] {"TransactionCellStackLayoutLabel"}};
         }
     }
 }
