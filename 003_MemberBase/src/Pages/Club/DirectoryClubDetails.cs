@@ -215,10 +215,10 @@ namespace Member.Base.Pages.Club
 
 			OpeningHoursLabel.Text = string.Empty;
 
-			// Each entry becomes "Title start:end" followed by a newline.
+			// Each entry becomes "Title start-end" followed by a newline.
 			foreach (Member.Base.Api.Models.Serialize.DirectoryOpeningHours.Index oh in Intent.SelectedClub.OpeningHours)
 			{
-				OpeningHoursLabel.Text += $"{oh.Title} {oh.StartTime}:{oh.EndTime}\n";
+				OpeningHoursLabel.Text += $"{oh.Title} {oh.StartTime}-{oh.EndTime}\n";
 			}
 
 			if (!string.IsNullOrEmpty(OpeningHoursLabel.Text))
