@@ -3,9 +3,11 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.RegularExpressions;
+using CookieWebView = App.Platform.Forms.Controls.CookieWebView;
 using Xamarin.Forms;
 
 namespace Stubs.Platform
@@ -173,7 +175,7 @@ namespace Stubs.Platform
                         Add(lines, "(loading...)", spinner, null, indent);
                     break;
                 case WebView web:
-                    Add(lines, "(web page" + (web.Source is UrlWebViewSource url ? ": " + url.Url : "") + ")", web, null, indent);
+                    WalkWebView(web, lines, indent);
                     break;
                 case ListView list:
                     WalkListView(list, lines, indent);
@@ -191,6 +193,24 @@ namespace Stubs.Platform
             }
             if (own != null && lines.Count == before)
                 Add(lines, element is Image || ((IElementController)element).LogicalChildren.OfType<Image>().Any() ? "(image button)" : "(tap " + element.GetType().Name + ")", element, own, indent);
+        }
+
+        /// <summary>
+        /// The page's address (or, for a page given as HTML, the links in it), then each cookie the web view was given
+        /// (its list on Android, else its container), with its value unescaped.
+        /// </summary>
+        static void WalkWebView(WebView web, List<ScreenLine> lines, string indent)
+        {
+            var source = web.Source switch
+            {
+                UrlWebViewSource url => ": " + url.Url,
+                HtmlWebViewSource html => ": html" + string.Concat(Regex.Matches(html.Html ?? "", "href=\"([^\"]*)\"").Select(m => ", link " + m.Groups[1].Value)),
+                _ => ""
+            };
+            Add(lines, "(web page" + source + ")", web, null, indent);
+            var cookies = (web as CookieWebView)?.CustomCookies ?? web.Cookies?.GetAllCookies().ToList() ?? new List<Cookie>();
+            foreach (var cookie in cookies)
+                Add(lines, $"cookie {cookie.Name}={Uri.UnescapeDataString(cookie.Value)} ({cookie.Domain}{cookie.Path})", web, null, indent + "  ");
         }
 
         void WalkListView(ListView list, List<ScreenLine> lines, string indent)
