@@ -68,7 +68,12 @@ namespace Stubs.Server
             if ((bool?)call.Value("unified_sorting", "name") == true)
                 locations = locations.OrderBy(x => (string)x["name"]);
 
-            var list = locations.Select(x => (JsonNode)Nodes.Pick(x, "id", "name", "short_code", "region_id", "parent_id", "hidden", "tag_ids")).ToArray();
+            var list = locations.Select(x =>
+            {
+                var location = Nodes.Pick(x, "id", "name", "short_code", "region_id", "parent_id", "hidden", "tag_ids");
+                location["directory_is_enabled"] = (bool?)x["directory_is_enabled"] ?? false;
+                return (JsonNode)location;
+            }).ToArray();
             return Reply.Ok(new JsonObject { ["locations"] = new JsonArray(list), ["count"] = list.Length });
         }
 
