@@ -20,6 +20,9 @@ namespace Stubs.Server
 
         public object Sync { get; } = new object();
 
+        /// <summary>When the server started (UTC); days in the data count from its date.</summary>
+        public DateTime StartedAt { get; } = DateTime.UtcNow;
+
         /// <summary>Open sessions by token.</summary>
         public Dictionary<string, Session> Sessions { get; } = new Dictionary<string, Session>();
 
