@@ -7,6 +7,7 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.RegularExpressions;
 using Xamarin.Forms;
+using SwipeToView = App.Platform.Forms.SwipeToView;
 
 namespace Stubs.Platform
 {
@@ -111,7 +112,7 @@ namespace Stubs.Platform
 
         void Walk(Element element, List<ScreenLine> lines, Action tap, string indent)
         {
-            if (element == null || element is VisualElement { IsVisible: false })
+            if (element == null || element is VisualElement { IsVisible: false } || element is VisualElement { Opacity: <= 0 })
                 return;
             if (!_inPopup && IsPopup(element))
             {
@@ -132,7 +133,7 @@ namespace Stubs.Platform
                         Add(lines, text, label, SpanTap(label) ?? tap, indent);
                     break;
                 case Button button:
-                    Add(lines, "<" + button.Text + ">" + (button.IsEnabled ? "" : " (disabled)"), button,
+                    Add(lines, "<" + (string.IsNullOrEmpty(button.Text) && button.StyleClass?.Count > 0 ? "(" + button.StyleClass.Last() + ")" : button.Text) + ">" + (button.IsEnabled ? "" : " (disabled)"), button,
                         button.IsEnabled ? button.SendClicked : null, indent);
                     break;
                 case ImageButton imageButton:
@@ -175,6 +176,9 @@ namespace Stubs.Platform
                 case WebView web:
                     Add(lines, "(web page" + (web.Source is UrlWebViewSource url ? ": " + url.Url : "") + ")", web, null, indent);
                     break;
+                case SwipeToView swipe when swipe.TouchView != null:
+                    WalkSwipe(swipe, lines, indent);
+                    break;
                 case ListView list:
                     WalkListView(list, lines, indent);
                     break;
@@ -192,6 +196,27 @@ namespace Stubs.Platform
             if (own != null && lines.Count == before)
                 Add(lines, element is Image || ((IElementController)element).LogicalChildren.OfType<Image>().Any() ? "(image button)" : "(tap " + element.GetType().Name + ")", element, own, indent);
         }
+
+        /// <summary>
+        /// A view that a finger taps or swipes (the touch layer over it): its contents tap as a whole; while its
+        /// actions are hidden, each action shows as "&lt;text&gt; (swipe)", which swipes them in and taps that one.
+        /// </summary>
+        void WalkSwipe(SwipeToView swipe, List<ScreenLine> lines, string indent)
+        {
+            foreach (var child in ((IElementController)swipe).LogicalChildren.ToList())
+                Walk(child, lines, swipe.TriggerTapped, indent);
+            if (swipe.GetActionsView == null || Descendants(swipe).OfType<Button>().Any())
+                return;
+            foreach (var text in Descendants(swipe.GetActionsView()).OfType<Button>().Where(b => b.IsVisible).Select(b => b.Text).ToList())
+                Add(lines, "<" + text + "> (swipe)", swipe, () =>
+                {
+                    swipe.TriggerSwiped();
+                    Descendants(swipe).OfType<Button>().FirstOrDefault(b => b.Text == text && b.IsEnabled)?.SendClicked();
+                }, indent);
+        }
+
+        static IEnumerable<Element> Descendants(Element element) =>
+            ((IElementController)element).LogicalChildren.SelectMany(c => new[] { c }.Concat(Descendants(c)));
 
         void WalkListView(ListView list, List<ScreenLine> lines, string indent)
         {

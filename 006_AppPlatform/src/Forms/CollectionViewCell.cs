@@ -13,8 +13,8 @@ namespace App.Platform.Forms
 
 		public CollectionViewCell ()
 		{
-			// SetupUI is virtual and runs from the base constructor, before any field initialiser
-			// or constructor body of a subclass.
+			// SetupUI is virtual and runs from the base constructor: after a subclass's field
+			// initialisers, before its constructor body.
 			SetupUI();
 		}
 

@@ -13,47 +13,16 @@ namespace Member.Base.Cells.CollectionCells
     [Provides(typeof(CollectionOccurrenceCell))]
     public class CollectionOccurrenceCell : CollectionViewCell
     {
-        protected Label TimeLabel;
-        protected Label ServiceTitleLabel;
-        protected Label LocationLabel;
-        protected Label SpacesLabel;
+        // Made before the base constructor runs SetupUI, which places them.
+        protected Label TimeLabel = new Label { StyleClass = new string[] { "OccurrenceCellStackLayoutContentsLabelTime" } };
+        protected Label ServiceTitleLabel = new Label { StyleClass = new string[] { "OccurrenceCellStackLayoutContentsStackLayoutDescriptionLabel" } };
+        protected Label LocationLabel = new Label { StyleClass = new string[] { "OccurrenceCellStackLayoutContentsStackLayoutDescriptionLabel" } };
+        protected Label SpacesLabel = new Label { StyleClass = new string[] { "OccurrenceCellStackLayoutContentsLabelSpaces" } };
         private Grid _contents;
         protected App.Platform.Forms.Controls.TintImage BackgroundImage;
 
         public Func<object, View> ActionViewForModel { get; set; }
         public Action<object> ActionViewTapped { get; set; }
-
-        public CollectionOccurrenceCell()
-        {
-            TimeLabel = new Label
-            {
-                StyleClass = new string[]
-                {
-                    "OccurrenceCellStackLayoutContentsLabelTime"
-                }
-            };
-            ServiceTitleLabel = new Label
-            {
-                StyleClass = new string[]
-                {
-                    "OccurrenceCellStackLayoutContentsStackLayoutDescriptionLabel"
-                }
-            };
-            LocationLabel = new Label
-            {
-                StyleClass = new string[]
-                {
-                    "OccurrenceCellStackLayoutContentsStackLayoutDescriptionLabel"
-                }
-            };
-            SpacesLabel = new Label
-            {
-                StyleClass = new string[]
-                {
-                    "OccurrenceCellStackLayoutContentsLabelSpaces"
-                }
-            };
-        }
 
         /// <summary>
         /// Builds a three-column row: time, then title and trainer, then spaces, with a tinted
