@@ -62,6 +62,8 @@ namespace Stubs.Server
             AppApi.Map(routes);
             DirectoriesApi.Map(routes);
             TransactionsApi.Map(routes);
+            ScheduleApi.Map(routes);
+            TagsApi.Map(routes);
             app.MapFallback("{**path}", context => routes.Dispatch(context, false, call =>
                 Reply.Error(404, $"No route for {context.Request.Method} {context.Request.Path}.")));
             return app;

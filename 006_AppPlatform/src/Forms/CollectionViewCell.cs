@@ -13,8 +13,8 @@ namespace App.Platform.Forms
 
 		public CollectionViewCell ()
 		{
-			// SetupUI is virtual and runs from the base constructor: after the field initialisers
-			// of a subclass, before its constructor body.
+			// SetupUI is virtual and runs from the base constructor: after a subclass's field
+			// initialisers, before its constructor body.
 			SetupUI();
 		}
 
