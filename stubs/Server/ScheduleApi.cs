@@ -151,7 +151,8 @@ namespace Stubs.Server
                 case "requested":
                     return new List<string> { "join", "decline" };
                 default:
-                    return new List<string> { IsFull(call.Data, found) ? "wait" : "join" };
+                    // A full class offers join too: the app answers the full class's error with a wait.
+                    return new List<string> { "join" };
             }
         }
 
