@@ -57,9 +57,10 @@ namespace Member.Frame.Pages.Trainers
                     await NavigationService.NavigateToAsync<ClubSchedulePage>(page =>
                     {
                         // -1 as the location list together with this trainer's index opens the
-                        // schedule for that trainer.
+                        // schedule for that trainer; opened by id only (a single search result, a
+                        // link), the loaded trainer stands for the index.
                         page.DefaultLocation = new long[] { -1 };
-                        page.Trainer = ModelIndex;
+                        page.Trainer = ModelIndex ?? new Base.Api.Models.Serialize.Trainer.Index { Id = Model.Id, Name = Model.Name };
                     }, true);
                 }
             );
