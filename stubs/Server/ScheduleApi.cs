@@ -2,8 +2,8 @@
 //
 // data.json's "timetable" holds the classes: weekly ones ("days": ISO weekdays 1-7, "time" in club time) and
 // one-off ones ("day": days from the server's start, or "date": "yyyy-MM-dd"). Each item carries its service
-// (service_id, title, description, service_category_id, activity_category_id, tag_ids, group_size), trainer
-// (trainer_id, trainer_name), location_id and sub_location_name, duration_in_minutes, "booked" and "waiting"
+// ("services": service_id; its own title, description, service_category_id, activity_category_id, tag_ids,
+// group_size), trainer_id ("trainers"), location_id and sub_location_name, duration_in_minutes, "booked" and "waiting"
 // (other members already in), room_id (a room map in "rooms") with "taken_spot_ids", livestream_url/origin/
 // youtube_id, individual. A class's id is the item's id * 100000 + its day number (days since 2020-01-01).
 // "bookings" holds the members' places: {occurrence_id (or timetable_id and day), user_id, state: joined,
@@ -160,7 +160,7 @@ namespace Stubs.Server
         static JsonObject PackageFor(ClubData data, long userId, long serviceId, DateTime at)
         {
             return data.All("client_service_packages").FirstOrDefault(x =>
-                (long?)x["user_id"] == userId && (bool?)x["paused"] != true &&
+                (long?)x["user_id"] == userId && (bool?)x["paused"] != true && (bool?)x["refunded"] != true &&
                 Nodes.Ids(x["service_ids"]).Contains(serviceId) &&
                 ((long?)x["credits_used"] ?? 0) < ((long?)x["credits_total"] ?? 0) &&
                 (x["valid_until"] == null || DateTime.Parse((string)x["valid_until"], CultureInfo.InvariantCulture).Date >= at.Date));
@@ -336,7 +336,7 @@ namespace Stubs.Server
                 ["occurrence"] = new JsonObject
                 {
                     ["id"] = found.Id,
-                    ["trainer"] = new JsonObject { ["id"] = Nodes.Copy(found.Item["trainer_id"]), ["title"] = Nodes.Copy(found.Item["trainer_name"]) },
+                    ["trainer"] = new JsonObject { ["id"] = Nodes.Copy(found.Item["trainer_id"]), ["title"] = TrainerName(call.Data, found.Item) },
                     ["occurrence_client_spots"] = new JsonArray(taken),
                     ["room_map"] = Nodes.Copy(room)
                 }
@@ -367,6 +367,10 @@ namespace Stubs.Server
                 .Where(x => (bool?)x["disabled"] != true).Select(x => (long)x["id"]).Except(taken).ToHashSet();
         }
 
+        /// <summary>The name of the class's trainer (in "trainers").</summary>
+        static string TrainerName(ClubData data, JsonObject item) =>
+            data.Find("trainers", (long?)item["trainer_id"]) is JsonObject trainer ? Shapes.Name(trainer) : null;
+
         /// <summary>The ids of the member's stars of one kind.</summary>
         public static HashSet<long> Starred(ClubData data, long userId, string type) =>
             data.All("stars").Where(x => (long?)x["user_id"] == userId && (string)x["starrable_type"] == type)
@@ -396,7 +400,7 @@ namespace Stubs.Server
                 ["duration_in_hours"] = found.Minutes / 60,
                 ["duration_in_minutes"] = found.Minutes % 60,
                 ["trainer_id"] = Nodes.Copy(item["trainer_id"]),
-                ["trainer_name"] = Nodes.Copy(item["trainer_name"]),
+                ["trainer_name"] = TrainerName(data, item),
                 ["location_name"] = Nodes.Copy(location?["name"]),
                 ["sub_location_name"] = Nodes.Copy(item["sub_location_name"] ?? location?["name"]),
                 ["service_id"] = Nodes.Copy(item["service_id"]),
