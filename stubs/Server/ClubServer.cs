@@ -62,8 +62,11 @@ namespace Stubs.Server
             AppApi.Map(routes);
             DirectoriesApi.Map(routes);
             TransactionsApi.Map(routes);
+            TrainersApi.Map(routes);
             ScheduleApi.Map(routes);
             TagsApi.Map(routes);
+            ShopApi.Map(routes);
+            StripeStandIn.Map(app);
             app.MapFallback("{**path}", context => routes.Dispatch(context, false, call =>
                 Reply.Error(404, $"No route for {context.Request.Method} {context.Request.Path}.")));
             return app;
