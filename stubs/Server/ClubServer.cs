@@ -67,6 +67,8 @@ namespace Stubs.Server
             TagsApi.Map(routes);
             ShopApi.Map(routes);
             StripeStandIn.Map(app);
+            AccountApi.Map(routes);
+            SettingsApi.Map(routes);
             app.MapFallback("{**path}", context => routes.Dispatch(context, false, call =>
                 Reply.Error(404, $"No route for {context.Request.Method} {context.Request.Path}.")));
             return app;
