@@ -12,7 +12,7 @@ namespace Stubs.Server
         public static readonly string[] ProfileFields =
         {
             "title", "sex", "dob", "mobile_no", "phone_no", "work_no", "address1", "address2", "address3", "town",
-            "postcode", "country_id", "locale", "default_location_id", "home_location_id", "is_billing_as_shipping",
+            "postcode", "country_id", "locale", "default_location_id", "home_location_id", "is_billing_as_shipping", "wallet_enabled",
             "delivery_address"
         };
 

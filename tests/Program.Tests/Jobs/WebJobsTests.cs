@@ -7,8 +7,8 @@ using Xunit;
 namespace Program.Tests.Jobs
 {
     /// <summary>
-    /// J42–J44 and J50 (shared/notes/jobs.md): the web pages, social feeds, club directory and transactions, from the
-    /// app's start.
+    /// J42–J44, J49 and J50 (shared/notes/jobs.md): the web pages, social feeds, club directory, wallet and transactions,
+    /// from the app's start.
     /// </summary>
     [Collection("App")]
     public class WebJobsTests
@@ -118,6 +118,36 @@ namespace Program.Tests.Jobs
             phone.Do($"tap #{phone.Screen.Lines.First(l => l.Text.EndsWith("#9001")).Number}");
             Assert.IsAssignableFrom<PreviewPage>(phone.Screen.CurrentPage);
             Assert.Contains("receipts/9001.pdf", phone.Screen.ToString());
+        }
+
+        [Fact]
+        public void J49_the_wallet_shows_balance_and_expiry_keeps_the_default_switch_in_the_profile_and_tops_up()
+        {
+            var sam = _server.Data.Find("users", 201);
+            try
+            {
+                var phone = Phone.Start(_server);
+                phone.SignIn("sam@club.example", "sam123");
+                phone.Do("tap Sam Rivers");
+                phone.Do("menu");
+                phone.Do("tap Settings");
+
+                phone.Do("tap MY PULSE CARD");
+                var shown = phone.Screen.ToString();
+                Assert.Contains("£200.00", shown);
+                Assert.Contains("30 June 2027", shown);
+                var toggle = phone.Screen.Lines.First(l => l.Text == "Switch: on");
+
+                phone.Do($"pick #{toggle.Number} off");
+                Assert.False((bool)sam["wallet_enabled"]);
+
+                phone.Do("tap TOP UP NOW");
+                Assert.Contains("popup TopUpPopup", phone.Screen.ToString());
+            }
+            finally
+            {
+                sam["wallet_enabled"] = true;
+            }
         }
 
         /// <summary>The web view's cookies: the token cookie under the app's name, of a session of this user, and the user.</summary>
