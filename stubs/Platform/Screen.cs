@@ -196,7 +196,11 @@ namespace Stubs.Platform
                     break;
             }
             if (own != null && lines.Count == before)
-                Add(lines, element is Image || ((IElementController)element).LogicalChildren.OfType<Image>().Any() ? "(image button)" : "(tap " + element.GetType().Name + ")", element, own, indent);
+            {
+                var image = element as Image ?? ((IElementController)element).LogicalChildren.OfType<Image>().FirstOrDefault();
+                Add(lines, image == null ? "(tap " + element.GetType().Name + ")"
+                    : "(image button" + (image.StyleClass?.Count > 0 ? ": " + image.StyleClass.Last() : "") + ")", element, own, indent);
+            }
         }
 
         /// <summary>

@@ -65,19 +65,19 @@ namespace Program.Tests.Jobs
             var phone = Phone.Start(_server);
             phone.SignIn("anna@club.example", "anna123");
 
-            var shown = new System.Collections.Generic.List<string>();
-            for (var i = 0; i < 3; i++)
+            var shown = new[] { "FacebookImage", "InstagramImage", "TwitterImage" }.Select(icon =>
             {
                 phone.Do("menu");
-                var version = phone.Screen.Lines.First(l => l.Text.StartsWith("Version")).Number;
-                var icon = phone.Screen.Lines.Where(l => l.Text == "(image button)" && l.Number < version).ElementAt(i);
-                phone.Do($"tap #{icon.Number}");
-                shown.Add(phone.Screen.Lines.First(l => l.Text.StartsWith("(web page")).Text);
-            }
+                phone.Do("tap " + icon);
+                return phone.Screen.Lines.First(l => l.Text.StartsWith("(web page")).Text;
+            }).ToList();
 
-            Assert.Contains("(web page: https://facebook.com/pulsestudio.example)", shown);
-            Assert.Contains("(web page: https://instagram.com/pulsestudio.example)", shown);
-            Assert.Contains("(web page: html, link https://twitter.com/pulsestudio_example)", shown);
+            Assert.Equal(new[]
+            {
+                "(web page: https://facebook.com/pulsestudio.example)",
+                "(web page: https://instagram.com/pulsestudio.example)",
+                "(web page: html, link https://twitter.com/pulsestudio_example)"
+            }, shown);
         }
 
         [Fact]
