@@ -3,10 +3,13 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.RegularExpressions;
+using CookieWebView = App.Platform.Forms.Controls.CookieWebView;
 using Xamarin.Forms;
+using SwipeToView = App.Platform.Forms.SwipeToView;
 
 namespace Stubs.Platform
 {
@@ -111,7 +114,7 @@ namespace Stubs.Platform
 
         void Walk(Element element, List<ScreenLine> lines, Action tap, string indent)
         {
-            if (element == null || element is VisualElement { IsVisible: false })
+            if (element == null || element is VisualElement { IsVisible: false } || element is VisualElement { Opacity: <= 0 })
                 return;
             if (!_inPopup && IsPopup(element))
             {
@@ -132,7 +135,7 @@ namespace Stubs.Platform
                         Add(lines, text, label, SpanTap(label) ?? tap, indent);
                     break;
                 case Button button:
-                    Add(lines, "<" + button.Text + ">" + (button.IsEnabled ? "" : " (disabled)"), button,
+                    Add(lines, "<" + (string.IsNullOrEmpty(button.Text) && button.StyleClass?.Count > 0 ? "(" + button.StyleClass.Last() + ")" : button.Text) + ">" + (button.IsEnabled ? "" : " (disabled)"), button,
                         button.IsEnabled ? button.SendClicked : null, indent);
                     break;
                 case ImageButton imageButton:
@@ -173,7 +176,10 @@ namespace Stubs.Platform
                         Add(lines, "(loading...)", spinner, null, indent);
                     break;
                 case WebView web:
-                    Add(lines, "(web page" + (web.Source is UrlWebViewSource url ? ": " + url.Url : "") + ")", web, null, indent);
+                    WalkWebView(web, lines, indent);
+                    break;
+                case SwipeToView swipe when swipe.TouchView != null:
+                    WalkSwipe(swipe, lines, indent);
                     break;
                 case ListView list:
                     WalkListView(list, lines, indent);
@@ -190,8 +196,51 @@ namespace Stubs.Platform
                     break;
             }
             if (own != null && lines.Count == before)
-                Add(lines, element is Image || ((IElementController)element).LogicalChildren.OfType<Image>().Any() ? "(image button)" : "(tap " + element.GetType().Name + ")", element, own, indent);
+            {
+                var image = element as Image ?? ((IElementController)element).LogicalChildren.OfType<Image>().FirstOrDefault();
+                Add(lines, image == null ? "(tap " + element.GetType().Name + ")"
+                    : "(image button" + (image.StyleClass?.Count > 0 ? ": " + image.StyleClass.Last() : "") + ")", element, own, indent);
+            }
         }
+
+        /// <summary>
+        /// The page's address (or, for a page given as HTML, the links in it), then each cookie the web view was given
+        /// (its list on Android, else its container), with its value unescaped.
+        /// </summary>
+        static void WalkWebView(WebView web, List<ScreenLine> lines, string indent)
+        {
+            var source = web.Source switch
+            {
+                UrlWebViewSource url => ": " + url.Url,
+                HtmlWebViewSource html => ": html" + string.Concat(Regex.Matches(html.Html ?? "", "href=\"([^\"]*)\"").Select(m => ", link " + m.Groups[1].Value)),
+                _ => ""
+            };
+            Add(lines, "(web page" + source + ")", web, null, indent);
+            var cookies = (web as CookieWebView)?.CustomCookies ?? web.Cookies?.GetAllCookies().ToList() ?? new List<Cookie>();
+            foreach (var cookie in cookies)
+                Add(lines, $"cookie {cookie.Name}={Uri.UnescapeDataString(cookie.Value)} ({cookie.Domain}{cookie.Path})", web, null, indent + "  ");
+        }
+
+        /// <summary>
+        /// A view that a finger taps or swipes (the touch layer over it): its contents tap as a whole; while its
+        /// actions are hidden, each action shows as "&lt;text&gt; (swipe)", which swipes them in and taps that one.
+        /// </summary>
+        void WalkSwipe(SwipeToView swipe, List<ScreenLine> lines, string indent)
+        {
+            foreach (var child in ((IElementController)swipe).LogicalChildren.ToList())
+                Walk(child, lines, swipe.TriggerTapped, indent);
+            if (swipe.GetActionsView == null || Descendants(swipe).OfType<Button>().Any())
+                return;
+            foreach (var text in Descendants(swipe.GetActionsView()).OfType<Button>().Where(b => b.IsVisible).Select(b => b.Text).ToList())
+                Add(lines, "<" + text + "> (swipe)", swipe, () =>
+                {
+                    swipe.TriggerSwiped();
+                    Descendants(swipe).OfType<Button>().FirstOrDefault(b => b.Text == text && b.IsEnabled)?.SendClicked();
+                }, indent);
+        }
+
+        static IEnumerable<Element> Descendants(Element element) =>
+            ((IElementController)element).LogicalChildren.SelectMany(c => new[] { c }.Concat(Descendants(c)));
 
         void WalkListView(ListView list, List<ScreenLine> lines, string indent)
         {
