@@ -112,7 +112,7 @@ namespace Stubs.Platform
 
         void Walk(Element element, List<ScreenLine> lines, Action tap, string indent)
         {
-            if (element == null || element is VisualElement { IsVisible: false } || element is VisualElement { Opacity: <= 0 })
+            if (element == null || element is VisualElement { IsVisible: false } || element is VisualElement { Opacity: <= 0, IsFocused: false })
                 return;
             if (!_inPopup && IsPopup(element))
             {

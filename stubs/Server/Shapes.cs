@@ -41,6 +41,7 @@ namespace Stubs.Server
         {
             var result = Nodes.Pick(user, "id", "email", "image_url");
             result["name"] = Name(user);
+            result["initials"] = string.Concat(new[] { (string)user["first_name"], (string)user["last_name"] }.Where(x => !string.IsNullOrEmpty(x)).Select(x => x[0]));
             return result;
         }
 
