@@ -135,7 +135,8 @@ namespace Stubs.Server
         static bool IsFull(ClubData data, Class found) => Joined(data, found) >= ((int?)found.Item["group_size"] ?? int.MaxValue);
 
         /// <summary>Hours before the start within which a cancel is late (the club's late_cancel_hours, else 12).</summary>
-        static double LateHours(Call call) => (double?)call.Club?["settings"]?["late_cancel_hours"] ?? 12;
+        static double LateHours(Call call) => call.Club?["settings"]?["late_cancel_hours"] is JsonNode hours
+            ? double.Parse(hours.ToJsonString(), CultureInfo.InvariantCulture) : 12;
 
         /// <summary>What the member may do with the class now.</summary>
         static List<string> Actions(Call call, Class found, JsonObject booking)

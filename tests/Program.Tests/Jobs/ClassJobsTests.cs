@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using Stubs.Server;
 using Xunit;
 
 namespace Program.Tests.Jobs
@@ -46,6 +48,117 @@ namespace Program.Tests.Jobs
             phone.Do("tap Cancel");
             phone.Do("tap Tap here to book");
             Assert.Equal("Timetable", phone.Screen.Title);
+        }
+
+        /// <summary>From the home page's "Book a class" to a weekday of next week (so every class there is to come).</summary>
+        static void NextWeek(Phone phone, string day)
+        {
+            phone.Do("tap Book a class");
+            phone.Do("tap (WeekSelectorButtonNext)");
+            phone.Do("tap " + day);
+        }
+
+        [Fact]
+        public void J15_a_class_page_shows_the_class_and_its_type_stays_starred_and_a_past_class_offers_nothing()
+        {
+            var phone = SignIn("pia");
+            NextWeek(phone, "Mo");
+            phone.Do("tap SUNRISE FLOW");
+            var page = phone.Screen.ToString();
+            Assert.Contains("with Priya Shah", page);
+            Assert.Contains("09:00 at Soho", page);
+            Assert.Contains("60 mins", page);
+            Assert.Contains("<Book>", page);
+
+            phone.Do("tap (ToolbarLayoutButtonEmptyToolbarStarButton)");
+            Assert.Contains(_server.Data.Requests.ToList(), r => r.Method == "PUT" && r.Path.EndsWith("/tags/stars/touch.json") && r.Status == 200);
+            phone.Do("back");
+            phone.Do("tap SUNRISE FLOW");
+            Assert.Contains("(ToolbarLayoutButtonFilledToolbarStarButton)", phone.Screen.ToString());
+
+            var past = ScheduleApi.Classes(_server.Data, DateTime.UtcNow.AddDays(-3), DateTime.UtcNow.AddHours(-2)).First();
+            phone.Do("link memberframe://app/#/home/schedule/occurrences/" + past.Id);
+            Assert.Contains((string)past.Item["title"], phone.Screen.ToString());
+            Assert.DoesNotContain("<Book>", phone.Screen.ToString());
+        }
+
+        [Fact]
+        public void J16_booking_joins_a_class_refuses_a_clash_and_puts_a_full_class_on_the_wait_list()
+        {
+            var phone = SignIn("omar");
+            NextWeek(phone, "Tu");
+            phone.Do("tap DEEP STRETCH");
+            phone.Do("tap Book");
+            Assert.Contains("<Cancel>", phone.Screen.ToString());
+
+            phone.Do("back");
+            phone.Do("tap RIDE & RELEASE");
+            phone.Do("tap Book");
+            Assert.Contains("Booking failed", phone.Screen.Dialog);
+            Assert.Contains("You already have a booking at this time.", phone.Screen.Dialog);
+            phone.Do("answer OK");
+
+            phone.Do("back");
+            phone.Do("tap POWER SCULPT");
+            phone.Do("tap Book");
+            Assert.Contains("Added to wait list", phone.Screen.Dialog);
+            Assert.Contains("The class has 12 places and you are number", phone.Screen.Dialog);
+            phone.Do("answer OK");
+            Assert.Contains("<Leave wait list>", phone.Screen.ToString());
+        }
+
+        [Fact]
+        public void J18_a_member_cancels_late_and_declines_an_invitation_from_home_and_leaves_a_wait_list_for_a_linked_client()
+        {
+            var settings = _server.Data.Find("clubs", 1)["settings"].AsObject();
+            settings["late_cancel_hours"] = 24 * 30;
+            try
+            {
+                var phone = Phone.Start(_server);
+                phone.SignIn("sam@club.example", "sam123");
+                phone.Do("tap Sam Rivers");
+                Assert.Contains("RIDE & RELEASE", phone.Screen.ToString());
+                phone.Do("tap Late cancel");
+                Assert.Contains("It is late to cancel this booking", phone.Screen.Dialog);
+                phone.Do("answer OK");
+                Assert.Contains(_server.Data.Requests.ToList(), r => r.Path.EndsWith("/late_cancel.json") && r.Status == 200);
+                Assert.Contains("DEEP STRETCH", phone.Screen.ToString());
+
+                phone.Do("tap Decline");
+                Assert.Contains(_server.Data.Requests.ToList(), r => r.Path.EndsWith("/decline.json") && r.Status == 200);
+                Assert.Contains("You have no upcoming bookings.", phone.Screen.ToString());
+
+                var waiting = ScheduleApi.Bookings(_server.Data).First(b => (long)b["user_id"] == 202);
+                phone.Do("tap Book a class");
+                phone.Do("tap SR");
+                phone.Do($"pick #{phone.Screen.Lines.Last().Number} Kim");
+                phone.Do("link memberframe://app/#/home/schedule/occurrences/" + (long)waiting["occurrence_id"]);
+                phone.Do("tap Leave wait list");
+                Assert.Contains("<Book>", phone.Screen.ToString());
+                Assert.DoesNotContain(ScheduleApi.Bookings(_server.Data), b => (long)b["user_id"] == 202);
+            }
+            finally
+            {
+                settings.Remove("late_cancel_hours");
+            }
+        }
+
+        [Fact]
+        public void J21_my_schedule_lists_the_bookings_of_every_location_and_opens_one()
+        {
+            var phone = SignIn("anna");
+            phone.Do("menu");
+            phone.Do("tap Settings");
+            phone.Do("tap My schedule");
+            phone.Do("tap (PeriodViewButtonNextPeriod)");
+            var list = phone.Screen.ToString();
+            Assert.Contains("SUNRISE FLOW", list);
+            Assert.Contains("DEEP STRETCH", list);
+            Assert.DoesNotContain("RHYTHM RIDE", list);
+
+            phone.Do("tap DEEP STRETCH");
+            Assert.Equal("OccurrencePage", phone.Screen.Title);
+            Assert.Contains("20:00 at Shoreditch", phone.Screen.ToString());
         }
 
         [Fact]
