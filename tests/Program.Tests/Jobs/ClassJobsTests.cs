@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Stubs.Server;
+using Xamarin.Essentials;
 using Xunit;
 
 namespace Program.Tests.Jobs
@@ -55,7 +56,7 @@ namespace Program.Tests.Jobs
         {
             phone.Do("tap Book a class");
             phone.Do("tap (WeekSelectorButtonNext)");
-            phone.Do("tap " + day);
+            phone.Do("tap " + day + " /");
         }
 
         [Fact]
@@ -162,6 +163,62 @@ namespace Program.Tests.Jobs
         }
 
         [Fact]
+        public void J17_a_room_map_class_is_booked_on_the_spot_chosen()
+        {
+            var phone = SignIn("pia");
+            NextWeek(phone, "Mo");
+            phone.Do("tap RHYTHM RIDE");
+            phone.Do("tap Book");
+            Assert.Equal("Choose your spot", phone.Screen.Title);
+
+            phone.Do("tap 1");
+            phone.Do("tap Confirm");
+            Assert.Equal("Choose your spot", phone.Screen.Title);
+            phone.Do("tap 5");
+            phone.Do("tap Confirm");
+            Assert.Equal("OccurrencePage", phone.Screen.Title);
+            Assert.Contains("Bike 5", phone.Screen.ToString());
+            Assert.Contains(_server.Data.Requests.ToList(), r => r.Path.EndsWith("/precheck.json") && r.Status == 200);
+            Assert.Contains(_server.Data.Requests.ToList(), r => r.Path.EndsWith("/join.json") && (long?)r.Json["room_map_spot_id"] == 1005 && r.Status == 200);
+        }
+
+        [Fact]
+        public void J20_a_joined_livestream_embeds_a_youtube_video_or_opens_another_link()
+        {
+            var phone = SignIn("nora");
+            NextWeek(phone, "We");
+            phone.Do("tap LIVE RIDE");
+            Assert.DoesNotContain("(web page", phone.Screen.ToString());
+            phone.Do("tap Book");
+            Assert.Contains("(web page: https://www.youtube.com/embed/pulseLive01", phone.Screen.ToString());
+
+            phone.Do("back");
+            phone.Do("tap LIVE STRENGTH");
+            phone.Do("tap Book");
+            phone.Do("tap JOIN SESSION");
+            Assert.Contains("https://meet.studio.example/live-strength", Launcher.Opened);
+        }
+
+        [Fact]
+        public void J54_the_third_booking_asks_for_a_rating_that_opens_the_store()
+        {
+            var phone = SignIn("vera");
+            NextWeek(phone, "Th");
+            foreach (var title in new[] { "HIIT EXPRESS", "SUNRISE FLOW", "DEEP STRETCH" })
+            {
+                Assert.Null(phone.Screen.Dialog);
+                phone.Do("tap " + title);
+                phone.Do("tap Book");
+                if (title != "DEEP STRETCH")
+                    phone.Do("back");
+            }
+            Assert.Contains("Enjoying the app?", phone.Screen.Dialog);
+
+            phone.Do("answer Rate now");
+            Assert.Contains("https://play.google.com/store/apps/details?id=example.pulse.studio", Launcher.Opened);
+        }
+
+        [Fact]
         public void J14_the_studios_timetable_shows_a_day_and_the_mood_filter_narrows_it()
         {
             var phone = SignIn("anna");
@@ -169,11 +226,15 @@ namespace Program.Tests.Jobs
             phone.Do("tap TIMETABLE");
             phone.Do("tap STUDIOS");
             phone.Do("tap (WeekSelectorButtonNext)");
-            phone.Do("tap Mo");
+            phone.Do("tap Mo /");
             var day = phone.Screen.ToString();
             Assert.Contains("RHYTHM RIDE", day);
             Assert.Contains("Full", day);
             Assert.DoesNotContain("LIVE RIDE", day);
+            var filters = _server.Data.Requests.Last(r => r.Path.EndsWith("/schedule/occurrences.json")).Json["unified_filters"];
+            Assert.Equal(new long[] { 1, 5, 19, 23 }, Nodes.Ids(filters["location_id"]).Order());
+            Assert.Equal("[1,3,5,6]", filters["service_category_id"].ToJsonString());
+            Assert.Equal("false", filters["individual"].ToJsonString());
 
             var before = _server.Data.Requests.Count;
             phone.Do("tap FILTER");
@@ -189,7 +250,7 @@ namespace Program.Tests.Jobs
             phone.Do("tap TIMETABLE");
             phone.Do("tap LIVESTREAM");
             phone.Do("tap (WeekSelectorButtonNext)");
-            phone.Do("tap Tu");
+            phone.Do("tap Tu /");
             Assert.Contains("There is nothing scheduled", phone.Screen.ToString());
         }
     }

@@ -90,6 +90,8 @@ namespace Member.Frame.Pages.Schedule
                     TimeLabel,
                     LocationLabel,
                     infoLayout,
+                    // The base page's stack, left with the booked spot ("Bike N") once its labels move here.
+                    DescriptionStack,
                 }
             };
 

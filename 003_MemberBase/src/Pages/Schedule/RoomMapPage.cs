@@ -305,7 +305,7 @@ namespace Member.Base.Pages.Schedule
         private Task ChooseSpot(long id)
         {
             this.SpotSelectedAction.Invoke(id);
-            this.SetForResult();
+            this.SetForResult(true);
             return Task.FromResult(false);
         }
 
