@@ -180,6 +180,11 @@ namespace Program.Tests.Jobs
             Assert.Contains("Bike 5", phone.Screen.ToString());
             Assert.Contains(_server.Data.Requests.ToList(), r => r.Path.EndsWith("/precheck.json") && r.Status == 200);
             Assert.Contains(_server.Data.Requests.ToList(), r => r.Path.EndsWith("/join.json") && (long?)r.Json["room_map_spot_id"] == 1005 && r.Status == 200);
+
+            phone.Do("tap Bike 5");
+            Assert.Equal("Choose your spot", phone.Screen.Title);
+            phone.Do("back");
+            Assert.Equal("OccurrencePage", phone.Screen.Title);
         }
 
         [Fact]

@@ -312,7 +312,7 @@ namespace Member.Base.Pages.Schedule
         protected override void SetForResult(object result = null, bool isPopBack = true)
         {
             // A null result is sent back as false.
-            base.SetForResult(result ?? false);
+            base.SetForResult(result ?? false, isPopBack);
         }
     }
 
