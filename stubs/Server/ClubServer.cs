@@ -61,6 +61,7 @@ namespace Stubs.Server
             UsersApi.Map(routes);
             AppApi.Map(routes);
             TrainersApi.Map(routes);
+            AppointmentsApi.Map(routes);
             ScheduleApi.Map(routes);
             TagsApi.Map(routes);
             ShopApi.Map(routes);

@@ -98,7 +98,7 @@ namespace Stubs.Server
             };
         }
 
-        static TimeZoneInfo Zone(ClubData data)
+        public static TimeZoneInfo Zone(ClubData data)
         {
             var name = (string)data.All("clubs").FirstOrDefault()?["time_zone"];
             try { return name == null ? TimeZoneInfo.Utc : TimeZoneInfo.FindSystemTimeZoneById(name); }
@@ -156,7 +156,7 @@ namespace Stubs.Server
         }
 
         /// <summary>The member's active package that covers the service and has a credit left.</summary>
-        static JsonObject PackageFor(ClubData data, long userId, long serviceId, DateTime at)
+        public static JsonObject PackageFor(ClubData data, long userId, long serviceId, DateTime at)
         {
             return data.All("client_service_packages").FirstOrDefault(x =>
                 (long?)x["user_id"] == userId && (bool?)x["paused"] != true &&

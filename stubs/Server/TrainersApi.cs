@@ -90,14 +90,14 @@ namespace Stubs.Server
             call.Data.All(resource).Where(x => (long?)x["club_id"] == (long?)call.Club["id"]);
 
         /// <summary>The activities of the club's enabled trainers.</summary>
-        static IEnumerable<JsonObject> Activities(Call call) =>
+        public static IEnumerable<JsonObject> Activities(Call call) =>
             call.Data.All("trainer_activities").Where(x => call.Data.Find("trainers", (long?)x["trainer_id"]) is JsonObject t
                 && (long?)t["club_id"] == (long?)call.Club["id"] && (bool?)t["disabled"] != true);
 
         /// <summary>
-        /// The club's trainers filtered by unified_filters: fulltext (name), location_ids (a location they teach
-        /// at), trainer_activity_location_ids (a location of their 1-to-1 services), disabled, service_category_id
-        /// (categories of the services they give) and tag_ids.
+        /// The club's trainers filtered by unified_filters: fulltext (name), location_ids (a location of their
+        /// classes or 1-to-1 services), trainer_activity_location_ids (a location of their 1-to-1 services), disabled, service_category_id
+        /// (categories of the services of their classes and 1-to-1s) and tag_ids.
         /// </summary>
         static Reply Trainers(Call call)
         {
@@ -112,9 +112,10 @@ namespace Stubs.Server
             {
                 var id = (long)x["id"];
                 var activities = data.All("trainer_activities").Where(a => (long?)a["trainer_id"] == id).ToList();
-                var serviceIds = Nodes.Ids(x["service_ids"]).Concat(activities.Select(a => (long)a["service_id"]));
+                var classes = data.All("timetable").Where(c => (long?)c["trainer_id"] == id && (bool?)c["individual"] != true).ToList();
+                var serviceIds = classes.Concat(activities).Select(c => (long?)c["service_id"] ?? -1);
                 return Matches(Shapes.Name(x), call.Value("unified_filters", "fulltext"))
-                    && (locationId == null || Nodes.Ids(x["location_ids"]).Contains(locationId.Value))
+                    && (locationId == null || classes.Concat(activities).Any(c => (long?)c["location_id"] == locationId))
                     && (activityLocationId == null || activities.Any(a => (long?)a["location_id"] == activityLocationId))
                     && (disabled == null || ((bool?)x["disabled"] ?? false) == disabled)
                     && (categoryIds.Count == 0 || serviceIds.Any(s => categoryIds.Contains((long?)data.Find("services", s)?["service_category_id"] ?? -1)))
@@ -134,7 +135,8 @@ namespace Stubs.Server
 
         /// <summary>
         /// The club's services filtered by unified_filters: starred, activity_category_id, service_category_id,
-        /// fulltext (title) and location_id; sorted by title when unified_sorting.name.
+        /// fulltext (title) and location_id (of its
+        /// classes on the timetable or of its 1-to-1s); sorted by title when unified_sorting.name.
         /// </summary>
         static Reply Services(Call call)
         {
@@ -148,7 +150,8 @@ namespace Stubs.Server
                 (activityCategoryId == null || (long?)x["activity_category_id"] == activityCategoryId) &&
                 (categoryId == null || (long?)x["service_category_id"] == categoryId) &&
                 Matches((string)x["service_title"], call.Value("unified_filters", "fulltext")) &&
-                (locationId == null || Nodes.Ids(x["location_ids"]).Contains(locationId.Value)));
+                (locationId == null || call.Data.All("timetable").Concat(call.Data.All("trainer_activities"))
+                    .Any(c => (long?)c["service_id"] == (long)x["id"] && (long?)c["location_id"] == locationId)));
             if ((bool?)call.Value("unified_sorting", "name") == true)
                 services = services.OrderBy(x => (string)x["service_title"]);
             return Reply.Ok(new JsonObject { ["services"] = new JsonArray(services.Select(x => (JsonNode)ServiceIndex(x)).ToArray()) });
