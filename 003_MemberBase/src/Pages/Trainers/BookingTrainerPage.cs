@@ -318,7 +318,7 @@ namespace Member.Base.Pages.Trainers
 
                     // Lack of credits gets a purchase offer instead of a plain alert; every other
                     // error type only informs.
-                    if (error.Type == Brasalia.Core.Api.Models.Serialize.Error.Index.TypeEnum.NotEnoughCredits)
+                    if (error.Type == Brasalia.Core.Api.Models.Serialize.Error.Index.TypeEnum.InsufficientCredits)
                     {
                         await NotEnoughCreditsHandler(message);
                     }
