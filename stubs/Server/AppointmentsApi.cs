@@ -139,7 +139,6 @@ namespace Stubs.Server
                 ["service_category_id"] = Nodes.Copy(service["service_category_id"]),
                 ["activity_category_id"] = Nodes.Copy(service["activity_category_id"]),
                 ["trainer_id"] = (long)trainer["id"],
-                ["trainer_name"] = Shapes.Name(trainer),
                 ["location_id"] = Nodes.Copy(activity["location_id"]),
                 ["date"] = local.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
                 ["time"] = local.ToString("HH:mm", CultureInfo.InvariantCulture),

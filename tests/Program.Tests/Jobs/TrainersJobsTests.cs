@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.Json.Nodes;
 using Xunit;
 
 namespace Program.Tests.Jobs
@@ -46,6 +47,109 @@ namespace Program.Tests.Jobs
             Assert.Equal("Timetable", phone.Screen.Title);
             var asked = _server.Data.Requests.ToList().Last(r => r.Path.Contains("/schedule/occurrences"));
             Assert.Equal(403L, (long)asked.Json["unified_filters"]["trainer_id"][0]);
+        }
+
+        [Fact]
+        public void J24_the_home_shortcut_to_services_search_and_BOOK_on_a_1_to_1_opens_its_time_slots()
+        {
+            var buttons = _server.Data.Root["clubs"][0]["mobile_application"]["buttons"].AsArray();
+            var shortcut = buttons[1].DeepClone();
+            buttons[1] = new JsonObject { ["button"] = "button2", ["position"] = 2L, ["name"] = "services", ["title"] = "1-to-1", ["section"] = "services", ["service_category_id"] = 2L };
+            try
+            {
+                var phone = SignedIn();
+                phone.Do("tap 1-to-1");
+                Assert.Contains("Personal Training", phone.Do("screen"));
+                phone.Type("Search services", "yoga");
+                phone.Do("wait 1");
+                Assert.DoesNotContain("Personal Training", phone.Do("screen"));
+
+                phone.Do("tap Private Yoga");
+                Assert.Contains("45 mins | 1 attendees", phone.Do("screen"));
+                phone.Do("tap Book");
+                Assert.Equal("TimeslotsPage", phone.Screen.CurrentPage.GetType().Name);
+            }
+            finally
+            {
+                buttons[1] = shortcut;
+            }
+        }
+
+        [Fact]
+        public void J24_favourite_services_and_BOOK_on_a_group_service_opens_its_timetable()
+        {
+            var phone = SignedIn();
+            phone.Do("link memberframe://app/#/home/service-categories/overview/1/services");
+            phone.Do("tap EmptyToolbarStarButton");                 // favourites only
+            Assert.DoesNotContain("Ride 45", phone.Do("screen"));
+            phone.Do("tap FilledToolbarStarButton");
+
+            phone.Do("tap Ride 45");
+            phone.Do("tap EmptyToolbarStarButton");                 // star it
+            Assert.Contains("FilledToolbarStarButton", phone.Do("screen"));
+            phone.Do("back");
+            phone.Do("tap EmptyToolbarStarButton");
+            var favourites = phone.Do("screen");
+            Assert.Contains("Ride 45", favourites);
+            Assert.DoesNotContain("Flow Yoga", favourites);
+
+            phone.Do("tap Ride 45");
+            phone.Do("tap Book");
+            Assert.Equal("Timetable", phone.Screen.Title);
+            var asked = _server.Data.Requests.ToList().Last(r => r.Path.Contains("/schedule/occurrences"));
+            Assert.Equal(1L, (long)asked.Json["unified_filters"]["service_id"]);
+        }
+
+        [Fact]
+        public void J25_a_1_to_1_starts_on_the_clubs_booking_interval_and_once_booked_is_in_my_schedule()
+        {
+            var phone = SignedIn();
+            phone.Do("link memberframe://app/#/home/service-categories/overview/2/services");
+            phone.Do("tap Personal Training");
+            phone.Do("tap Book");
+            phone.Do("tap PeriodViewButtonNextPeriod");
+            phone.Do("tap 10:00 -");
+
+            var time = phone.Screen.Lines.First(l => l.Text.StartsWith("{time:")).Number;
+            phone.Do($"pick #{time} 10:10");
+            phone.Do("tap Find a trainer");
+            Assert.Contains("The start time must be a multiple of 15 minutes.", phone.Screen.Dialog);
+            phone.Do("answer OK");
+
+            phone.Do($"pick #{time} 10:15");
+            phone.Do("tap Find a trainer");
+            phone.Do("tap Tom");
+            phone.Do("tap Book with TR");
+            Assert.Contains("Your session has been booked.", phone.Screen.Dialog);
+            phone.Do("answer OK");
+            Assert.Equal("My schedule", phone.Screen.Title);
+            phone.Do("tap PeriodViewButtonNextPeriod");
+            Assert.Contains("Personal Training", phone.Do("screen"));
+            Assert.Equal(1L, (long)_server.Data.Find("client_service_packages", 451)["credits_used"]);
+        }
+
+        [Fact]
+        public void J25_J26_without_credits_Buy_lists_the_instructors_packages_and_hands_one_to_the_purchase_pages()
+        {
+            var phone = SignedIn();
+            phone.Do("link memberframe://app/#/home/service-categories/overview/2/services");
+            phone.Do("tap Private Yoga");
+            phone.Do("tap Book");
+            phone.Do("tap PeriodViewButtonNextPeriod");
+            phone.Do("tap 12:00 -");
+            phone.Do("tap Find a trainer");
+            phone.Do("tap Maya");
+            phone.Do("tap Book with ML");
+            Assert.Contains("You don't have enough credits", phone.Screen.Dialog);
+
+            phone.Do("answer Buy");
+            Assert.Equal("Packages with Maya", phone.Screen.Title);
+            var shown = phone.Do("screen");
+            Assert.Contains("3 Private Yoga Sessions", shown);
+            Assert.DoesNotContain("Personal Training Sessions", shown);
+            phone.Do("tap 3 Private Yoga Sessions");
+            Assert.Equal("ServicePackagePage", phone.Screen.Title);
+            Assert.Contains("£120.00", phone.Do("screen"));
         }
     }
 }
