@@ -62,6 +62,7 @@ namespace Stubs.Server
             AppApi.Map(routes);
             TrainersApi.Map(routes);
             AppointmentsApi.Map(routes);
+            FeedbackApi.Map(routes);
             ScheduleApi.Map(routes);
             TagsApi.Map(routes);
             ShopApi.Map(routes);

@@ -151,5 +151,31 @@ namespace Program.Tests.Jobs
             Assert.Equal("ServicePackagePage", phone.Screen.Title);
             Assert.Contains("£120.00", phone.Do("screen"));
         }
+        [Fact]
+        public void J27_feedback_and_a_message_to_an_instructor_reach_the_club_and_an_empty_one_is_refused()
+        {
+            var phone = SignedIn();
+            phone.Do("link memberframe://app/#/home/feedback");
+            phone.Do("tap Send");
+            Assert.Contains("Please write a message.", phone.Screen.Dialog);
+            phone.Do("answer OK");
+
+            phone.Type("Write your message", "The showers in Soho are cold.");
+            phone.Do("tap Send");
+            Assert.Contains("Your message has been sent.", phone.Screen.Dialog);
+            phone.Do("answer OK");
+
+            phone.Do("link memberframe://app/#/home/service-categories/overview/1/trainer/401/communicate");
+            Assert.Equal("Message Maya", phone.Screen.Title);
+            phone.Type("Write your message", "Can we move Monday?");
+            phone.Do("tap Send");
+            Assert.Contains("Your message has been sent.", phone.Screen.Dialog);
+
+            var kept = _server.Data.All("feedbacks").TakeLast(2).ToList();
+            Assert.Equal("The showers in Soho are cold.", (string)kept[0]["text"]);
+            Assert.Null(kept[0]["send_to_user_id"]);
+            Assert.Equal(401L, (long)kept[1]["send_to_user_id"]);
+            Assert.Equal(101L, (long)kept[1]["user_id"]);
+        }
     }
 }
