@@ -157,13 +157,15 @@ namespace Stubs.Server
             return Reply.Ok(new JsonObject { ["appointment"] = new JsonObject { ["id"] = occurrenceId, ["errors"] = new JsonArray() } });
         }
 
-        /// <summary>A refused booking: 422 with the appointment's errors, which the booking pages read.</summary>
-        static Reply Failed(string on, string type) => new Reply
+        static Reply Failed(string on, string type) => Failed("appointment", on, type);
+
+        /// <summary>A refused request: 422 with the errors under the model's key (the booking and feedback pages read them).</summary>
+        public static Reply Failed(string model, string on, string type) => new Reply
         {
             Status = 422,
             Body = new JsonObject
             {
-                ["appointment"] = new JsonObject { ["errors"] = new JsonArray(new JsonObject { ["on"] = on, ["type"] = type }) },
+                [model] = new JsonObject { ["errors"] = new JsonArray(new JsonObject { ["on"] = on, ["type"] = type }) },
                 ["exception"] = type
             }
         };

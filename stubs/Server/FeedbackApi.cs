@@ -26,9 +26,9 @@ namespace Stubs.Server
             var to = (long?)call.Value("feedback", "send_to_user_id");
             var trainer = data.Find("trainers", to);
             if (string.IsNullOrWhiteSpace(text) && file == null)
-                return Failed("text", "blank");
+                return AppointmentsApi.Failed("feedback", "text", "blank");
             if (to != null && (trainer == null || (long?)trainer["club_id"] != (long?)call.Club["id"] || (bool?)trainer["disabled"] == true))
-                return Failed("send_to_user_id", "invalid");
+                return AppointmentsApi.Failed("feedback", "send_to_user_id", "invalid");
 
             var feedbacks = data.Root["feedbacks"] as JsonArray ?? (JsonArray)(data.Root["feedbacks"] = new JsonArray());
             var feedback = new JsonObject
@@ -48,16 +48,5 @@ namespace Stubs.Server
             result["errors"] = new JsonArray();
             return Reply.Ok(new JsonObject { ["feedback"] = result });
         }
-
-        /// <summary>A refused feedback: 422 with the feedback's errors, which the feedback page reads.</summary>
-        static Reply Failed(string on, string type) => new Reply
-        {
-            Status = 422,
-            Body = new JsonObject
-            {
-                ["feedback"] = new JsonObject { ["errors"] = new JsonArray(new JsonObject { ["on"] = on, ["type"] = type }) },
-                ["exception"] = type
-            }
-        };
     }
 }
