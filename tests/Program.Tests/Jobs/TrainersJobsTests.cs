@@ -38,10 +38,10 @@ namespace Program.Tests.Jobs
             Assert.DoesNotContain("Nina", shown);   // not tagged as the club's
             Assert.DoesNotContain("Leo", shown);    // disabled
 
-            phone.Type("", "len");
+            phone.Type("", "pri");
             phone.Do("wait 1");
             Assert.Equal("TrainerPage", phone.Screen.Title);
-            Assert.Contains("Lena mixes rides", phone.Do("screen"));
+            Assert.Contains("Priya mixes rides", phone.Do("screen"));
 
             phone.Do("tap Book");
             Assert.Equal("Timetable", phone.Screen.Title);
