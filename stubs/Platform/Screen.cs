@@ -133,7 +133,7 @@ namespace Stubs.Platform
                     break;
                 case Button button:
                     Add(lines, "<" + button.Text + ">" + (button.IsEnabled ? "" : " (disabled)"), button,
-                        button.IsEnabled ? button.SendClicked : null, indent);
+                        !button.IsEnabled ? null : button.InputTransparent ? tap : button.SendClicked, indent);
                     break;
                 case ImageButton imageButton:
                     Add(lines, "<(image button)>", imageButton, imageButton.IsEnabled ? imageButton.SendClicked : null, indent);

@@ -175,7 +175,7 @@ namespace Stubs.Server
 
         /// <summary>
         /// Prices the purchases, takes the promo code off, stores the order as pending and answers the payment
-        /// intent: the club's payment layouts that suit the order (no wallet for a top-up).
+        /// intent: the club's payment layouts that suit the order (a top-up is not paid by wallet or cash).
         /// </summary>
         static Reply Order(Call call, JsonArray purchases, long userId, string promocode, bool subscription)
         {
@@ -229,7 +229,7 @@ namespace Stubs.Server
             var server = $"{call.Context.Request.Scheme}://{call.Context.Request.Host}";
             var hasTopup = items.Any(x => (string)x["product_type"] == "topup_product");
             var layouts = ((call.Club["payment_layouts"] as JsonArray) ?? new JsonArray()).OfType<JsonObject>()
-                .Where(x => !(hasTopup && (string)x["payment_provider"] == "wallet"))
+                .Where(x => !(hasTopup && (string)x["flow"] == "api"))
                 .Select(x =>
                 {
                     var layout = Nodes.Pick(x, "payment_provider", "flow", "valid", "tos", "redirect_url");
