@@ -60,6 +60,9 @@ namespace Stubs.Server
             ClubsApi.Map(routes);
             UsersApi.Map(routes);
             AppApi.Map(routes);
+            TrainersApi.Map(routes);
+            ScheduleApi.Map(routes);
+            TagsApi.Map(routes);
             ShopApi.Map(routes);
             StripeStandIn.Map(app);
             app.MapFallback("{**path}", context => routes.Dispatch(context, false, call =>
