@@ -36,7 +36,11 @@ namespace Stubs.Server
 
         #region Offer
 
-        /// <summary>Packages filtered by unified_filters (fulltext, service_category_id, location_id, tag_ids, credit_service_ids, trainer_id, trainer_as_payee_id).</summary>
+        /// <summary>
+        /// Packages filtered by unified_filters (fulltext, service_category_id, location_id, tag_ids, credit_service_ids,
+        /// trainer_id, trainer_as_payee_id). A trainer's packages are those naming the trainer; asked for the packages
+        /// that credit a service with a trainer, those naming no trainer count too.
+        /// </summary>
         static Reply ServicePackages(Call call)
         {
             var fulltext = (string)call.Value("unified_filters", "fulltext");
@@ -54,7 +58,7 @@ namespace Stubs.Server
                 AnyOrNone(x["location_ids"], locationId) &&
                 (tagIds.Count == 0 || Nodes.Ids(x["tag_ids"]).Intersect(tagIds).Any()) &&
                 (serviceIds.Count == 0 || Nodes.Ids(x["service_ids"]).Intersect(serviceIds).Any()) &&
-                (trainerId == null || Nodes.Ids(x["trainer_ids"]).Contains(trainerId.Value)) &&
+                (trainerId == null || Nodes.Ids(x["trainer_ids"]).Contains(trainerId.Value) || (serviceIds.Count > 0 && !Nodes.Ids(x["trainer_ids"]).Any())) &&
                 (payeeId == null || (long?)x["trainer_as_payee_id"] == payeeId));
             if ((bool?)call.Value("unified_sorting", "position") == true)
                 packages = packages.OrderBy(x => (long?)x["position"] ?? 0);

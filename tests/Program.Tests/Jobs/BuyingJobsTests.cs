@@ -21,8 +21,8 @@ namespace Program.Tests.Jobs
         Phone SignedIn(string who)
         {
             var phone = Phone.Start(_server);
-            if (who == "anna")
-                phone.SignIn("anna@club.example", "anna123");
+            if (who == "anna" || who == "lena")
+                phone.SignIn(who + "@club.example", who + "123");
             else
             {
                 phone.SignIn("sam@club.example", "sam123");
@@ -238,6 +238,28 @@ namespace Program.Tests.Jobs
             phone.Do("link memberframe://app/#/home/settings/packages/553");
             phone.Do("tap PAUSE");
             Assert.Contains("There are no dates for using the pause", phone.Screen.ToString());
+        }
+    
+        [Fact]
+        public void J19_booking_without_credit_buys_the_first_package_from_the_wallet_then_books()
+        {
+            var phone = SignedIn("lena");
+            phone.Do("menu");
+            phone.Do("tap TIMETABLE");
+            phone.Do("tap STUDIOS");
+            phone.Do("tap #" + phone.Screen.Lines.First(l => l.Text.Contains("WeekSelectorButtonNext")).Number);
+            phone.Do("tap #" + phone.Screen.Lines.First(l => l.Text.StartsWith("<Mo /")).Number);
+            phone.Do("tap SUNRISE FLOW");
+            phone.Do("tap Book");
+            Assert.Contains("5 Class Pack", phone.Screen.ToString());
+
+            phone.Do("tap CONFIRM");
+            phone.Do("tap Pay");
+            phone.Do("wait 1");
+            Assert.Contains("Your payment was successful", phone.Screen.Dialog);
+            phone.Do("answer OK");
+            Assert.Contains(_server.Data.Requests.ToList(), r => r.Path.EndsWith("/join.json") && r.UserId == 521 && r.Status == 200);
+            Assert.Equal(1, (long)ShopApi.Held(_server.Data, 521).Single()["credits_used"]);
         }
     }
 }
