@@ -28,6 +28,8 @@ namespace Stubs.Server
             routes.Post("/shop/payments/stripe/confirm.json", true, call => Reply.Error(422, "No payment waits for confirmation.", "payment_intent_token"));
             routes.Post("/users/credit_cards.json", true, call => Reply.Ok());
             routes.Put("/users/credit_cards.json", true, SaveCreditCard);
+            routes.Get("/shop/products/content_provider_categories.json", true, MerchCategories);
+            routes.Get("/shop/products/content_provider_products.json", true, MerchProducts);
             routes.Get("/services/client_service_packages.json", true, ClientPackages);
             routes.Get("/services/client_service_packages/{id}.json", true, call => OwnPackage(call, x => Reply.Ok(new JsonObject { ["client_service_package"] = ClientPackage(call, x) })));
             routes.Put("/services/client_service_packages/{id}/pause_installments.json", true, call => OwnPackage(call, x => Pause(call, x)));
@@ -115,6 +117,44 @@ namespace Stubs.Server
             return result;
         }
 
+        /// <summary>The club's shop categories of unified_filters.type, with the member's stars and their active products' count.</summary>
+        static Reply MerchCategories(Call call)
+        {
+            var type = (string)call.Value("unified_filters", "type");
+            var list = call.Data.All("content_provider_categories")
+                .Where(x => (long?)x["club_id"] == (long?)call.Club["id"] && (type == null || (string)x["type"] == type))
+                .Select(x =>
+                {
+                    var category = Nodes.Pick(x, "id", "name", "logo_url");
+                    category["starred"] = Starred(call, "content_provider_category", (long)x["id"]);
+                    category["products_count"] = MerchOf(call, new[] { (long)x["id"] }, false).LongCount();
+                    return (JsonNode)category;
+                }).ToArray();
+            return Reply.Ok(new JsonObject { ["data"] = new JsonArray(list) });
+        }
+
+        /// <summary>The shop's products of unified_filters.category_ids (inactive: false leaves out the inactive ones).</summary>
+        static Reply MerchProducts(Call call)
+        {
+            var ids = (call.Value("unified_filters", "category_ids") as JsonArray ?? new JsonArray()).Select(x => long.Parse(x.ToString())).ToArray();
+            var list = MerchOf(call, ids, (bool?)call.Value("unified_filters", "inactive")).Select(x =>
+            {
+                var product = Nodes.Pick(x, "id", "name", "description", "logo_url", "logo_urls", "price", "shipping_fee");
+                product["starred"] = Starred(call, "content_provider_product", (long)x["id"]);
+                return (JsonNode)product;
+            }).ToArray();
+            return Reply.Ok(new JsonObject { ["content_provider_products"] = new JsonArray(list) });
+        }
+
+        static IEnumerable<JsonObject> MerchOf(Call call, long[] categoryIds, bool? inactive) => call.Data.All("content_provider_products").Where(x =>
+            (long?)x["club_id"] == (long?)call.Club["id"] &&
+            (categoryIds.Length == 0 || Nodes.Ids(x["category_ids"]).Intersect(categoryIds).Any()) &&
+            (inactive == null || ((bool?)x["inactive"] ?? false) == inactive));
+
+        /// <summary>Whether the member starred the item (the "stars" the star endpoint keeps).</summary>
+        static bool Starred(Call call, string type, long id) => call.Data.All("stars").Any(x =>
+            (long?)x["user_id"] == call.Session.UserId && (string)x["starrable_type"] == type && (long?)x["starrable_id"] == id);
+
         #endregion
 
         #region Wallets and promo codes
@@ -178,7 +218,7 @@ namespace Stubs.Server
         }
 
         /// <summary>
-        /// Prices the purchases, takes the promo code off, stores the order as pending and answers the payment
+        /// Prices the purchases (a product's shipping fee per unit too), takes the promo code off, stores the order as pending and answers the payment
         /// intent: the club's payment layouts that suit the order (a top-up is not paid by wallet or cash).
         /// </summary>
         static Reply Order(Call call, JsonArray purchases, long userId, string promocode, bool subscription)
@@ -198,7 +238,7 @@ namespace Stubs.Server
                 if (price == null || (bool?)product["disabled"] == true)
                     return Reply.Error(422, $"No such product: {type} {purchase["product_id"]}.", "purchases");
                 var quantity = Math.Max((int?)purchase["quantity"] ?? 1, 1);
-                subtotal += (long)price["amount"] * quantity;
+                subtotal += ((long)price["amount"] + ((long?)product["shipping_fee"]?["amount"] ?? 0)) * quantity;
                 currency ??= (string)price["currency_code"];
                 items.Add(new JsonObject { ["product_type"] = type, ["product_id"] = (long)product["id"], ["quantity"] = quantity, ["unit_price"] = Nodes.Copy(price) });
             }

@@ -19,12 +19,12 @@ namespace Member.Base.Cells.CollectionCells
     {
         Grid _mainLayout;
 
-        public Image BackImage { get; set; }
+        public Image BackImage { get; set; } = new Image();
         public Button StarButton { get; set; }
-        public Label Title { get; }
+        public Label Title { get; } = new Label();
         public LoadingStackLayout LoadingLayout { get; set; }
 
-        public Label Price { get; }
+        public Label Price { get; } = new Label();
 
         protected override void SetupUI()
         {
