@@ -134,7 +134,7 @@ namespace Stubs.Platform
                     break;
                 case Button button:
                     Add(lines, "<" + (string.IsNullOrEmpty(button.Text) && button.StyleClass?.Count > 0 ? "(" + button.StyleClass.Last() + ")" : button.Text) + ">" + (button.IsEnabled ? "" : " (disabled)"), button,
-                        button.IsEnabled ? button.SendClicked : null, indent);
+                        !button.IsEnabled ? null : button.InputTransparent ? tap : button.SendClicked, indent);
                     break;
                 case ImageButton imageButton:
                     Add(lines, "<(image button)>", imageButton, imageButton.IsEnabled ? imageButton.SendClicked : null, indent);
