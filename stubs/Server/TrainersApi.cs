@@ -79,9 +79,8 @@ namespace Stubs.Server
 
         #endregion
 
-        /// <summary>Whether the user starred the item (the stars data: user_id, starrable_type, starrable_id).</summary>
-        static bool Starred(Call call, string type, long id) => call.Data.All("stars").Any(x =>
-            (long?)x["user_id"] == call.Session.UserId && (string)x["starrable_type"] == type && (long?)x["starrable_id"] == id);
+        /// <summary>Whether the user starred the item (h-sched's stars data).</summary>
+        static bool Starred(Call call, string type, long id) => ScheduleApi.Starred(call.Data, call.Session.UserId, type).Contains(id);
 
         static bool Matches(string text, JsonNode fulltext) =>
             string.IsNullOrWhiteSpace((string)fulltext) || (text ?? "").Contains(((string)fulltext).Trim(), StringComparison.OrdinalIgnoreCase);
