@@ -63,6 +63,8 @@ namespace Stubs.Server
             TrainersApi.Map(routes);
             ScheduleApi.Map(routes);
             TagsApi.Map(routes);
+            AccountApi.Map(routes);
+            SettingsApi.Map(routes);
             ShopApi.Map(routes);
             StripeStandIn.Map(app);
             app.MapFallback("{**path}", context => routes.Dispatch(context, false, call =>

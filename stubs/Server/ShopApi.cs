@@ -219,7 +219,8 @@ namespace Stubs.Server
 
         /// <summary>
         /// Prices the purchases (a product's shipping fee per unit too), takes the promo code off, stores the order as pending and answers the payment
-        /// intent: the club's payment layouts that suit the order (a top-up is not paid by wallet or cash).
+        /// intent: the club's payment layouts that suit the order (a top-up or merchandise is not paid by wallet or cash: the
+        /// app's wallet and cash pages show the package or bundle bought).
         /// </summary>
         static Reply Order(Call call, JsonArray purchases, long userId, string promocode, bool subscription)
         {
@@ -271,9 +272,9 @@ namespace Stubs.Server
             orders.Add(order);
 
             var server = $"{call.Context.Request.Scheme}://{call.Context.Request.Host}";
-            var hasTopup = items.Any(x => (string)x["product_type"] == "topup_product");
+            var notPackage = items.Any(x => (string)x["product_type"] is "topup_product" or "content_provider_product");
             var layouts = ((call.Club["payment_layouts"] as JsonArray) ?? new JsonArray()).OfType<JsonObject>()
-                .Where(x => !(hasTopup && (string)x["flow"] == "api"))
+                .Where(x => !(notPackage && (string)x["flow"] == "api"))
                 .Select(x =>
                 {
                     var layout = Nodes.Pick(x, "payment_provider", "flow", "valid", "tos", "redirect_url");
