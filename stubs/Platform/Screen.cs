@@ -114,7 +114,7 @@ namespace Stubs.Platform
 
         void Walk(Element element, List<ScreenLine> lines, Action tap, string indent)
         {
-            if (element == null || element is VisualElement { IsVisible: false } || element is VisualElement { Opacity: <= 0 })
+            if (element == null || element is VisualElement { IsVisible: false } || element is VisualElement { Opacity: <= 0, IsFocused: false })
                 return;
             if (!_inPopup && IsPopup(element))
             {
@@ -136,7 +136,7 @@ namespace Stubs.Platform
                     break;
                 case Button button:
                     Add(lines, "<" + (string.IsNullOrEmpty(button.Text) && button.StyleClass?.Count > 0 ? "(" + button.StyleClass.Last() + ")" : button.Text) + ">" + (button.IsEnabled ? "" : " (disabled)"), button,
-                        button.IsEnabled ? button.SendClicked : null, indent);
+                        !button.IsEnabled ? null : button.InputTransparent ? tap : button.SendClicked, indent);
                     break;
                 case ImageButton imageButton:
                     Add(lines, "<(image button)>", imageButton, imageButton.IsEnabled ? imageButton.SendClicked : null, indent);

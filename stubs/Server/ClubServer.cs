@@ -63,6 +63,8 @@ namespace Stubs.Server
             DirectoriesApi.Map(routes);
             TransactionsApi.Map(routes);
             TrainersApi.Map(routes);
+            AppointmentsApi.Map(routes);
+            FeedbackApi.Map(routes);
             ScheduleApi.Map(routes);
             TagsApi.Map(routes);
             ShopApi.Map(routes);

@@ -98,7 +98,7 @@ namespace Stubs.Server
             };
         }
 
-        static TimeZoneInfo Zone(ClubData data)
+        public static TimeZoneInfo Zone(ClubData data)
         {
             var name = (string)data.All("clubs").FirstOrDefault()?["time_zone"];
             try { return name == null ? TimeZoneInfo.Utc : TimeZoneInfo.FindSystemTimeZoneById(name); }
@@ -135,7 +135,8 @@ namespace Stubs.Server
         static bool IsFull(ClubData data, Class found) => Joined(data, found) >= ((int?)found.Item["group_size"] ?? int.MaxValue);
 
         /// <summary>Hours before the start within which a cancel is late (the club's late_cancel_hours, else 12).</summary>
-        static double LateHours(Call call) => (double?)call.Club?["settings"]?["late_cancel_hours"] ?? 12;
+        static double LateHours(Call call) => call.Club?["settings"]?["late_cancel_hours"] is JsonNode hours
+            ? double.Parse(hours.ToJsonString(), CultureInfo.InvariantCulture) : 12;
 
         /// <summary>What the member may do with the class now.</summary>
         static List<string> Actions(Call call, Class found, JsonObject booking)
@@ -157,7 +158,7 @@ namespace Stubs.Server
         }
 
         /// <summary>The member's active package that covers the service and has a credit left.</summary>
-        static JsonObject PackageFor(ClubData data, long userId, long serviceId, DateTime at)
+        public static JsonObject PackageFor(ClubData data, long userId, long serviceId, DateTime at)
         {
             return data.All("client_service_packages").FirstOrDefault(x =>
                 (long?)x["user_id"] == userId && (bool?)x["paused"] != true && (bool?)x["refunded"] != true &&
