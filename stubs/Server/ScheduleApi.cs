@@ -222,14 +222,9 @@ namespace Stubs.Server
         }
 
         /// <summary>Joins (or, without booking, checks a join): the class must be open, not clashing, not full and covered by a credit; a room map class needs a free spot.</summary>
-        static Reply Join(Call call, bool book)
+        static Reply Join(Call call, bool book) => OnClass(call, (found, userId) =>
         {
             var data = call.Data;
-            var found = Occurrence(call);
-            var client = Client(call);
-            if (found == null || client == null)
-                return Reply.Error(404, "No such class.", "id", "invalid");
-            var userId = (long)client["id"];
             var booking = BookingOf(data, found.Id, userId);
             var spotId = (long?)call.Json["room_map_spot_id"];
 
@@ -264,17 +259,12 @@ namespace Stubs.Server
             booking["room_map_spot_id"] = spotId;
             booking["client_service_package_id"] = Nodes.Copy(package["id"]);
             return Show(call, found);
-        }
+        });
 
         /// <summary>Puts the member on a full class's wait list, at its end.</summary>
-        static Reply Wait(Call call)
+        static Reply Wait(Call call) => OnClass(call, (found, userId) =>
         {
             var data = call.Data;
-            var found = Occurrence(call);
-            var client = Client(call);
-            if (found == null || client == null)
-                return Reply.Error(404, "No such class.", "id", "invalid");
-            var userId = (long)client["id"];
             var booking = BookingOf(data, found.Id, userId);
             if (found.OccursAt <= DateTime.UtcNow)
                 return Failed(call, found, userId, "occurrence_booking_after_occurrence_started_time_passed");
@@ -288,21 +278,16 @@ namespace Stubs.Server
             data.Root["bookings"] = data.Root["bookings"] ?? new JsonArray();
             data.Root["bookings"].AsArray().Add(new JsonObject { ["occurrence_id"] = found.Id, ["user_id"] = userId, ["state"] = "waiting" });
             return Show(call, found);
-        }
+        });
 
         /// <summary>
         /// cancel (a joined place, in time: the credit comes back), late_cancel (a joined place within the late
         /// hours: the credit is kept), leave (the wait list), decline (an invitation). A place freed goes to the
         /// first on the wait list.
         /// </summary>
-        static Reply Remove(Call call, string action)
+        static Reply Remove(Call call, string action) => OnClass(call, (found, userId) =>
         {
             var data = call.Data;
-            var found = Occurrence(call);
-            var client = Client(call);
-            if (found == null || client == null)
-                return Reply.Error(404, "No such class.", "id", "invalid");
-            var userId = (long)client["id"];
             var booking = BookingOf(data, found.Id, userId);
             if (booking == null)
                 return Failed(call, found, userId, "occurrence_cancelling_already_cancelled");
@@ -320,7 +305,7 @@ namespace Stubs.Server
                 next["client_service_package_id"] = Nodes.Copy(credit["id"]);
             }
             return Show(call, found);
-        }
+        });
 
         /// <summary>The class's room map: its layout, spots and the spots taken.</summary>
         static Reply RoomMap(Call call)
@@ -349,6 +334,14 @@ namespace Stubs.Server
         #region Helpers
 
         static Class Occurrence(Call call) => Find(call.Data, call.RouteId());
+
+        /// <summary>Runs the handler on the route's class for the client the request acts for; 404 for neither.</summary>
+        static Reply OnClass(Call call, Func<Class, long, Reply> handler)
+        {
+            var found = Occurrence(call);
+            var client = Client(call);
+            return found == null || client == null ? Reply.Error(404, "No such class.", "id", "invalid") : handler(found, (long)client["id"]);
+        }
 
         /// <summary>The client the request acts for: client_id if it is the member or their linked client, else the member.</summary>
         static JsonObject Client(Call call)
