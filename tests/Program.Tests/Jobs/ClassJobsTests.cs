@@ -251,6 +251,14 @@ namespace Program.Tests.Jobs
             Assert.DoesNotContain("RHYTHM RIDE", calm);
             Assert.Contains(Requests(before, "/schedule/occurrences.json"), r => r.Json["unified_filters"]?["service_tag_ids"]?.ToJsonString() == "[12]");
 
+            phone.Do("tap FILTER");
+            phone.Type("Search trainers", "Tom");
+            phone.Do("wait 1");
+            phone.Do("tap TOM REED");
+            phone.Do("tap SHOW");
+            Assert.Equal("[402]", _server.Data.Requests.Last(r => r.Path.EndsWith("/schedule/occurrences.json")).Json["unified_filters"]["trainer_id"].ToJsonString());
+            Assert.Contains("There is nothing scheduled", phone.Screen.ToString());
+
             phone.Do("menu");
             phone.Do("tap TIMETABLE");
             phone.Do("tap LIVESTREAM");
