@@ -261,5 +261,39 @@ namespace Program.Tests.Jobs
             Assert.Contains(_server.Data.Requests.ToList(), r => r.Path.EndsWith("/join.json") && r.UserId == 521 && r.Status == 200);
             Assert.Equal(1, (long)ShopApi.Held(_server.Data, 521).Single()["credits_used"]);
         }
+    
+        [Fact]
+        public void J45_the_cart_totals_prices_and_shipping_per_unit()
+        {
+            var phone = SignedIn("sam");
+            phone.Do("link memberframe://app/#/home/shop/merchandise");
+            phone.Do("tap Apparel");
+            phone.Do("tap Pulse Tee");
+            phone.Do("tap #" + phone.Screen.Lines.First(l => l.Text.Contains("StarButton")).Number);
+            Assert.Contains(_server.Data.All("stars"), s => (string)s["starrable_type"] == "content_provider_product" && (long)s["starrable_id"] == 571);
+            phone.Do("tap Add to cart");
+            phone.Do("back");
+            phone.Do("tap Pulse Hoodie");
+            phone.Do("tap Add to cart");
+            phone.Do("tap #" + phone.Screen.Lines.First(l => l.Text == "2").Number);
+            Assert.Equal("Cart", phone.Screen.Title);
+
+            phone.Do("tap Edit");
+            phone.Do("tap #" + phone.Screen.Lines.First(l => l.Text.EndsWith("<+>")).Number);
+            phone.Do("tap Done");
+            for (var step = 0; step < 3; step++)
+                phone.Do("tap Proceed to purchase");
+            var checkout = phone.Screen.ToString();
+            Assert.Contains("Subtotal", checkout);
+            Assert.Contains("£95.00", checkout);
+            Assert.Contains("£10.50", checkout);
+            Assert.Contains("£105.50", checkout);
+
+            phone.Do("tap Buy");
+            Assert.Contains("Credit card (Stripe)", phone.Screen.Dialog);
+            Assert.DoesNotContain("Cash", phone.Screen.Dialog);
+            var order = _server.Data.All("orders").Last();
+            Assert.Equal(10550, (long)order["total"]["amount"]);
+        }
     }
 }

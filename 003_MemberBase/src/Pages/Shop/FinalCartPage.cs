@@ -28,21 +28,21 @@ namespace Member.Base.Pages.Shop
 		public CarouselView Carousel { get; set; }
 		public IndicatorView CarouselIndicatorView { get; set; }
 
-		public Label BillingName { get; set; }
-		public Label BillingStreet { get; set; }
-		public Label BillingCity { get; set; }
-		public Label BillingCode { get; set; }
-		public Label BillingCountry { get; set; }
+		public Label BillingName { get; set; } = new Label();
+		public Label BillingStreet { get; set; } = new Label();
+		public Label BillingCity { get; set; } = new Label();
+		public Label BillingCode { get; set; } = new Label();
+		public Label BillingCountry { get; set; } = new Label();
 
-		public Label ShippingName { get; set; }
-		public Label ShippingStreet { get; set; }
-		public Label ShippingCity { get; set; }
-		public Label ShippingCode { get; set; }
-		public Label ShippingCountry { get; set; }
+		public Label ShippingName { get; set; } = new Label();
+		public Label ShippingStreet { get; set; } = new Label();
+		public Label ShippingCity { get; set; } = new Label();
+		public Label ShippingCode { get; set; } = new Label();
+		public Label ShippingCountry { get; set; } = new Label();
 
-		public Label SubTotalValue { get; set; }
-		public Label ShippingValue { get; set; }
-		public Label TotalValue { get; set; }
+		public Label SubTotalValue { get; set; } = new Label();
+		public Label ShippingValue { get; set; } = new Label();
+		public Label TotalValue { get; set; } = new Label();
 
 		protected override void SetupControls()
 		{
