@@ -21,7 +21,7 @@ namespace Program.Tests.Jobs
         Phone SignedIn(string who)
         {
             var phone = Phone.Start(_server);
-            if (who == "anna" || who == "lena")
+            if (who == "anna" || who == "lena" || who == "max")
                 phone.SignIn(who + "@club.example", who + "123");
             else
             {
@@ -240,10 +240,10 @@ namespace Program.Tests.Jobs
             Assert.Contains("There are no dates for using the pause", phone.Screen.ToString());
         }
     
-        [Fact]
-        public void J19_booking_without_credit_buys_the_first_package_from_the_wallet_then_books()
+        /// <summary>Next Monday's SUNRISE FLOW from the studios' timetable, and its Book.</summary>
+        Phone BookNextMondaysClass(string who)
         {
-            var phone = SignedIn("lena");
+            var phone = SignedIn(who);
             phone.Do("menu");
             phone.Do("tap TIMETABLE");
             phone.Do("tap STUDIOS");
@@ -251,6 +251,31 @@ namespace Program.Tests.Jobs
             phone.Do("tap #" + phone.Screen.Lines.First(l => l.Text.StartsWith("<Mo /")).Number);
             phone.Do("tap SUNRISE FLOW");
             phone.Do("tap Book");
+            return phone;
+        }
+
+        [Fact]
+        public void J19_J32_without_a_wallet_the_member_chooses_how_to_pay_and_a_cash_order_waits_for_the_desk()
+        {
+            var phone = BookNextMondaysClass("max");
+            phone.Do("tap CONFIRM");
+            Assert.Contains("Cash", phone.Screen.Dialog);
+            Assert.DoesNotContain("Wallet", phone.Screen.Dialog);
+
+            phone.Do("answer Cash");
+            phone.Do("answer I AGREE");
+            Assert.StartsWith("CashPaymentPage", phone.Screen.Title);
+            phone.Do("tap Pay");
+            phone.Do("wait 1");
+            Assert.Contains("Your payment was successful", phone.Screen.Dialog);
+            Assert.Equal("awaiting_cash", (string)_server.Data.All("orders").Last(o => (long)o["user_id"] == 522)["status"]);
+            Assert.Empty(ShopApi.Held(_server.Data, 522));
+        }
+
+        [Fact]
+        public void J19_booking_without_credit_buys_the_first_package_from_the_wallet_then_books()
+        {
+            var phone = BookNextMondaysClass("lena");
             Assert.Contains("5 Class Pack", phone.Screen.ToString());
 
             phone.Do("tap CONFIRM");
@@ -294,6 +319,11 @@ namespace Program.Tests.Jobs
             Assert.DoesNotContain("Cash", phone.Screen.Dialog);
             var order = _server.Data.All("orders").Last();
             Assert.Equal(10550, (long)order["total"]["amount"]);
+
+            phone.Do("answer PayPal");
+            Assert.Contains($"/pay/paypal/{order["id"]})", phone.Screen.ToString());
+            phone.Do("back");
+            Assert.Equal("pending", (string)order["status"]);
         }
     }
 }
