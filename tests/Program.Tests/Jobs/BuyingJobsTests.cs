@@ -75,18 +75,21 @@ namespace Program.Tests.Jobs
         }
 
         [Fact]
-        public void J29_J32_J34_a_package_paid_from_the_wallet_shows_in_my_packages()
+        public void J29_J31_J32_J34_a_package_paid_from_the_wallet_less_its_promo_code_shows_in_my_packages()
         {
             var phone = SignedIn("sam");
             var balance = WalletOf(201);
             BuyFromPackages(phone, "5 Class Pack");
+            phone.Type("Got a promo code", "WELCOME5");
+            phone.Do("tap APPLY");
             phone.Do("tap CONFIRM");
             Assert.StartsWith("WalletPaymentPage", phone.Screen.Title);
+            Assert.Contains("£70.00 - £5.00", phone.Screen.ToString());
 
             phone.Do("tap Pay");
             phone.Do("wait 1");
             Assert.Contains("Your payment was successful", phone.Screen.Dialog);
-            Assert.Equal(balance - 7000, WalletOf(201));
+            Assert.Equal(balance - 6500, WalletOf(201));
             phone.Do("answer OK");
 
             phone.Do("menu");
