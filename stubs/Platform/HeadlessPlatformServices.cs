@@ -37,11 +37,13 @@ namespace Stubs.Platform
 
         public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
 
-        /// <summary>Repeats the callback on the UI thread every interval until it returns false.</summary>
+        /// <summary>Repeats the callback on the UI thread every interval until it returns false; ticks after the first
+        /// do not keep the app from settling.</summary>
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {
             Timer timer = null;
-            timer = new Timer(_ => _ui.Post(__ =>
+            var ticks = 0;
+            void Tick()
             {
                 var again = false;
                 try { again = callback(); }
@@ -52,7 +54,14 @@ namespace Stubs.Platform
                     else if (_timers.TryRemove(timer, out var ___))
                         timer.Dispose();
                 }
-            }, null));
+            }
+            timer = new Timer(_ =>
+            {
+                if (Interlocked.Increment(ref ticks) == 1)
+                    _ui.Post(__ => Tick(), null);
+                else
+                    _ui.PostTick(Tick);
+            });
             _timers[timer] = true;
             timer.Change(interval, Timeout.InfiniteTimeSpan);
         }

@@ -15,6 +15,7 @@ namespace Stubs.Platform
         readonly Thread _thread;
         int _running;
         long _lastActivity = Environment.TickCount64;
+        bool _ticking;
 
         #endregion
 
@@ -46,10 +47,26 @@ namespace Stubs.Platform
 
         #region - Public methods
 
-        public override void Post(SendOrPostCallback d, object state) => _queue.Add((d, state, true));
+        /// <summary>Work posted by a repeated timer tick, or by work it posted, is a tick too.</summary>
+        public override void Post(SendOrPostCallback d, object state)
+        {
+            if (IsCurrent && _ticking)
+                PostTick(() => d(state));
+            else
+                _queue.Add((d, state, true));
+        }
 
         /// <summary>Posts work that does not count as app activity (animation frames, the harness's own checks).</summary>
         public void PostQuiet(Action action) => _queue.Add((_ => action(), null, false));
+
+        /// <summary>Posts a repeated timer's tick: it does not count as app activity, nor does what it posts, so a
+        /// running clock lets the app settle.</summary>
+        public void PostTick(Action action) => _queue.Add((_ =>
+        {
+            _ticking = true;
+            try { action(); }
+            finally { _ticking = false; }
+        }, null, false));
 
         public override void Send(SendOrPostCallback d, object state)
         {

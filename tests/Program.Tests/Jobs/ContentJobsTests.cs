@@ -1,0 +1,68 @@
+using System.Linq;
+using System.Text.Json.Nodes;
+using Xunit;
+
+namespace Program.Tests.Jobs
+{
+    /// <summary>
+    /// J36–J41 (shared/notes/jobs.md): on-demand media, workouts, the exercise log and the stopwatch, from the app's start.
+    /// </summary>
+    [Collection("App")]
+    public class ContentJobsTests
+    {
+        readonly ClubServerFixture _server;
+
+        public ContentJobsTests(ClubServerFixture server)
+        {
+            _server = server;
+        }
+
+        Phone SignedIn()
+        {
+            var phone = Phone.Start(_server);
+            phone.SignIn("anna@club.example", "anna123");
+            return phone;
+        }
+
+        static int Line(Phone phone, string text) => phone.Screen.Lines.First(l => l.Text.Trim() == text).Number;
+
+        [Fact]
+        public void J41_the_stopwatch_splits_and_resets_and_the_next_start_counts_down_when_set()
+        {
+            var shortcut = _server.Data.Root["clubs"][0]["mobile_application"]["buttons"][1].AsObject();
+            var saved = shortcut.DeepClone();
+            shortcut["name"] = "area";
+            shortcut["section"] = "area";
+            shortcut["area_section"] = "stopwatch";
+            shortcut["title"] = "Stopwatch";
+            try
+            {
+                var phone = SignedIn();
+                phone.Do("tap Stopwatch");
+                Assert.Equal("Stopwatch", phone.Screen.Title);
+
+                phone.Do("tap Start");
+                phone.Do("wait 0.2");
+                phone.Do("tap Split");
+                Assert.Contains(phone.Screen.Lines, l => l.Text == "1" && l.Indent == "- ");
+                phone.Do("tap Stop");
+                Assert.NotEqual("00:00:00", phone.Screen.Lines[2].Text);
+                phone.Do("tap Reset");
+                Assert.Equal("00:00:00", phone.Screen.Lines[2].Text);
+                Assert.DoesNotContain(phone.Screen.Lines, l => l.Text == "1" && l.Indent == "- ");
+
+                phone.Do("tap #" + Line(phone, "<>"));
+                Assert.Equal("Stopwatch settings", phone.Screen.Title);
+                phone.Do("pick #" + phone.Screen.Lines.First(l => l.Text.StartsWith("Switch")).Number + " on");
+                phone.Do("back");
+                phone.Do("tap Start");
+                Assert.Contains(phone.Screen.Lines, l => l.Text.Trim() == "5");
+                phone.Do("tap Stop");
+            }
+            finally
+            {
+                _server.Data.Root["clubs"][0]["mobile_application"]["buttons"][1] = saved;
+            }
+        }
+    }
+}
