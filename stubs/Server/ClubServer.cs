@@ -60,6 +60,7 @@ namespace Stubs.Server
             ClubsApi.Map(routes);
             UsersApi.Map(routes);
             AppApi.Map(routes);
+            MediaApi.Map(routes);
             app.MapFallback("{**path}", context => routes.Dispatch(context, false, call =>
                 Reply.Error(404, $"No route for {context.Request.Method} {context.Request.Path}.")));
             return app;
@@ -89,6 +90,9 @@ namespace Stubs.Server
             _app = app;
             _data = data;
         }
+
+        /// <summary>The server, for what is not a JSON API path (e.g. media files).</summary>
+        public WebApplication App => _app;
 
         public void Map(string method, string path, bool signedIn, Func<Call, Reply> handler)
         {

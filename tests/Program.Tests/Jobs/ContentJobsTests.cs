@@ -64,5 +64,30 @@ namespace Program.Tests.Jobs
                 _server.Data.Root["clubs"][0]["mobile_application"]["buttons"][1] = saved;
             }
         }
+
+        [Fact]
+        public void J38_a_member_browses_workouts_by_category_searches_and_sees_only_their_private_ones()
+        {
+            var phone = SignedIn();
+            phone.Do("menu");
+            phone.Do("tap My development");
+            phone.Do("tap Workouts");
+            Assert.Equal("Workouts", phone.Screen.Title);
+            Assert.DoesNotContain("Old plans", phone.Screen.ToString());
+
+            phone.Do("tap Strength");
+            Assert.Contains("Anna's core plan", phone.Screen.ToString());
+            Assert.Contains("Full body strength", phone.Screen.ToString());
+            Assert.DoesNotContain("Kim's mobility plan", phone.Screen.ToString());
+
+            phone.Do("tap All");
+            Assert.Contains("Anna's core plan", phone.Screen.ToString());
+            Assert.DoesNotContain("Full body strength", phone.Screen.ToString());
+
+            phone.Do("tap Mine");
+            phone.Type("Search workouts", "full\\n");
+            Assert.Contains("Full body strength", phone.Screen.ToString());
+            Assert.DoesNotContain("Anna's core plan", phone.Screen.ToString());
+        }
     }
 }
