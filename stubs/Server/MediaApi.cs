@@ -76,7 +76,7 @@ namespace Stubs.Server
             var text = (string)f("fulltext");
             var kind = (string)f("kind");
             var categoryIds = Nodes.Ids(f("category_ids")).ToList();
-            var tagGroups = Nodes.Ids(f("tag_ids")).GroupBy(id => (long?)call.Data.Find("tags", id)?["tag_category_id"]).ToList();
+            var tagGroups = Nodes.Ids(f("tag_ids")).GroupBy(id => (long?)call.Data.Find("tags", id)?["tag_category"]?["id"]).ToList();
             var list = call.Data.All("announcements").Where(x =>
                 Matches(text, x, "title", "sub_title", "description") &&
                 ((bool?)f("featured") != true || (bool?)x["featured"] == true) &&
@@ -116,16 +116,8 @@ namespace Stubs.Server
         }
 
         /// <summary>Serialize.Tag.Index of each tag id, with its tag category.</summary>
-        static JsonArray Tags(Call call, JsonNode ids)
-        {
-            return new JsonArray(Nodes.Ids(ids).Select(id => call.Data.Find("tags", id)).Where(t => t != null).Select(t =>
-            {
-                var tag = Nodes.Pick(t, "id", "name", "description", "tag_image_url");
-                tag["tag_category"] = Nodes.Copy(call.Data.Find("tag_categories", (long?)t["tag_category_id"]))
-                    ?? new JsonObject { ["id"] = Nodes.Copy(t["tag_category_id"]) };
-                return (JsonNode)tag;
-            }).ToArray());
-        }
+        static JsonArray Tags(Call call, JsonNode ids) =>
+            new JsonArray(Nodes.Ids(ids).Select(id => Nodes.Copy(call.Data.Find("tags", id))).Where(t => t != null).ToArray());
 
         #endregion
 

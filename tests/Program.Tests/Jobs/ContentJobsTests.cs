@@ -24,8 +24,6 @@ namespace Program.Tests.Jobs
             return phone;
         }
 
-        static int Line(Phone phone, string text) => phone.Screen.Lines.First(l => l.Text.Trim() == text).Number;
-
         [Fact]
         public void J41_the_stopwatch_splits_and_resets_and_the_next_start_counts_down_when_set()
         {
@@ -51,7 +49,7 @@ namespace Program.Tests.Jobs
                 Assert.Equal("00:00:00", phone.Screen.Lines[2].Text);
                 Assert.DoesNotContain(phone.Screen.Lines, l => l.Text == "1" && l.Indent == "- ");
 
-                phone.Do("tap #" + Line(phone, "<>"));
+                phone.Do("tap LapTimerFieldSettingsButton");
                 Assert.Equal("Stopwatch settings", phone.Screen.Title);
                 phone.Do("pick #" + phone.Screen.Lines.First(l => l.Text.StartsWith("Switch")).Number + " on");
                 phone.Do("back");
