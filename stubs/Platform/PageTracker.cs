@@ -71,6 +71,8 @@ namespace Stubs.Platform
                     if (!visual.IsPlatformEnabled)
                     {
                         visual.IsPlatformEnabled = true;
+                        if (visual is App.Platform.Forms.Controls.VideoView video)
+                            HeadlessVideo.Attach(video);
                         visual.FocusChangeRequested += (_, e) =>
                         {
                             Focus(visual, e.Focus);

@@ -173,6 +173,9 @@ namespace Stubs.Platform
                     if (spinner.IsRunning)
                         Add(lines, "(loading...)", spinner, null, indent);
                     break;
+                case App.Platform.Forms.Controls.VideoView video:
+                    Add(lines, video.Playback?.ToString() ?? "(video)", video, video.ShowControls && video.Playback is HeadlessVideo player ? player.PlayOrPause : null, indent);
+                    break;
                 case WebView web:
                     Add(lines, "(web page" + (web.Source is UrlWebViewSource url ? ": " + url.Url : "") + ")", web, null, indent);
                     break;

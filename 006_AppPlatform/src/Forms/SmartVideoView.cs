@@ -25,7 +25,14 @@ namespace App.Platform.Forms
 
         public event Action<VideoNetworksStatus> StatusChanged;
 
-        public bool Autoplay { get; set; }
+        /// <summary>
+        /// Plays as soon as the URL is set; without it the player loads the video paused and shows its controls.
+        /// </summary>
+        public bool Autoplay
+        {
+            get => !VideoView.ShowControls;
+            set => VideoView.ShowControls = !value;
+        }
 
         public bool IsLoopEnabled { get; set; }
 
@@ -59,7 +66,7 @@ namespace App.Platform.Forms
         public SmartVideoView()
         {
             ThumbnailImage = new Image { Aspect = Aspect.AspectFill };
-            VideoView = new VideoView { IsVisible = false };
+            VideoView = new VideoView { IsVisible = false, ShowControls = true };
             WebView = new EmbeddedVideoWebView { IsVisible = false };
             WebView.StatusChanged += status => StatusChanged?.Invoke(status);
 
@@ -118,9 +125,15 @@ namespace App.Platform.Forms
             WebView.IsVisible = false;
             VideoView.IsVisible = true;
 
-            if (Autoplay)
+            _ = LoadNativeAsync(_url);
+        }
+
+        private async Task LoadNativeAsync(string url)
+        {
+            await VideoView.PlayAsync(url);
+            if (!Autoplay)
             {
-                _ = VideoView.PlayAsync(_url);
+                await VideoView.PauseAsync();
             }
         }
     }

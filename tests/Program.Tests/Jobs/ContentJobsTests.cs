@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Xunit;
@@ -86,6 +88,64 @@ namespace Program.Tests.Jobs
             phone.Type("Search workouts", "full\\n");
             Assert.Contains("Full body strength", phone.Screen.ToString());
             Assert.DoesNotContain("Anna's core plan", phone.Screen.ToString());
+        }
+
+        [Fact]
+        public void J39_a_member_opens_a_timed_workout_its_sounds_download_and_the_timer_runs()
+        {
+            var phone = SignedIn();
+            phone.Do("menu");
+            phone.Do("tap My development");
+            phone.Do("tap Workouts");
+            phone.Do("tap Cardio");
+            phone.Do("tap Tabata burner");
+            Assert.Contains("<Start workout>", phone.Screen.ToString());
+            var downloads = Path.Combine(Environment.GetEnvironmentVariable("PROGRAM_APP_DATA"), "cache", "downloads");
+            Assert.Equal(3, Directory.GetFiles(downloads, "*.wav").Length);
+
+            phone.Do("tap ToolbarLayoutButtonEmptyToolbarStarButton");
+            Assert.Contains(_server.Data.All("stars"), s => (long)s["user_id"] == 101 && (string)s["starrable_type"] == "workout" && (long)s["starrable_id"] == 1);
+
+            phone.Do("tap Start workout");
+            phone.Do("tap Start");
+            Assert.Contains("Get ready", phone.Screen.ToString());
+            Assert.Contains("(video playing: https://videos.pulse.example/jacks-loop.mp4, looped)", phone.Screen.ToString());
+            phone.Do("wait 2.2");
+            Assert.Contains("Work", phone.Screen.Lines.Select(l => l.Text));
+            phone.Do("tap Stop");
+        }
+
+        [Fact]
+        public void J40_a_member_logs_an_exercise_result_sees_it_in_the_history_and_deletes_it()
+        {
+            var phone = SignedIn();
+            phone.Do("menu");
+            phone.Do("tap My development");
+            phone.Do("tap Workouts");
+            phone.Do("tap Strength");
+            phone.Do("tap Full body strength");
+            phone.Do("tap Start workout");
+            phone.Do("tap Push-up");
+            Assert.Contains("Exercise history", phone.Screen.ToString());
+
+            phone.Do("tap Track progress");
+            phone.Do("tap Submit");
+            Assert.Contains("New Exercise Log", phone.Screen.ToString());
+            var fields = phone.Screen.Lines.Where(l => l.Text == "[: ]").Select(l => l.Number).ToList();
+            phone.Do($"type #{fields[0]} 3");
+            phone.Do($"type #{fields[2]} 5");
+            phone.Do("tap Submit");
+            Assert.DoesNotContain("New Exercise Log", phone.Screen.ToString());
+            Assert.Contains("3 sets", phone.Screen.Lines.Select(l => l.Text));
+            Assert.Contains("5 kg", phone.Screen.Lines.Select(l => l.Text));
+            var kept = _server.Data.All("diaries").Single(d => (long)d["excercise_id"] == 22 && (bool)d["deleted"] == false);
+            Assert.Equal(101, (long)kept["user_id"]);
+
+            phone.Do("tap LogСrossButton");
+            Assert.Contains("Delete the record", phone.Screen.Dialog);
+            phone.Do("answer Delete");
+            Assert.DoesNotContain("3 sets", phone.Screen.Lines.Select(l => l.Text));
+            Assert.True((bool)kept["deleted"]);
         }
     }
 }

@@ -117,6 +117,20 @@ namespace Member.Base.Pages.Workouts
             NotesLabel = new Label();
             NavigableElementHelper.SetStyleClass(NotesLabel, "StackLayoutStackLayoutBottomSectionLabelDescription");
 
+            // The exercise's history (the member's diary entries), rendered by GetExerciseLogView, and its loading
+            // indicator.
+            _historyLayout = new StackLayout();
+            _historyLayout.SetStyleClass("LogHistoryLayout");
+            BindableLayout.SetItemTemplate(_historyLayout, new DataTemplate(GetExerciseLogView));
+
+            _historyIndicator = new ActivityIndicator()
+            {
+                HorizontalOptions = LayoutOptions.Center,
+                VerticalOptions = LayoutOptions.Start,
+                IsRunning = true
+            };
+            _historyIndicator.SetStyleClass("LoadingPageActivityIndicator");
+
             // Create custom controls:
 
             LabelsLayout = new StackLayout
@@ -197,7 +211,23 @@ namespace Member.Base.Pages.Workouts
                         Children = { SubtitleLabel, DescriptionLabel }
                     },
                     NotesSeparator,
-                    NotesLayout
+                    NotesLayout,
+                    new StackLayout
+                    {
+                        Orientation = StackOrientation.Horizontal,
+                        Children =
+                        {
+                            new Label { Text = Localization.PreviewExercisePage.ExerciseHistory, StyleClass = new[] { "HistoryLabel" } },
+                            new Label
+                            {
+                                Text = Localization.PreviewExercisePage.TrackProgress,
+                                StyleClass = new[] { "NewExerciseButton" },
+                                GestureRecognizers = { new TapGestureRecognizer { Command = new Command(OnNewExerciseLog) } }
+                            }
+                        }
+                    },
+                    _historyLayout,
+                    _historyIndicator
                 }
             };
 
@@ -273,14 +303,16 @@ namespace Member.Base.Pages.Workouts
         /// <summary>
         /// Loads page.
         /// </summary>
-        protected override Task LoadPageAsync()
+        protected override async Task LoadPageAsync()
         {
             var num = Workout.Excercises.IndexOf(Intent);
             // IndexOf is zero-based, so the tracked number is one-based. The first exercise is
             // sent as 1. An exercise not found in the list gives -1 and is sent as 0.
             StatsController.TrackWorkoutEvent(TickHash.OperationNameEnum.PreviewExercise, Workout.Id, num + 1);      
 
-            return base.LoadPageAsync();
+            // The history loads after the base data, so it fills in after the exercise details.
+            await base.LoadPageAsync();
+            await LoadDiaries();
         }
 
         protected async Task LoadDiaries()

@@ -144,7 +144,7 @@ namespace Member.Base.Pages.Workouts
                     UpdateToolbar();
                 })
             };
-
+            ToolbarElements.Add(ToolbarStarButton);
         }
 
         protected virtual void SplashAnimation()

@@ -11,7 +11,7 @@ namespace App.Platform.Forms.Controls
 	public class VideoView : View
 	{
 		protected ActivityIndicator activityIndicator;
-		protected TaskCompletionSource<bool> playerCompletionSource;
+		protected TaskCompletionSource<bool> playerCompletionSource = new TaskCompletionSource<bool>();
 		protected IPlayback playback;
 
 		/// <summary>

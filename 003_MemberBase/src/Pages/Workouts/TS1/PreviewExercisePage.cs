@@ -20,19 +20,6 @@ namespace Member.Base.Pages.Workouts.TS1
             UppercaseLabels = false;
             
             base.SetupControls();
-            
-            // The history list and its loading indicator are created here so SetupLayout can place
-            // them.
-            _historyLayout = new StackLayout();
-            _historyLayout.SetStyleClass("LogHistoryLayout");
-
-            _historyIndicator = new ActivityIndicator()
-            {
-                HorizontalOptions = LayoutOptions.Center,
-                VerticalOptions = LayoutOptions.Start,
-                IsRunning = true
-            };
-            _historyIndicator.SetStyleClass("LoadingPageActivityIndicator");
         }
 
         protected override void SetupLayout()
@@ -104,9 +91,6 @@ namespace Member.Base.Pages.Workouts.TS1
                 Command = new Command(OnNewExerciseLog)
             });
 
-            // Each history entry is rendered by GetExerciseLogView.
-            BindableLayout.SetItemTemplate(_historyLayout, new DataTemplate(GetExerciseLogView));
-
             var detailsLayout = new Grid();
             detailsLayout.SetStyleClass("DetailsLayout");
             detailsLayout.Children.Add(_kindsLayout);
@@ -137,15 +121,6 @@ namespace Member.Base.Pages.Workouts.TS1
             Content = gridLayout;
 
             gridLayout.LayoutChanged += ContentLayoutChanged;
-        }
-
-        protected override async Task LoadPageAsync()
-        {
-            await base.LoadPageAsync();
-
-            // Diaries load after the base data, so the history fills in after the exercise
-            // details.
-            await LoadDiaries();
         }
 
         protected override void OnIntentSet()
