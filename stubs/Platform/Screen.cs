@@ -17,6 +17,7 @@ namespace Stubs.Platform
         #region - Fields
 
         static readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> ItemViews = new();
+        static readonly ConditionalWeakTable<View, DataTemplate> MadeFrom = new();
 
         readonly List<(string Header, List<ScreenLine> Lines)> _sections = new();
         bool _inPopup;
@@ -339,10 +340,13 @@ namespace Stubs.Platform
         {
             shown.Add(item);
             var cache = ItemViews.GetOrCreateValue(view);
-            if (cache.TryGetValue(item, out var made))
-                return made;
             if (template is DataTemplateSelector selector)
                 template = selector.SelectTemplate(item, view);
+            // A replaced item whose selector now picks another template gets a new view, as a renderer makes one.
+            if (cache.TryGetValue(item, out var made) && MadeFrom.TryGetValue(made, out var from) && from == template)
+                return made;
+            if (made != null)
+                view.RemoveLogicalChild(made);
             var content = template.CreateContent();
             made = content as View ?? (content as ViewCell)?.View;
             if (made == null)
@@ -350,6 +354,7 @@ namespace Stubs.Platform
             made.BindingContext = item;
             view.AddLogicalChild(made);
             cache[item] = made;
+            MadeFrom.AddOrUpdate(made, template);
             return made;
         }
 

@@ -147,5 +147,46 @@ namespace Program.Tests.Jobs
             Assert.DoesNotContain("3 sets", phone.Screen.Lines.Select(l => l.Text));
             Assert.True((bool)kept["deleted"]);
         }
+
+        [Fact]
+        public void J36_a_member_browses_on_demand_media_filters_it_and_expands_and_stars_a_row()
+        {
+            var phone = SignedIn();
+            phone.Do("menu");
+            phone.Do("tap My development");
+            phone.Do("tap News");
+            Assert.Equal(new[] { "FEATURED", "Yoga flows", "HOW TO", "WORKOUT WEEKS", "Studio news" },
+                phone.Screen.Lines.Where(l => l.Indent == "- ").Select(l => l.Text));
+
+            phone.Do("tap HOW TO");
+            Assert.Equal("HOW TO", phone.Screen.Title);
+            phone.Do("tap Legs");
+            Assert.Contains("How to squat", phone.Screen.ToString());
+            Assert.DoesNotContain("How to hold a plank", phone.Screen.ToString());
+            phone.Do("back");
+            phone.Do("back");
+
+            phone.Do("tap Yoga flows");
+            var sunrise = phone.Screen.Lines.First(l => l.Text == "Sunrise yoga").Number;
+            phone.Do("tap #" + (sunrise + 1));
+            Assert.Contains("with Maya Lind", phone.Screen.Lines.Select(l => l.Text));
+            Assert.Contains("15 min", phone.Screen.Lines.Select(l => l.Text));
+            Assert.Contains("A slow flow to open the hips and shoulders.", phone.Screen.Lines.Select(l => l.Text));
+            phone.Do("tap CollectionViewButtonUnStarred");
+            Assert.Contains(_server.Data.All("stars"), s => (long)s["user_id"] == 101 && (string)s["starrable_type"] == "announcement" && (long)s["starrable_id"] == 701);
+            Assert.Contains("<(CollectionViewButtonStarred)>", phone.Screen.ToString());
+            phone.Do("back");
+
+            phone.Do("tap FILTER");
+            phone.Do("tap INSTRUCTOR");
+            phone.Do("tap MAYA LIND");
+            Assert.Contains("<SHOW 2 CLASSES>", phone.Screen.ToString());
+            phone.Do("tap MOOD");
+            phone.Do("tap UPLIFTING");
+            Assert.Contains("<SHOW 0 CLASSES>", phone.Screen.ToString());
+            phone.Do("tap RELAXED");
+            phone.Do("tap SHOW 2 CLASSES");
+            Assert.Equal(new[] { "Evening stretch", "Sunrise yoga" }, phone.Screen.Lines.Where(l => l.Text.Contains(" yoga") || l.Text.Contains(" stretch")).Select(l => l.Text));
+        }
     }
 }

@@ -39,6 +39,9 @@ namespace Member.Frame.Cells.CollectionCells
             _indexLabel.SetStyleClass(nameof(CollectionAnnouncementCell) + "Index");
             var arrowButton = new ImageButton();
             arrowButton.SetStyleClass(nameof(CollectionAnnouncementCell) + "Arrow");
+            // The arrow expands or collapses the row through its view model's command.
+            arrowButton.SetBinding(ImageButton.CommandProperty, nameof(AnnouncementViewModel.ExpandCommand));
+            arrowButton.SetBinding(ImageButton.CommandParameterProperty, ".");
 
             // The video and the image share row 0, and only one of them is made visible per model.
             LayoutCell.Children.Add(_videoView);

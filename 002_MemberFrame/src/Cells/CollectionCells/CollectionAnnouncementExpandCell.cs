@@ -65,10 +65,10 @@ namespace Member.Frame.Cells.CollectionCells
             var announcement = model.GetModelFromObject<Index>();
             if (announcement != null)
             {
-                // Tag category 3 supplies the trainer and category 2 the duration; only the first
-                // tag of each is used.
+                // Tag category 3 supplies the trainer and category 7 (media durations, as in the
+                // filters) the duration; only the first tag of each is used.
                 var tag = TagsHelper.GetSpecificTagsByCategory(announcement.Tags, 3).FirstOrDefault();
-                var duration = TagsHelper.GetSpecificTagsByCategory(announcement.Tags, 2).FirstOrDefault();
+                var duration = TagsHelper.GetSpecificTagsByCategory(announcement.Tags, 7).FirstOrDefault();
                 _descriptionLabel.Text = announcement.Description;
                 // With no trainer name the label is cleared instead of showing a bare "with ".
                 _trainerLabel.Text = !string.IsNullOrEmpty(tag?.Name) ? "with " + tag.Name : null;
