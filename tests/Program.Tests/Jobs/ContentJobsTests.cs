@@ -188,5 +188,31 @@ namespace Program.Tests.Jobs
             phone.Do("tap SHOW 2 CLASSES");
             Assert.Equal(new[] { "Evening stretch", "Sunrise yoga" }, phone.Screen.Lines.Where(l => l.Text.Contains(" yoga") || l.Text.Contains(" stretch")).Select(l => l.Text));
         }
+
+        [Fact]
+        public void J37_a_member_opens_a_video_stars_it_for_good_and_opens_a_document()
+        {
+            var phone = SignedIn();
+            phone.Do("menu");
+            phone.Do("tap My development");
+            phone.Do("tap News");
+            phone.Do("tap Yoga flows");
+            phone.Do("tap Power vinyasa");
+            Assert.Equal("AnnouncementPage", phone.Screen.Title);
+            Assert.Contains("(video paused: https://videos.pulse.example/power-vinyasa.mp4)", phone.Screen.ToString());
+            phone.Do("tap ToolbarLayoutButtonEmptyToolbarStarButton");
+            Assert.Contains(_server.Data.All("stars"), s => (long)s["user_id"] == 101 && (string)s["starrable_type"] == "announcement" && (long)s["starrable_id"] == 702);
+            phone.Do("back");
+            phone.Do("tap Power vinyasa");
+            Assert.Contains("<(ToolbarLayoutButtonFilledToolbarStarButton)>", phone.Screen.ToString());
+            phone.Do("back");
+            phone.Do("back");
+
+            phone.Do("tap WORKOUT WEEKS");
+            phone.Do("tap Week 1");
+            phone.Do("tap Week 1 plan");
+            Assert.Equal("Week 1 plan", phone.Screen.Title);
+            Assert.Contains("week-1-plan.pdf)", phone.Screen.ToString());
+        }
     }
 }

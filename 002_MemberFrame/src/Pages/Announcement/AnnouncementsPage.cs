@@ -73,8 +73,6 @@ namespace Member.Frame.Pages.Announcement
         {
             base.SetupLayout();
 
-            CollectionList.SelectionMode = SelectionMode.None;
-
             _layoutPage = new Grid();
             NavigableElementHelper.SetStyleClass(_layoutPage, "PageLayout");
             _layoutPage.Children.Add(CollectionList);
