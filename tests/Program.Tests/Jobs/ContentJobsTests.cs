@@ -19,10 +19,17 @@ namespace Program.Tests.Jobs
             _server = server;
         }
 
-        Phone SignedIn()
+        bool StarredByAnna(string type, long id) => _server.Data.All("stars").Any(s =>
+            (long)s["user_id"] == 101 && (string)s["starrable_type"] == type && (long)s["starrable_id"] == id);
+
+        /// <summary>Anna signed in on a new install, then the menu's My development item opened.</summary>
+        Phone SignedInAt(string item)
         {
             var phone = Phone.Start(_server);
             phone.SignIn("anna@club.example", "anna123");
+            phone.Do("menu");
+            phone.Do("tap My development");
+            phone.Do("tap " + item);
             return phone;
         }
 
@@ -37,7 +44,8 @@ namespace Program.Tests.Jobs
             shortcut["title"] = "Stopwatch";
             try
             {
-                var phone = SignedIn();
+                var phone = Phone.Start(_server);
+                phone.SignIn("anna@club.example", "anna123");
                 phone.Do("tap Stopwatch");
                 Assert.Equal("Stopwatch", phone.Screen.Title);
 
@@ -68,10 +76,7 @@ namespace Program.Tests.Jobs
         [Fact]
         public void J38_a_member_browses_workouts_by_category_searches_and_sees_only_their_private_ones()
         {
-            var phone = SignedIn();
-            phone.Do("menu");
-            phone.Do("tap My development");
-            phone.Do("tap Workouts");
+            var phone = SignedInAt("Workouts");
             Assert.Equal("Workouts", phone.Screen.Title);
             Assert.DoesNotContain("Old plans", phone.Screen.ToString());
 
@@ -88,15 +93,20 @@ namespace Program.Tests.Jobs
             phone.Type("Search workouts", "full\\n");
             Assert.Contains("Full body strength", phone.Screen.ToString());
             Assert.DoesNotContain("Anna's core plan", phone.Screen.ToString());
+
+            phone.Type("Search workouts", "\\n");
+            var star = phone.Screen.Lines.First(l => l.Text == "Full body strength").Number + 2;
+            phone.Do("tap #" + star);
+            Assert.True(StarredByAnna("workout", 2));
+            phone.Do("tap ToolbarLayoutButtonEmptyToolbarStarButton");
+            Assert.Contains("Full body strength", phone.Screen.ToString());
+            Assert.DoesNotContain("Anna's core plan", phone.Screen.ToString());
         }
 
         [Fact]
         public void J39_a_member_opens_a_timed_workout_its_sounds_download_and_the_timer_runs()
         {
-            var phone = SignedIn();
-            phone.Do("menu");
-            phone.Do("tap My development");
-            phone.Do("tap Workouts");
+            var phone = SignedInAt("Workouts");
             phone.Do("tap Cardio");
             phone.Do("tap Tabata burner");
             Assert.Contains("<Start workout>", phone.Screen.ToString());
@@ -104,7 +114,7 @@ namespace Program.Tests.Jobs
             Assert.Equal(3, Directory.GetFiles(downloads, "*.wav").Length);
 
             phone.Do("tap ToolbarLayoutButtonEmptyToolbarStarButton");
-            Assert.Contains(_server.Data.All("stars"), s => (long)s["user_id"] == 101 && (string)s["starrable_type"] == "workout" && (long)s["starrable_id"] == 1);
+            Assert.True(StarredByAnna("workout", 1));
 
             phone.Do("tap Start workout");
             phone.Do("tap Start");
@@ -118,10 +128,7 @@ namespace Program.Tests.Jobs
         [Fact]
         public void J40_a_member_logs_an_exercise_result_sees_it_in_the_history_and_deletes_it()
         {
-            var phone = SignedIn();
-            phone.Do("menu");
-            phone.Do("tap My development");
-            phone.Do("tap Workouts");
+            var phone = SignedInAt("Workouts");
             phone.Do("tap Strength");
             phone.Do("tap Full body strength");
             phone.Do("tap Start workout");
@@ -151,10 +158,7 @@ namespace Program.Tests.Jobs
         [Fact]
         public void J36_a_member_browses_on_demand_media_filters_it_and_expands_and_stars_a_row()
         {
-            var phone = SignedIn();
-            phone.Do("menu");
-            phone.Do("tap My development");
-            phone.Do("tap News");
+            var phone = SignedInAt("News");
             Assert.Equal(new[] { "FEATURED", "Yoga flows", "HOW TO", "WORKOUT WEEKS", "Studio news" },
                 phone.Screen.Lines.Where(l => l.Indent == "- ").Select(l => l.Text));
 
@@ -173,7 +177,7 @@ namespace Program.Tests.Jobs
             Assert.Contains("15 min", phone.Screen.Lines.Select(l => l.Text));
             Assert.Contains("A slow flow to open the hips and shoulders.", phone.Screen.Lines.Select(l => l.Text));
             phone.Do("tap CollectionViewButtonUnStarred");
-            Assert.Contains(_server.Data.All("stars"), s => (long)s["user_id"] == 101 && (string)s["starrable_type"] == "announcement" && (long)s["starrable_id"] == 701);
+            Assert.True(StarredByAnna("announcement", 701));
             Assert.Contains("<(CollectionViewButtonStarred)>", phone.Screen.ToString());
             phone.Do("back");
 
@@ -192,16 +196,13 @@ namespace Program.Tests.Jobs
         [Fact]
         public void J37_a_member_opens_a_video_stars_it_for_good_and_opens_a_document()
         {
-            var phone = SignedIn();
-            phone.Do("menu");
-            phone.Do("tap My development");
-            phone.Do("tap News");
+            var phone = SignedInAt("News");
             phone.Do("tap Yoga flows");
             phone.Do("tap Power vinyasa");
             Assert.Equal("AnnouncementPage", phone.Screen.Title);
             Assert.Contains("(video paused: https://videos.pulse.example/power-vinyasa.mp4)", phone.Screen.ToString());
             phone.Do("tap ToolbarLayoutButtonEmptyToolbarStarButton");
-            Assert.Contains(_server.Data.All("stars"), s => (long)s["user_id"] == 101 && (string)s["starrable_type"] == "announcement" && (long)s["starrable_id"] == 702);
+            Assert.True(StarredByAnna("announcement", 702));
             phone.Do("back");
             phone.Do("tap Power vinyasa");
             Assert.Contains("<(ToolbarLayoutButtonFilledToolbarStarButton)>", phone.Screen.ToString());
