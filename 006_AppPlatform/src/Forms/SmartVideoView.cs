@@ -130,6 +130,7 @@ namespace App.Platform.Forms
 
         private async Task LoadNativeAsync(string url)
         {
+            await VideoView.ConfigureAsync(IsLoopEnabled);
             await VideoView.PlayAsync(url);
             if (!Autoplay)
             {
