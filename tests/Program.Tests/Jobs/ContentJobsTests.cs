@@ -200,7 +200,7 @@ namespace Program.Tests.Jobs
             phone.Do("tap Yoga flows");
             phone.Do("tap Power vinyasa");
             Assert.Equal("AnnouncementPage", phone.Screen.Title);
-            Assert.Contains("(video paused: https://videos.pulse.example/power-vinyasa.mp4)", phone.Screen.ToString());
+            Assert.Contains("(video paused: https://videos.pulse.example/power-vinyasa.mp4, looped)", phone.Screen.ToString());
             phone.Do("tap ToolbarLayoutButtonEmptyToolbarStarButton");
             Assert.True(StarredByAnna("announcement", 702));
             phone.Do("back");
