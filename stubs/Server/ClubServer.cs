@@ -61,8 +61,13 @@ namespace Stubs.Server
             UsersApi.Map(routes);
             AppApi.Map(routes);
             MediaApi.Map(routes);
+            TrainersApi.Map(routes);
+            AppointmentsApi.Map(routes);
+            FeedbackApi.Map(routes);
             ScheduleApi.Map(routes);
             TagsApi.Map(routes);
+            ShopApi.Map(routes);
+            StripeStandIn.Map(app);
             app.MapFallback("{**path}", context => routes.Dispatch(context, false, call =>
                 Reply.Error(404, $"No route for {context.Request.Method} {context.Request.Path}.")));
             return app;

@@ -2,8 +2,8 @@
 //
 // data.json's "timetable" holds the classes: weekly ones ("days": ISO weekdays 1-7, "time" in club time) and
 // one-off ones ("day": days from the server's start, or "date": "yyyy-MM-dd"). Each item carries its service
-// (service_id, title, description, service_category_id, activity_category_id, tag_ids, group_size), trainer
-// (trainer_id, trainer_name), location_id and sub_location_name, duration_in_minutes, "booked" and "waiting"
+// ("services": service_id; its own title, description, service_category_id, activity_category_id, tag_ids,
+// group_size), trainer_id ("trainers"), location_id and sub_location_name, duration_in_minutes, "booked" and "waiting"
 // (other members already in), room_id (a room map in "rooms") with "taken_spot_ids", livestream_url/origin/
 // youtube_id, individual. A class's id is the item's id * 100000 + its day number (days since 2020-01-01).
 // "bookings" holds the members' places: {occurrence_id (or timetable_id and day), user_id, state: joined,
@@ -98,7 +98,7 @@ namespace Stubs.Server
             };
         }
 
-        static TimeZoneInfo Zone(ClubData data)
+        public static TimeZoneInfo Zone(ClubData data)
         {
             var name = (string)data.All("clubs").FirstOrDefault()?["time_zone"];
             try { return name == null ? TimeZoneInfo.Utc : TimeZoneInfo.FindSystemTimeZoneById(name); }
@@ -135,7 +135,8 @@ namespace Stubs.Server
         static bool IsFull(ClubData data, Class found) => Joined(data, found) >= ((int?)found.Item["group_size"] ?? int.MaxValue);
 
         /// <summary>Hours before the start within which a cancel is late (the club's late_cancel_hours, else 12).</summary>
-        static double LateHours(Call call) => (double?)call.Club?["settings"]?["late_cancel_hours"] ?? 12;
+        static double LateHours(Call call) => call.Club?["settings"]?["late_cancel_hours"] is JsonNode hours
+            ? double.Parse(hours.ToJsonString(), CultureInfo.InvariantCulture) : 12;
 
         /// <summary>What the member may do with the class now.</summary>
         static List<string> Actions(Call call, Class found, JsonObject booking)
@@ -151,15 +152,16 @@ namespace Stubs.Server
                 case "requested":
                     return new List<string> { "join", "decline" };
                 default:
-                    return new List<string> { IsFull(call.Data, found) ? "wait" : "join" };
+                    // A full class offers join too: the app answers the full class's error with a wait.
+                    return new List<string> { "join" };
             }
         }
 
         /// <summary>The member's active package that covers the service and has a credit left.</summary>
-        static JsonObject PackageFor(ClubData data, long userId, long serviceId, DateTime at)
+        public static JsonObject PackageFor(ClubData data, long userId, long serviceId, DateTime at)
         {
             return data.All("client_service_packages").FirstOrDefault(x =>
-                (long?)x["user_id"] == userId && (bool?)x["paused"] != true &&
+                (long?)x["user_id"] == userId && (bool?)x["paused"] != true && (bool?)x["refunded"] != true &&
                 Nodes.Ids(x["service_ids"]).Contains(serviceId) &&
                 ((long?)x["credits_used"] ?? 0) < ((long?)x["credits_total"] ?? 0) &&
                 (x["valid_until"] == null || DateTime.Parse((string)x["valid_until"], CultureInfo.InvariantCulture).Date >= at.Date));
@@ -220,14 +222,9 @@ namespace Stubs.Server
         }
 
         /// <summary>Joins (or, without booking, checks a join): the class must be open, not clashing, not full and covered by a credit; a room map class needs a free spot.</summary>
-        static Reply Join(Call call, bool book)
+        static Reply Join(Call call, bool book) => OnClass(call, (found, userId) =>
         {
             var data = call.Data;
-            var found = Occurrence(call);
-            var client = Client(call);
-            if (found == null || client == null)
-                return Reply.Error(404, "No such class.", "id", "invalid");
-            var userId = (long)client["id"];
             var booking = BookingOf(data, found.Id, userId);
             var spotId = (long?)call.Json["room_map_spot_id"];
 
@@ -262,17 +259,12 @@ namespace Stubs.Server
             booking["room_map_spot_id"] = spotId;
             booking["client_service_package_id"] = Nodes.Copy(package["id"]);
             return Show(call, found);
-        }
+        });
 
         /// <summary>Puts the member on a full class's wait list, at its end.</summary>
-        static Reply Wait(Call call)
+        static Reply Wait(Call call) => OnClass(call, (found, userId) =>
         {
             var data = call.Data;
-            var found = Occurrence(call);
-            var client = Client(call);
-            if (found == null || client == null)
-                return Reply.Error(404, "No such class.", "id", "invalid");
-            var userId = (long)client["id"];
             var booking = BookingOf(data, found.Id, userId);
             if (found.OccursAt <= DateTime.UtcNow)
                 return Failed(call, found, userId, "occurrence_booking_after_occurrence_started_time_passed");
@@ -286,21 +278,16 @@ namespace Stubs.Server
             data.Root["bookings"] = data.Root["bookings"] ?? new JsonArray();
             data.Root["bookings"].AsArray().Add(new JsonObject { ["occurrence_id"] = found.Id, ["user_id"] = userId, ["state"] = "waiting" });
             return Show(call, found);
-        }
+        });
 
         /// <summary>
         /// cancel (a joined place, in time: the credit comes back), late_cancel (a joined place within the late
         /// hours: the credit is kept), leave (the wait list), decline (an invitation). A place freed goes to the
         /// first on the wait list.
         /// </summary>
-        static Reply Remove(Call call, string action)
+        static Reply Remove(Call call, string action) => OnClass(call, (found, userId) =>
         {
             var data = call.Data;
-            var found = Occurrence(call);
-            var client = Client(call);
-            if (found == null || client == null)
-                return Reply.Error(404, "No such class.", "id", "invalid");
-            var userId = (long)client["id"];
             var booking = BookingOf(data, found.Id, userId);
             if (booking == null)
                 return Failed(call, found, userId, "occurrence_cancelling_already_cancelled");
@@ -318,7 +305,7 @@ namespace Stubs.Server
                 next["client_service_package_id"] = Nodes.Copy(credit["id"]);
             }
             return Show(call, found);
-        }
+        });
 
         /// <summary>The class's room map: its layout, spots and the spots taken.</summary>
         static Reply RoomMap(Call call)
@@ -335,7 +322,7 @@ namespace Stubs.Server
                 ["occurrence"] = new JsonObject
                 {
                     ["id"] = found.Id,
-                    ["trainer"] = new JsonObject { ["id"] = Nodes.Copy(found.Item["trainer_id"]), ["title"] = Nodes.Copy(found.Item["trainer_name"]) },
+                    ["trainer"] = new JsonObject { ["id"] = Nodes.Copy(found.Item["trainer_id"]), ["title"] = TrainerName(call.Data, found.Item) },
                     ["occurrence_client_spots"] = new JsonArray(taken),
                     ["room_map"] = Nodes.Copy(room)
                 }
@@ -347,6 +334,14 @@ namespace Stubs.Server
         #region Helpers
 
         static Class Occurrence(Call call) => Find(call.Data, call.RouteId());
+
+        /// <summary>Runs the handler on the route's class for the client the request acts for; 404 for neither.</summary>
+        static Reply OnClass(Call call, Func<Class, long, Reply> handler)
+        {
+            var found = Occurrence(call);
+            var client = Client(call);
+            return found == null || client == null ? Reply.Error(404, "No such class.", "id", "invalid") : handler(found, (long)client["id"]);
+        }
 
         /// <summary>The client the request acts for: client_id if it is the member or their linked client, else the member.</summary>
         static JsonObject Client(Call call)
@@ -365,6 +360,10 @@ namespace Stubs.Server
             return (room?["spots"] as JsonArray ?? new JsonArray()).OfType<JsonObject>()
                 .Where(x => (bool?)x["disabled"] != true).Select(x => (long)x["id"]).Except(taken).ToHashSet();
         }
+
+        /// <summary>The name of the class's trainer (in "trainers").</summary>
+        static string TrainerName(ClubData data, JsonObject item) =>
+            data.Find("trainers", (long?)item["trainer_id"]) is JsonObject trainer ? Shapes.Name(trainer) : null;
 
         /// <summary>The ids of the member's stars of one kind.</summary>
         public static HashSet<long> Starred(ClubData data, long userId, string type) =>
@@ -395,7 +394,7 @@ namespace Stubs.Server
                 ["duration_in_hours"] = found.Minutes / 60,
                 ["duration_in_minutes"] = found.Minutes % 60,
                 ["trainer_id"] = Nodes.Copy(item["trainer_id"]),
-                ["trainer_name"] = Nodes.Copy(item["trainer_name"]),
+                ["trainer_name"] = TrainerName(data, item),
                 ["location_name"] = Nodes.Copy(location?["name"]),
                 ["sub_location_name"] = Nodes.Copy(item["sub_location_name"] ?? location?["name"]),
                 ["service_id"] = Nodes.Copy(item["service_id"]),

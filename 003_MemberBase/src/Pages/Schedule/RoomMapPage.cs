@@ -305,14 +305,14 @@ namespace Member.Base.Pages.Schedule
         private Task ChooseSpot(long id)
         {
             this.SpotSelectedAction.Invoke(id);
-            this.SetForResult();
+            this.SetForResult(true);
             return Task.FromResult(false);
         }
 
         protected override void SetForResult(object result = null, bool isPopBack = true)
         {
             // A null result is sent back as false.
-            base.SetForResult(result ?? false);
+            base.SetForResult(result ?? false, isPopBack);
         }
     }
 
