@@ -62,6 +62,7 @@ namespace Stubs.Server
             AppApi.Map(routes);
             DirectoriesApi.Map(routes);
             TransactionsApi.Map(routes);
+            MediaApi.Map(routes);
             TrainersApi.Map(routes);
             AppointmentsApi.Map(routes);
             FeedbackApi.Map(routes);
@@ -100,6 +101,9 @@ namespace Stubs.Server
             _app = app;
             _data = data;
         }
+
+        /// <summary>The server, for what is not a JSON API path (e.g. media files).</summary>
+        public WebApplication App => _app;
 
         public void Map(string method, string path, bool signedIn, Func<Call, Reply> handler)
         {
