@@ -3,6 +3,9 @@ using System;
 using System.Globalization;
 using System.Linq;
 using System.Threading;
+using App.Platform.Ioc;
+using App.Platform.Services.AppLinkService;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 
 namespace Stubs.Platform
@@ -11,7 +14,7 @@ namespace Stubs.Platform
     public class Commands
     {
         /// <summary>The commands, shown at the start and for an unknown command.</summary>
-        public const string Help = "screen | tap <text> | tap #<n> | type #<n> <text>[\\n] | pick #<n> <item> | answer <button or text> | back | menu | link <url> | wait <seconds> | quit";
+        public const string Help = "screen | tap <text> | tap #<n> | type #<n> <text>[\\n] | pick #<n> <item> | answer <button or text> | back | menu | link <url> | push <message> [<link>] | network off|on | wait <seconds> | quit";
 
         /// <summary>The screen last shown; `#n` numbers refer to it.</summary>
         public Screen Screen { get; private set; }
@@ -39,6 +42,8 @@ namespace Stubs.Platform
                     "back" => Back(),
                     "menu" => Menu(),
                     "link" => Link(argument),
+                    "push" => Push(argument),
+                    "network" => Network(argument),
                     "wait" => Wait(argument),
                     "quit" => Stop(),
                     _ => "unknown command; commands: " + Help
@@ -193,6 +198,39 @@ namespace Stubs.Platform
         {
             var uri = new Uri(argument);
             Headless.Invoke(() => Application.Current.SendOnAppLinkRequestReceived(uri));
+            return null;
+        }
+
+        /// <summary>
+        /// A push notification, handed over as the phone's push receiver does: received (AppLinkService.ReceivePush),
+        /// then opened by the member (OpenPush). A last word with "://" is the notification's link.
+        /// </summary>
+        static string Push(string argument)
+        {
+            var space = argument.LastIndexOf(' ');
+            var last = argument[(space + 1)..];
+            var link = last.Contains("://") ? new Uri(last) : null;
+            var data = new AppLinkData { Message = link == null ? argument : argument[..Math.Max(space, 0)].Trim(), Link = link, Date = DateTime.UtcNow };
+            Headless.Invoke(() =>
+            {
+                // The receive and open calls stand on Member.Base's service, not on the interface.
+                dynamic service = Resolver.Resolve<IAppLinkService>();
+                service.ReceivePush(data);
+                service.OpenPush(data);
+            });
+            return null;
+        }
+
+        /// <summary>Flight mode: `network off` takes the phone's network away, `network on` gives it back.</summary>
+        static string Network(string argument)
+        {
+            var off = argument.ToLowerInvariant() switch
+            {
+                "off" => true,
+                "on" => false,
+                _ => throw new InvalidOperationException("give network off or network on")
+            };
+            Headless.Invoke(() => Connectivity.FlightMode = off);
             return null;
         }
 

@@ -1,5 +1,5 @@
 // Stand-in for Xamarin.Essentials (its netstandard build throws here): network access, read from this machine's
-// network interfaces; any interface that is up, loopback included, counts as Internet.
+// network interfaces; any interface that is up, loopback included, counts as Internet, unless flight mode is on.
 using System;
 using System.Linq;
 using System.Net.NetworkInformation;
@@ -28,11 +28,28 @@ namespace Xamarin.Essentials
         static readonly object Sync = new object();
         static EventHandler<ConnectivityChangedEventArgs> _changed;
         static NetworkAccess _last;
+        static bool _flightMode;
+
+        /// <summary>The phone's flight mode (the host's `network off|on`): no network access while on; a switch raises ConnectivityChanged.</summary>
+        public static bool FlightMode
+        {
+            get => _flightMode;
+            set
+            {
+                _flightMode = value;
+                OnNetworkChanged(null, EventArgs.Empty);
+            }
+        }
 
         public static NetworkAccess NetworkAccess
         {
             get
             {
+                if (_flightMode)
+                {
+                    return NetworkAccess.None;
+                }
+
                 var up = NetworkInterface.GetAllNetworkInterfaces().Any(i =>
                     i.OperationalStatus == OperationalStatus.Up ||
                     (i.NetworkInterfaceType == NetworkInterfaceType.Loopback && i.OperationalStatus != OperationalStatus.Down));
