@@ -9,7 +9,7 @@ namespace Host
     /// <summary>Starts Member.Frame's app headless and drives it with text commands read from standard input.</summary>
     public static class Program
     {
-        /// <summary>Options: --base-url &lt;url&gt;, --settle &lt;ms&gt; (how long the app must stay idle after a command).</summary>
+        /// <summary>Options: --base-url &lt;url&gt;, --access-key &lt;base32 key&gt;, --settle &lt;ms&gt; (how long the app must stay idle after a command).</summary>
         public static void Main(string[] args)
         {
             var registrator = new PlatformRegistrator();
@@ -17,6 +17,8 @@ namespace Host
             {
                 if (args[i] == "--base-url")
                     registrator.BaseUrl = args[++i];
+                else if (args[i] == "--access-key")
+                    registrator.AccessControlSecureKey = args[++i];
                 else if (args[i] == "--settle")
                     Headless.QuietMilliseconds = int.Parse(args[++i], CultureInfo.InvariantCulture);
             }

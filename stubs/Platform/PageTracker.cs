@@ -63,7 +63,7 @@ namespace Stubs.Platform
         }
 
         /// <summary>Gives the views of a page on screen their (stand-in) native views, so they measure, lay out and take focus.</summary>
-        void Enable(Element element)
+        internal void Enable(Element element)
         {
             foreach (var child in ((IElementController)element).LogicalChildren.ToList())
                 if (child is VisualElement visual && child is not Page)

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.RegularExpressions;
+using SkQrCodeImage = App.Platform.Forms.Controls.SkQrCodeImage;
 using Xamarin.Forms;
 
 namespace Stubs.Platform
@@ -19,6 +20,7 @@ namespace Stubs.Platform
 
         readonly List<(string Header, List<ScreenLine> Lines)> _sections = new();
         bool _inPopup;
+        PageTracker _pages;
 
         #endregion
 
@@ -46,7 +48,7 @@ namespace Stubs.Platform
         /// <summary>Reads the screen; call on the UI thread.</summary>
         public static Screen Capture(PageTracker pages, Dialogs dialogs)
         {
-            var screen = new Screen { CurrentPage = pages.Visible, Dialog = dialogs.Describe() };
+            var screen = new Screen { CurrentPage = pages.Visible, Dialog = dialogs.Describe(), _pages = pages };
             if (screen.CurrentPage == null)
             {
                 screen.Title = "(no page)";
@@ -172,6 +174,9 @@ namespace Stubs.Platform
                     if (spinner.IsRunning)
                         Add(lines, "(loading...)", spinner, null, indent);
                     break;
+                case SkQrCodeImage qr:
+                    Add(lines, string.IsNullOrEmpty(qr.QrCodeContent) ? "(no QR code)" : "(QR code: " + qr.QrCodeContent + ")", qr, null, indent);
+                    break;
                 case WebView web:
                     Add(lines, "(web page" + (web.Source is UrlWebViewSource url ? ": " + url.Url : "") + ")", web, null, indent);
                     break;
@@ -286,6 +291,13 @@ namespace Stubs.Platform
             var position = Math.Clamp(carousel.Position, 0, items.Count - 1);
             Add(lines, $"< {position + 1}/{items.Count} >", carousel, null, indent);
             var shown = new HashSet<object>();
+            // The renderer lays the item shown out at the carousel's size.
+            if (carousel.ItemTemplate != null && carousel.Width > 0 && Template(carousel, items[position], carousel.ItemTemplate, shown) is { } view
+                && view.Bounds.Size != carousel.Bounds.Size)
+            {
+                _pages.Enable(carousel);
+                view.Layout(new Rectangle(0, 0, carousel.Width, carousel.Height));
+            }
             WalkItem(lines, () => WalkTemplated(carousel, items[position], lines, indent, shown));
         }
 

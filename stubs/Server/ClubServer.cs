@@ -60,6 +60,7 @@ namespace Stubs.Server
             ClubsApi.Map(routes);
             UsersApi.Map(routes);
             AppApi.Map(routes);
+            IdentityApi.Map(routes);
             app.MapFallback("{**path}", context => routes.Dispatch(context, false, call =>
                 Reply.Error(404, $"No route for {context.Request.Method} {context.Request.Path}.")));
             return app;

@@ -16,6 +16,9 @@ namespace SkiaSharp.Views.Forms
         /// <summary>The size in pixels of the last painted surface.</summary>
         public SKSize CanvasSize { get; private set; }
 
+        /// <summary>What the last paint drew, as the phone's screen would show it.</summary>
+        public SKImage Snapshot { get; private set; }
+
         public event EventHandler<SKTouchEventArgs> Touch;
 
         /// <summary>
@@ -35,6 +38,8 @@ namespace SkiaSharp.Views.Forms
             {
                 CanvasSize = new SKSize(width, height);
                 OnPaintSurface(new SKPaintSurfaceEventArgs(surface, info));
+                Snapshot?.Dispose();
+                Snapshot = surface.Snapshot();
             }
         }
 
@@ -45,6 +50,12 @@ namespace SkiaSharp.Views.Forms
         protected virtual void OnTouch(SKTouchEventArgs e)
         {
             Touch?.Invoke(this, e);
+        }
+
+        /// <summary>Like the platform's view, it takes all the room it is offered.</summary>
+        protected override SizeRequest OnMeasure(double widthConstraint, double heightConstraint)
+        {
+            return new SizeRequest(new Size(double.IsInfinity(widthConstraint) ? 0 : widthConstraint, double.IsInfinity(heightConstraint) ? 0 : heightConstraint));
         }
 
         /// <summary>A new size repaints the surface, as the platform's view does.</summary>

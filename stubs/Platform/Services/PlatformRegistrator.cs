@@ -17,11 +17,15 @@ namespace Stubs.Platform.Services
         /// <summary>Overrides Configuration.json's BaseUrl when set (the host's --base-url).</summary>
         public string BaseUrl { get; set; }
 
+        /// <summary>The club's access-control key (base32) for the QR codes, when set (the host's --access-key).</summary>
+        public string AccessControlSecureKey { get; set; }
+
         public void RegisterTypes(IDependencyContainer c)
         {
-            if (!string.IsNullOrEmpty(BaseUrl))
+            if (!string.IsNullOrEmpty(BaseUrl) || !string.IsNullOrEmpty(AccessControlSecureKey))
             {
-                HostConfiguration.BaseUrlOverride = BaseUrl;
+                HostConfiguration.BaseUrlOverride = string.IsNullOrEmpty(BaseUrl) ? null : BaseUrl;
+                HostConfiguration.AccessControlSecureKeyOverride = string.IsNullOrEmpty(AccessControlSecureKey) ? null : AccessControlSecureKey;
                 c.RegisterSingle<IConfiguration, HostConfiguration>();
             }
             c.RegisterSingle<IDevice, HeadlessDevice>();

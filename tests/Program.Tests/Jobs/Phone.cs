@@ -41,6 +41,9 @@ namespace Program.Tests.Jobs
     /// </summary>
     public class Phone
     {
+        /// <summary>The club's access-control key the tests' app is given (Configuration.json ships none).</summary>
+        public const string AccessKey = "JBSWY3DPEHPK3PXP";
+
         readonly Commands _commands = new Commands();
 
         /// <summary>Starts the app; a new install gets an empty app-data folder, else the last one's data stays.</summary>
@@ -51,7 +54,7 @@ namespace Program.Tests.Jobs
                 Environment.SetEnvironmentVariable("PROGRAM_APP_DATA", Directory.CreateTempSubdirectory("program-app-").FullName);
             }
             Resolver.Invalidate();
-            Resolver.PlatformRegistrator = new PlatformRegistrator { BaseUrl = server.Url };
+            Resolver.PlatformRegistrator = new PlatformRegistrator { BaseUrl = server.Url, AccessControlSecureKey = AccessKey };
             Headless.Launch(() => new Member.Frame.Application());
             var phone = new Phone();
             phone.Do("screen");
