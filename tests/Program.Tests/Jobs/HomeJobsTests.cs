@@ -2,12 +2,15 @@ using System;
 using System.Linq;
 using System.Text;
 using System.Text.Json.Nodes;
+using Microsoft.AspNetCore.Builder;
 using App.Platform.Forms.Controls;
 using App.Platform.Ioc;
 using App.Platform.Services;
 using OtpNet;
 using SkiaSharp;
+using Xamarin.Essentials;
 using Stubs.Platform;
+using Stubs.Server;
 using Xunit;
 using ZXing;
 using ZXing.Common;
@@ -102,6 +105,56 @@ namespace Program.Tests.Jobs
             Assert.Contains("Registration failed", shown);
             phone.Do("tap OK");
             Assert.Equal("HEY ANNA", phone.Screen.Title);
+        }
+    
+        [Fact]
+        public void J55_offline_the_QR_code_comes_from_the_cache_and_a_lost_server_is_waited_for()
+        {
+            var server = new ClubServerFixture();
+            WebApplication restarted = null;
+            try
+            {
+                var phone = Phone.Start(server);
+                phone.SignIn("anna@club.example", "anna123");
+                phone.Do("tap #3");
+                phone.Do("tap REGISTER");
+                phone.Do("back");
+
+                // Flight mode: the club allows offline entry, so the popup offers the cached QR code.
+                phone.Do("network off");
+                Assert.Contains("No internet connection", phone.Screen.ToString());
+                phone.Do("tap USE OFFLINE");
+                Assert.Equal("Club access (modal)", phone.Screen.Title);
+                Assert.Contains(phone.Screen.Lines, l => l.Text.StartsWith("(QR code: K"));
+                phone.Do("network on");
+                Assert.DoesNotContain("No internet connection", phone.Screen.ToString());
+                phone.Do("back");
+
+                // The server stops: after the client's retries the popup says so and the request waits.
+                server.Server.StopAsync().GetAwaiter().GetResult();
+                phone.Do("tap #3");
+                phone.Do("wait 15");
+                Assert.Contains("Can't reach the server", phone.Screen.ToString());
+
+                // The server is back (with its sessions and identities): the popup goes and the page loads.
+                ClubData data;
+                (restarted, _, data) = ClubServer.Start(new Uri(server.Url).Port);
+                lock (data.Sync)
+                {
+                    foreach (var session in server.Data.Sessions)
+                        data.Sessions[session.Key] = session.Value;
+                    data.Root["access_identities"] = server.Data.Root["access_identities"].DeepClone();
+                }
+                for (var i = 0; i < 20 && phone.Screen.ToString().Contains("Can't reach the server"); i++)
+                    phone.Do("wait 2");
+                Assert.DoesNotContain("Can't reach the server", phone.Screen.ToString());
+                Assert.Contains(phone.Screen.Lines, l => l.Text.StartsWith("(QR code: K"));
+            }
+            finally
+            {
+                Connectivity.FlightMode = false;
+                restarted?.StopAsync().GetAwaiter().GetResult();
+            }
         }
     }
 }

@@ -119,8 +119,9 @@ namespace App.Platform.Api.Network
         }
 
         /// <summary>
-        /// Never throws for request failures; JSON errors map to Exception and everything else to
-        /// Unknown, with the exception message carried in the model.
+        /// Never throws for request failures; a server that can't be reached is waited for, JSON
+        /// errors map to Exception and everything else to Unknown, with the exception message
+        /// carried in the model.
         /// </summary>
         private async Task<DataResponseModel<TResultMessage>> MakeRequest<TResultMessage>(Func<Task<HttpResponseMessage>> loadingFunction)
             where TResultMessage : ResponseMessage
@@ -142,6 +143,13 @@ namespace App.Platform.Api.Network
 
                     return await WrapResponse<TResultMessage>(httpResult);
                 }
+            }
+            catch (Exception e) when (e is HttpRequestException || e is WebException)
+            {
+                // The retries are exhausted and the server still can't be reached: wait for it as
+                // for a server that keeps answering 503/504, then start again.
+                await WaitingServerAvailability();
+                return await MakeRequest<TResultMessage>(loadingFunction);
             }
             catch (JsonSerializationException je)
             {
