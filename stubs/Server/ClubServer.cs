@@ -60,6 +60,11 @@ namespace Stubs.Server
             ClubsApi.Map(routes);
             UsersApi.Map(routes);
             AppApi.Map(routes);
+            TrainersApi.Map(routes);
+            ScheduleApi.Map(routes);
+            TagsApi.Map(routes);
+            ShopApi.Map(routes);
+            StripeStandIn.Map(app);
             IdentityApi.Map(routes);
             app.MapFallback("{**path}", context => routes.Dispatch(context, false, call =>
                 Reply.Error(404, $"No route for {context.Request.Method} {context.Request.Path}.")));

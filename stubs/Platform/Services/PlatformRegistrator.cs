@@ -22,12 +22,9 @@ namespace Stubs.Platform.Services
 
         public void RegisterTypes(IDependencyContainer c)
         {
-            if (!string.IsNullOrEmpty(BaseUrl) || !string.IsNullOrEmpty(AccessControlSecureKey))
-            {
-                HostConfiguration.BaseUrlOverride = string.IsNullOrEmpty(BaseUrl) ? null : BaseUrl;
-                HostConfiguration.AccessControlSecureKeyOverride = string.IsNullOrEmpty(AccessControlSecureKey) ? null : AccessControlSecureKey;
-                c.RegisterSingle<IConfiguration, HostConfiguration>();
-            }
+            HostConfiguration.BaseUrlOverride = string.IsNullOrEmpty(BaseUrl) ? null : BaseUrl;
+            HostConfiguration.AccessControlSecureKeyOverride = string.IsNullOrEmpty(AccessControlSecureKey) ? null : AccessControlSecureKey;
+            c.RegisterSingle<IConfiguration, HostConfiguration>();
             c.RegisterSingle<IDevice, HeadlessDevice>();
             c.RegisterSingle<IFileUtils, HeadlessDevice>();
             c.RegisterSingle<IDeviceInfo, HeadlessDeviceId>();
