@@ -42,6 +42,7 @@ namespace Stubs.Server
             var result = Nodes.Pick(user, "id", "email", "image_url");
             result["name"] = Name(user);
             result["initials"] = string.Concat(new[] { (string)user["first_name"], (string)user["last_name"] }.Where(x => !string.IsNullOrEmpty(x)).Select(x => x[0]));
+            result["hashed_permissions"] = SettingsApi.Permissions(user);
             return result;
         }
 
@@ -49,6 +50,10 @@ namespace Stubs.Server
         public static JsonObject Profile(ClubData data, JsonObject user)
         {
             var result = Nodes.Pick(user, "id", "first_name", "last_name", "email", "locale", "default_location_id", "home_location_id", "alt_id", "access_pin");
+            foreach (var key in AccountApi.ProfileFields)
+                result[key] = Nodes.Copy(user[key]);
+            result["is_billing_as_shipping"] = (bool?)user["is_billing_as_shipping"] ?? false;
+            result["hashed_permissions"] = SettingsApi.Permissions(user);
             result["name"] = Name(user);
             result["wallet_enabled"] = (bool?)user["wallet_enabled"] ?? false;
             result["image"] = Nodes.Copy(user["image_url"]);
