@@ -61,6 +61,7 @@ namespace Stubs.Server
             UsersApi.Map(routes);
             AppApi.Map(routes);
             TrainersApi.Map(routes);
+            MediaApi.Map(routes);
             ScheduleApi.Map(routes);
             TagsApi.Map(routes);
             AccountApi.Map(routes);
@@ -97,6 +98,9 @@ namespace Stubs.Server
             _app = app;
             _data = data;
         }
+
+        /// <summary>The server, for what is not a JSON API path (e.g. media files).</summary>
+        public WebApplication App => _app;
 
         public void Map(string method, string path, bool signedIn, Func<Call, Reply> handler)
         {
