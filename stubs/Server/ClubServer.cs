@@ -60,14 +60,16 @@ namespace Stubs.Server
             ClubsApi.Map(routes);
             UsersApi.Map(routes);
             AppApi.Map(routes);
+            DirectoriesApi.Map(routes);
+            TransactionsApi.Map(routes);
             TrainersApi.Map(routes);
             MediaApi.Map(routes);
             ScheduleApi.Map(routes);
             TagsApi.Map(routes);
-            AccountApi.Map(routes);
-            SettingsApi.Map(routes);
             ShopApi.Map(routes);
             StripeStandIn.Map(app);
+            AccountApi.Map(routes);
+            SettingsApi.Map(routes);
             IdentityApi.Map(routes);
             app.MapFallback("{**path}", context => routes.Dispatch(context, false, call =>
                 Reply.Error(404, $"No route for {context.Request.Method} {context.Request.Path}.")));
