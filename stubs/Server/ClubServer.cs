@@ -64,6 +64,7 @@ namespace Stubs.Server
             TransactionsApi.Map(routes);
             TrainersApi.Map(routes);
             MediaApi.Map(routes);
+            AppointmentsApi.Map(routes);
             ScheduleApi.Map(routes);
             TagsApi.Map(routes);
             ShopApi.Map(routes);
