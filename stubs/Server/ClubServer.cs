@@ -72,6 +72,7 @@ namespace Stubs.Server
             AccountApi.Map(routes);
             SettingsApi.Map(routes);
             IdentityApi.Map(routes);
+            ImagesApi.Map(routes);
             app.MapFallback("{**path}", context => routes.Dispatch(context, false, call =>
                 Reply.Error(404, $"No route for {context.Request.Method} {context.Request.Path}.")));
             return app;

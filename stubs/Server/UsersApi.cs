@@ -17,7 +17,9 @@ namespace Stubs.Server
 
         static Reply Profile(Call call)
         {
-            return Reply.Ok(new JsonObject { ["user"] = Shapes.Profile(call.Data, call.User) });
+            var profile = Shapes.Profile(call.Data, call.User);
+            profile["cover_photo"] = ImagesApi.Url(call, profile["cover_photo"]);
+            return Reply.Ok(new JsonObject { ["user"] = profile });
         }
 
         /// <summary>The user's linked clients (the user first with include_self), paged by limit {start, count}.</summary>

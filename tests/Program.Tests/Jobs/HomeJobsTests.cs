@@ -6,9 +6,11 @@ using Microsoft.AspNetCore.Builder;
 using App.Platform.Forms.Controls;
 using App.Platform.Ioc;
 using App.Platform.Services;
+using App.Platform.Utils;
 using OtpNet;
 using SkiaSharp;
 using Xamarin.Essentials;
+using Xamarin.Forms;
 using Stubs.Platform;
 using Stubs.Server;
 using Xunit;
@@ -19,7 +21,7 @@ using ZXing.QrCode;
 namespace Program.Tests.Jobs
 {
     /// <summary>
-    /// J13 (and the home jobs of issue 11), driven as a member drives them, from the app's start.
+    /// J11, J13 and J55, driven as a member drives them, from the app's start.
     /// </summary>
     [Collection("App")]
     public class HomeJobsTests : IDisposable
@@ -60,6 +62,55 @@ namespace Program.Tests.Jobs
             var client = Base32Encoding.ToString(Encoding.ASCII.GetBytes(clientId.ToString().PadLeft(10, '0')));
             var totp = new Totp(Base32Encoding.ToBytes(Phone.AccessKey + client), 30);
             return new[] { totp.ComputeTotp(), totp.ComputeTotp(DateTime.UtcNow.AddSeconds(-30)) };
+        }
+
+        /// <summary>The file the home page's cover image shows.</summary>
+        static string Cover(Phone phone) => Headless.Invoke(() =>
+            (phone.Screen.CurrentPage.Descendants().OfType<Image>().First(i => i.StyleClass?.Contains("FrameCoverImage") == true).Source as FileImageSource)?.File);
+
+        static bool HasScanIcon(Phone phone) =>
+            phone.Screen.Lines.Any(l => l.Element is VisualElement v && v.StyleClass?.Contains("ToolbarLayoutScanElement") == true);
+
+        string Downloaded(string path) => Headless.Invoke(() => Resolver.Resolve<FileDownloader>().CheckCachedVersionOfFile(_server.Url.TrimEnd('/') + path));
+
+        [Fact]
+        public void J11_the_home_page_greets_the_member_shows_their_cover_next_session_and_shortcuts()
+        {
+            var phone = Phone.Start(_server);
+            phone.SignIn("anna@club.example", "anna123");
+            Assert.Equal("HEY ANNA", phone.Screen.Title);
+            Assert.Contains("Your next session", phone.Screen.ToString());
+            // Anna has no cover photo: the club's default shows.
+            Assert.NotNull(Downloaded("/images/club-cover.bmp"));
+            Assert.Equal(Downloaded("/images/club-cover.bmp"), Cover(phone));
+            Assert.True(HasScanIcon(phone));
+
+            phone.Do("tap Book a class");
+            Assert.Equal("Timetable", phone.Screen.Title);
+            phone.Do("back");
+            phone.Do("tap Memberships");
+            Assert.Equal("How to pay", phone.Screen.Title);
+            phone.Do("back");
+            Assert.Equal("HEY ANNA", phone.Screen.Title);
+
+            phone = Phone.Start(_server);
+            phone.SignIn("sam@club.example", "sam123");
+            phone.Do("tap Sam Rivers");
+            Assert.Equal(Downloaded("/images/sam-cover.bmp"), Cover(phone));
+
+            // Without access control the club has no QR codes to scan.
+            var settings = _server.Data.Find("clubs", 1)["settings"];
+            settings["access_control_enabled"] = false;
+            try
+            {
+                phone = Phone.Start(_server, newInstall: false);
+                Assert.Equal("HEY SAM", phone.Screen.Title);
+                Assert.False(HasScanIcon(phone));
+            }
+            finally
+            {
+                settings["access_control_enabled"] = true;
+            }
         }
 
         [Fact]
