@@ -159,6 +159,21 @@ namespace Program.Tests.Jobs
         }
     
         [Fact]
+        public void J13_a_phone_identity_changed_within_the_days_allowed_is_not_taken_over()
+        {
+            lock (_server.Data.Sync)
+                _server.Data.Find("access_identities", 802)["updated_at"] = DateTime.UtcNow.AddDays(-29);
+            var phone = Phone.Start(_server);
+            phone.SignIn("sam@club.example", "sam123");
+            phone.Do("tap Sam Rivers");
+
+            var shown = phone.Do("tap #3");
+            Assert.Contains("Device not registered", shown);
+            phone.Do("tap OK");
+            Assert.Equal("HEY SAM", phone.Screen.Title);
+        }
+
+        [Fact]
         public void J55_offline_the_QR_code_comes_from_the_cache_and_a_lost_server_is_waited_for()
         {
             var server = new ClubServerFixture();

@@ -46,8 +46,11 @@ namespace Program.Tests.Jobs
 
         readonly Commands _commands = new Commands();
 
-        /// <summary>Starts the app; a new install gets an empty app-data folder, else the last one's data stays.</summary>
-        public static Phone Start(ClubServerFixture server, bool newInstall = true)
+        /// <summary>
+        /// Starts the app; a new install gets an empty app-data folder, else the last one's data stays. With a link, the
+        /// app is opened by it: the link is handed over right after the start, as the Android head does.
+        /// </summary>
+        public static Phone Start(ClubServerFixture server, bool newInstall = true, string link = null)
         {
             if (newInstall)
             {
@@ -55,7 +58,13 @@ namespace Program.Tests.Jobs
             }
             Resolver.Invalidate();
             Resolver.PlatformRegistrator = new PlatformRegistrator { BaseUrl = server.Url, AccessControlSecureKey = AccessKey };
-            Headless.Launch(() => new Member.Frame.Application());
+            Headless.Launch(() =>
+            {
+                var app = new Member.Frame.Application();
+                if (link != null)
+                    Xamarin.Forms.Device.BeginInvokeOnMainThread(() => app.SendOnAppLinkRequestReceived(new Uri(link)));
+                return app;
+            });
             var phone = new Phone();
             phone.Do("screen");
             return phone;

@@ -70,6 +70,7 @@ namespace Program.Tests.MemberBase
         [InlineData("https://club.example/#/home/settings", typeof(SettingsPage))]
         [InlineData("https://club.example/#/home/feedback", typeof(FeedbackPage))]
         [InlineData("https://club.example/#/home", typeof(HomePage))]
+        [InlineData("https://club.example/#/promotions/summer", null)]
         public void A_link_opens_its_page(string link, Type page)
         {
             Assert.Equal(page, Open(link));
