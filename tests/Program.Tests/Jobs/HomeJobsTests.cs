@@ -199,7 +199,8 @@ namespace Program.Tests.Jobs
                 // The server stops: after the client's retries the popup says so and the request waits.
                 server.Server.StopAsync().GetAwaiter().GetResult();
                 phone.Do("tap #3");
-                phone.Do("wait 15");
+                for (var i = 0; i < 15 && !phone.Screen.ToString().Contains("Can't reach the server"); i++)
+                    phone.Do("wait 2");
                 Assert.Contains("Can't reach the server", phone.Screen.ToString());
 
                 // The server is back (with its sessions and identities): the popup goes and the page loads.
