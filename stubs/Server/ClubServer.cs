@@ -65,6 +65,7 @@ namespace Stubs.Server
             TrainersApi.Map(routes);
             MediaApi.Map(routes);
             AppointmentsApi.Map(routes);
+            FeedbackApi.Map(routes);
             ScheduleApi.Map(routes);
             TagsApi.Map(routes);
             ShopApi.Map(routes);
