@@ -21,7 +21,7 @@ namespace Program.Tests.Jobs
         Phone SignedIn(string who)
         {
             var phone = Phone.Start(_server);
-            if (who == "anna" || who == "lena")
+            if (who == "anna" || who == "lena" || who == "max")
                 phone.SignIn(who + "@club.example", who + "123");
             else
             {
@@ -75,18 +75,21 @@ namespace Program.Tests.Jobs
         }
 
         [Fact]
-        public void J29_J32_J34_a_package_paid_from_the_wallet_shows_in_my_packages()
+        public void J29_J31_J32_J34_a_package_paid_from_the_wallet_less_its_promo_code_shows_in_my_packages()
         {
             var phone = SignedIn("sam");
             var balance = WalletOf(201);
             BuyFromPackages(phone, "5 Class Pack");
+            phone.Type("Got a promo code", "WELCOME5");
+            phone.Do("tap APPLY");
             phone.Do("tap CONFIRM");
             Assert.StartsWith("WalletPaymentPage", phone.Screen.Title);
+            Assert.Contains("£70.00 - £5.00", phone.Screen.ToString());
 
             phone.Do("tap Pay");
             phone.Do("wait 1");
             Assert.Contains("Your payment was successful", phone.Screen.Dialog);
-            Assert.Equal(balance - 7000, WalletOf(201));
+            Assert.Equal(balance - 6500, WalletOf(201));
             phone.Do("answer OK");
 
             phone.Do("menu");
@@ -240,10 +243,10 @@ namespace Program.Tests.Jobs
             Assert.Contains("There are no dates for using the pause", phone.Screen.ToString());
         }
     
-        [Fact]
-        public void J19_booking_without_credit_buys_the_first_package_from_the_wallet_then_books()
+        /// <summary>Next Monday's SUNRISE FLOW from the studios' timetable, and its Book.</summary>
+        Phone BookNextMondaysClass(string who)
         {
-            var phone = SignedIn("lena");
+            var phone = SignedIn(who);
             phone.Do("menu");
             phone.Do("tap TIMETABLE");
             phone.Do("tap STUDIOS");
@@ -251,6 +254,31 @@ namespace Program.Tests.Jobs
             phone.Do("tap #" + phone.Screen.Lines.First(l => l.Text.StartsWith("<Mo /")).Number);
             phone.Do("tap SUNRISE FLOW");
             phone.Do("tap Book");
+            return phone;
+        }
+
+        [Fact]
+        public void J19_J32_without_a_wallet_the_member_chooses_how_to_pay_and_a_cash_order_waits_for_the_desk()
+        {
+            var phone = BookNextMondaysClass("max");
+            phone.Do("tap CONFIRM");
+            Assert.Contains("Cash", phone.Screen.Dialog);
+            Assert.DoesNotContain("Wallet", phone.Screen.Dialog);
+
+            phone.Do("answer Cash");
+            phone.Do("answer I AGREE");
+            Assert.StartsWith("CashPaymentPage", phone.Screen.Title);
+            phone.Do("tap Pay");
+            phone.Do("wait 1");
+            Assert.Contains("Your payment was successful", phone.Screen.Dialog);
+            Assert.Equal("awaiting_cash", (string)_server.Data.All("orders").Last(o => (long)o["user_id"] == 522)["status"]);
+            Assert.Empty(ShopApi.Held(_server.Data, 522));
+        }
+
+        [Fact]
+        public void J19_booking_without_credit_buys_the_first_package_from_the_wallet_then_books()
+        {
+            var phone = BookNextMondaysClass("lena");
             Assert.Contains("5 Class Pack", phone.Screen.ToString());
 
             phone.Do("tap CONFIRM");
@@ -260,6 +288,45 @@ namespace Program.Tests.Jobs
             phone.Do("answer OK");
             Assert.Contains(_server.Data.Requests.ToList(), r => r.Path.EndsWith("/join.json") && r.UserId == 521 && r.Status == 200);
             Assert.Equal(1, (long)ShopApi.Held(_server.Data, 521).Single()["credits_used"]);
+        }
+    
+        [Fact]
+        public void J45_the_cart_totals_prices_and_shipping_per_unit()
+        {
+            var phone = SignedIn("sam");
+            phone.Do("link memberframe://app/#/home/shop/merchandise");
+            phone.Do("tap Apparel");
+            phone.Do("tap Pulse Tee");
+            phone.Do("tap #" + phone.Screen.Lines.First(l => l.Text.Contains("StarButton")).Number);
+            Assert.Contains(_server.Data.All("stars"), s => (string)s["starrable_type"] == "content_provider_product" && (long)s["starrable_id"] == 571);
+            phone.Do("tap Add to cart");
+            phone.Do("back");
+            phone.Do("tap Pulse Hoodie");
+            phone.Do("tap Add to cart");
+            phone.Do("tap #" + phone.Screen.Lines.First(l => l.Text == "2").Number);
+            Assert.Equal("Cart", phone.Screen.Title);
+
+            phone.Do("tap Edit");
+            phone.Do("tap #" + phone.Screen.Lines.First(l => l.Text.EndsWith("<+>")).Number);
+            phone.Do("tap Done");
+            for (var step = 0; step < 3; step++)
+                phone.Do("tap Proceed to purchase");
+            var checkout = phone.Screen.ToString();
+            Assert.Contains("Subtotal", checkout);
+            Assert.Contains("£95.00", checkout);
+            Assert.Contains("£10.50", checkout);
+            Assert.Contains("£105.50", checkout);
+
+            phone.Do("tap Buy");
+            Assert.Contains("Credit card (Stripe)", phone.Screen.Dialog);
+            Assert.DoesNotContain("Cash", phone.Screen.Dialog);
+            var order = _server.Data.All("orders").Last();
+            Assert.Equal(10550, (long)order["total"]["amount"]);
+
+            phone.Do("answer PayPal");
+            Assert.Contains($"/pay/paypal/{order["id"]})", phone.Screen.ToString());
+            phone.Do("back");
+            Assert.Equal("pending", (string)order["status"]);
         }
     }
 }
