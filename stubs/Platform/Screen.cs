@@ -20,6 +20,7 @@ namespace Stubs.Platform
         #region - Fields
 
         static readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> ItemViews = new();
+        static readonly ConditionalWeakTable<View, DataTemplate> MadeFrom = new();
 
         readonly List<(string Header, List<ScreenLine> Lines)> _sections = new();
         bool _inPopup;
@@ -179,6 +180,9 @@ namespace Stubs.Platform
                     break;
                 case SkQrCodeImage qr:
                     Add(lines, string.IsNullOrEmpty(qr.QrCodeContent) ? "(no QR code)" : "(QR code: " + qr.QrCodeContent + ")", qr, null, indent);
+                    break;
+                case App.Platform.Forms.Controls.VideoView video:
+                    Add(lines, video.Playback?.ToString() ?? "(video)", video, video.ShowControls && video.Playback is HeadlessVideo player ? player.PlayOrPause : null, indent);
                     break;
                 case WebView web:
                     WalkWebView(web, lines, indent);
@@ -368,10 +372,13 @@ namespace Stubs.Platform
         {
             shown.Add(item);
             var cache = ItemViews.GetOrCreateValue(view);
-            if (cache.TryGetValue(item, out var made))
-                return made;
             if (template is DataTemplateSelector selector)
                 template = selector.SelectTemplate(item, view);
+            // A replaced item whose selector now picks another template gets a new view, as a renderer makes one.
+            if (cache.TryGetValue(item, out var made) && MadeFrom.TryGetValue(made, out var from) && from == template)
+                return made;
+            if (made != null)
+                view.RemoveLogicalChild(made);
             var content = template.CreateContent();
             made = content as View ?? (content as ViewCell)?.View;
             if (made == null)
@@ -379,6 +386,7 @@ namespace Stubs.Platform
             made.BindingContext = item;
             view.AddLogicalChild(made);
             cache[item] = made;
+            MadeFrom.AddOrUpdate(made, template);
             return made;
         }
 

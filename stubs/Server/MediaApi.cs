@@ -294,8 +294,8 @@ namespace Stubs.Server
         #region Helpers
 
         /// <summary>True when the member has starred the item (h-sched's stars, kept per member).</summary>
-        static bool Starred(Call call, string type, JsonObject item) => call.Data.All("stars").Any(s =>
-            (long?)s["user_id"] == call.Session?.UserId && (string)s["starrable_type"] == type && (long?)s["starrable_id"] == (long?)item["id"]);
+        static bool Starred(Call call, string type, JsonObject item) =>
+            ScheduleApi.Starred(call.Data, call.Session.UserId, type).Contains((long)item["id"]);
 
         static bool Matches(string text, JsonObject item, params string[] fields) =>
             string.IsNullOrWhiteSpace(text) || fields.Any(n => ((string)item[n])?.Contains(text.Trim(), StringComparison.OrdinalIgnoreCase) == true);

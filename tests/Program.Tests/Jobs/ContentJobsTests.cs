@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Xunit;
@@ -17,10 +19,17 @@ namespace Program.Tests.Jobs
             _server = server;
         }
 
-        Phone SignedIn()
+        bool StarredByAnna(string type, long id) => _server.Data.All("stars").Any(s =>
+            (long)s["user_id"] == 101 && (string)s["starrable_type"] == type && (long)s["starrable_id"] == id);
+
+        /// <summary>Anna signed in on a new install, then the menu's My development item opened.</summary>
+        Phone SignedInAt(string item)
         {
             var phone = Phone.Start(_server);
             phone.SignIn("anna@club.example", "anna123");
+            phone.Do("menu");
+            phone.Do("tap My development");
+            phone.Do("tap " + item);
             return phone;
         }
 
@@ -35,7 +44,8 @@ namespace Program.Tests.Jobs
             shortcut["title"] = "Stopwatch";
             try
             {
-                var phone = SignedIn();
+                var phone = Phone.Start(_server);
+                phone.SignIn("anna@club.example", "anna123");
                 phone.Do("tap Stopwatch");
                 Assert.Equal("Stopwatch", phone.Screen.Title);
 
@@ -66,10 +76,7 @@ namespace Program.Tests.Jobs
         [Fact]
         public void J38_a_member_browses_workouts_by_category_searches_and_sees_only_their_private_ones()
         {
-            var phone = SignedIn();
-            phone.Do("menu");
-            phone.Do("tap My development");
-            phone.Do("tap Workouts");
+            var phone = SignedInAt("Workouts");
             Assert.Equal("Workouts", phone.Screen.Title);
             Assert.DoesNotContain("Old plans", phone.Screen.ToString());
 
@@ -86,6 +93,127 @@ namespace Program.Tests.Jobs
             phone.Type("Search workouts", "full\\n");
             Assert.Contains("Full body strength", phone.Screen.ToString());
             Assert.DoesNotContain("Anna's core plan", phone.Screen.ToString());
+
+            phone.Type("Search workouts", "\\n");
+            var star = phone.Screen.Lines.First(l => l.Text == "Full body strength").Number + 2;
+            phone.Do("tap #" + star);
+            Assert.True(StarredByAnna("workout", 2));
+            phone.Do("tap ToolbarLayoutButtonEmptyToolbarStarButton");
+            Assert.Contains("Full body strength", phone.Screen.ToString());
+            Assert.DoesNotContain("Anna's core plan", phone.Screen.ToString());
+        }
+
+        [Fact]
+        public void J39_a_member_opens_a_timed_workout_its_sounds_download_and_the_timer_runs()
+        {
+            var phone = SignedInAt("Workouts");
+            phone.Do("tap Cardio");
+            phone.Do("tap Tabata burner");
+            Assert.Contains("<Start workout>", phone.Screen.ToString());
+            var downloads = Path.Combine(Environment.GetEnvironmentVariable("PROGRAM_APP_DATA"), "cache", "downloads");
+            Assert.Equal(3, Directory.GetFiles(downloads, "*.wav").Length);
+
+            phone.Do("tap ToolbarLayoutButtonEmptyToolbarStarButton");
+            Assert.True(StarredByAnna("workout", 1));
+
+            phone.Do("tap Start workout");
+            phone.Do("tap Start");
+            Assert.Contains("Get ready", phone.Screen.ToString());
+            Assert.Contains("(video playing: https://videos.pulse.example/jacks-loop.mp4, looped)", phone.Screen.ToString());
+            phone.Do("wait 2.2");
+            Assert.Contains("Work", phone.Screen.Lines.Select(l => l.Text));
+            phone.Do("tap Stop");
+        }
+
+        [Fact]
+        public void J40_a_member_logs_an_exercise_result_sees_it_in_the_history_and_deletes_it()
+        {
+            var phone = SignedInAt("Workouts");
+            phone.Do("tap Strength");
+            phone.Do("tap Full body strength");
+            phone.Do("tap Start workout");
+            phone.Do("tap Push-up");
+            Assert.Contains("Exercise history", phone.Screen.ToString());
+
+            phone.Do("tap Track progress");
+            phone.Do("tap Submit");
+            Assert.Contains("New Exercise Log", phone.Screen.ToString());
+            var fields = phone.Screen.Lines.Where(l => l.Text == "[: ]").Select(l => l.Number).ToList();
+            phone.Do($"type #{fields[0]} 3");
+            phone.Do($"type #{fields[2]} 5");
+            phone.Do("tap Submit");
+            Assert.DoesNotContain("New Exercise Log", phone.Screen.ToString());
+            Assert.Contains("3 sets", phone.Screen.Lines.Select(l => l.Text));
+            Assert.Contains("5 kg", phone.Screen.Lines.Select(l => l.Text));
+            var kept = _server.Data.All("diaries").Single(d => (long)d["excercise_id"] == 22 && (bool)d["deleted"] == false);
+            Assert.Equal(101, (long)kept["user_id"]);
+
+            phone.Do("tap LogСrossButton");
+            Assert.Contains("Delete the record", phone.Screen.Dialog);
+            phone.Do("answer Delete");
+            Assert.DoesNotContain("3 sets", phone.Screen.Lines.Select(l => l.Text));
+            Assert.True((bool)kept["deleted"]);
+        }
+
+        [Fact]
+        public void J36_a_member_browses_on_demand_media_filters_it_and_expands_and_stars_a_row()
+        {
+            var phone = SignedInAt("News");
+            Assert.Equal(new[] { "FEATURED", "Yoga flows", "HOW TO", "WORKOUT WEEKS", "Studio news" },
+                phone.Screen.Lines.Where(l => l.Indent == "- ").Select(l => l.Text));
+
+            phone.Do("tap HOW TO");
+            Assert.Equal("HOW TO", phone.Screen.Title);
+            phone.Do("tap Legs");
+            Assert.Contains("How to squat", phone.Screen.ToString());
+            Assert.DoesNotContain("How to hold a plank", phone.Screen.ToString());
+            phone.Do("back");
+            phone.Do("back");
+
+            phone.Do("tap Yoga flows");
+            var sunrise = phone.Screen.Lines.First(l => l.Text == "Sunrise yoga").Number;
+            phone.Do("tap #" + (sunrise + 1));
+            Assert.Contains("with Maya Lind", phone.Screen.Lines.Select(l => l.Text));
+            Assert.Contains("15 min", phone.Screen.Lines.Select(l => l.Text));
+            Assert.Contains("A slow flow to open the hips and shoulders.", phone.Screen.Lines.Select(l => l.Text));
+            phone.Do("tap CollectionViewButtonUnStarred");
+            Assert.True(StarredByAnna("announcement", 701));
+            Assert.Contains("<(CollectionViewButtonStarred)>", phone.Screen.ToString());
+            phone.Do("back");
+
+            phone.Do("tap FILTER");
+            phone.Do("tap INSTRUCTOR");
+            phone.Do("tap MAYA LIND");
+            Assert.Contains("<SHOW 2 CLASSES>", phone.Screen.ToString());
+            phone.Do("tap MOOD");
+            phone.Do("tap UPLIFTING");
+            Assert.Contains("<SHOW 0 CLASSES>", phone.Screen.ToString());
+            phone.Do("tap RELAXED");
+            phone.Do("tap SHOW 2 CLASSES");
+            Assert.Equal(new[] { "Evening stretch", "Sunrise yoga" }, phone.Screen.Lines.Where(l => l.Text.Contains(" yoga") || l.Text.Contains(" stretch")).Select(l => l.Text));
+        }
+
+        [Fact]
+        public void J37_a_member_opens_a_video_stars_it_for_good_and_opens_a_document()
+        {
+            var phone = SignedInAt("News");
+            phone.Do("tap Yoga flows");
+            phone.Do("tap Power vinyasa");
+            Assert.Equal("AnnouncementPage", phone.Screen.Title);
+            Assert.Contains("(video paused: https://videos.pulse.example/power-vinyasa.mp4, looped)", phone.Screen.ToString());
+            phone.Do("tap ToolbarLayoutButtonEmptyToolbarStarButton");
+            Assert.True(StarredByAnna("announcement", 702));
+            phone.Do("back");
+            phone.Do("tap Power vinyasa");
+            Assert.Contains("<(ToolbarLayoutButtonFilledToolbarStarButton)>", phone.Screen.ToString());
+            phone.Do("back");
+            phone.Do("back");
+
+            phone.Do("tap WORKOUT WEEKS");
+            phone.Do("tap Week 1");
+            phone.Do("tap Week 1 plan");
+            Assert.Equal("Week 1 plan", phone.Screen.Title);
+            Assert.Contains("week-1-plan.pdf)", phone.Screen.ToString());
         }
     }
 }
