@@ -68,8 +68,10 @@ namespace Program.Tests.Jobs
         static string Cover(Phone phone) => Headless.Invoke(() =>
             (phone.Screen.CurrentPage.Descendants().OfType<Image>().First(i => i.StyleClass?.Contains("FrameCoverImage") == true).Source as FileImageSource)?.File);
 
-        static bool HasScanIcon(Phone phone) =>
-            phone.Screen.Lines.Any(l => l.Element is VisualElement v && v.StyleClass?.Contains("ToolbarLayoutScanElement") == true);
+        static ScreenLine ScanIcon(Phone phone) =>
+            phone.Screen.Lines.FirstOrDefault(l => l.Element is VisualElement v && v.StyleClass?.Contains("ToolbarLayoutScanElement") == true);
+
+        static string TapScanIcon(Phone phone) => phone.Do($"tap #{ScanIcon(phone).Number}");
 
         string Downloaded(string path) => Headless.Invoke(() => Resolver.Resolve<FileDownloader>().CheckCachedVersionOfFile(_server.Url.TrimEnd('/') + path));
 
@@ -83,7 +85,7 @@ namespace Program.Tests.Jobs
             // Anna has no cover photo: the club's default shows.
             Assert.NotNull(Downloaded("/images/club-cover.bmp"));
             Assert.Equal(Downloaded("/images/club-cover.bmp"), Cover(phone));
-            Assert.True(HasScanIcon(phone));
+            Assert.NotNull(ScanIcon(phone));
 
             phone.Do("tap Book a class");
             Assert.Equal("Timetable", phone.Screen.Title);
@@ -105,7 +107,7 @@ namespace Program.Tests.Jobs
             {
                 phone = Phone.Start(_server, newInstall: false);
                 Assert.Equal("HEY SAM", phone.Screen.Title);
-                Assert.False(HasScanIcon(phone));
+                Assert.Null(ScanIcon(phone));
             }
             finally
             {
@@ -121,7 +123,7 @@ namespace Program.Tests.Jobs
             phone.Do("tap Sam Rivers");
 
             // Sam's one phone identity was last changed months ago: this phone takes it over.
-            phone.Do("tap #3");
+            TapScanIcon(phone);
             Assert.Contains("Register this device", phone.Screen.ToString());
             phone.Do("tap REGISTER");
             Assert.Equal("Club access", phone.Screen.Title);
@@ -151,7 +153,7 @@ namespace Program.Tests.Jobs
                     ["id"] = 899L, ["user_id"] = 202L, ["identities_type_id"] = 2L, ["value"] = deviceId, ["updated_at"] = DateTime.UtcNow
                 });
 
-            phone.Do("tap #3");
+            TapScanIcon(phone);
             var shown = phone.Do("tap REGISTER");
             Assert.Contains("Registration failed", shown);
             phone.Do("tap OK");
@@ -167,7 +169,7 @@ namespace Program.Tests.Jobs
             phone.SignIn("sam@club.example", "sam123");
             phone.Do("tap Sam Rivers");
 
-            var shown = phone.Do("tap #3");
+            var shown = TapScanIcon(phone);
             Assert.Contains("Device not registered", shown);
             phone.Do("tap OK");
             Assert.Equal("HEY SAM", phone.Screen.Title);
@@ -182,7 +184,7 @@ namespace Program.Tests.Jobs
             {
                 var phone = Phone.Start(server);
                 phone.SignIn("anna@club.example", "anna123");
-                phone.Do("tap #3");
+                TapScanIcon(phone);
                 phone.Do("tap REGISTER");
                 phone.Do("back");
 
@@ -198,7 +200,7 @@ namespace Program.Tests.Jobs
 
                 // The server stops: after the client's retries the popup says so and the request waits.
                 server.Server.StopAsync().GetAwaiter().GetResult();
-                phone.Do("tap #3");
+                TapScanIcon(phone);
                 for (var i = 0; i < 15 && !phone.Screen.ToString().Contains("Can't reach the server"); i++)
                     phone.Do("wait 2");
                 Assert.Contains("Can't reach the server", phone.Screen.ToString());
