@@ -7,6 +7,7 @@ using System.Net;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.RegularExpressions;
+using SkQrCodeImage = App.Platform.Forms.Controls.SkQrCodeImage;
 using CookieWebView = App.Platform.Forms.Controls.CookieWebView;
 using Xamarin.Forms;
 using SwipeToView = App.Platform.Forms.SwipeToView;
@@ -23,6 +24,7 @@ namespace Stubs.Platform
 
         readonly List<(string Header, List<ScreenLine> Lines)> _sections = new();
         bool _inPopup;
+        PageTracker _pages;
 
         #endregion
 
@@ -50,7 +52,7 @@ namespace Stubs.Platform
         /// <summary>Reads the screen; call on the UI thread.</summary>
         public static Screen Capture(PageTracker pages, Dialogs dialogs)
         {
-            var screen = new Screen { CurrentPage = pages.Visible, Dialog = dialogs.Describe() };
+            var screen = new Screen { CurrentPage = pages.Visible, Dialog = dialogs.Describe(), _pages = pages };
             if (screen.CurrentPage == null)
             {
                 screen.Title = "(no page)";
@@ -175,6 +177,9 @@ namespace Stubs.Platform
                 case ActivityIndicator spinner:
                     if (spinner.IsRunning)
                         Add(lines, "(loading...)", spinner, null, indent);
+                    break;
+                case SkQrCodeImage qr:
+                    Add(lines, string.IsNullOrEmpty(qr.QrCodeContent) ? "(no QR code)" : "(QR code: " + qr.QrCodeContent + ")", qr, null, indent);
                     break;
                 case App.Platform.Forms.Controls.VideoView video:
                     Add(lines, video.Playback?.ToString() ?? "(video)", video, video.ShowControls && video.Playback is HeadlessVideo player ? player.PlayOrPause : null, indent);
@@ -339,6 +344,13 @@ namespace Stubs.Platform
             var position = Math.Clamp(carousel.Position, 0, items.Count - 1);
             Add(lines, $"< {position + 1}/{items.Count} >", carousel, null, indent);
             var shown = new HashSet<object>();
+            // The renderer lays the item shown out at the carousel's size.
+            if (carousel.ItemTemplate != null && carousel.Width > 0 && Template(carousel, items[position], carousel.ItemTemplate, shown) is { } view
+                && view.Bounds.Size != carousel.Bounds.Size)
+            {
+                _pages.Enable(carousel);
+                view.Layout(new Rectangle(0, 0, carousel.Width, carousel.Height));
+            }
             WalkItem(lines, () => WalkTemplated(carousel, items[position], lines, indent, shown));
         }
 

@@ -62,8 +62,8 @@ namespace Stubs.Server
             AppApi.Map(routes);
             DirectoriesApi.Map(routes);
             TransactionsApi.Map(routes);
-            MediaApi.Map(routes);
             TrainersApi.Map(routes);
+            MediaApi.Map(routes);
             AppointmentsApi.Map(routes);
             FeedbackApi.Map(routes);
             ScheduleApi.Map(routes);
@@ -72,6 +72,8 @@ namespace Stubs.Server
             StripeStandIn.Map(app);
             AccountApi.Map(routes);
             SettingsApi.Map(routes);
+            IdentityApi.Map(routes);
+            ImagesApi.Map(routes);
             app.MapFallback("{**path}", context => routes.Dispatch(context, false, call =>
                 Reply.Error(404, $"No route for {context.Request.Method} {context.Request.Path}.")));
             return app;
