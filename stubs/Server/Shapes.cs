@@ -57,6 +57,7 @@ namespace Stubs.Server
             result["name"] = Name(user);
             result["wallet_enabled"] = (bool?)user["wallet_enabled"] ?? false;
             result["credit_card"] = user["credit_card"] == null ? null : Nodes.Pick(user["credit_card"].AsObject(), "id", "title");
+            result["gocardless_mandates"] = Nodes.Copy(user["gocardless_mandates"]) ?? new JsonArray();
             result["image"] = Nodes.Copy(user["image_url"]);
             result["cover_photo"] = Nodes.Copy(user["cover_photo_url"]);
             result["is_booking_banned"] = (bool?)user["is_booking_banned"] ?? false;
