@@ -220,6 +220,11 @@ namespace Stubs.Server
         }
 
         public long RouteId(string name = "id") => long.Parse((string)Context.Request.RouteValues[name]);
+
+        /// <summary>A path of this server (data.json names pictures and media files by one) made absolute with the
+        /// request's address; other values stay.</summary>
+        public string Absolute(string url) =>
+            url != null && url.StartsWith("/") ? $"{Context.Request.Scheme}://{Context.Request.Host}{url}" : url;
     }
 
     /// <summary>A reply: status, JSON body and, when a session opens or ends, its cookie.</summary>

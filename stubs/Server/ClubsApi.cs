@@ -23,7 +23,7 @@ namespace Stubs.Server
         {
             var settings = Nodes.Copy(call.Club["settings"]) as JsonObject ?? new JsonObject();
             settings["id"] = (long)call.Club["id"];
-            settings["client_default_cover_wall_url"] = ImagesApi.Url(call, settings["client_default_cover_wall_url"]);
+            settings["client_default_cover_wall_url"] = call.Absolute((string)settings["client_default_cover_wall_url"]);
             return Reply.Ok(new JsonObject { ["settings"] = settings });
         }
 

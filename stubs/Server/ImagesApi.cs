@@ -1,25 +1,18 @@
 // Part of the stand-in for the club's server: the pictures data.json names by a path of this server (/images/...),
 // such as the club's default cover and a member's own cover photo.
 using System.IO;
-using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 
 namespace Stubs.Server
 {
-    /// <summary>/images/{name}: a plain picture; <see cref="Url"/> gives a reply the picture's full address.</summary>
+    /// <summary>/images/{name}: a plain picture; <see cref="Call.Absolute"/> gives a reply the picture's full address.</summary>
     public static class ImagesApi
     {
         public static void Map(Routes routes)
         {
             routes.App.MapGet("/images/{name}", (string name) => Results.File(Picture(name), "image/bmp", name));
         }
-
-        /// <summary>An image path of this server made absolute with the request's address; other values stay.</summary>
-        public static JsonNode Url(Call call, JsonNode value) =>
-            value is JsonValue && ((string)value).StartsWith("/images/")
-                ? $"{call.Context.Request.Scheme}://{call.Context.Request.Host}{(string)value}"
-                : Nodes.Copy(value);
 
         /// <summary>A 16x9 BMP of one colour, chosen by the name.</summary>
         static byte[] Picture(string name)

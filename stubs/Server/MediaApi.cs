@@ -109,7 +109,7 @@ namespace Stubs.Server
         {
             var item = Nodes.Pick(x, "id", "title", "description", "sub_title", "kind", "timestamp", "name");
             foreach (var url in new[] { "thumbnail_url", "source_url", "announcement_image_url" }.Concat(show ? new[] { "content_url" } : new string[0]))
-                item[url] = Url(call, (string)x[url]);
+                item[url] = call.Absolute((string)x[url]);
             item["tags"] = Tags(call, x["tag_ids"]);
             item["starred"] = Starred(call, "announcement", x);
             return item;
@@ -140,7 +140,7 @@ namespace Stubs.Server
             var items = Page(call, list.ToList()).Select(x =>
             {
                 var item = Nodes.Pick(x, "id", "name");
-                item["logo_url"] = Url(call, (string)x["logo_url"]);
+                item["logo_url"] = call.Absolute((string)x["logo_url"]);
                 item["starred"] = Starred(call, "workout_category", x);
                 return (JsonNode)item;
             }).ToArray();
@@ -190,25 +190,25 @@ namespace Stubs.Server
         {
             var item = Nodes.Pick(x, "id", "title", "sub_title", "description", "item_type", "visibility");
             item["category_name"] = (string)call.Data.Find("workout_categories", Nodes.Ids(x["category_ids"]).FirstOrDefault())?["name"];
-            item["logo_url"] = Url(call, (string)x["logo_url"]);
-            item["landing_image_url"] = Url(call, (string)x["landing_image_url"]);
+            item["logo_url"] = call.Absolute((string)x["logo_url"]);
+            item["landing_image_url"] = call.Absolute((string)x["landing_image_url"]);
             var exercises = (x["excercises"] as JsonArray ?? new JsonArray()).OfType<JsonObject>().ToList();
             item["total_time"] = (long?)x["total_time"] ?? exercises.Sum(Duration);
             item["starred"] = Starred(call, "workout", x);
             item["tags"] = Tags(call, x["tag_ids"]);
             if (show)
             {
-                item["video_url"] = Url(call, (string)x["video_url"]);
+                item["video_url"] = call.Absolute((string)x["video_url"]);
                 item["excercises"] = new JsonArray(exercises.Select(e =>
                 {
                     var exercise = (JsonObject)Nodes.Copy(e);
                     exercise["total_time"] = Duration(e);
                     foreach (var url in new[] { "thumbnail_url", "prepare_audio_file_url", "work_audio_file_url", "rest_audio_file_url" })
-                        exercise[url] = Url(call, (string)e[url]);
+                        exercise[url] = call.Absolute((string)e[url]);
                     foreach (var video in new[] { "loop_video", "preview_video" })
                         if (exercise[video] is JsonObject v)
                             foreach (var url in new[] { "player_url", "file_url", "url" })
-                                v[url] = Url(call, (string)v[url]);
+                                v[url] = call.Absolute((string)v[url]);
                     return (JsonNode)exercise;
                 }).ToArray());
             }
@@ -307,10 +307,6 @@ namespace Stubs.Server
             var count = (int?)call.Value("limit", "count") ?? 0;
             return items.Skip(start).Take(count > 0 ? count : int.MaxValue);
         }
-
-        /// <summary>A path of this server (data.json names files as /media/files/...) made absolute; other URLs stay.</summary>
-        static string Url(Call call, string url) =>
-            url != null && url.StartsWith("/") ? $"{call.Context.Request.Scheme}://{call.Context.Request.Host}{url}" : url;
 
         #endregion
     }

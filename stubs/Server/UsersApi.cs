@@ -18,7 +18,7 @@ namespace Stubs.Server
         static Reply Profile(Call call)
         {
             var profile = Shapes.Profile(call.Data, call.User);
-            profile["cover_photo"] = ImagesApi.Url(call, profile["cover_photo"]);
+            profile["cover_photo"] = call.Absolute((string)profile["cover_photo"]);
             return Reply.Ok(new JsonObject { ["user"] = profile });
         }
 
