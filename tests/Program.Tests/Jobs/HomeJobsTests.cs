@@ -222,7 +222,9 @@ namespace Program.Tests.Jobs
             finally
             {
                 Connectivity.FlightMode = false;
-                restarted?.StopAsync().GetAwaiter().GetResult();
+                // This app lives on beside the next tests' apps, and a request of its that finds no server would put
+                // its connectivity popup on theirs: its server stays until the tests end.
+                _server.StopAtEnd(restarted);
             }
         }
     }

@@ -27,7 +27,20 @@ namespace Program.Tests.Jobs
 
         public ClubData Data { get; }
 
-        public void Dispose() => Server.StopAsync().GetAwaiter().GetResult();
+        readonly System.Collections.Generic.List<Microsoft.AspNetCore.Builder.WebApplication> _others = new();
+
+        /// <summary>Another server a test started, stopped with this one.</summary>
+        public void StopAtEnd(Microsoft.AspNetCore.Builder.WebApplication other)
+        {
+            if (other != null)
+                _others.Add(other);
+        }
+
+        public void Dispose()
+        {
+            foreach (var server in _others.Append(Server))
+                server.StopAsync().GetAwaiter().GetResult();
+        }
     }
 
     [CollectionDefinition("App")]
