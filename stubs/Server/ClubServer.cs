@@ -221,6 +221,14 @@ namespace Stubs.Server
 
         public long RouteId(string name = "id") => long.Parse((string)Context.Request.RouteValues[name]);
 
+        /// <summary>The items paged by the request's limit {start, count} (a count of 0: all).</summary>
+        public IEnumerable<T> Page<T>(IEnumerable<T> items)
+        {
+            var start = (int?)Value("limit", "start") ?? 0;
+            var count = (int?)Value("limit", "count") ?? 0;
+            return items.Skip(start).Take(count > 0 ? count : int.MaxValue);
+        }
+
         /// <summary>A path of this server (data.json names pictures and media files by one) made absolute with the
         /// request's address; other values stay.</summary>
         public string Absolute(string url) =>

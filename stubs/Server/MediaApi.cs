@@ -85,7 +85,7 @@ namespace Stubs.Server
                 tagGroups.All(g => Nodes.Ids(x["tag_ids"]).Intersect(g).Any()) &&
                 ((bool?)f("starred") != true || Starred(call, "announcement", x)))
                 .OrderByDescending(x => (string)x["timestamp"]).ToList();
-            var items = Page(call, list).Select(x => (JsonNode)AnnouncementShape(call, x, false)).ToArray();
+            var items = call.Page(list).Select(x => (JsonNode)AnnouncementShape(call, x, false)).ToArray();
             return Reply.Ok(new JsonObject { ["announcements"] = new JsonArray(items), ["count"] = list.Count });
         }
 
@@ -137,7 +137,7 @@ namespace Stubs.Server
                 ((bool?)f("starred") != true || Starred(call, "workout_category", x)));
             if ((bool?)call.Value("unified_sorting", "priority") != null)
                 list = list.OrderBy(x => (long?)x["priority"] ?? 0);
-            var items = Page(call, list.ToList()).Select(x =>
+            var items = call.Page(list).Select(x =>
             {
                 var item = Nodes.Pick(x, "id", "name");
                 item["logo_url"] = call.Absolute((string)x["logo_url"]);
@@ -170,7 +170,7 @@ namespace Stubs.Server
             else if ((bool?)call.Value("unified_sorting", "created_at") == true)
                 list = list.OrderByDescending(x => (string)x["created_at"]);
             var all = list.ToList();
-            var items = Page(call, all).Select(x => (JsonNode)WorkoutShape(call, x, false)).ToArray();
+            var items = call.Page(all).Select(x => (JsonNode)WorkoutShape(call, x, false)).ToArray();
             return Reply.Ok(new JsonObject { ["workouts"] = new JsonArray(items), ["count"] = all.Count });
         }
 
@@ -299,14 +299,6 @@ namespace Stubs.Server
 
         static bool Matches(string text, JsonObject item, params string[] fields) =>
             string.IsNullOrWhiteSpace(text) || fields.Any(n => ((string)item[n])?.Contains(text.Trim(), StringComparison.OrdinalIgnoreCase) == true);
-
-        /// <summary>The items of the request's limit {start, count} (a count of 0: all).</summary>
-        static IEnumerable<JsonObject> Page(Call call, List<JsonObject> items)
-        {
-            var start = (int?)call.Value("limit", "start") ?? 0;
-            var count = (int?)call.Value("limit", "count") ?? 0;
-            return items.Skip(start).Take(count > 0 ? count : int.MaxValue);
-        }
 
         #endregion
     }

@@ -203,9 +203,7 @@ namespace Stubs.Server
                 (f["individual"] == null || ((bool?)x.Item["individual"] ?? false) == (bool)f["individual"]) &&
                 ((bool?)f["starred"] != true || starred.Contains((long?)x.Item["service_id"] ?? -1))).ToList();
 
-            var paged = list.AsEnumerable();
-            if (call.Json["limit"] is JsonObject limit)
-                paged = paged.Skip((int?)limit["start"] ?? 0).Take((int?)limit["count"] is int count && count > 0 ? count : int.MaxValue);
+            var paged = call.Page(list);
             return Reply.Ok(new JsonObject
             {
                 ["occurrences"] = new JsonArray(paged.Select(x => (JsonNode)Shape(call, x, (long)client["id"], false)).ToArray()),

@@ -64,7 +64,7 @@ namespace Stubs.Server
                 (payeeId == null || (long?)x["trainer_as_payee_id"] == payeeId));
             if ((bool?)call.Value("unified_sorting", "position") == true)
                 packages = packages.OrderBy(x => (long?)x["position"] ?? 0);
-            var list = Page(call, packages).Select(x => (JsonNode)PackageIndex(call, x)).ToArray();
+            var list = call.Page(packages).Select(x => (JsonNode)PackageIndex(call, x)).ToArray();
             return Reply.Ok(new JsonObject { ["service_packages"] = new JsonArray(list), ["count"] = list.Length });
         }
 
@@ -80,7 +80,7 @@ namespace Stubs.Server
                 (ids.Count == 0 || ids.Contains((long)x["id"])) &&
                 (tagIds.Count == 0 || Nodes.Ids(x["tag_ids"]).Intersect(tagIds).Any()) &&
                 (trainerId == null || Nodes.Ids(x["trainer_ids"]).Contains(trainerId.Value))).ToList();
-            var list = Page(call, bundles).Select(x => (JsonNode)Nodes.Pick(x, "id", "name", "description", "cost")).ToArray();
+            var list = call.Page(bundles).Select(x => (JsonNode)Nodes.Pick(x, "id", "name", "description", "cost")).ToArray();
             return Reply.Ok(new JsonObject { ["bundles"] = new JsonArray(list), ["count"] = bundles.Count });
         }
 
@@ -88,7 +88,7 @@ namespace Stubs.Server
         {
             var fulltext = (string)call.Value("unified_filters", "fulltext");
             var products = call.Data.All("topup_products").Where(x => (long?)x["club_id"] == (long?)call.Club["id"] && Matches(x, fulltext));
-            return Reply.Ok(new JsonObject { ["topup_products"] = new JsonArray(Page(call, products).Select(x => (JsonNode)TopupProduct(x)).ToArray()) });
+            return Reply.Ok(new JsonObject { ["topup_products"] = new JsonArray(call.Page(products).Select(x => (JsonNode)TopupProduct(x)).ToArray()) });
         }
 
         static JsonObject TopupProduct(JsonObject product) => Nodes.Pick(product, "id", "name", "price");
@@ -439,7 +439,7 @@ namespace Stubs.Server
                 (long?)x["user_id"] == call.Session.UserId &&
                 (refunded == null || ((bool?)x["refunded"] ?? false) == refunded) &&
                 (status == null || status == "none" || (status == "active") == !Expired(x, now))).ToList();
-            var list = Page(call, packages).Select(x => (JsonNode)ClientPackage(call, x)).ToArray();
+            var list = call.Page(packages).Select(x => (JsonNode)ClientPackage(call, x)).ToArray();
             return Reply.Ok(new JsonObject { ["client_service_packages"] = new JsonArray(list), ["count"] = packages.Count });
         }
 
@@ -557,14 +557,6 @@ namespace Stubs.Server
 
         /// <summary>True when no id is asked for, the item names none, or it names this one.</summary>
         static bool AnyOrNone(JsonNode ids, long? id) => id == null || !Nodes.Ids(ids).Any() || Nodes.Ids(ids).Contains(id.Value);
-
-        /// <summary>The items paged by the request's limit {start, count} (a count of 0: all).</summary>
-        public static IEnumerable<JsonObject> Page(Call call, IEnumerable<JsonObject> items)
-        {
-            var start = (int?)call.Value("limit", "start") ?? 0;
-            var count = (int?)call.Value("limit", "count") ?? 0;
-            return items.Skip(start).Take(count > 0 ? count : int.MaxValue);
-        }
 
         public static long NextId(ClubData data, string resource, long first) =>
             Math.Max(first, data.All(resource).Select(x => (long?)x["id"] ?? 0).DefaultIfEmpty(0).Max() + 1);

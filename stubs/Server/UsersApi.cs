@@ -30,9 +30,7 @@ namespace Stubs.Server
                 ids.Insert(0, (long)call.User["id"]);
             var clients = ids.Select(id => call.Data.Find("users", id)).Where(x => x != null).ToList();
 
-            var paged = clients.AsEnumerable();
-            if (call.Json["limit"] is JsonObject limit)
-                paged = paged.Skip((int?)limit["start"] ?? 0).Take((int?)limit["count"] is int count && count > 0 ? count : int.MaxValue);
+            var paged = call.Page(clients);
             return Reply.Ok(new JsonObject
             {
                 ["clients"] = new JsonArray(paged.Select(x => (JsonNode)Shapes.Client(x)).ToArray()),
