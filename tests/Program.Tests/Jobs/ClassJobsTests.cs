@@ -150,13 +150,14 @@ namespace Program.Tests.Jobs
             var phone = SignIn("anna");
             phone.Do("menu");
             phone.Do("tap Settings");
-            phone.Do("tap My schedule");
-            phone.Do("tap (PeriodViewButtonNextPeriod)");
-            var list = phone.Screen.ToString();
+            // Anna's bookings are tomorrow and the day after: this week and the next one hold them, whatever today is.
+            var list = phone.Do("tap My schedule") + phone.Do("tap (PeriodViewButtonNextPeriod)");
             Assert.Contains("SUNRISE FLOW", list);
             Assert.Contains("DEEP STRETCH", list);
             Assert.DoesNotContain("RHYTHM RIDE", list);
 
+            if (!phone.Screen.ToString().Contains("DEEP STRETCH"))
+                phone.Do("tap (PeriodViewButtonPreviousPeriod)");
             phone.Do("tap DEEP STRETCH");
             Assert.Equal("OccurrencePage", phone.Screen.Title);
             Assert.Contains("20:00 at Shoreditch", phone.Screen.ToString());
