@@ -14,6 +14,7 @@ namespace Stubs.Platform
     {
         #region - Fields
 
+        const int CheckMilliseconds = 20;
         static readonly ConcurrentQueue<Exception> _errors = new();
         static HeadlessPlatformServices _services;
 
@@ -60,13 +61,16 @@ namespace Stubs.Platform
             Device.Info = new HeadlessDeviceInfo(Pages.ScreenSize);
         }
 
-        /// <summary>Creates the app on the UI thread, starts it (OnStart) and waits until it settles.</summary>
+        /// <summary>Creates the app on the UI thread, starts it (OnStart) and waits until it settles. The app before it is
+        /// closed: its timers stop and its awaits no longer come back.</summary>
         public static Application Launch(Func<Application> create)
         {
             Start();
             Dialogs.Clear();
             var app = Invoke(() =>
             {
+                _services.StopTimers();
+                Ui.NewApp();
                 var created = create();
                 Application.Current = created;
                 created.SendStart();
@@ -97,6 +101,13 @@ namespace Stubs.Platform
         public static bool Settle()
         {
             var deadline = Environment.TickCount64 + SettleTimeoutMilliseconds;
+            // Quiet is counted in checks as well as in time: while a busy machine holds the process still, time passes
+            // but no check runs, and the app's next step may not have begun.
+            var quietChecks = 0;
+            var lastQuiet = 0L;
+            // A pool thread that works past the least seen since the settle began is the app's (e.g. saving a reply
+            // between the request's end and the page's update); the threads busy all along are no step of this one.
+            var leastBusy = int.MaxValue;
             while (Environment.TickCount64 < deadline)
             {
                 var changed = false;
@@ -111,12 +122,20 @@ namespace Stubs.Platform
                     if (!done.Wait((int)Math.Max(0, deadline - Environment.TickCount64)))
                         return false;
                 }
+                var quiet = Ui.QuietFor;
+                var busy = BusyPoolThreads();
+                leastBusy = Math.Min(leastBusy, busy);
+                if (changed || Ui.IsBusy || quiet < lastQuiet || busy > leastBusy || Http.InFlight != 0
+                    || _services.Ticker?.IsRunning == true || ThreadPool.PendingWorkItemCount != 0)
+                    quietChecks = 0;
+                else
+                    quietChecks++;
+                lastQuiet = quiet;
                 if (changed)
                     Ui.Touch();
-                else if (!Ui.IsBusy && Ui.QuietFor >= QuietMilliseconds && Http.InFlight == 0
-                    && _services.Ticker?.IsRunning != true && ThreadPool.PendingWorkItemCount == 0)
+                else if (quiet >= QuietMilliseconds && quietChecks * CheckMilliseconds >= QuietMilliseconds)
                     return true;
-                Thread.Sleep(20);
+                Thread.Sleep(CheckMilliseconds);
             }
             return false;
         }
@@ -136,6 +155,13 @@ namespace Stubs.Platform
         #endregion
 
         #region - Private methods
+
+        static int BusyPoolThreads()
+        {
+            ThreadPool.GetMaxThreads(out var most, out _);
+            ThreadPool.GetAvailableThreads(out var available, out _);
+            return most - available;
+        }
 
         static void Report(Exception e)
         {

@@ -45,6 +45,8 @@ namespace Stubs.Platform
             var ticks = 0;
             void Tick()
             {
+                if (!_timers.ContainsKey(timer))
+                    return;
                 var again = false;
                 try { again = callback(); }
                 finally
@@ -64,6 +66,14 @@ namespace Stubs.Platform
             });
             _timers[timer] = true;
             timer.Change(interval, Timeout.InfiniteTimeSpan);
+        }
+
+        /// <summary>Stops every timer started so far, as a closed app's stop (on the UI thread).</summary>
+        public void StopTimers()
+        {
+            foreach (var timer in _timers.Keys)
+                if (_timers.TryRemove(timer, out var ___))
+                    timer.Dispose();
         }
 
         /// <summary>Android's default text sizes, in device-independent units.</summary>

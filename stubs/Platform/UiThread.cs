@@ -16,6 +16,7 @@ namespace Stubs.Platform
         int _running;
         long _lastActivity = Environment.TickCount64;
         bool _ticking;
+        AppContext _app;
 
         #endregion
 
@@ -93,6 +94,18 @@ namespace Stubs.Platform
         /// <summary>Marks now as app activity.</summary>
         public void Touch() => Interlocked.Exchange(ref _lastActivity, Environment.TickCount64);
 
+        /// <summary>
+        /// A new app starts (on the UI thread): the awaits of the one before no longer come back to this thread, as a
+        /// closed app's don't.
+        /// </summary>
+        public void NewApp()
+        {
+            if (_app != null)
+                _app.Closed = true;
+            _app = new AppContext(this);
+            SetSynchronizationContext(_app);
+        }
+
         #endregion
 
         #region - Private methods
@@ -121,5 +134,25 @@ namespace Stubs.Platform
         }
 
         #endregion
+
+        /// <summary>One app's context on the UI thread; once closed, what is posted to it is dropped.</summary>
+        sealed class AppContext : SynchronizationContext
+        {
+            readonly UiThread _ui;
+
+            public AppContext(UiThread ui) => _ui = ui;
+
+            public bool Closed { get; set; }
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                if (!Closed)
+                    _ui.Post(d, state);
+            }
+
+            public override void Send(SendOrPostCallback d, object state) => _ui.Send(d, state);
+
+            public override SynchronizationContext CreateCopy() => this;
+        }
     }
 }

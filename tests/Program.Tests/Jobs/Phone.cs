@@ -69,6 +69,9 @@ namespace Program.Tests.Jobs
             {
                 Environment.SetEnvironmentVariable("PROGRAM_APP_DATA", Directory.CreateTempSubdirectory("program-app-").FullName);
             }
+            // The app before this one is closed: its client no longer reports connectivity (popups) to anyone.
+            if (Xamarin.Forms.Application.Current != null)
+                Resolver.Resolve<App.Platform.Api.Network.IServiceClient>().ConnectivityStatusChanged = null;
             Resolver.Invalidate();
             Resolver.PlatformRegistrator = new PlatformRegistrator { BaseUrl = server.Url, AccessControlSecureKey = AccessKey };
             Headless.Launch(() =>
