@@ -135,7 +135,10 @@ namespace Stubs.Platform
                     Ui.Touch();
                 else if (quiet >= QuietMilliseconds && quietChecks * CheckMilliseconds >= QuietMilliseconds)
                     return true;
-                Thread.Sleep(CheckMilliseconds);
+                // The pause is a timer too: once it is over, every timer of the app's that fell due before it (e.g. the
+                // Task.Delay before a cached reply) has fired, and what it posted is seen by the next check, however
+                // late the machine runs timers.
+                Task.Delay(CheckMilliseconds).Wait();
             }
             return false;
         }
