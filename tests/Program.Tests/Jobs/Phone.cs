@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using App.Platform.Ioc;
+using App.Platform.Services.DatabaseService;
 using Stubs.Platform;
 using Stubs.Platform.Services;
 using Stubs.Server;
@@ -65,18 +66,17 @@ namespace Program.Tests.Jobs
         /// </summary>
         public static Phone Start(ClubServerFixture server, bool newInstall = true, string link = null)
         {
-            if (newInstall)
-            {
-                Environment.SetEnvironmentVariable("PROGRAM_APP_DATA", Directory.CreateTempSubdirectory("program-app-").FullName);
-            }
             // The app before this one is closed: its client no longer reports connectivity (popups) to anyone.
             if (Xamarin.Forms.Application.Current != null)
                 Resolver.Resolve<App.Platform.Api.Network.IServiceClient>().ConnectivityStatusChanged = null;
-            Resolver.Invalidate();
             Resolver.PlatformRegistrator = new PlatformRegistrator { BaseUrl = server.Url, AccessControlSecureKey = AccessKey };
             Headless.Launch(() =>
             {
+                if (newInstall)
+                    NewInstall();
                 var app = new Member.Frame.Application();
+                // The container is made anew for this app: one that a closed app's work made meanwhile holds that app.
+                Resolver.Invalidate();
                 if (link != null)
                     Xamarin.Forms.Device.BeginInvokeOnMainThread(() => app.SendOnAppLinkRequestReceived(new Uri(link)));
                 return app;
@@ -84,6 +84,21 @@ namespace Program.Tests.Jobs
             var phone = new Phone();
             phone.Do("screen");
             return phone;
+        }
+
+        /// <summary>
+        /// An empty app-data folder. SqliteStorage keeps the first app's database file for the whole process, so the
+        /// last app's tables are emptied: a new install answers no request from an earlier app's cache.
+        /// </summary>
+        static void NewInstall()
+        {
+            Environment.SetEnvironmentVariable("PROGRAM_APP_DATA", Directory.CreateTempSubdirectory("program-app-").FullName);
+            if (Xamarin.Forms.Application.Current == null)
+                return;
+            var storage = Resolver.Resolve<ISqliteStorage>();
+            var database = storage.SynchronousConnection;
+            foreach (var table in database.QueryScalars<string>("SELECT name FROM sqlite_master WHERE type = 'table' AND name NOT LIKE 'sqlite_%'"))
+                storage.AttemptAndRetry(() => database.Execute($"DELETE FROM \"{table}\""));
         }
 
         public Screen Screen => _commands.Screen;
