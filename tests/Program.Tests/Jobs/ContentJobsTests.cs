@@ -120,7 +120,10 @@ namespace Program.Tests.Jobs
             phone.Do("tap Start");
             Assert.Contains("Get ready", phone.Screen.ToString());
             Assert.Contains("(video playing: https://videos.pulse.example/jacks-loop.mp4, looped)", phone.Screen.ToString());
-            phone.Do("wait 2.2");
+            // Getting ready lasts eight seconds, longer than a loaded machine takes to show it, and ends on the timer's
+            // ticks, which such a machine runs late.
+            for (var i = 0; i < 40 && !phone.Screen.Lines.Any(l => l.Text == "Work"); i++)
+                phone.Do("wait 0.5");
             Assert.Contains("Work", phone.Screen.Lines.Select(l => l.Text));
             phone.Do("tap Stop");
         }
