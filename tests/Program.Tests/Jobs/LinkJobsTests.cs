@@ -61,6 +61,15 @@ namespace Program.Tests.Jobs
             Assert.Equal(5, settings.Locations.Current.Id);
             Assert.Equal(2, settings.ServiceCategories.Current.Id);
 
+            // A link's studio, class type and instructor limit the classes: on a Monday, Tom's at Shoreditch only.
+            phone.Do($"link {App}#/home/schedule?location_ids[]=5&service_category_ids[]=1&trainer_ids[]=402");
+            phone.Do("tap (WeekSelectorButtonNext)");
+            phone.Do("tap Mo /");
+            var classes = phone.Screen.ToString();
+            Assert.Contains("POWER SCULPT", classes);
+            Assert.DoesNotContain("HIIT EXPRESS", classes);
+            Assert.DoesNotContain("DEEP STRETCH", classes);
+
             // An unknown fragment leaves the app where it is.
             phone.Do($"link {App}#/promotions/summer");
             Assert.Equal("Timetable", phone.Screen.Title);

@@ -98,6 +98,11 @@ namespace Program.Tests.Jobs
 
             phone.Do("tap View timetable");
             Assert.IsAssignableFrom<ClubSchedulePage>(phone.Screen.CurrentPage);
+            phone.Do("tap (WeekSelectorButtonNext)");
+            phone.Do("tap Mo /");
+            Assert.Contains("RHYTHM RIDE", phone.Screen.ToString());
+            Assert.DoesNotContain("Shoreditch", phone.Screen.ToString());
+            Assert.DoesNotContain("Clapham", phone.Screen.ToString());
         }
 
         [Fact]

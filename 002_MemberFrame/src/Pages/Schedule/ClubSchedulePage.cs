@@ -93,11 +93,11 @@ namespace Member.Frame.Pages.Schedule
 
             // Runs only when SetupBottomBar has already built _locations; otherwise the default
             // location is not preselected. Each matching entry is flagged IsSelected so the
-            // location filter opens with it ticked, and the same objects are added to
-            // SelectedLocations.
+            // location filter opens with it ticked, and the same objects become SelectedLocations
+            // (so a second call, as a link's filters make, does not add them twice).
             if ((DefaultLocation != null) && (_locations != null))
             {
-                SelectedLocations.AddRange(
+                SelectedLocations =
                      _locations.Where(x =>
                      {
                          if (DefaultLocation.Contains(x.Id))
@@ -107,7 +107,7 @@ namespace Member.Frame.Pages.Schedule
                          }
 
                          return false;
-                     }).ToList());
+                     }).ToList();
             }
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
+using App.Platform.Api;
 using App.Platform.Forms.Helpers;
 using App.Platform.Forms.Pages;
 using App.Platform.Forms.Pages.Documents;
@@ -289,10 +290,11 @@ namespace Member.Base.Pages.Club
 
 				Resolver.Resolve<IRuntimeSettingsService>().Locations.Current = Resolver.Resolve<IRuntimeSettingsService>().Locations.All?.FirstOrDefault(x => x.RealId == Intent.SelectedClub.LocationId) ?? Resolver.Resolve<IRuntimeSettingsService>().Locations.Current;
 
-				// Set before navigating so ClubSchedulePage sees it when it opens.
+				// Set before navigating so ClubSchedulePage sees it when it opens; DefaultLocation
+				// carries the location to a schedule page that keeps its own location filter.
 				ClubSchedulePage.PreserveLocation = true;
 
-				await NavigationService.NavigateToAsync<ClubSchedulePage>();
+				await NavigationService.NavigateToAsync<ClubSchedulePage>(page => page.DefaultLocation = RequestHelper.NullOrArray(Resolver.Resolve<IRuntimeSettingsService>().Locations.Current?.Id));
 			}
 		}
 

@@ -655,6 +655,7 @@ namespace Member.Base.Pages.Schedule
             if (selectedLocation != null)
             {
                 locations.Current = selectedLocation;
+                DefaultLocation = new[] { selectedLocation.Id };
             }
 
             if (dateString != null)
@@ -677,6 +678,7 @@ namespace Member.Base.Pages.Schedule
                 long.TryParse(serviceCategory, out var serviceCategoryId);
                 Resolver.Resolve<IRuntimeSettingsService>().ServiceCategories.Current =
                     new Brasalia.Core.Api.Models.Serialize.ServiceCategory.Index {Id = serviceCategoryId};
+                DefaultServiceCategories = new[] { serviceCategoryId };
             }
 
             parameters.TryGetValue("trainer_ids[]", out var trainers);
@@ -736,8 +738,10 @@ namespace Member.Base.Pages.Schedule
 
             _isReady = true;
                         
-            // The toolbar is refreshed with the filters from the link, and then the list is loaded
-            // once from the first page.
+            // The page takes the filters from the link as it takes an intent's (a page with filter
+            // lists of its own fills them from DefaultLocation, DefaultServiceCategories and Trainer),
+            // the toolbar is refreshed with them, and then the list is loaded once from the first page.
+            OnIntentSet();
             BottomToolbar?.Update();
             ReloadContent();
         }
