@@ -3,6 +3,7 @@ using System.Linq;
 using App.Platform.Ioc;
 using App.Platform.Services.SettingsService;
 using Member.Base.Api.Controllers.Schedule;
+using Member.Base.Pages.Shop;
 using TimeSlots = Member.Base.Api.Models.Appointments.TimeSlots;
 using Stubs.Platform;
 using Xunit;
@@ -81,6 +82,15 @@ namespace Program.Tests.Jobs
 
             phone.Do($"push Time to stretch {App}#/home/stopwatch");
             Assert.Equal("Stopwatch", phone.Screen.Title);
+
+            // The product link, as on a fresh start (no shop category chosen before), and the member's own workouts.
+            Headless.Invoke(() => { BaseShopPage.ShopIntent.SelectedCategory = null; });
+            phone.Do($"link {App}#/home/service-categories/overview/561/products/show/572");
+            Assert.Contains("Pulse Hoodie", phone.Screen.ToString());
+            Assert.Contains("£45.00", phone.Screen.ToString());
+            phone.Do($"link {App}#/home/my-development/workouts/index/my");
+            Assert.Equal("Workouts", phone.Screen.Title);
+            Assert.Contains("Anna's core plan", phone.Screen.ToString());
 
             phone.Do($"link {App}apps?identifier=kim@club.example");
             Assert.Contains("Can't login as user", phone.Screen.ToString());

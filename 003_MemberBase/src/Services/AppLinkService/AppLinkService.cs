@@ -239,7 +239,7 @@ namespace Member.Base.Services.AppLinkService
             var notifications = Regex.Match(link.Fragment, "#/home/settings/product-channels/overview/([0-9]+)");
             var billing = Regex.Match(link.Fragment, "#/home/settings/billing/?(edit|billing-address|shipping-address|)");
 
-            var video = Regex.Match(link.Fragment, "#/home/my-development/workouts/?(index/workout/|index|index/all|index/my|)([0-9]+|)/?(show|)");
+            var video = Regex.Match(link.Fragment, "#/home/my-development/workouts/?(index/workout/|index/all|index/my|index|)([0-9]+|)/?(show|)");
             var videoCategory = Regex.Match(link.Fragment, "#/home/my-development/workout-categories/?(index/edit/|)([0-9]+)?/?(my|)");
             var announcement = Regex.Match(link.Fragment, "#/home/my-development/announcement-categories/?(overview/|)([0-9]+|)/?(announcements/index/show|announcements|)/?([0-9]+|)");
 
@@ -477,6 +477,10 @@ namespace Member.Base.Services.AppLinkService
 
                             if (item != null)
                             {
+                                BaseShopPage.ShopIntent.SelectedCategory = new ContentProviderCategoryIndex
+                                {
+                                    Id = serviceCategoryId,
+                                };
                                 BaseShopPage.ShopIntent.SelectedItem = item;
                                 Intent = BaseShopPage.ShopIntent;
                                 Model = typeof(ShopProductDetailPage);
