@@ -41,7 +41,10 @@ namespace Member.Base.Views
         protected StackLayout NoNextOccurrenceLayout { get; set; }
         protected StackLayout LoadingOccurrenceLayout { get; set; }
         protected StackLayout FailedToLoadLayout { get; set; }
-        public System.Action ClickHereToMakeBookingAction { get; set; }
+        /// <summary>
+        /// Runs on a tap of "Tap here to book a class"; the timetable unless a page sets its own.
+        /// </summary>
+        public System.Action ClickHereToMakeBookingAction { get; set; } = () => Resolver.Resolve<INavigationService>().SetDetailPage<Pages.Schedule.ClubSchedulePage>();
         protected Label TitleLabel;
         public Label WaitListPositionLabel { get; set; }
         protected StackLayout NextOccurrenceContent { get; set; }
@@ -150,7 +153,7 @@ namespace Member.Base.Views
             NoNextOccurrenceLayout.GestureRecognizers.Add(new TapGestureRecognizer
             {
                 Command = new Command(() => {
-                    Resolver.Resolve<INavigationService>().SetDetailPage<Pages.Schedule.ClubSchedulePage>();
+                    ClickHereToMakeBookingAction();
                 })
             });
 
