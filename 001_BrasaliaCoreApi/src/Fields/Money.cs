@@ -1,3 +1,5 @@
+using System.Globalization;
+using System.Linq;
 using Newtonsoft.Json;
 
 namespace Brasalia.Core.Api.Fields
@@ -18,6 +20,33 @@ namespace Brasalia.Core.Api.Fields
 
         [JsonProperty(PropertyName = @"currency_code")]
         public string CurrencyCode { get; set; }
+
+        #endregion
+
+        #region PrettyPrice
+
+        /// <summary>
+        /// The amount as a price such as "£12.50": the currency's symbol, then the amount with two decimals.
+        /// </summary>
+        [JsonIgnore]
+        public string PrettyPrice => CurrencySymbol(CurrencyCode) + (Amount / 100m).ToString("0.00", CultureInfo.InvariantCulture);
+
+        /// <summary>
+        /// The symbol of an ISO currency code, e.g. "€" for EUR; the code itself when no culture
+        /// knows it, and nothing for no code.
+        /// </summary>
+        public static string CurrencySymbol(string currencyCode)
+        {
+            if (string.IsNullOrEmpty(currencyCode))
+            {
+                return string.Empty;
+            }
+
+            var region = CultureInfo.GetCultures(CultureTypes.SpecificCultures)
+                .Select(c => new RegionInfo(c.Name))
+                .FirstOrDefault(r => r.ISOCurrencySymbol == currencyCode.ToUpperInvariant());
+            return region?.CurrencySymbol ?? currencyCode;
+        }
 
         #endregion
 

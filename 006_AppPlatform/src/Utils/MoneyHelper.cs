@@ -1,5 +1,3 @@
-using System.Globalization;
-using System.Linq;
 using Brasalia.Core.Api.Fields;
 
 namespace App.Platform.Utils
@@ -19,24 +17,15 @@ namespace App.Platform.Utils
 
         public static string GetPrettyPrice(long price, string currencyCode)
         {
-            return GetCurrencySymbol(currencyCode) + (price / 100m).ToString("0.00", CultureInfo.InvariantCulture);
+            return new Money { Amount = price, CurrencyCode = currencyCode }.PrettyPrice;
         }
 
         /// <summary>
-        /// The symbol of an ISO currency code, e.g. "€" for EUR; the code itself when no culture
-        /// knows it, and nothing for no code.
+        /// The symbol of an ISO currency code (<see cref="Money.CurrencySymbol"/>).
         /// </summary>
         public static string GetCurrencySymbol(string currencyCode)
         {
-            if (string.IsNullOrEmpty(currencyCode))
-            {
-                return string.Empty;
-            }
-
-            var region = CultureInfo.GetCultures(CultureTypes.SpecificCultures)
-                .Select(c => new RegionInfo(c.Name))
-                .FirstOrDefault(r => r.ISOCurrencySymbol == currencyCode.ToUpperInvariant());
-            return region?.CurrencySymbol ?? currencyCode;
+            return Money.CurrencySymbol(currencyCode);
         }
     }
 }

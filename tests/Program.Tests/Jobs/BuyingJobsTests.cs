@@ -291,7 +291,7 @@ namespace Program.Tests.Jobs
         }
     
         [Fact]
-        public void J45_the_cart_totals_prices_and_shipping_per_unit()
+        public void J45_the_cart_totals_prices_and_shipping_per_unit_and_the_checkout_shows_each_unit_price()
         {
             var phone = SignedIn("sam");
             phone.Do("link memberframe://app/#/home/shop/merchandise");
@@ -312,6 +312,7 @@ namespace Program.Tests.Jobs
             for (var step = 0; step < 3; step++)
                 phone.Do("tap Proceed to purchase");
             var checkout = phone.Screen.ToString();
+            Assert.Equal("£25.00", phone.Screen[phone.Screen.Lines.First(l => l.Text == "Unit price").Number + 1].Text);
             Assert.Contains("Subtotal", checkout);
             Assert.Contains("£95.00", checkout);
             Assert.Contains("£10.50", checkout);
