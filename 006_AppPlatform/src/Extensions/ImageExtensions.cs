@@ -74,9 +74,9 @@ namespace App.Platform.Extensions
 
                 var result = await Resolver.Resolve<FileDownloader>().DownloadFile(downloadUrl);
                 
-                // If the sized variant fails, the original URL is tried; with Original the
-                // recursion stops after one retry.
-                if (string.IsNullOrEmpty(result))
+                // If the sized variant fails, the original URL is tried once; a failed Original
+                // is not retried.
+                if (string.IsNullOrEmpty(result) && resolution != ImageResolution.Original)
                 {
                     result = await DownloadImage(url, ImageResolution.Original);
                 }

@@ -194,7 +194,7 @@ namespace Program.Tests.Jobs
         }
 
         [Fact]
-        public void J37_a_member_opens_a_video_stars_it_for_good_and_opens_a_document()
+        public void J37_a_member_opens_a_video_stars_it_for_good_and_opens_a_picture_and_a_document()
         {
             var phone = SignedInAt("News");
             phone.Do("tap Yoga flows");
@@ -209,11 +209,43 @@ namespace Program.Tests.Jobs
             phone.Do("back");
             phone.Do("back");
 
+            phone.Do("tap HOW TO");
+            phone.Do("tap Core");
+            Assert.DoesNotContain("still busy", phone.Do("tap How to hold a plank"));
+            Assert.Contains("(image button: AnnouncementImage)", phone.Screen.ToString());
+            var downloads = Path.Combine(Environment.GetEnvironmentVariable("PROGRAM_APP_DATA"), "cache", "downloads");
+            Assert.Equal(2, Directory.GetFiles(downloads, "*.bmp").Length); // the club's cover and the plank's picture
+            phone.Do("back");
+            phone.Do("back");
+            phone.Do("back");
+
             phone.Do("tap WORKOUT WEEKS");
             phone.Do("tap Week 1");
             phone.Do("tap Week 1 plan");
             Assert.Equal("Week 1 plan", phone.Screen.Title);
             Assert.Contains("week-1-plan.pdf)", phone.Screen.ToString());
+        }
+
+        [Fact]
+        public void J37_a_picture_that_cannot_be_downloaded_is_given_up()
+        {
+            var plank = _server.Data.All("announcements").Single(a => (long)a["id"] == 704);
+            var saved = (string)plank["content_url"];
+            plank["content_url"] = "/missing/plank-guide.png";
+            try
+            {
+                var phone = SignedInAt("News");
+                phone.Do("tap HOW TO");
+                phone.Do("tap Core");
+                Assert.DoesNotContain("still busy", phone.Do("tap How to hold a plank"));
+                Assert.Contains("Elbows under shoulders, hips level.", phone.Screen.Lines.Select(l => l.Text));
+                phone.Do("back");
+                Assert.Contains("How to hold a plank", phone.Screen.ToString());
+            }
+            finally
+            {
+                plank["content_url"] = saved;
+            }
         }
     }
 }
