@@ -47,10 +47,10 @@ namespace Program.Tests.Jobs
             phone.Do("back");
 
             phone.Do("tap Cancel");
-            var before = _server.Data.Requests.Count;
             phone.Do("tap Tap here to book");
             Assert.Equal("Timetable", phone.Screen.Title);
-            Assert.Null(Requests(before, "/schedule/occurrences.json").Last().Json["unified_filters"]["location_id"]);
+            // The Frame's action opened it: on the "all locations" entry, where the base view's own tap sets none.
+            Assert.Equal(new[] { -1L }, Stubs.Platform.Headless.Invoke(() => ((Member.Base.Pages.Schedule.BaseSchedulePage)phone.Screen.CurrentPage).DefaultLocation));
         }
 
         /// <summary>From the home page's "Book a class" to a weekday of next week (so every class there is to come).</summary>

@@ -368,11 +368,11 @@ namespace Member.Frame.Pages.Schedule
                         Background = OccurrenceHelper.GetServiceCategoryColor(x.Id)
                     }).ToList();
 
-                    // SelectedServices is only added to here and never cleared, so each successful
-                    // filter load appends the default categories again.
+                    // The default categories become SelectedServices, so two loads that overlap
+                    // don't send them twice.
                     if (DefaultServiceCategories != null && _services != null)
                     {
-                        SelectedServices.AddRange(
+                        SelectedServices =
                             _services.Where(
                                 x =>
                                     {
@@ -383,7 +383,7 @@ namespace Member.Frame.Pages.Schedule
                                         }
 
                                         return false;
-                                    }).ToList());
+                                    }).ToList();
 
 
                     }
