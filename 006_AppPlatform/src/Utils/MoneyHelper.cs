@@ -12,7 +12,7 @@ namespace App.Platform.Utils
         /// </summary>
         public static string PrettyPrice1(this Money money)
         {
-            return money == null ? null : GetPrettyPrice(money.Amount, money.CurrencyCode);
+            return money?.PrettyPrice;
         }
 
         public static string GetPrettyPrice(long price, string currencyCode)
