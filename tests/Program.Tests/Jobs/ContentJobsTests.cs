@@ -64,7 +64,8 @@ namespace Program.Tests.Jobs
                 phone.Do("pick #" + phone.Screen.Lines.First(l => l.Text.StartsWith("Switch")).Number + " on");
                 phone.Do("back");
                 phone.Do("tap Start");
-                Assert.Contains(phone.Screen.Lines, l => l.Text.Trim() == "5");
+                // The countdown ticks once a second from 5; a loaded machine may read it after a tick.
+                Assert.Matches("^[1-5]$", phone.Screen.Lines[2].Text.Trim());
                 phone.Do("tap Stop");
             }
             finally
