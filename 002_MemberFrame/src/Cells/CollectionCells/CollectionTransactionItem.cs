@@ -57,7 +57,8 @@ namespace Member.Frame.Cells.CollectionCells
 
                     // This writes the absolute value back into the model, so the amount stays
                     // changed for every later use.
-                    transaction.Total.Amount = Math.Abs(transaction.Total.Amount);
+                    if (transaction.Total != null)
+                        transaction.Total.Amount = Math.Abs(transaction.Total.Amount);
                     // Falls back to an empty string when there is no total or the formatter
                     // returns null.
                     Total.Text = (transaction.Total == null ? null : MoneyHelper.PrettyPrice1(transaction.Total)) ?? string.Empty;
