@@ -25,7 +25,7 @@ namespace Member.Base.Api.Controllers.Tags
 		/// </summary>
 		public async Task<Index.Response> IndexMobileAsync(Index.Request request, CancellationTokenSource cts = null)
 		{
-			string url = "/api/unified/tags/tags?mobile=true.json";
+			string url = "/api/unified/tags/tags.json?mobile=true";
 			
 			return await ServiceClient.SendAsync<Index.Request, Index.Response>(url, HttpMethod.Get, request, cts);
 		}
