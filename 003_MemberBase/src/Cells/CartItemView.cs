@@ -67,6 +67,8 @@ namespace Member.Base.Cells
         private Label _quantity;
         private Label _editQuantity;
         private Label _totalPrice;
+        private Index _boundIndex;
+        private PropertyChangedEventHandler _indexChanged;
         protected Localization Localization { get; }
 
         /// <summary>
@@ -225,17 +227,26 @@ namespace Member.Base.Cells
 
         /// <summary>
         /// Visibility and the quantity and total labels are pushed by hand from PropertyChanged, on
-        /// top of the bindings. A handler is added on every context change and is never removed, so
-        /// a reused view keeps listening to earlier items and can be updated by them.
+        /// top of the bindings. The handler on the previous item is removed on every context
+        /// change, so a reused view listens only to its current item.
         /// </summary>
         protected override void OnBindingContextChanged()
         {
             base.OnBindingContextChanged();
 
+            if (_boundIndex != null)
+            {
+                _boundIndex.PropertyChanged -= _indexChanged;
+                _boundIndex = null;
+            }
+            _quantity.SetBinding(Label.TextProperty, "Quantity");
+            _editQuantity.SetBinding(Label.TextProperty, "Quantity");
+            _totalPrice.SetBinding(Label.TextProperty, "TotalPrice");
+
             switch (BindingContext)
             {
                 case Index index:
-                    index.PropertyChanged += (sender, e) =>
+                    _indexChanged = (sender, e) =>
                     {
                         // Only the IsEditMode and Quantity changes are handled; a change to any
                         // other property leaves the labels as they are.
@@ -253,6 +264,8 @@ namespace Member.Base.Cells
                             _totalPrice.Text = index.TotalPrice;
                         }
                     };
+                    index.PropertyChanged += _indexChanged;
+                    _boundIndex = index;
                     break;
             }
         }
