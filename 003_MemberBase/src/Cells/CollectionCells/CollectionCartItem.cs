@@ -40,6 +40,9 @@ namespace Member.Base.Cells.CollectionCells
         protected Label _totalPrice;
         protected Label _unitValue;
 
+        private Index _boundProduct;
+        private System.ComponentModel.PropertyChangedEventHandler _productChangedHandler;
+
         #endregion
 
         #region Properties
@@ -202,12 +205,18 @@ namespace Member.Base.Cells.CollectionCells
         {
             base.OnModelUpdated(model);
 
+            if (_boundProduct != null && _productChangedHandler != null)
+            {
+                _boundProduct.PropertyChanged -= _productChangedHandler;
+                _boundProduct = null;
+                _productChangedHandler = null;
+            }
+
             if (model is Index product)
             {
-                // This runs only while both views are still visible, as they are when first built.
-                // Once one is hidden, later updates skip this block and rely on the
-                // PropertyChanged handler.
-                if (_regularView.IsVisible && _editView.IsVisible)
+                // This runs on every model update, so a reused cell shows the current item's mode.
+                // Later edits to the same item rely on the PropertyChanged handler.
+                if (_regularView != null && _editView != null)
                 {
                     _regularView.IsVisible = !product.IsEditMode;
                     _editView.IsVisible = product.IsEditMode;
@@ -218,7 +227,7 @@ namespace Member.Base.Cells.CollectionCells
                 }
 
                 // Keeps the cell in step with later edits to the item without a rebind.
-                product.PropertyChanged += (sender, e) =>
+                _productChangedHandler = (sender, e) =>
                 {
                     if (e.PropertyName == "IsEditMode")
                     {
@@ -233,6 +242,8 @@ namespace Member.Base.Cells.CollectionCells
                     }
 
                 };
+                product.PropertyChanged += _productChangedHandler;
+                _boundProduct = product;
             }
         }
 
