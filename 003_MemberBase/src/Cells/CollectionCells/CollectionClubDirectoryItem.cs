@@ -33,11 +33,6 @@ namespace Member.Base.Cells.CollectionCells
                 Content = BackImage
             });
             _mainLayout.Children.Add(Title);
-            _mainLayout.Children.Add(new ContentView()
-            {
-                StyleClass = new []{"ClubDirectoryCellItemBorder"},
-                Content = BackImage
-            });
             
             Content = _mainLayout;
         }
