@@ -106,10 +106,10 @@ namespace Member.Base.Cells.CollectionCells
                 isSubscribed = packageItem.Subscribed == true;
                 isSubscribable = packageItem.Subscribable;
                 itemName = packageItem.Name;
-                // For packages the currency comes from the custom price and can be null when none
-                // is set, while the amount comes from GetCorrectPrice.
-                currencyCode = packageItem.CustomPrice?.CurrencyCode;
-                price = packageItem.GetCorrectPrice().Amount;
+                // For packages the currency and the amount both come from GetCorrectPrice.
+                var correctPrice = packageItem.GetCorrectPrice();
+                currencyCode = correctPrice.CurrencyCode;
+                price = correctPrice.Amount;
             }
             else if (model is Api.Models.Serialize.TopupProduct.Index topupProduct)
             {
