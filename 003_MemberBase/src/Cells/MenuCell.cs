@@ -45,6 +45,8 @@ namespace Member.Base.Cells
         {
             // PreviousSelectedCell is null until a tap has found a current cell, and
             // SetSelectedCell dereferences its argument.
+            if (PreviousSelectedCell == null)
+                return;
             SetSelectedCell(PreviousSelectedCell);
         }
 
