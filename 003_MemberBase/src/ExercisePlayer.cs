@@ -94,9 +94,13 @@ namespace Member.Base
                 if (timer > 0)
                     return "work";
 
-                // With no rest phase the workout ends after the first work phase, whatever the
-                // cycle and session counts.
+                // With no rest phase a Tabata exercise ends once the last cycle of the last session
+                // is worked, passing through rest within the same tick; other kinds, whose sets
+                // and reps are not timed, end after the first work phase.
                 if (Exercise.Rest > 0)
+                    return "rest";
+
+                if (Exercise.Kind == Show.KindEnum.Tabata && (cycle < Exercise.Cycles || session < Exercise.Sessions))
                     return "rest";
 
                 return "done";
