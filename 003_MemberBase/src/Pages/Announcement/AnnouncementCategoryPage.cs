@@ -80,8 +80,8 @@ namespace Member.Base.Pages.Announcement
 			List<CombinedTag> combinedTags = new List<CombinedTag>();
 
 			// If the request fails, Tags keeps its earlier value; on a first load it is null and
-			// this loop throws.
-			foreach (var tag in Tags)
+			// the list stays empty.
+			foreach (var tag in Tags ?? new List<Brasalia.Core.Api.Models.Serialize.Tag.Index>())
 			{
 				// Linear search per tag, so merging costs quadratic time in the number of tags.
 				var combinedTag = combinedTags.Find(x => x.Name == tag.Name);
