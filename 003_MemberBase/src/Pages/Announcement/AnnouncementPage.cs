@@ -111,13 +111,17 @@ namespace Member.Base.Pages.Announcement
 
         protected override async Task LoadPageAsync()
         {
-            // On a failed response Model keeps its previous value, which is null on first load.
-            // OnPageLoaded then dereferences it without a check.
+            // A failed response is raised as an error so that the page shows its failed layout
+            // instead of reaching OnPageLoaded without a Model.
             Response response = await new AnnouncementsController().ShowAsync(this.Intent.Id);
 
             if (response.IsSuccessStatusCode)
             {
                 this.Model = response.Announcement;
+            }
+            else
+            {
+                throw new InvalidOperationException("The announcement could not be loaded.");
             }
         }
 
