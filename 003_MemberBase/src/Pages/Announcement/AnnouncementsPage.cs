@@ -115,7 +115,7 @@ namespace Member.Base.Pages.Announcement
                         AllowPDFSharing = Resolver.Resolve<IConfiguration>().AllowPDFSharing
                     };
 
-                    if (AnnouncementPage.ShouldShowStarButtonInToolbar)
+                    if (AnnouncementPage.ShouldShowStarButtonInToolbar && showModel != null)
                     {
                         // These delegates capture showModel, so the preview reads and flips the
                         // same instance. In ToggleStarred, the local flag is flipped before the
@@ -176,9 +176,9 @@ namespace Member.Base.Pages.Announcement
                 this.Announcements = response.Announcements;
 
                 // The response is also stored on the first current tag, together with this
-                // category, for other screens to use. First() throws if the current tag list is
+                // category, for other screens to use. Nothing is stored if the current tag list is
                 // empty.
-                Brasalia.Core.Api.Models.Serialize.Tag.Index firstTag = Resolver.Resolve<IRuntimeSettingsService>().Tags.Current?.All.First();
+                Brasalia.Core.Api.Models.Serialize.Tag.Index firstTag = Resolver.Resolve<IRuntimeSettingsService>().Tags.Current?.All.FirstOrDefault();
                 if (firstTag != null)
                 {
                     firstTag.AnnouncementCategories = new List<Brasalia.Core.Api.Models.Serialize.AnnouncementCategory.Index> { Intent };
