@@ -252,7 +252,7 @@ namespace Member.Base.Pages.Club
 
 			if (action == Localization.ClubDirectory.OpenInGoogleMaps)
 			{
-				var url = $"https://www.google.com/maps/@{Intent.SelectedClub.Lat},{Intent.SelectedClub.Lng},17z";
+				var url = FormattableString.Invariant($"https://www.google.com/maps/@{Intent.SelectedClub.Lat},{Intent.SelectedClub.Lng},17z");
 				
 				// Without both coordinates the map searches by the address text instead.
 				if (!Intent.SelectedClub.Lng.HasValue || !Intent.SelectedClub.Lat.HasValue)
