@@ -332,7 +332,7 @@ namespace Member.Base.Pages.Home
                 .UpdateAsync(form);
             
             // With no user in the response, Model and the bindings stay as they were.
-            if (response.User == null)
+            if (response?.User == null)
                 return;
             
             // When the member has cleared a photo locally, that null is kept over whatever the
@@ -343,7 +343,7 @@ namespace Member.Base.Pages.Home
             if (Model.Image == null)
                 response.User.Image = null;
             
-            Model = response.User;
+            Resolver.Resolve<IRuntimeSettingsService>().Session.CurrentUserProfile = Model = response.User;
     
             // The pickers are bound to the Model object itself, so they must be rebound after
             // Model is replaced or they will keep showing the old instance.
