@@ -244,7 +244,7 @@ namespace Member.Base.Pages.Home
             var response = await new ProfileController().UpdateAsync(request);
 
             // A failed update leaves the current model and bindings untouched.
-            if (response.User == null)
+            if (response.User == null || Model == null)
                 return;
 
             // The update response may carry photo values back, so a photo the member cleared
@@ -343,6 +343,7 @@ namespace Member.Base.Pages.Home
                 return;
             }
 
+            button.IsVisible = true;
             button.Text = buttonSettings.Title;
             // The callback sets the current service category when the target page is navigated to,
             // so the page opens filtered to the button's category.
@@ -377,6 +378,10 @@ namespace Member.Base.Pages.Home
                 BanInfoMessageLabel.IsVisible = true;
                 BanInfoLayout.IsVisible = true;
             }
+            else
+            {
+                BanInfoLayout.IsVisible = false;
+            }
         }
 
         protected void SetupBottomButtons()
@@ -410,6 +415,7 @@ namespace Member.Base.Pages.Home
                BottomLayout.IsVisible = false;
                return;
             }
+            BottomLayout.IsVisible = true;
 
             // Exactly one button is visible. The grid is rebuilt as a single star column so that
             // button spans the full width instead of sitting in a third of it beside an empty
@@ -427,6 +433,22 @@ namespace Member.Base.Pages.Home
                     new ColumnDefinition {Width = new GridLength(1, GridUnitType.Star)}
                 };
                 BottomLayout.Children.Add(button, 0, 0);
+            }
+            else
+            {
+                // Both buttons are visible, so the grid from SetupControls, with the separator
+                // between them, is put back in case an earlier pass left a single button.
+                BottomSeparator.IsVisible = true;
+                BottomLayout.Children.Clear();
+                BottomLayout.ColumnDefinitions = new ColumnDefinitionCollection
+                {
+                    new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) },
+                    new ColumnDefinition { Width = new GridLength(1, GridUnitType.Auto) },
+                    new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) }
+                };
+                BottomLayout.Children.Add(LeftButton, 0, 0);
+                BottomLayout.Children.Add(BottomSeparator, 1, 0);
+                BottomLayout.Children.Add(RightButton, 2, 0);
             }
         }
     }
