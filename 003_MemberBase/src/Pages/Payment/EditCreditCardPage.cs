@@ -243,7 +243,7 @@ namespace Member.Base.Pages.Payment
                     }
                 }
             }
-            catch (PaymentException exception)
+            catch (Exception exception)
             {
                 Resolver.Resolve<ILoggingServiceProvider>().Error(exception);
                 
