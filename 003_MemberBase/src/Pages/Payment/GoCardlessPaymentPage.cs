@@ -58,7 +58,7 @@ namespace Member.Base.Pages.Payment
                     throw new PaymentException("GoCardless Checkout Failed.", args.Url);
                 }
             }
-            catch (PaymentException e)
+            catch (Exception e)
             {
                 Resolver.Resolve<ILoggingServiceProvider>().Error(e);
             }
