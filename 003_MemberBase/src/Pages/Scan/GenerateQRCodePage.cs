@@ -60,6 +60,8 @@ namespace Member.Base.Pages.Scan
         /// </summary>
         private Totp _totpNet;
 
+        private int? _lastRemainingSeconds;
+
         private IPreferencesService _preferences;
 
         private IRuntimeSettingsService _runtimeSettings;
@@ -397,10 +399,13 @@ namespace Member.Base.Pages.Scan
                     _remainLabel.Text =
                         string.Format(Localization.GenerateQRCodePage.QrCodeWillRefreshPattern,
                             remainingSeconds);
-                // RemainingSeconds equals the interval only at the start of a new time step, so
-                // codes are regenerated once per step. For example, with a 30-second interval this
-                // happens when the value reads 30.
-                if (remainingSeconds == _otpInterval || forceUpdate)
+                // RemainingSeconds equals the interval at the start of a new time step, or rises
+                // above the previous tick's value when a new step began between ticks, so codes are
+                // regenerated at each step. For example, with a 30-second interval this happens
+                // when the value reads 30 or jumps back up from 1.
+                var stepChanged = remainingSeconds > _lastRemainingSeconds;
+                _lastRemainingSeconds = remainingSeconds;
+                if (remainingSeconds == _otpInterval || stepChanged || forceUpdate)
                 {
                     // If ShowQrCode has not run yet, Clients is the empty list created in
                     // SetupControls, so this does nothing.
