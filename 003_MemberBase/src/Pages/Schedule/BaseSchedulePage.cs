@@ -454,12 +454,17 @@ namespace Member.Base.Pages.Schedule
                 // Cancel the request still in flight before starting a new one, so an older
                 // response cannot be appended after a newer filter or week change.
                 _cts?.Cancel();
-                _cts = new CancellationTokenSource();
+                var cts = new CancellationTokenSource();
+                _cts = cts;
 
                 var request = PrepareRequestMessageAsync();
 
                 OccurrencesController occurrencesController = new OccurrencesController();
-                Response response = await occurrencesController.IndexAsync(request, _cts);
+                Response response = await occurrencesController.IndexAsync(request, cts);
+                if (cts != _cts)
+                {
+                    return;
+                }
                 if (response.Occurrences?.Count > 0)
                 {
                     NothingToShow = false;
@@ -555,9 +560,10 @@ namespace Member.Base.Pages.Schedule
         }
         private async Task LoadMore()
         {
-            // Only one page load runs at a time, and none runs once paging has been stopped.
+            // Only one page load runs at a time, except a reload from the first page, which
+            // replaces the one in flight, and none runs once paging has been stopped.
             // Threshold events that arrive while a load is busy are dropped.
-            if (IsBusy || !_isLoadMore)
+            if ((IsBusy && _startIndex != 0) || !_isLoadMore)
             {
                 return;
             }
