@@ -66,10 +66,8 @@ namespace Member.Base.Pages.Schedule
             request.UnifiedFilters.ActivityCategoryId = null;
             request.UnifiedFilters.TrainerId = null;
             request.UnifiedFilters.ServiceId = null;
-            // LocationId is cleared even though the toolbar lets the member pick a location, so
-            // the picked location does not filter this request; the location picker only reloads
-            // the content.
-            request.UnifiedFilters.LocationId = null;
+            // LocationId keeps the base request's value, which follows the location picker and
+            // is left out for all locations.
             return request;
         }
     }
