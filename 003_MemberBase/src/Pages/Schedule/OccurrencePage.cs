@@ -52,6 +52,7 @@ namespace Member.Base.Pages.Schedule
         private bool _isMinimized;
         private DateTime _lockedTime;
         private Label _durationSizeLabel;
+        private StackLayout _spotView;
         public long ModelId { get; set; }
         public long ActivityCategoryId { get; set; }
 
@@ -324,6 +325,12 @@ namespace Member.Base.Pages.Schedule
                 };
             }
             
+            if (_spotView != null)
+            {
+                DescriptionStack.Children.Remove(_spotView);
+            }
+            ActionView.ActionRequested -= OnSpotViewActionRequested;
+
             if (Model.WithRoomMap && Model.IsJoined)
             {
                 var spotView = new StackLayout()
@@ -395,14 +402,20 @@ namespace Member.Base.Pages.Schedule
                     }
                 };
 
+                _spotView = spotView;
                 DescriptionStack.Children.Add(spotView);
                 
-                ActionView.ActionRequested += async (form, action) =>
-                {
-                    spotView.IsVisible = false;
-                    await LoadPageAsync();
-                };
+                ActionView.ActionRequested += OnSpotViewActionRequested;
             }
+        }
+
+        private async void OnSpotViewActionRequested(Form form, Action action)
+        {
+            if (_spotView != null)
+            {
+                _spotView.IsVisible = false;
+            }
+            await LoadPageAsync();
         }
 
         protected override void OnDisappearing()
@@ -441,9 +454,14 @@ namespace Member.Base.Pages.Schedule
 
             var deltaTime = DateTime.UtcNow - _lockedTime;
 
-            Model.SecondsUntilBookingOpen -= (int)deltaTime.TotalSeconds;
+            var bookingWasClosed = Model.SecondsUntilBookingOpen > 0;
 
-            if (Model.SecondsUntilBookingOpen <= 0)
+            if (bookingWasClosed)
+            {
+                Model.SecondsUntilBookingOpen -= (int)deltaTime.TotalSeconds;
+            }
+
+            if (bookingWasClosed && Model.SecondsUntilBookingOpen <= 0)
             {
                 Model.RestrictToBookInAdvanceTimeInHours = null;
                 Model.SecondsUntilBookingOpen = -1;
@@ -584,6 +602,8 @@ namespace Member.Base.Pages.Schedule
             catch (Exception ex)
             {
                 Resolver.Resolve<ILoggingServiceProvider>().Error(ex);
+                ActionView.Locked = false;
+                ReloadContent();
             }
         }
         
