@@ -158,9 +158,9 @@ namespace Member.Base.Pages.Schedule
                 return;
             }
 
-            // Trainer is dereferenced here without a null check, but with one on the next line. A
-            // null Trainer therefore stops the load here.
-            DescriptionLabel.Text = ServiceTitle + " " + this.Localization.RoomMapPage.At + " " + this.Model.NewRoomMap.Title + " " + this.Localization.RoomMapPage.With + " " + this.Model.Trainer.Title;
+            // Trainer is null-checked here as on the next line. A null Trainer leaves its name
+            // empty.
+            DescriptionLabel.Text = ServiceTitle + " " + this.Localization.RoomMapPage.At + " " + this.Model.NewRoomMap.Title + " " + this.Localization.RoomMapPage.With + " " + this.Model.Trainer?.Title;
             StartDateTimeLabel.Text = OccursAt.ToClubTime().ToString(this.Localization.OccurrencePage.TimeLabelFormat, this.Localization.Culture);
             TrainerPhoto.SourceFromCache(Model.Trainer?.ImageUrl, "trainer_profile_image_placeholder");
             // The flags passed for each side decide its reading order. Center and right reverse
@@ -207,7 +207,7 @@ namespace Member.Base.Pages.Schedule
                 {
                     // Reversed columns walk from the last counted spot down to the first. A count
                     // of 4 adds indexes 3, 2, 1, 0.
-                    for (var i = (int)row - 1; i > -1; i--)
+                    for (var i = (int)row.GetValueOrDefault() - 1; i > -1; i--)
                     {
                         layout.Children.Add(this.GenerateSpotButton(indexes[i].Number, indexes[i].Id, indexes[i].Disabled));
                     }
