@@ -22,6 +22,7 @@ namespace Member.Base.Pages.ServicePackage
     public class BaseServicePackagesPage : AsyncBaseListViewPageWithIntent<EmptyIntent, CollectionServicePackageItem>
     {
         private ServicesType _pageType;
+        private ServicesType _pageTypeBeforeTopUps = ServicesType.ServicePackages;
         private List<Member.Base.Api.Models.Serialize.ServicePackage.Index>? _servicePackages;
         private List<Member.Base.Api.Models.Serialize.Bundle.Index>? _bundles;
         private List<Member.Base.Api.Models.Serialize.TopupProduct.Index> _topUps = null!;
@@ -297,6 +298,7 @@ namespace Member.Base.Pages.ServicePackage
             {
                 // Changing PageType also resets the title, and the reload then takes the top-up
                 // branch of LoadPageAsync.
+                _pageTypeBeforeTopUps = PageType != ServicesType.TopUps ? PageType : _pageTypeBeforeTopUps;
                 PageType = ServicesType.TopUps;
 
                 ItemsSource = null;
@@ -308,7 +310,7 @@ namespace Member.Base.Pages.ServicePackage
                 // because only a page in top-up mode has a different list to load.
                 if (PageType == ServicesType.TopUps)
                 {
-                    PageType = ServicesType.ServicePackages;
+                    PageType = _pageTypeBeforeTopUps;
 
                     ItemsSource = null;
                     ReloadContent();
