@@ -51,9 +51,6 @@ namespace Member.Base.Pages.ServicePackage
                 // IndexOf gives -1 when the saved start is not among the allowed dates, leaving
                 // nothing selected.
                 StartDatePicker.SelectedIndex = Intent.PossiblePauseDates.IndexOf(Intent.PauseStartOn.Value);
-                // Turns an existing pause back into a picker index: 14 days gives 2 weeks, index
-                // 1. This runs before the length items are set below.
-                LengthInWeeksPicker.SelectedIndex = (Math.Abs((Intent.PauseEndOn.Value.Date - Intent.PauseStartOn.Value.Date).Days) / 7) - 1;
             }
 
             // Limit is the number of week options; it stays 0 when there is no numeric limit and
@@ -71,6 +68,13 @@ namespace Member.Base.Pages.ServicePackage
 
             // With no allowance left, the length picker gets no items and no length can be chosen.
             if (limit > 0) LengthInWeeksPicker.ItemsSource = Enumerable.Range(1, limit).ToList();
+
+            if (Intent.PauseStartOn.HasValue && Intent.PauseEndOn.HasValue)
+            {
+                // Turns an existing pause back into a picker index: 14 days gives 2 weeks, index
+                // 1. This runs after the length items are set above.
+                LengthInWeeksPicker.SelectedIndex = (Math.Abs((Intent.PauseEndOn.Value.Date - Intent.PauseStartOn.Value.Date).Days) / 7) - 1;
+            }
         }
 
         protected override void SetupLayout()
@@ -110,8 +114,8 @@ namespace Member.Base.Pages.ServicePackage
                         {
                             new TapGestureRecognizer {
                                 Command = new Command(() => {
-                                    // Assumes a start date has been selected; index -1 would make
-                                    // this lookup throw.
+                                    // Nothing is saved until a start date has been selected.
+                                    if (StartDatePicker.SelectedIndex < 0) return;
                                     var start = Intent.PossiblePauseDates[StartDatePicker.SelectedIndex];
                                     Intent.PauseStartOn = start;
                                     // Inverse of the index mapping above: index 0 is one week, so
