@@ -389,7 +389,7 @@ namespace Member.Base.Pages.ServicePackage
             if(Model == null)
                 return;
 
-            ServiceImage.SourceFromCache(Model.ServicePackage.LogoUrl, Resolver.Resolve<IRuntimeSettingsService>().Session.CurrentClubSettings?.TrainerDefaultCoverWallUrl);
+            ServiceImage.SourceFromCache(Model.ServicePackage?.LogoUrl, Resolver.Resolve<IRuntimeSettingsService>().Session.CurrentClubSettings?.TrainerDefaultCoverWallUrl);
             // The pause button is shown only when the package explicitly allows pausing. A missing
             // ServicePackage counts as not allowed.
             PauseButtonLayout.IsVisible = Model.ServicePackage?.PauseAllowanceEnabled ?? false;
