@@ -89,7 +89,10 @@ namespace Member.Base.Pages.ServicePackage
 			this.PriceValueLabel = new Label()
 				.WithStyleClass("PriceValueLabel");
 
-			this.ExpirationLayout = new StackLayout();
+			this.ExpirationLayout = new StackLayout
+			{
+				Children = { this.ExpirationLabel }
+			};
 
 			this.PriceValueLabel
 				.WithStyleClass("PriceValueLabel");
@@ -202,6 +205,7 @@ namespace Member.Base.Pages.ServicePackage
                 {
                     this.TitleLabel,
                     this.ExpirationLayout,
+                    this.PriceTitleLabel,
                     this.PriceValueLabel,
                     new ContentView{ StyleClass = new[] { "Separator" }},
                     new ScrollView
