@@ -62,14 +62,14 @@ namespace Member.Base.Pages.Shop
 			// The filter is a prefix match on any space-separated word, ignoring case. For
 			// example, "run" matches "Trail Running" but not "Overrun".
 			var source = string.IsNullOrWhiteSpace(filter) ? _categories :
-							_categories.Where(x => x.Name.Split(' ').Any(y => y.StartsWith(filter, System.StringComparison.OrdinalIgnoreCase)))
+							_categories?.Where(x => x.Name.Split(' ').Any(y => y.StartsWith(filter, System.StringComparison.OrdinalIgnoreCase)))
 								.ToList();
 
 			// The starred filter is applied on top of the text filter. When ShowStarred is null,
 			// it is treated as off.
 			if(ShowStarred.GetValueOrDefault())
 			{
-				source = source.Where(x => x.Starred).ToList();
+				source = source?.Where(x => x.Starred).ToList();
 			}
 
 			ItemsSource = source;
