@@ -68,7 +68,7 @@ namespace Member.Base.Pages.Tags
             var result = await new TagsController().IndexAsync(request, GenerateCts());
             // Text filtering is applied after the fetch, on the client; the server request carries
             // no search text.
-            Tags = string.IsNullOrWhiteSpace(SearchBar.Text) ? result.Tags : result.Tags.Where(x => x.Name.Contains(SearchBar.Text, StringComparison.OrdinalIgnoreCase)).ToList();
+            Tags = result.Tags;
         }
 
         protected override void OnPageLoaded()
@@ -77,7 +77,7 @@ namespace Member.Base.Pages.Tags
 
             // The list is assigned in OnPageLoaded rather than in LoadPageAsync, so the loaded
             // tags are shown only once loading has finished.
-            ItemsSource = Tags;
+            ItemsSource = string.IsNullOrWhiteSpace(SearchBar.Text) ? Tags : Tags?.Where(x => x.Name.Contains(SearchBar.Text, StringComparison.OrdinalIgnoreCase)).ToList();
         }
 
         protected override async Task OnItemTapped(object item)
