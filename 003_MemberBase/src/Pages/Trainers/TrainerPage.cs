@@ -193,7 +193,7 @@ namespace Member.Base.Pages.Trainers
                 Model = response.Trainer;
             }
 
-            if (IsBottomLayoutEnabled)
+            if (IsBottomLayoutEnabled && Model != null)
             {
                 var request = new Request
                 {
@@ -214,6 +214,9 @@ namespace Member.Base.Pages.Trainers
 
         protected override void OnPageLoaded()
         {
+            if (Model == null)
+                return;
+
             if (IsBottomLayoutEnabled && (!HideBuyButton || !HideBookButton))
             {
                 // Cleared first, so a repeated load does not stack old buttons in the grid.
