@@ -280,7 +280,8 @@ namespace Member.Base.Pages.Workouts
             if (Content is Layout<View> layout)
             {
                 layout.LayoutChanged += ContentLayoutChanged;
-                layout.Children.Add(BottomLayout);
+                if (!layout.Children.Contains(BottomLayout))
+                    layout.Children.Add(BottomLayout);
             }
         }
 
