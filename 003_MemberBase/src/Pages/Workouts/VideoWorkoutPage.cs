@@ -264,6 +264,7 @@ namespace Member.Base.Pages.Workouts
         /// </summary>
         protected async Task ToggleStarred()
         {
+            if (Model == null) return;
             if (ToolbarStarButtonLoadingStackLayout != null)
                 ToolbarStarButtonLoadingStackLayout.IsLoading = true;
             var request = await new StarsController().StarWorkout(Model.Id, !Model.Starred);
