@@ -133,14 +133,16 @@ namespace Member.Base.Pages.Workouts
         {
             base.SetupToolbar();
 
-            // The star toggle flips Starred locally before the server call. If StarWorkout throws,
-            // the local flag stays flipped and the toolbar is not refreshed.
+            // The star toggle flips Starred locally before the server call. If the server refuses
+            // it, the local flag is flipped back and the toolbar is refreshed.
             ToolbarStarButton = new Button
             {
                 Command = new Command( async x =>
                 {
                     Workout.Starred = !Workout.Starred;
-                    await new StarsController().StarWorkout(Workout.Id, Workout.Starred);
+                    var response = await new StarsController().StarWorkout(Workout.Id, Workout.Starred);
+                    if (!response.IsSuccessStatusCode)
+                        Workout.Starred = !Workout.Starred;
                     UpdateToolbar();
                 })
             };
