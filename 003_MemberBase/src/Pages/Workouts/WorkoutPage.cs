@@ -121,6 +121,7 @@ namespace Member.Base.Pages.Workouts
         protected void StopWorkout()
         {
             WorkoutPlayer.Stop();
+            _timer?.Stop();
         }
 
         /// <summary>
