@@ -176,7 +176,7 @@ namespace Member.Base.Popups
         {
             MoneyOff = null;
 
-            if (_product is {} && discount is {})
+            if (_product?.Price is {} && discount is {})
             {
                 // Percent off uses the base Price, not CustomPrice. For example, a price of 40 at
                 // 25 percent gives 10 off.
