@@ -162,7 +162,7 @@ namespace Member.Base.Popups
                     }
                 };
             
-                var product = (await new ProductsController().IndexAsync(productRequest)).TopupProducts.FirstOrDefault();
+                var product = (await new ProductsController().IndexAsync(productRequest)).TopupProducts?.FirstOrDefault();
                 if (product != null)
                 {
                     var service = Resolver.Resolve<PurchaseService>();
