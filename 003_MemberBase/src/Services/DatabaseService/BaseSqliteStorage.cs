@@ -73,9 +73,11 @@ namespace Member.Base.Services.DatabaseService
                     _preferencesService.UserAuth = autoLoginSettings.User;
                     _preferencesService.ClubAuth = autoLoginSettings.Club;
                     _preferencesService.ClubSettings = autoLoginSettings.ClubSettings;
-                    // Throws if the legacy row stored no product types. Any properties set before
-                    // that point stay set.
-                    _preferencesService.ProductTypes = autoLoginSettings.ProductTypes.ToList();
+                    // Left untouched if the legacy row stored no product types.
+                    if (autoLoginSettings.ProductTypes != null)
+                    {
+                        _preferencesService.ProductTypes = autoLoginSettings.ProductTypes.ToList();
+                    }
                     _preferencesService.AppSettings = autoLoginSettings.AppSettings;
                     _preferencesService.ContentProviders = autoLoginSettings.ContentProviders;
                     _preferencesService.UserLocale = autoLoginSettings.UserLocale;
