@@ -77,7 +77,7 @@ namespace Member.Base.Services.SettingsService
                     // With no club time zone this falls back to the id of Utc. A club time-zone id
                     // the system does not know makes FindSystemTimeZoneById throw, and the whole
                     // sync then fails.
-                    Resolver.Resolve<Clock>().TimeZone = FindSystemTimeZoneById(RuntimeSettings.Session.CurrentClub?.TimeZone ?? Utc.ToString());
+                    Resolver.Resolve<Clock>().TimeZone = FindSystemTimeZoneById(RuntimeSettings.Session.CurrentClub?.TimeZone ?? Utc.Id);
 
                     Navigation.InitializeBottomTabs();
 
