@@ -42,6 +42,7 @@ namespace Member.Base.Views.BottomToolbars
                 if (!isNullLocationAllowed && item.SelectedValue == locations.NullLocation && locations.Current == locations.NullLocation)
                 {
                     locations.Current = locations.All?.FirstOrDefault(location => location.Id == Resolver.Resolve<IRuntimeSettingsService>().Session.CurrentUser.HomeLocationId) ?? locations.All?.FirstOrDefault() ?? locations.NullLocation;
+                    item.SelectedValue = locations.Current;
                 }
 
                 // A locked toolbar gets no items source or update action, so the location shows
