@@ -31,10 +31,13 @@ namespace Member.Base.Views.BottomToolbars
 
         protected async void ShowBottomMenu()
         {
-            var submenuItems = Resolver.Resolve<IRuntimeSettingsService>().Tags.All.Select(tag => new Submenu.SubmenuItem
+            var tags = Resolver.Resolve<IRuntimeSettingsService>().Tags;
+            if (tags?.All == null)
+                return;
+            var submenuItems = tags.All.Select(tag => new Submenu.SubmenuItem
             {
                 Title = tag.Name,
-                StyleClass = tag.Name == Resolver.Resolve<IRuntimeSettingsService>().Tags.Current.Name ? "SubmenuItemButtonSelected" : "SubmenuItemButton",
+                StyleClass = tag.Name == tags.Current?.Name ? "SubmenuItemButtonSelected" : "SubmenuItemButton",
                 Command = new Command(() => TagChanged(tag))
             }).ToList();
 
