@@ -75,7 +75,7 @@ namespace Member.Base.Views
                     var workout = Model as Index;
                     // Video workouts open the video page by id; every other item type opens the
                     // landing page with the whole model.
-                    if (workout.ItemType == Index.ItemTypeEnum.Video)
+                    if (workout != null && workout.ItemType == Index.ItemTypeEnum.Video)
                     {
                         await Resolver.Resolve<INavigationService>().NavigateToAsync<IntentType, VideoWorkoutPage>
                             (new IntentType {WorkoutId = workout.Id});
