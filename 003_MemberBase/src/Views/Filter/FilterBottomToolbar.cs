@@ -544,11 +544,10 @@ namespace Member.Base.Views.Filter
         {
             _popup = Resolver.Resolve<FilterClassesPopup>();
 
-            // ChangedCallback is a multicast delegate. Each tap adds one more handler that
-            // forwards to the popup resolved on that tap, and earlier handlers stay attached.
-            // Those earlier handlers read the _popup field when they run, so after a close, when
-            // _popup is null, they hit a null reference.
-            ChangedCallback += () => _popup.FilterChanged?.Invoke();
+            // ChangedCallback is a multicast delegate. A single forwarding handler is kept
+            // attached; it reads the _popup field when it runs and does nothing after a close.
+            ChangedCallback -= ForwardFilterChanged;
+            ChangedCallback += ForwardFilterChanged;
 
             // The popup receives the entries built by Build or Update, not fresh ones. Build must
             // therefore run before the first tap, or _defaultItems is null here.
@@ -564,6 +563,8 @@ namespace Member.Base.Views.Filter
             }
             _popup = null;
         }
+
+        private void ForwardFilterChanged() => _popup?.FilterChanged?.Invoke();
 
         public override void Update(object obj)
         {
