@@ -212,7 +212,7 @@ namespace Member.Base.Views
 		    {
 		        log += "::1";
                 // Locked stays set until the action finishes. If an exception is thrown after this
-                // line it is not reset.
+                // line it is reset in the catch.
                 ActionView.Locked = true;
 		        NextOccurrenceLayout.DismissActionView();
 
@@ -269,6 +269,7 @@ namespace Member.Base.Views
             catch (Exception ex)
             {
                 Resolver.Resolve<ILoggingServiceProvider>().Error(ex, log);
+                ActionView.Locked = false;
             }
         }
 
