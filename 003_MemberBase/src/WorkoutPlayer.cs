@@ -61,8 +61,7 @@ namespace Member.Base
         public int CurrentExerciseIndex  { get; private set; }
 
         /// <summary>
-        /// Throws when CurrentExerciseIndex is past the end, which NextExercise can cause when
-        /// called on the last exercise.
+        /// Throws when CurrentExerciseIndex is past the end.
         /// </summary>
         public Member.Base.Api.Models.Serialize.Excercise.Show CurrentExercise => Workout.Excercises[CurrentExerciseIndex];
 
@@ -116,8 +115,8 @@ namespace Member.Base
 
         public void NextExercise()
         {
-            // No upper bound here; past the last exercise StartExercise throws on the index.
-            this.CurrentExerciseIndex = this.CurrentExerciseIndex + 1;
+            // Clamped at the last exercise, so going forward from the last exercise restarts it.
+            this.CurrentExerciseIndex = System.Math.Min(this.CurrentExerciseIndex + 1, Workout.Excercises.Count - 1);
             StartExercise(this.CurrentExerciseIndex);
         }
 
