@@ -75,8 +75,9 @@ namespace App.Platform.Droid.CustomRenderers
                 return;
             }
 #pragma warning disable CS0618 // Type or member is obsolete
-            Control.Hour = Element.Time.Hours;
-            Control.Minute = Element.Time.Minutes;
+            var time = Element.Time;
+            Control.Hour = time.Hours;
+            Control.Minute = time.Minutes;
 #pragma warning restore CS0618 // Type or member is obsolete
         }
     }
