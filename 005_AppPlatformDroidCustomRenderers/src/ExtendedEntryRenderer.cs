@@ -20,6 +20,9 @@ namespace App.Platform.Droid.CustomRenderers
     {
         public ExtendedEntryRenderer(Context context) : base(context) { }
 
+        Color fillColor = Color.Transparent;
+        bool clearingBackground;
+
         protected override void OnElementChanged(ElementChangedEventArgs<Xamarin.Forms.Entry> e)
         {
             base.OnElementChanged(e);
@@ -32,6 +35,7 @@ namespace App.Platform.Droid.CustomRenderers
             if (Control != null)
             {
                 Control.Gravity = GravityFlags.CenterVertical;
+                fillColor = e.NewElement.BackgroundColor;
                 SetPadding();
                 SetBorder();
                 ApplyTextAlignment();
@@ -56,6 +60,11 @@ namespace App.Platform.Droid.CustomRenderers
             if (e.PropertyName == ExtendedEntry.XAlignProperty.PropertyName)
             {
                 ApplyTextAlignment();
+            }
+
+            if (e.PropertyName == ExtendedEntry.BackgroundColorProperty.PropertyName && !clearingBackground)
+            {
+                fillColor = Element.BackgroundColor;
             }
 
             if (e.PropertyName == ExtendedEntry.CornerRadiusProperty.PropertyName
@@ -94,13 +103,15 @@ namespace App.Platform.Droid.CustomRenderers
                     shape.SetStroke((int)density, xFrame.BorderColor.GetValueOrDefault().ToAndroid());
                 }
 
-                shape.SetColor(xFrame.BackgroundColor.ToAndroid());
+                shape.SetColor(fillColor.ToAndroid());
                 shape.SetCornerRadius(xFrame.CornerRadius * density);
 
                 // Clearing the Forms background keeps the renderer from painting a square fill
                 // over the rounded shape. This raises a property change that calls SetBorder
-                // again, and on that pass the shape is drawn transparent.
+                // again, and on that pass the shape keeps the stored fill colour.
+                clearingBackground = true;
                 xFrame.BackgroundColor = Color.Transparent;
+                clearingBackground = false;
                 Control.Background = shape;
             }
         }
