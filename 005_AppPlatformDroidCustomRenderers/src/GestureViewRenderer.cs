@@ -33,6 +33,7 @@ namespace App.Platform.Droid.CustomRenderers
                 gestureListener = new FlingListener();
                 gestureDetector = new GestureDetector(gestureListener);
             }
+            gestureListener.GestureView = e.NewElement as GestureView;
         }
 
         public class FlingListener : GestureDetector.SimpleOnGestureListener
