@@ -17,6 +17,10 @@ namespace App.Platform.Droid.CustomRenderers
         protected override global::Android.Views.View GetCellCore(Cell item, global::Android.Views.View convertView,
             ViewGroup parent, Context context)
         {
+            // A collapsed row has lost its children and cannot be reused.
+            if (convertView != null && convertView.Visibility == ViewStates.Gone)
+                convertView = null;
+
             var cellCore = base.GetCellCore(item, convertView, parent, context) as ViewGroup;
 
             // Throws if the cell is not a TextCell.
