@@ -23,6 +23,16 @@ namespace App.Platform.Droid.CustomRenderers
         protected override void OnElementChanged(ElementChangedEventArgs<Overlay> e)
         {
             base.OnElementChanged(e);
+            if (dialog != null)
+            {
+                dialog.Dismiss();
+                (ViewGroup.Parent as ViewGroup)?.RemoveView(ViewGroup);
+                dialog = null;
+            }
+            if (e.NewElement == null)
+            {
+                return;
+            }
             dialog = new Dialog(global::Xamarin.Essentials.Platform.CurrentActivity, Resource.Style.FullScreenDialogTheme);
             dialog.RequestWindowFeature((int) WindowFeatures.NoTitle);
             dialog.SetContentView(ViewGroup);
@@ -65,6 +75,16 @@ namespace App.Platform.Droid.CustomRenderers
             }
 
             _ = Resolver.Resolve<Forms.Application>().MainPage;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && dialog != null)
+            {
+                dialog.Dismiss();
+                dialog = null;
+            }
+            base.Dispose(disposing);
         }
 
         /// <summary>
