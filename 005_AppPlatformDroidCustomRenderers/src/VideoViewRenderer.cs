@@ -124,6 +124,7 @@ namespace App.Platform.Droid.CustomRenderers
         public void Stop()
         {
             VideoView.StopPlayback();
+            mediaPlayer = null;
         }
 
 
@@ -163,14 +164,13 @@ namespace App.Platform.Droid.CustomRenderers
 
 
         /// <summary>
-        /// Reads mediaPlayer directly, so this is only valid after OnPrepared has run for the
-        /// current source.
+        /// 0 until OnPrepared has run for the current source, and after Stop.
         /// </summary>
         public double CurrentTime
         {
             get
             {
-                return mediaPlayer.CurrentPosition;
+                return mediaPlayer?.CurrentPosition ?? 0;
             }
         }
 
@@ -179,7 +179,7 @@ namespace App.Platform.Droid.CustomRenderers
         {
             get
             {
-                return mediaPlayer.Duration;
+                return mediaPlayer?.Duration ?? 0;
             }
         }
 
@@ -187,7 +187,21 @@ namespace App.Platform.Droid.CustomRenderers
         /// <summary>
         /// True to mute the video, false otherwise.
         /// </summary>
-        public bool Muted { get; set; }
+        public bool Muted
+        {
+            get
+            {
+                return muted;
+            }
+            set
+            {
+                muted = value;
+                var volume = muted ? 0f : currentVolume;
+                mediaPlayer?.SetVolume(volume, volume);
+            }
+        }
+
+        private bool muted;
 
 
         /// <summary>
@@ -221,6 +235,11 @@ namespace App.Platform.Droid.CustomRenderers
         /// </summary>
         private void GoFullscreen()
         {
+            if (_mFullscreenContainer != null)
+            {
+                return;
+            }
+
             var activity = _activity;
 
             if (activity is MainActivity mainActivity)
@@ -285,9 +304,9 @@ namespace App.Platform.Droid.CustomRenderers
             {
                 _activity.RequestedOrientation = Resolver.Resolve<Forms.Application>().SupportedIntefaceOrientations.ToNative();
 
-                // The video view is not put back into layout here, so the inline player stays
-                // empty afterwards.
+                // The video view is put back into the inline layout.
                 _mFullscreenContainer.RemoveAllViews();
+                layout.AddView(VideoView, new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent));
 
                 _mDecorView.RemoveView(_mFullscreenContainer);
                 _mDecorView.SystemUiVisibility = _normalSystemUiVisibility;
