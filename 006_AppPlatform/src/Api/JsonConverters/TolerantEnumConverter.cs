@@ -47,9 +47,9 @@ namespace App.Platform.Api.JsonConverters
             else if (reader.TokenType == JsonToken.Integer)
             {
                 var enumVal = Convert.ToInt32(reader.Value);
-                // The cast to int[] assumes an int-backed enum; an enum with any other underlying
-                // type throws here.
-                if ((int[])Enum.GetValues(enumType) is int[] ints && ints.Contains(enumVal))
+                // Values are compared numerically so that enums of any underlying type are
+                // supported.
+                if (Enum.GetValues(enumType).Cast<object>().Any(v => Convert.ToDecimal(v) == enumVal))
                 {
                     return Enum.Parse(enumType, enumVal.ToString());
                 }
