@@ -51,6 +51,11 @@ namespace App.Platform.Api.Network
         /// </summary>
         private TaskCompletionSource<bool> _tcs = new TaskCompletionSource<bool>();
 
+        /// <summary>
+        /// Completed once ConfigureClient has created the HttpClient and retry policy.
+        /// </summary>
+        private readonly TaskCompletionSource<bool> _configured = new TaskCompletionSource<bool>();
+
         public Action<ConnectivityStatus> ConnectivityStatusChanged { get; set; }
         public Uri BaseUri { get; private set; }
         public string Token => _authTokenValue;
@@ -86,7 +91,7 @@ namespace App.Platform.Api.Network
 
         /// <summary>
         /// async void: the constructor cannot await it, so _httpClient and _retryPolicy stay unset
-        /// until GetUniqueId completes, and a request sent before then hits a null field.
+        /// until GetUniqueId completes, so MakeRequest waits on _configured before sending.
         /// </summary>
         async void ConfigureClient()
         {
@@ -116,6 +121,7 @@ namespace App.Platform.Api.Network
            .WaitAndRetryAsync(3, retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)), (ex, timespan, attempt, context) =>
              {
              });
+            _configured.TrySetResult(true);
         }
 
         /// <summary>
@@ -126,6 +132,7 @@ namespace App.Platform.Api.Network
         private async Task<DataResponseModel<TResultMessage>> MakeRequest<TResultMessage>(Func<Task<HttpResponseMessage>> loadingFunction)
             where TResultMessage : ResponseMessage
         {
+            await _configured.Task;
             await WaitInternetConnection();
 
             try
@@ -245,8 +252,9 @@ namespace App.Platform.Api.Network
             // CreateStreamContent.
             multipartFormDataContent?.ForEach(content => content.Dispose());
             var cookies = response.Headers.Where(kvp => kvp.Key.ToUpper() == "SET-COOKIE").SelectMany(kvp => kvp.Value).ToList();
-            // All Set-Cookie values are joined with no separator before parsing.
-            CookieContainer.SetCookies(BaseUri, string.Join("", cookies));
+            // Each Set-Cookie value is parsed on its own.
+            foreach (var cookie in cookies)
+                CookieContainer.SetCookies(BaseUri, cookie);
             return response;
         }
 
@@ -323,9 +331,9 @@ namespace App.Platform.Api.Network
 
             Resolver.Resolve<ILoggingServiceProvider>().Debug($"[{httpResponseMessage.RequestMessage.Method}]::[{statusCode}]::{requestUri.Scheme}://{requestUri.Host}{requestUri.AbsolutePath}");
 
-            // A body that deserializes to null, such as an empty one, makes the next line throw,
-            // and MakeRequest reports that as Unknown.
-            var data = JsonConvert.DeserializeObject<TResultMessage>(responseBodyAsString, _settings);
+            // A body that deserializes to null, such as an empty one, yields a default message.
+            var data = JsonConvert.DeserializeObject<TResultMessage>(responseBodyAsString, _settings)
+                       ?? Activator.CreateInstance<TResultMessage>();
             data.HttpStatusCode = statusCode;
             var responseModel = new DataResponseModel<TResultMessage>(data, statusCode);
             return responseModel;
