@@ -34,6 +34,9 @@ namespace App.Platform.Commands
                 }
                 catch (Exception)
                 {
+                    IsExecuting = false;
+                    RaiseCanExecuteChanged();
+                    throw;
                 }
                 finally
                 {
