@@ -25,7 +25,7 @@ namespace App.Platform.Extensions
             // An existing cache file with the same name is overwritten in place.
             var newFile = Path.Combine(FileSystem.CacheDirectory, photo.FileName);
             await using (var stream = await photo.OpenReadAsync())
-            await using (var newStream = File.OpenWrite(newFile))
+            await using (var newStream = File.Create(newFile))
                 await stream.CopyToAsync(newStream);
 
             return new FileResult(newFile, photo.ContentType);
