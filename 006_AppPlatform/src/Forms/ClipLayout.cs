@@ -107,15 +107,15 @@ namespace App.Platform.Forms
                     // rebuilding, so the rebuild below is not diverted back into the timer.
                     _controls.Add(control, new MasterTimer((t) =>
                     {
-                        control.SizeChanged -= Control_SizeChanged; ;
-                        _controls.TryGetValue(control, out var timer);
-                        timer?.Stop();
-                        timer?.Dispose();
-                        _controls.Remove(control);
-
                         /// -> Very important need to do that on main thread or wil crash !!!....
                         Device.BeginInvokeOnMainThread(() =>
                         {
+                            control.SizeChanged -= Control_SizeChanged; ;
+                            _controls.TryGetValue(control, out var timer);
+                            timer?.Stop();
+                            timer?.Dispose();
+                            _controls.Remove(control);
+
                             UpdateLayout(control);
                         });
                     }, control.Id.ToString()));
@@ -251,6 +251,12 @@ namespace App.Platform.Forms
                 }
 
 
+            }
+            else if (control is Layout<View> layoutNoStroke)
+            {
+                var oldStroke = layoutNoStroke.Children.FirstOrDefault(x => x.AutomationId == "path_stroke");
+                if (oldStroke != null)
+                    layoutNoStroke.Children.Remove(oldStroke);
             }
         }
 
