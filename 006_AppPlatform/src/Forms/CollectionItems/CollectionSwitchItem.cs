@@ -45,7 +45,8 @@ namespace App.Platform.Forms.CollectionItems
 
             if (isAvailableBinding != null)
             {
-                _disabledLabel.SetBinding(Label.TextProperty, disabledLabelBinding);
+                if (disabledLabelBinding != null)
+                    _disabledLabel.SetBinding(Label.TextProperty, disabledLabelBinding);
                 _switcher.SetBinding(VisualElement.IsVisibleProperty, isAvailableBinding);
                 // This keeps the disabled label as the inverse of the switch's visibility whenever
                 // the availability binding changes it.
