@@ -38,7 +38,8 @@ namespace App.Platform.Forms.Controls
             // Scrolling is switched off for the drag so move events shift the row instead of the
             // enclosing CustomScrollView.
             _scroll = GetScroll(this);
-            _scroll.Scrollable = false;
+            if (_scroll != null)
+                _scroll.Scrollable = false;
             _itemView.Scale = 0.9;
             // Snapshot of rows sorted by visual position. _currentIndex is the dragged row's slot
             // in this list.
@@ -65,7 +66,8 @@ namespace App.Platform.Forms.Controls
             BindableLayout.SetItemsSource(Content, new System.Collections.ObjectModel.ObservableCollection<object>(models));
             _itemView = null;
             _currentIndex = -1;
-            _scroll.Scrollable = true;
+            if (_scroll != null)
+                _scroll.Scrollable = true;
             Reordered?.Invoke(models);
         }
 
