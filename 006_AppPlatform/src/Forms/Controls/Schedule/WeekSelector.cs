@@ -113,10 +113,10 @@ namespace App.Platform.Forms.Controls.Schedule
 			{
 				var day = monday.AddDays(i);
 				var dayName = day.ToString("ddd", Resolver.Resolve<ILocalization>().Culture);
-				// Uses the first two letters of the culture's short day name above the day number;
-				// this assumes a name of at least two characters.
+				// Uses up to the first two letters of the culture's short day name above the day
+				// number.
 				var text = dayName.Length > 0
-					? string.Format("{0}\n{1}", dayName.Substring(0, 2), day.Day)
+					? string.Format("{0}\n{1}", dayName.Substring(0, Math.Min(2, dayName.Length)), day.Day)
 					: string.Empty;
 
 				_days[i].Text = text;
