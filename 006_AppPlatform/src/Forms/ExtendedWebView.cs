@@ -37,6 +37,7 @@ namespace App.Platform.Forms
 				Constraint.RelativeToParent (p => 0),
 				Constraint.RelativeToParent (p => p.Width),
 				Constraint.RelativeToParent (p => p.Height));
+			Children.Add (FullscreenButton, Constraint.Constant (0), Constraint.Constant (0));
 		}
 
 		protected void OnFullscreenButtonClicked()
