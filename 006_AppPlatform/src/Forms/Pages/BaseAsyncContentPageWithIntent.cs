@@ -108,8 +108,9 @@ namespace App.Platform.Forms.Pages
         protected virtual void SetupFailedLayout()
         {
             // The current content is kept so that a later successful load can put it back. A
-            // second failure in a row would save the failure grid instead.
-            _originalContent = Content;
+            // second failure in a row keeps the content saved by the first.
+            if (_originalContent == null)
+                _originalContent = Content;
 
             var grid = new Grid();
 
