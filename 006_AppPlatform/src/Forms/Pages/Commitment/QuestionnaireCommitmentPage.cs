@@ -498,7 +498,7 @@ namespace App.Platform.Forms.Pages.Commitment
         protected async void OnNext()
         {
             // _isBusy drops repeated taps while a step is in progress. After submission starts,
-            // isQuestionnairePassed blocks Next for good.
+            // isQuestionnairePassed blocks Next unless the request fails.
             if (_isBusy || isQuestionnairePassed)
             {
                 return;
@@ -544,8 +544,7 @@ namespace App.Platform.Forms.Pages.Commitment
 
                         if (isQuestionnairePassed) return;
                         // Set before the awaited request, so a second tap can't submit twice. It
-                        // is not cleared when the request fails, so Next stays disabled after a
-                        // failure.
+                        // is cleared when the request fails, so Next can be pressed again to retry.
                         isQuestionnairePassed = true;
                         var result = await new BenchmarksController().CreateAsync(request);
                         if (result.IsSuccessStatusCode)
@@ -553,6 +552,10 @@ namespace App.Platform.Forms.Pages.Commitment
                             // The EULA is accepted only after the benchmark is created
                             // successfully.
                             AcceptEula();
+                        }
+                        else
+                        {
+                            isQuestionnairePassed = false;
                         }
                     }
 
