@@ -108,10 +108,10 @@ namespace App.Platform.Forms.Pages.Common
                         _delta = 0;
                         break;
                     case GestureStatus.Running:
-                        // Each update adds (1 - args.Scale) to _delta, so pinching out (scale
+                        // Each update sets _delta to (1 - args.Scale), so pinching out (scale
                         // above 1) lowers _delta and raises the result; with Scale 2 and update
                         // 1.1, _delta is -0.1 and the result is 2.1.
-                        _delta += (float)(1 - args.Scale);
+                        _delta = (float)(1 - args.Scale);
                         double value = _imagepopup.Scale - _delta;
 
                         // Values above 5 are clamped to 5; values of 1 or below are ignored, so
