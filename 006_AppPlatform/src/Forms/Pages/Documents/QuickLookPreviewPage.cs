@@ -98,10 +98,20 @@ namespace App.Platform.Forms.Pages.Documents
         {
             base.OnAppearing();
 
-            // Runs once the download finishes; reading s.Result rethrows the error if the download
-            // failed or was cancelled.
+            // Runs once the download finishes; a failed or cancelled download shows a message
+            // instead of the preview.
             fileDownloadTask.ContinueWith((s) =>
             {
+                if (s.IsFaulted || s.IsCanceled)
+                {
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        TextLabel.Text = "Download failed.";
+                        ProgressBar.IsVisible = false;
+                    });
+                    return;
+                }
+
                 LocalFilePath = s.Result;
 
                 Device.BeginInvokeOnMainThread(() =>
@@ -127,6 +137,11 @@ namespace App.Platform.Forms.Pages.Documents
         /// </summary>
         private async void OnShareAction()
         {
+            if (string.IsNullOrEmpty(LocalFilePath))
+            {
+                return;
+            }
+
             await Share.RequestAsync(new ShareMultipleFilesRequest
             {
                 Files = new List<ShareFile>
