@@ -42,10 +42,10 @@ namespace App.Platform.Forms.Pages.Documents
             if (!string.IsNullOrEmpty(Intent.Url))
             {
                 // The document address is escaped so it can be passed as one query value to the
-                // viewer.
+                // viewer; its own & and = are escaped too, so they do not split the viewer's query.
                 WebView.Source = new UrlWebViewSource
                 {
-                    Url = "https://docs.google.com/viewer?url=" + Uri.EscapeUriString(Intent.Url)
+                    Url = "https://docs.google.com/viewer?url=" + Uri.EscapeUriString(Intent.Url).Replace("&", "%26").Replace("=", "%3D")
                 };
 
                 Title = Intent.Title;
