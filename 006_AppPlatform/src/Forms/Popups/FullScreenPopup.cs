@@ -29,6 +29,7 @@ namespace App.Platform.Forms.Popups
         /// </summary>
         public void ShowAsync()
         {
+            _isHiding = false;
             Children.Clear();
             if (Content != null)
             {
@@ -39,8 +40,8 @@ namespace App.Platform.Forms.Popups
 
         protected void CancelAsync()
         {
-            // Guards against repeated taps while hiding; the flag is never reset here, so later
-            // taps are ignored too.
+            // Guards against repeated taps while hiding; the flag is reset when the popup
+            // is shown again.
             if (_isHiding)
             {
                 return;
