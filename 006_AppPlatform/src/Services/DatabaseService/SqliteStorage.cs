@@ -197,8 +197,8 @@ namespace App.Platform.Services.DatabaseService
                         try
                         {
                             // A statement that fails is ignored, so the scripts must be safe to
-                            // run again over a partly applied schema. Nothing here updates
-                            // user_version after the scripts run.
+                            // run again over a partly applied schema. user_version is updated
+                            // once all scripts and PostMigration have run.
                             SynchronousConnection.Execute(sqlQuery);
                         }
                         catch (SQLiteException)
@@ -209,6 +209,8 @@ namespace App.Platform.Services.DatabaseService
                 }
 
                 await PostMigration();
+
+                SynchronousConnection.ExecuteScalar<int>($"PRAGMA user_version = {DatabaseVersion}");
             }
 
             // Every exported type marked [Table] in the app assemblies is collected, and all of
