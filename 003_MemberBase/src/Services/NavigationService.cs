@@ -155,9 +155,9 @@ namespace Member.Base.Services
             if (TopPage is BaseCommitmentPage)
                 return true; 
 
-            // With a flyout root and only one page on the stack, back returns to Home instead of
-            // leaving the app.
-            if (Application.Current.MainPage is FlyoutPage &&
+            // With a flyout root, no modal and only one page on the stack, back returns to Home
+            // instead of leaving the app.
+            if (Application.Current.MainPage is FlyoutPage && MainNavigation.ModalStack.Count == 0 &&
                 MainNavigation.NavigationStack.Count == 1 && !(TopPage is HomePage))
             {
                 SetDetailPage<HomePage>();

@@ -29,10 +29,13 @@ namespace App.Platform.Services.Navigation
 		public int CurrentTabIndex { get; set; } = -1;
 
 		/// <summary>
-		/// Falls back to the main page itself when there is no navigation page, for example after a
-		/// root set with RootNavigationType.None.
+		/// An open modal comes first (a modal navigation page gives its current page). Falls back to
+		/// the main page itself when there is no navigation page, for example after a root set with
+		/// RootNavigationType.None.
 		/// </summary>
-		public Page TopPage => NavigationPage?.CurrentPage ?? Application.Current.MainPage;
+		public Page TopPage => Application.Current.MainPage?.Navigation.ModalStack.LastOrDefault() is Page modal
+			? (modal as NavigationPage)?.CurrentPage ?? modal
+			: NavigationPage?.CurrentPage ?? Application.Current.MainPage;
 		/// <summary>
 		/// Null when the main page is neither a flyout nor a navigation page; the pop, modal and
 		/// switch methods dereference it without checking.
@@ -437,17 +440,20 @@ namespace App.Platform.Services.Navigation
 				// Pages above the target, e.g. Count 5 and target index 1 gives the last 3 pages.
 				var poppedPages = navigationStack.TakeLast(navigationStack.Count - 1 - targetPageIndex).ToArray();
 
-				// The animated path pops only once (or to the root), so a callback target deeper
-				// than one level leaves pages between it and the top on the stack, while the list
-				// below still destroys them.
+				// The animated path removes the pages between the target and the top directly,
+				// then pops the top page (or pops to the root).
 				if (animated)
 				{
 					if (toRoot)
 					{
 						await MainNavigation.PopToRootAsync();
 					}
-					else
+					else if (poppedPages.Length > 0)
 					{
+						foreach (var page in poppedPages.Take(poppedPages.Length - 1))
+						{
+							MainNavigation.RemovePage(page);
+						}
 						await MainNavigation.PopAsync();
 					}
 				}
