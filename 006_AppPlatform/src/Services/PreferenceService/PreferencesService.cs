@@ -49,7 +49,7 @@ namespace App.Platform.Services.PreferenceService
 		{
 			// Blocks on the async secure storage read; calling this on the UI thread waits for the
 			// read to finish.
-			get => GetSecure<RememberMe>("remember_me").Result;
+			get => Task.Run(() => GetSecure<RememberMe>("remember_me")).Result;
 			// The save is started but not awaited, so a read right after the set may still see the
 			// old value.
 			set => SaveSecure("remember_me", value);
