@@ -82,7 +82,7 @@ namespace App.Platform.Services.SettingsService
 
                 // Falls back to UTC when no club or time zone is saved; an unknown id throws and
                 // logs the user out.
-                string clubTimeZone = RuntimeSettings.Session.CurrentClub?.TimeZone ?? TimeZoneInfo.Utc.ToString();
+                string clubTimeZone = RuntimeSettings.Session.CurrentClub?.TimeZone ?? TimeZoneInfo.Utc.Id;
                 Resolver.Resolve<Clock>().TimeZone = TimeZoneInfo.FindSystemTimeZoneById(clubTimeZone);
 
                 RuntimeSettings.LoadSavedData();
