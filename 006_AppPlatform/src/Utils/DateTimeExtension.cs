@@ -37,7 +37,7 @@ namespace App.Platform.Utils
 				return localDateTime;
 			}
 
-			return TimeZoneInfo.ConvertTimeToUtc(localDateTime, timeZone);
+			return TimeZoneInfo.ConvertTimeToUtc(DateTime.SpecifyKind(localDateTime, DateTimeKind.Unspecified), timeZone);
 		}
 	}
 }
