@@ -159,12 +159,14 @@ namespace App.Platform.Utils
                 LapStartTime = utcNow;
             }
 
-            // Stop here also sets PauseClickTime to now; it is folded into the totals on the next
-            // Start.
+            // Stop here also sets PauseClickTime to now; it is cleared below because no time is
+            // spent stopped.
             if (WaitHandle != null)
             {
                 Stop();
             }
+
+            PauseClickTime = null;
 
             // A 50 ms tick keeps the display smooth; PrepareTime is forced to 0 so a later Stop
             // records the pause time.
