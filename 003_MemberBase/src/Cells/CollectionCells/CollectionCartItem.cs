@@ -211,6 +211,9 @@ namespace Member.Base.Cells.CollectionCells
                 _boundProduct = null;
                 _productChangedHandler = null;
             }
+            _quantity.SetBinding(Label.TextProperty, "Quantity");
+            _editQuantity.SetBinding(Label.TextProperty, "Quantity");
+            _totalPrice.SetBinding(Label.TextProperty, "TotalPrice");
 
             if (model is Index product)
             {
