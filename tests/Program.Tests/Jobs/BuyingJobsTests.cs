@@ -66,6 +66,7 @@ namespace Program.Tests.Jobs
             OpenHowToPay(phone, "PACKAGES", "VIEW PACKAGES");
             var packages = phone.Screen.ToString();
             Assert.Contains("5 Class Pack", packages);
+            Assert.Contains("£70.00", packages);
             Assert.Contains("Studio + Livestream Bundle", packages);
             Assert.DoesNotContain("Studio Membership", packages);
 
