@@ -326,7 +326,7 @@ namespace Member.Base.Pages.Payment
                     }
                 }
             }
-            catch (PaymentException exception)
+            catch (Exception exception)
             {
                 Resolver.Resolve<ILoggingServiceProvider>().Error(exception);
                 await DisplayAlert(Localization.SettingsEditBillingAddressPage.Error,
