@@ -231,6 +231,37 @@ namespace Program.Tests.Jobs
         }
 
         [Fact]
+        public void J37_an_announcement_removed_after_the_list_was_shown_opens_without_a_crash()
+        {
+            var announcements = _server.Data.Root["announcements"].AsArray();
+            var vinyasa = announcements.Single(a => (long)a["id"] == 702);
+            var plan = announcements.Single(a => (long)a["id"] == 707);
+            var phone = SignedInAt("News");
+            try
+            {
+                phone.Do("tap Yoga flows");
+                announcements.Remove(vinyasa);
+                Assert.DoesNotContain("Exception:", phone.Do("tap Power vinyasa"));
+                Assert.Equal("AnnouncementPage", phone.Screen.Title);
+                phone.Do("back");
+                phone.Do("back");
+
+                phone.Do("tap WORKOUT WEEKS");
+                phone.Do("tap Week 2");
+                announcements.Remove(plan);
+                Assert.DoesNotContain("Exception:", phone.Do("tap Week 2 plan"));
+                Assert.Equal("WebViewPreviewPage", phone.Screen.Title);
+            }
+            finally
+            {
+                if (!announcements.Contains(vinyasa))
+                    announcements.Insert(1, vinyasa);
+                if (!announcements.Contains(plan))
+                    announcements.Insert(6, plan);
+            }
+        }
+
+        [Fact]
         public void J37_a_picture_that_cannot_be_downloaded_is_given_up()
         {
             var plank = _server.Data.All("announcements").Single(a => (long)a["id"] == 704);
