@@ -73,7 +73,7 @@ namespace Member.Frame.Pages.Trainers
         protected override async Task LoadPageAsync()
         {
             var response = await new TrainersController().ShowAsync(ModelId);
-            // On failure Model stays unchanged, and OnPageLoaded reads its fields.
+            // On failure Model stays unchanged; OnPageLoaded shows nothing while it is null.
             if (response.IsSuccessStatusCode)
             {
                 Model = response.Trainer;
@@ -82,6 +82,9 @@ namespace Member.Frame.Pages.Trainers
 
         protected override void OnPageLoaded()
         {
+            if (Model == null)
+                return;
+
             NameLabel.Text = Model.Name;
             if (!string.IsNullOrEmpty(Model.Bio))
             {
