@@ -71,7 +71,7 @@ namespace Member.Base.Pages.Shop {
 			var products = string.IsNullOrWhiteSpace(pattern)
 				? _products
 				: _products
-					.Where(x => x.Name
+					?.Where(x => x.Name
 						.Split(' ')
 						.Any(y => y.StartsWith(pattern, StringComparison.OrdinalIgnoreCase))
 					)
@@ -79,7 +79,7 @@ namespace Member.Base.Pages.Shop {
 			// The starred filter applies after the search, and only when ShowStarred is exactly
 			// true.
 			if (ShowStarred == true) {
-				products = products.Where(x => x.Starred).ToList();
+				products = products?.Where(x => x.Starred).ToList();
 			}
 			ItemsSource = products;
 		}
