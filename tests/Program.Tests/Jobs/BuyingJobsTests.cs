@@ -236,6 +236,24 @@ namespace Program.Tests.Jobs
         }
 
         [Fact]
+        public void J35_the_proposed_pause_length_stays_chosen_when_the_dates_are_opened_and_updated()
+        {
+            var phone = SignedIn("sam");
+            phone.Do("link memberframe://app/#/home/settings/packages/552");
+            phone.Do("tap PAUSE");
+            phone.Do("tap Change");
+            phone.Do("tap UPDATE");
+            phone.Do("tap CONFIRM PAUSE");
+            Assert.Contains("Package successfully paused", phone.Screen.Dialog);
+            var held = _server.Data.Find("client_service_packages", 552);
+            Assert.Equal(1, (long)held["pause_allowance_used"]);
+            phone.Do("answer Ok");
+
+            phone.Do("tap RESUME");
+            Assert.Null(held["pause_start_on"]);
+        }
+
+        [Fact]
         public void J35_a_package_with_no_allowance_left_has_no_dates_to_pause()
         {
             var phone = SignedIn("anna");
