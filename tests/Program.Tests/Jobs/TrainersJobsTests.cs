@@ -50,6 +50,15 @@ namespace Program.Tests.Jobs
         }
 
         [Fact]
+        public void J23_a_link_to_an_instructor_the_club_no_longer_has_opens_an_empty_page()
+        {
+            var phone = SignedIn();
+            var shown = phone.Do("link memberframe://app/#/home/service-categories/overview/2/trainer/999") + phone.Do("wait 1");
+            Assert.DoesNotContain("Exception", shown);
+            Assert.Equal("TrainerPage", phone.Screen.Title);
+        }
+
+        [Fact]
         public void J24_the_home_shortcut_to_services_search_and_BOOK_on_a_1_to_1_opens_its_time_slots()
         {
             var buttons = _server.Data.Root["clubs"][0]["mobile_application"]["buttons"].AsArray();
