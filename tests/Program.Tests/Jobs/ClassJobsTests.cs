@@ -269,5 +269,28 @@ namespace Program.Tests.Jobs
             phone.Do("tap Tu /");
             Assert.Contains("There is nothing scheduled", phone.Screen.ToString());
         }
+
+        [Fact]
+        public void J14_the_timetable_opens_for_a_member_reading_japanese()
+        {
+            var locales = _server.Data.Find("clubs", 1)["settings"]["other_locales"].AsArray();
+            var anna = _server.Data.Find("users", 101);
+            try
+            {
+                locales.Add("ja");
+                anna["locale"] = "ja";
+                var phone = SignIn("anna");
+                phone.Do("menu");
+                phone.Do("tap TIMETABLE");
+                phone.Do("tap STUDIOS");
+                Assert.Equal("Timetable", phone.Screen.Title);
+                Assert.Contains("月 /", phone.Screen.ToString());
+            }
+            finally
+            {
+                locales.RemoveAt(locales.Count - 1);
+                anna["locale"] = "en";
+            }
+        }
     }
 }
