@@ -54,6 +54,25 @@ namespace Program.Tests.Jobs
         }
 
         [Fact]
+        public void J1_a_club_without_a_time_zone_still_signs_in_again_by_itself()
+        {
+            var club = _server.Data.Find("clubs", 1);
+            var zone = (string)club["time_zone"];
+            club["time_zone"] = null;
+            try
+            {
+                Phone.Start(_server).SignIn("anna@club.example", "anna123");
+
+                var phone = Phone.Start(_server, newInstall: false);
+                Assert.Equal("HEY ANNA", phone.Screen.Title);
+            }
+            finally
+            {
+                club["time_zone"] = zone;
+            }
+        }
+
+        [Fact]
         public void J4_a_forgotten_password_is_reset_for_a_known_email_only()
         {
             var phone = Phone.Start(_server);
