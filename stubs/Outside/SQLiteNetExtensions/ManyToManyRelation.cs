@@ -58,8 +58,8 @@ namespace SQLiteNetExtensions.Extensions
                     .Select(p => new { Property = p, Attribute = p.GetCustomAttribute<ForeignKeyAttribute>() })
                     .Where(k => k.Attribute != null)
                     .ToList();
-                var origin = keys.First(k => k.Attribute.ForeignType == type);
-                var child = keys.First(k => k != origin && k.Attribute.ForeignType == childType);
+                var origin = keys.First(k => k.Attribute.ForeignType.IsAssignableFrom(type));
+                var child = keys.First(k => k != origin && k.Attribute.ForeignType.IsAssignableFrom(childType));
                 var join = connection.GetMapping(attribute.IntermediateType);
                 relations.Add(new ManyToManyRelation(property, attribute, childType, join,
                     join.FindColumnWithPropertyName(origin.Property.Name), join.FindColumnWithPropertyName(child.Property.Name)));
