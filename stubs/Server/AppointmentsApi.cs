@@ -3,7 +3,7 @@
 // data.json's "appointment_hours" holds when each trainer activity can be booked: {trainer_activity_id, days (ISO
 // weekdays 1-7), since, till ("HH:mm", club time)}. The free time is those hours less the instructor's classes and
 // appointments on the timetable. A booked appointment becomes a one-off individual class of the timetable with the
-// member's booking (h-sched's "timetable" and "bookings"), so My schedule shows it; it takes one credit of a
+// member's booking (data.json's "timetable" and "bookings"), so My schedule shows it; it takes one credit of a
 // client_service_packages item that covers the service.
 using System;
 using System.Collections.Generic;

@@ -293,7 +293,7 @@ namespace Stubs.Server
 
         #region Helpers
 
-        /// <summary>True when the member has starred the item (h-sched's stars, kept per member).</summary>
+        /// <summary>True when the member has starred the item (stars are kept per member).</summary>
         static bool Starred(Call call, string type, JsonObject item) =>
             ScheduleApi.Starred(call.Data, call.Session.UserId, type).Contains((long)item["id"]);
 

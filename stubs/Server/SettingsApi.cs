@@ -126,7 +126,7 @@ namespace Stubs.Server
             return set;
         }
 
-        /// <summary>An id above those of the resource, in h-account's range (6xx).</summary>
+        /// <summary>An id above those of the resource (601 when it has none).</summary>
         public static long NextId(ClubData data, string resource) =>
             data.All(resource).Select(x => (long)x["id"]).DefaultIfEmpty(600).Max() + 1;
     }

@@ -79,7 +79,7 @@ namespace Stubs.Server
 
         #endregion
 
-        /// <summary>Whether the user starred the item (h-sched's stars data).</summary>
+        /// <summary>Whether the user starred the item.</summary>
         static bool Starred(Call call, string type, long id) => ScheduleApi.Starred(call.Data, call.Session.UserId, type).Contains(id);
 
         static bool Matches(string text, JsonNode fulltext) =>
