@@ -46,7 +46,7 @@ namespace Member.Base.Popups
 
             // CustomPrice wins over Price; with neither set, the localized "free" text is shown.
             var priceString =
-                _product.CustomPrice is null ? _product.Price is null ? Resolver.Resolve<Localization>().ClientServicePackagesPage.Free : _product.Price.PrettyPrice1() : _product.CustomPrice.PrettyPrice1();
+                _product.CustomPrice is null ? _product.Price is null ? Resolver.Resolve<Localization>().ClientServicePackagesPage.Free : _product.Price.GetPrettyPrice() : _product.CustomPrice.GetPrettyPrice();
 
             ColumnDefinitions.Clear();
             RowDefinitions.Clear();
@@ -196,7 +196,7 @@ namespace Member.Base.Popups
                     // The label then shows the base price minus the discount, even if a custom
                     // price was shown at first.
                     var priceAfterDiscount = _product.Price - MoneyOff;
-                    _priceLabel.Text = priceAfterDiscount.PrettyPrice1();
+                    _priceLabel.Text = priceAfterDiscount.GetPrettyPrice();
                 }
             }
         }

@@ -134,7 +134,7 @@ namespace Member.Base.Popups
             if (_wallet != null)
             {
                 _titleLabel.Text = $"TOP UP YOUR {_wallet.Name}";
-                _subTitleLabel.Text = $"Your current balance is { _wallet.WalletBalance.PrettyPrice1() }";
+                _subTitleLabel.Text = $"Your current balance is { _wallet.WalletBalance.GetPrettyPrice() }";
                 _currencyLabel.Text = MoneyHelper.GetCurrencySymbol(_wallet.WalletBalance.CurrencyCode);
             }
         }

@@ -10,7 +10,7 @@ namespace App.Platform.Utils
         /// <summary>
         /// Null for no money.
         /// </summary>
-        public static string PrettyPrice1(this Money money)
+        public static string GetPrettyPrice(this Money money)
         {
             return money?.PrettyPrice;
         }

@@ -61,7 +61,7 @@ namespace Member.Frame.Cells.CollectionCells
                         transaction.Total.Amount = Math.Abs(transaction.Total.Amount);
                     // Falls back to an empty string when there is no total or the formatter
                     // returns null.
-                    Total.Text = (transaction.Total == null ? null : MoneyHelper.PrettyPrice1(transaction.Total)) ?? string.Empty;
+                    Total.Text = (transaction.Total == null ? null : MoneyHelper.GetPrettyPrice(transaction.Total)) ?? string.Empty;
                     // With no payment date the date label is left empty; dates print like
                     // 05-03-24.
                     Date.Text = transaction.PaidAt?.ToString("dd-MM-yy", Localization.Culture);

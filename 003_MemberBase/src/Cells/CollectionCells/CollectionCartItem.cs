@@ -226,7 +226,7 @@ namespace Member.Base.Cells.CollectionCells
 
                     // The unit price is written only here. It is not refreshed when Quantity
                     // changes.
-                    _unitValue.Text = MoneyHelper.PrettyPrice1(product.Price);
+                    _unitValue.Text = MoneyHelper.GetPrettyPrice(product.Price);
                 }
 
                 // Keeps the cell in step with later edits to the item without a rebind.

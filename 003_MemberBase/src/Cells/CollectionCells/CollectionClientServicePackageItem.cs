@@ -77,7 +77,7 @@ namespace Member.Base.Cells.CollectionCells
 
             // A net amount of zero or below, including a discount larger than the price, shows the
             // localized "free" text.
-            PriceLabel.Text = moneyFormat.Amount > 0 ? MoneyHelper.PrettyPrice1(moneyFormat) : Localization.ClientServicePackagesPage.Free;
+            PriceLabel.Text = moneyFormat.Amount > 0 ? MoneyHelper.GetPrettyPrice(moneyFormat) : Localization.ClientServicePackagesPage.Free;
 
             // Pattern arguments are used, remaining, total. For example, 10 total with 3 used
             // gives 3, 7, 10.

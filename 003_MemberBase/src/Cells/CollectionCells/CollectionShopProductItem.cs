@@ -75,7 +75,7 @@ namespace Member.Base.Cells.CollectionCells
                 BackImage.SourceFromCache(product.LogoUrl, resolution: ImageResolution.Medium);
 
                 // Style is reset each update because recycled cells may show a different product.
-                Price.Text = product.Price.PrettyPrice1();
+                Price.Text = product.Price.GetPrettyPrice();
 
                 StarButton.SetStyleClass(product.Starred ? "CollectionViewButtonStarred" : "CollectionViewButtonUnStarred");
             }

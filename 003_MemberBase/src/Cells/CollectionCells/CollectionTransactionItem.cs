@@ -65,7 +65,7 @@ namespace Member.Base.Cells.CollectionCells
                 if (money.Total != null)
                     money.Total.Amount = Math.Abs(money.Total.Amount);
                 // A null total leaves the label showing only the "Total" caption.
-                Total.Text = $"{Localization.TransactionsHistoryPage.Total} {money.Total?.PrettyPrice1()}";
+                Total.Text = $"{Localization.TransactionsHistoryPage.Total} {money.Total?.GetPrettyPrice()}";
             }
         }
     }

@@ -91,12 +91,12 @@ namespace Member.Base.Pages.Payment
 
             // A custom price takes precedence over the list price.
             var price = Intent.Product.CustomPrice ?? Intent.Product.Price;
-            var pretty = MoneyHelper.PrettyPrice1(price);
+            var pretty = MoneyHelper.GetPrettyPrice(price);
             if (Intent.MoneyOff != null)
             {
                 // A discount is shown as "price - discount", for example "£20.00 - £5.00", not as
                 // the resulting total.
-                pretty = $"{MoneyHelper.PrettyPrice1(price)} - {MoneyHelper.PrettyPrice1(Intent.MoneyOff)}";
+                pretty = $"{MoneyHelper.GetPrettyPrice(price)} - {MoneyHelper.GetPrettyPrice(Intent.MoneyOff)}";
             }
 
             PriceLabel.Text = pretty;

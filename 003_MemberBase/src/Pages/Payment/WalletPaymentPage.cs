@@ -165,7 +165,7 @@ namespace Member.Base.Pages.Payment
         {
             var wallets = await new WalletsController().IndexAsync();
             var wallet = wallets.Wallets.FirstOrDefault(); // Not multi-wallet enabled
-            _walletBalanceValueLabel.Text = MoneyHelper.PrettyPrice1(wallet.WalletBalance);
+            _walletBalanceValueLabel.Text = MoneyHelper.GetPrettyPrice(wallet.WalletBalance);
             _validUntilValueLabel.Text = wallet.ExpiresAt?.ToString("dd/MM/yyyy");
             _packageNameLabel.Text = Intent.Product.Name;
 
@@ -177,17 +177,17 @@ namespace Member.Base.Pages.Payment
             }
 
             var balanceRemaining = wallet.WalletBalance - price;
-            var packagePrice = MoneyHelper.PrettyPrice1(price);
+            var packagePrice = MoneyHelper.GetPrettyPrice(price);
             
             // Money off to discount the package price.
             if (!(Intent.MoneyOff is null))
             {
-                packagePrice = MoneyHelper.PrettyPrice1(price) + " - " + MoneyHelper.PrettyPrice1(Intent.MoneyOff);
+                packagePrice = MoneyHelper.GetPrettyPrice(price) + " - " + MoneyHelper.GetPrettyPrice(Intent.MoneyOff);
                 balanceRemaining = wallet.WalletBalance - (price - Intent.MoneyOff);
             }
 
             _packageNameValueLabel.Text = packagePrice;
-            _balanceRemainingValueLabel.Text = MoneyHelper.PrettyPrice1(balanceRemaining);
+            _balanceRemainingValueLabel.Text = MoneyHelper.GetPrettyPrice(balanceRemaining);
         }
 
         private async void BuyProduct()

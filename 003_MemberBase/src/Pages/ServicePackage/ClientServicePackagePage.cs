@@ -165,7 +165,7 @@ namespace Member.Base.Pages.ServicePackage
                 PriceTitleLabel.Text = Localization.ClientServicePackagePage.PriceLabelTitle;
                 // CustomPrice wins when present and formats to non-null; otherwise the regular
                 // Price is shown.
-                PriceValueLabel.Text = ((object)Model.ServicePackage.CustomPrice != null ? MoneyHelper.PrettyPrice1(Model.ServicePackage.CustomPrice) : null) ?? MoneyHelper.PrettyPrice1(Model.ServicePackage.Price);
+                PriceValueLabel.Text = ((object)Model.ServicePackage.CustomPrice != null ? MoneyHelper.GetPrettyPrice(Model.ServicePackage.CustomPrice) : null) ?? MoneyHelper.GetPrettyPrice(Model.ServicePackage.Price);
             }
             else
             {

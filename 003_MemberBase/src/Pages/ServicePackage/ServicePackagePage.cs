@@ -335,7 +335,7 @@ namespace Member.Base.Pages.ServicePackage
             this.PriceTitleLabel.Text = Localization.ServicePackagePage.PriceLabelTitle;
 			// A custom price takes precedence over the list price. If both are null, the label
 			// text becomes null.
-			this.PriceValueLabel.Text = (this.Model.CustomPrice ?? this.Model.Price)?.PrettyPrice1();         
+			this.PriceValueLabel.Text = (this.Model.CustomPrice ?? this.Model.Price)?.GetPrettyPrice();         
 		}
 
         void ShowTopup()
@@ -343,7 +343,7 @@ namespace Member.Base.Pages.ServicePackage
 			this.TitleLabel.Text = UIConfig.ToUpperIfConfigured(this.TopupModel.Name);
 			this.ExpirationLayout.IsVisible = false;
 			this.PriceTitleLabel.Text = Localization.ServicePackagePage.PriceLabelTitle;
-			this.PriceValueLabel.Text = this.TopupModel.Price.PrettyPrice1();
+			this.PriceValueLabel.Text = this.TopupModel.Price.GetPrettyPrice();
 		}
 
         void ShowBundle()
@@ -353,7 +353,7 @@ namespace Member.Base.Pages.ServicePackage
 
 			this.ExpirationLayout.IsVisible = false;
 			this.PriceTitleLabel.Text = Localization.ServicePackagePage.PriceLabelTitle;
-			this.PriceValueLabel.Text = this.BundleModel.Cost.PrettyPrice1();
+			this.PriceValueLabel.Text = this.BundleModel.Cost.GetPrettyPrice();
 		}
     }
 }

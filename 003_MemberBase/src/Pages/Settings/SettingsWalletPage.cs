@@ -131,7 +131,7 @@ namespace Member.Base.Pages.Settings
             {
                 Title = string.Format(Localization.SettingsWalletPage.TitleTemplate, _wallet.Name).ToUpper();
                 _balanceLabel.Text = string.Format(Localization.SettingsWalletPage.BalanceTemplate, _wallet.Name);
-                _balanceValueLabel.Text = MoneyHelper.PrettyPrice1(_wallet.WalletBalance);
+                _balanceValueLabel.Text = MoneyHelper.GetPrettyPrice(_wallet.WalletBalance);
                 _balanceExpireValueLabel.Text = _wallet.ExpiresAt?.ToString("dd MMMM yyyy");
                 _walletNameLabel.Text = string.Format(Localization.SettingsWalletPage.DefaultWalletTemplate, _wallet.Name.ToUpper());
 

@@ -73,7 +73,7 @@ namespace Member.Base.Pages.Shop
 				Amount = ShopIntent.Goods.Sum(x => x.Price.Amount * x.Quantity),
 				CurrencyCode = ShopIntent.Goods.FirstOrDefault()?.Price.CurrencyCode
 			};
-			SubTotalValue.Text = MoneyHelper.PrettyPrice1(sub);
+			SubTotalValue.Text = MoneyHelper.GetPrettyPrice(sub);
 
 			// Shipping is charged per unit, so a fee of 3 on a quantity of 2 adds 6. It reuses the
 			// subtotal's currency.
@@ -82,10 +82,10 @@ namespace Member.Base.Pages.Shop
 				CurrencyCode = sub.CurrencyCode,
 				Amount = ShopIntent.Goods.Sum(x => x.ShippingFee.Amount * x.Quantity)
 			};
-			ShippingValue.Text = MoneyHelper.PrettyPrice1(ship);
+			ShippingValue.Text = MoneyHelper.GetPrettyPrice(ship);
 
 			// The total is subtotal plus shipping, so 25 + 6 gives 31.
-			TotalValue.Text = MoneyHelper.PrettyPrice1(new Brasalia.Core.Api.Fields.Money
+			TotalValue.Text = MoneyHelper.GetPrettyPrice(new Brasalia.Core.Api.Fields.Money
 			{
 				Amount = ship.Amount + sub.Amount,
 				CurrencyCode = sub.CurrencyCode

@@ -100,7 +100,7 @@ namespace Member.Base.Pages.Shop {
 		protected override Task LoadPageAsync() {
 			Title = ShopIntent.SelectedCategory.Name;
 			NameLabel.Text = ShopIntent.SelectedItem.Name;
-			PriceLabel.Text = MoneyHelper.PrettyPrice1(
+			PriceLabel.Text = MoneyHelper.GetPrettyPrice(
 				ShopIntent.SelectedItem.Price
 			);
 			DescriptionValueLabel.Text = ShopIntent.SelectedItem.Description;

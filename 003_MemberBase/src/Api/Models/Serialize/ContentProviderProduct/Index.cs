@@ -56,6 +56,6 @@ namespace Member.Base.Api.Models.Serialize.ContentProviderProduct
         /// Price times quantity, as display text.
         /// </summary>
         [JsonIgnore]
-        public string TotalPrice => App.Platform.Utils.MoneyHelper.PrettyPrice1(new Brasalia.Core.Api.Fields.Money { Amount = (Price?.Amount ?? 0) * Quantity, CurrencyCode = Price?.CurrencyCode });
+        public string TotalPrice => App.Platform.Utils.MoneyHelper.GetPrettyPrice(new Brasalia.Core.Api.Fields.Money { Amount = (Price?.Amount ?? 0) * Quantity, CurrencyCode = Price?.CurrencyCode });
     }
 }
