@@ -18,16 +18,14 @@ namespace  App.Platform.Api.Controllers
 		{
 			if (request == null) request = new Brasalia.Core.Api.Models.Sessions.Auth.Request();
 			var requestUri = "/api/unified/sessions/auth.json";
-			var result = await ServiceClient.SendAsync<Brasalia.Core.Api.Models.Sessions.Auth.Request, Brasalia.Core.Api.Models.Sessions.Auth.Response>(requestUri, HttpMethod.Post, request);
-			return result;
+			return await ServiceClient.SendAsync<Brasalia.Core.Api.Models.Sessions.Auth.Request, Brasalia.Core.Api.Models.Sessions.Auth.Response>(requestUri, HttpMethod.Post, request);
 		}
 		
 		public async Task<Brasalia.Core.Api.Models.Sessions.ChangePassword.Response> ChangePasswordAsync(Brasalia.Core.Api.Models.Sessions.ChangePassword.Request request = null)
 		{
 			if (request == null) request = new Brasalia.Core.Api.Models.Sessions.ChangePassword.Request();
 			var requestUri = "/api/unified/sessions/change_password.json";
-			var result = await ServiceClient.SendAsync<Brasalia.Core.Api.Models.Sessions.ChangePassword.Request, Brasalia.Core.Api.Models.Sessions.ChangePassword.Response>(requestUri, HttpMethod.Put, request);
-			return result;
+			return await ServiceClient.SendAsync<Brasalia.Core.Api.Models.Sessions.ChangePassword.Request, Brasalia.Core.Api.Models.Sessions.ChangePassword.Response>(requestUri, HttpMethod.Put, request);
 		}
 
 		/// <summary>
@@ -37,8 +35,7 @@ namespace  App.Platform.Api.Controllers
 		{
 			if (request == null) request = new Brasalia.Core.Api.Models.Sessions.SwitchAccount.Request();
 			var requestUri = "/api/unified/sessions/switch_account.json";
-			var result = await ServiceClient.SendAsync<Brasalia.Core.Api.Models.Sessions.SwitchAccount.Request, Brasalia.Core.Api.Models.Sessions.Auth.Response>(requestUri, HttpMethod.Put, request);
-			return result;
+			return await ServiceClient.SendAsync<Brasalia.Core.Api.Models.Sessions.SwitchAccount.Request, Brasalia.Core.Api.Models.Sessions.Auth.Response>(requestUri, HttpMethod.Put, request);
 		}
 
 		/// <summary>
@@ -55,8 +52,7 @@ namespace  App.Platform.Api.Controllers
 		{
 			if (request == null) request = new Brasalia.Core.Api.Models.Sessions.ForgotPassword.Request();
 			var requestUri = "/api/unified/sessions/restore_password.json";
-			var result = await ServiceClient.SendAsync<Brasalia.Core.Api.Models.Sessions.ForgotPassword.Request, ResponseMessage>(requestUri, HttpMethod.Put, request);
-			return result;
+			return await ServiceClient.SendAsync<Brasalia.Core.Api.Models.Sessions.ForgotPassword.Request, ResponseMessage>(requestUri, HttpMethod.Put, request);
 		}
 
 		

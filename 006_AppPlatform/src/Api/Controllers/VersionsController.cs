@@ -14,8 +14,7 @@ namespace  App.Platform.Api.Controllers
 		{
 			if (request == null) request = new Brasalia.Core.Api.Models.Versions.Check.Request();
 			var requestUri = "/api/unified/versions/check.json";
-			var result = await ServiceClient.SendAsync<Brasalia.Core.Api.Models.Versions.Check.Request, Brasalia.Core.Api.Models.Versions.Check.Response>(requestUri, HttpMethod.Get, request, null, cached: false);
-			return result;
+			return await ServiceClient.SendAsync<Brasalia.Core.Api.Models.Versions.Check.Request, Brasalia.Core.Api.Models.Versions.Check.Response>(requestUri, HttpMethod.Get, request, null, cached: false);
 		}
 
 		

@@ -335,8 +335,7 @@ namespace App.Platform.Api.Network
             var data = JsonConvert.DeserializeObject<TResultMessage>(responseBodyAsString, _settings)
                        ?? Activator.CreateInstance<TResultMessage>();
             data.HttpStatusCode = statusCode;
-            var responseModel = new DataResponseModel<TResultMessage>(data, statusCode);
-            return responseModel;
+            return new DataResponseModel<TResultMessage>(data, statusCode);
         }
 
         private DataResponseModel<TResultMessage> WrapError<TResultMessage>(Exception exception, ResponseErrorType status)

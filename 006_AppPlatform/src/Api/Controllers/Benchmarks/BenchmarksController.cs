@@ -13,8 +13,7 @@ namespace App.Platform.Api.Controllers.Benchmarks
 		{
 			if (request == null) request = new Brasalia.Core.Api.Models.Benchmarks.Create.Request();
 			var requestUri = "/api/unified/benchmarks.json";
-			var result = await ServiceClient.SendAsync<Brasalia.Core.Api.Models.Benchmarks.Create.Request, ResponseMessage>(requestUri, HttpMethod.Post, request);
-			return result;
+			return await ServiceClient.SendAsync<Brasalia.Core.Api.Models.Benchmarks.Create.Request, ResponseMessage>(requestUri, HttpMethod.Post, request);
 		}
 	}
 }

@@ -12,8 +12,7 @@ namespace  App.Platform.Api.Controllers.Clubs
 		public async Task<Brasalia.Core.Api.Models.Clubs.Settings.Response> SettingsAsync()
 		{
 			var requestUri = "/api/unified/clubs/settings.json";
-			var result = await ServiceClient.SendAsync<RequestMessage, Brasalia.Core.Api.Models.Clubs.Settings.Response>(requestUri, HttpMethod.Get, new RequestMessage());
-			return result;
+			return await ServiceClient.SendAsync<RequestMessage, Brasalia.Core.Api.Models.Clubs.Settings.Response>(requestUri, HttpMethod.Get, new RequestMessage());
 		}
 	}
 }

@@ -12,8 +12,7 @@ namespace  App.Platform.Api.Controllers.Clubs
 		{
 			if (request == null) request = new Brasalia.Core.Api.Models.Locations.Index.Request();
 			var requestUri = "/api/unified/clubs/locations.json";
-			var result = await ServiceClient.SendAsync<Brasalia.Core.Api.Models.Locations.Index.Request, Brasalia.Core.Api.Models.Locations.Index.Response>(requestUri, HttpMethod.Get, request);
-			return result;
+			return await ServiceClient.SendAsync<Brasalia.Core.Api.Models.Locations.Index.Request, Brasalia.Core.Api.Models.Locations.Index.Response>(requestUri, HttpMethod.Get, request);
 		}
 	}
 }

@@ -20,8 +20,7 @@ namespace App.Platform.Api.Controllers.Stats
 		{
 			if (request == null) request = new Request();
 			var requestUri = "/api/unified/stats.json";
-			var result = await ServiceClient.SendAsync<Request, ResponseMessage>(requestUri, HttpMethod.Post, request);
-			return result;
+			return await ServiceClient.SendAsync<Request, ResponseMessage>(requestUri, HttpMethod.Post, request);
 		}
 
 		#region Track

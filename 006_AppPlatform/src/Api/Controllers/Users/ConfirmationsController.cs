@@ -16,8 +16,7 @@ namespace  App.Platform.Api.Controllers.Users
 		{
 			if (request == null) request = new Brasalia.Core.Api.Models.Confirmations.Confirm.Request();
 			var requestUri = "/api/unified/users/confirmations/confirm.json";
-			var result = await ServiceClient.SendAsync<Brasalia.Core.Api.Models.Confirmations.Confirm.Request, ResponseMessage>(requestUri, HttpMethod.Get, request);
-			return result;
+			return await ServiceClient.SendAsync<Brasalia.Core.Api.Models.Confirmations.Confirm.Request, ResponseMessage>(requestUri, HttpMethod.Get, request);
 		}
 
 		public async Task<Brasalia.Core.Api.Models.Confirmations.Index.Response> IndexAsync()
@@ -25,8 +24,7 @@ namespace  App.Platform.Api.Controllers.Users
 			var requestUri = "/api/unified/users/confirmations.json";
 			// An empty RequestMessage is passed rather than IVoidMessage, so a json parameter is
 			// still appended to the URL.
-			var result = await ServiceClient.SendAsync<RequestMessage, Brasalia.Core.Api.Models.Confirmations.Index.Response>(requestUri, HttpMethod.Get, new RequestMessage());
-			return result;
+			return await ServiceClient.SendAsync<RequestMessage, Brasalia.Core.Api.Models.Confirmations.Index.Response>(requestUri, HttpMethod.Get, new RequestMessage());
 		}
 
 		
