@@ -168,6 +168,6 @@ namespace App.Platform.Forms
 		/// The default is -1, not null, so an unset row holds a boxed int; the propertyChanging
 		/// callback sends bound updates through the setter.
 		/// </summary>
-		public static readonly BindableProperty SelectedOptionProperty = BindableProperty.Create("SelectedOption", typeof(object), typeof(CollectionSelectOptionItem), -1, BindingMode.TwoWay, propertyChanging: (bindable, oldValue, newValue) => ((CollectionSelectOptionItem) bindable).SelectedOption = (object) newValue);
+		public static readonly BindableProperty SelectedOptionProperty = BindableProperty.Create("SelectedOption", typeof(object), typeof(CollectionSelectOptionItem), -1, BindingMode.TwoWay, propertyChanging: (bindable, oldValue, newValue) => ((CollectionSelectOptionItem) bindable).SelectedOption = newValue);
 	}
 }

@@ -83,9 +83,9 @@ namespace Member.Base.Pages.Schedule
 
             if ( runtimeSettings.Session.CurrentClubSettings != null )
             {
-                // The club value is cast to int. A club interval of 0 would make the modulo check
+                // The club value is taken as is. A club interval of 0 would make the modulo check
                 // in BookButtonCommand throw DivideByZeroException.
-                MinuteInterval = (int)runtimeSettings.Session.CurrentClubSettings.BookingMinutesInterval;
+                MinuteInterval = runtimeSettings.Session.CurrentClubSettings.BookingMinutesInterval;
             }
 
             EmbeddedFrom = new EmbeddedTimePicker 

@@ -159,13 +159,13 @@ namespace Member.Base.Pages.ServicePackage
 
             // The object cast makes this a reference null check on Price whatever its declared
             // type.
-            if ((object)Model.ServicePackage.Price != null)
+            if (Model.ServicePackage.Price != null)
             {
                 PriceStackLayout.IsVisible = true;
                 PriceTitleLabel.Text = Localization.ClientServicePackagePage.PriceLabelTitle;
                 // CustomPrice wins when present and formats to non-null; otherwise the regular
                 // Price is shown.
-                PriceValueLabel.Text = ((object)Model.ServicePackage.CustomPrice != null ? MoneyHelper.GetPrettyPrice(Model.ServicePackage.CustomPrice) : null) ?? MoneyHelper.GetPrettyPrice(Model.ServicePackage.Price);
+                PriceValueLabel.Text = (Model.ServicePackage.CustomPrice != null ? MoneyHelper.GetPrettyPrice(Model.ServicePackage.CustomPrice) : null) ?? MoneyHelper.GetPrettyPrice(Model.ServicePackage.Price);
             }
             else
             {
@@ -174,7 +174,7 @@ namespace Member.Base.Pages.ServicePackage
 
             // Buying is offered only for packages without pause allowance, with a price, not
             // disabled, and visible to clients; all four must hold.
-            BuyButtonLayout.IsVisible = (!Model.ServicePackage.PauseAllowanceEnabled && (object)Model.ServicePackage.Price != null && !Model.ServicePackage.Disabled && Model.ServicePackage.UserVisibility.Contains(Api.Models.Serialize.UserVisibility.Index.Client));
+            BuyButtonLayout.IsVisible = (!Model.ServicePackage.PauseAllowanceEnabled && Model.ServicePackage.Price != null && !Model.ServicePackage.Disabled && Model.ServicePackage.UserVisibility.Contains(Api.Models.Serialize.UserVisibility.Index.Client));
         }
     }
 }

@@ -130,7 +130,7 @@ namespace Member.Base.Pages.Workouts.TS1
             var kindsText = string.Empty;
             // Exactly six title and value label pairs are read; ValueLabels and TitleLabels need
             // at least six entries.
-            for (var i = 0; i < 6; i++)
+            for (var i = 0; i < NUMBER_OF_LABELS; i++)
             {
                 if (!string.IsNullOrWhiteSpace(ValueLabels[i].Text))
                 {
