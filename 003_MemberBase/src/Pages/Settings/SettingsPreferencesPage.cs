@@ -121,10 +121,8 @@ namespace Member.Base.Pages.Settings
             Brasalia.Core.Api.Models.Profile.Show.Response profileResp;
             List<object> data;
             {
-                var call1 = new NotificationSettingsSetsController();
-                notificationsResp = await call1.PersonalAsync();
-                var call2 = new ProfileController();
-                profileResp = await call2.ShowAsync();
+                notificationsResp = await new NotificationSettingsSetsController().PersonalAsync();
+                profileResp = await new ProfileController().ShowAsync();
             }
 
             // Both requests must succeed; if either fails the page shows its failure state and

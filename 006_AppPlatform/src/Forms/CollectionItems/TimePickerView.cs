@@ -102,8 +102,7 @@ namespace App.Platform.Forms.CollectionItems
             // becomes 10:30:00.
             _timePicker.Unfocused += (sender, e) =>
             {
-                var time1 = new TimeSpan(_timePicker.Time.Hours, _timePicker.Time.Minutes, 0);
-                Time = time1;
+                Time = new TimeSpan(_timePicker.Time.Hours, _timePicker.Time.Minutes, 0);
             };
 
             grid.GestureRecognizers.Add(tapGestureRecognizer);
