@@ -78,8 +78,8 @@ namespace App.Platform
                 {
                     localPath = fd.GetLocalPathByUrl(file);
                     // Create overwrites any partial file at that path.
-                    await using var file1 = File.Create(localPath);
-                    fd.CopyStream(stream, file1);
+                    await using var localFile = File.Create(localPath);
+                    fd.CopyStream(stream, localFile);
                 }
             }
 

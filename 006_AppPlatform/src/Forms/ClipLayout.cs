@@ -202,11 +202,11 @@ namespace App.Platform.Forms
             // corners instead of circles.
             if (strokeWidth > 0)
             {
-                var rect2 = new Rect(0, 0, width, height);
-                var pathFigure2 = new PathFigure
+                var strokeRect = new Rect(0, 0, width, height);
+                var strokePathFigure = new PathFigure
                 {
-                    StartPoint = new Point(rect2.Location.X + radius.TopLeft, rect2.Location.Y),
-                    Segments = GetSegments(radius, rect2, useTriangle, true),
+                    StartPoint = new Point(strokeRect.Location.X + radius.TopLeft, strokeRect.Location.Y),
+                    Segments = GetSegments(radius, strokeRect, useTriangle, true),
                 };
 
                 var strokePath = new Path
@@ -217,7 +217,7 @@ namespace App.Platform.Forms
                     Stroke = new SolidColorBrush(GetStroke(control)),
                     Data = new PathGeometry(new PathFigureCollection
                     {
-                        pathFigure2,
+                        strokePathFigure,
                     }),
                 };
                 // Any earlier border path is removed first, so repeated rebuilds leave only one.

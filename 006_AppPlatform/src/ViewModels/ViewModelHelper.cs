@@ -21,8 +21,8 @@ namespace App.Platform.ViewModels
         {
             try
             {
-               if(model is ElementViewModel model1)
-                   return model1.GetModel<T>();
+               if(model is ElementViewModel elementViewModel)
+                   return elementViewModel.GetModel<T>();
             }
             catch (Exception)
             {

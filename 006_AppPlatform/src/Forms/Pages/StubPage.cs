@@ -13,7 +13,7 @@ namespace App.Platform.Forms.Pages
     public class StubPage: ContentPage
     {
         protected Grid _pageLayout;
-        private Image _stubImage1;
+        private Image _stubImage;
         protected override bool IsBottomTabBarEnabled => false;
         protected override bool UseSafeAreaOnPage => false;
 
@@ -25,10 +25,10 @@ namespace App.Platform.Forms.Pages
             };
 
             _pageLayout = new Grid();
-            _stubImage1 = new Image();
-            _stubImage1.SetStyleClass("StubPageBackgroundImage");
+            _stubImage = new Image();
+            _stubImage.SetStyleClass("StubPageBackgroundImage");
 
-            _pageLayout.Children.Add(_stubImage1);
+            _pageLayout.Children.Add(_stubImage);
 
             // Must come before Content is set, so the collapsed row never shows a bar.
             HideNavigationBar();

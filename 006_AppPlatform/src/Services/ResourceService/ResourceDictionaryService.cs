@@ -167,15 +167,15 @@ namespace App.Platform.Services.ResourceService
         /// <summary>
         /// Merge XAML dictionaries & and currently assigned resources in views.
         /// </summary>
-        private void MergeDictionares(ResourceDictionary dictionary1, ResourceDictionary dictionary2)
+        private void MergeDictionares(ResourceDictionary target, ResourceDictionary source)
         {
-            if (dictionary2.MergedDictionaries.Any())
+            if (source.MergedDictionaries.Any())
             {
                 // Nested merged dictionaries are read through the non-public MergedResources
-                // property and first flattened into dictionary2 itself, so the loop below also
+                // property and first flattened into source itself, so the loop below also
                 // sees their keys.
                 var propertyInfo = typeof(ResourceDictionary).GetProperty("MergedResources", BindingFlags.NonPublic | BindingFlags.Instance);
-                var collectionValue = (IEnumerable<KeyValuePair<string, object>>)propertyInfo.GetValue(dictionary2);
+                var collectionValue = (IEnumerable<KeyValuePair<string, object>>)propertyInfo.GetValue(source);
                 var flatted = new ResourceDictionary();
                 foreach (var (key, value) in collectionValue)
                 {
@@ -183,13 +183,13 @@ namespace App.Platform.Services.ResourceService
                     flatted.TryAdd(key, value);
                 }
 
-                MergeDictionares(dictionary2, flatted);
+                MergeDictionares(source, flatted);
             }
 
             // The first part is responsible for merging resources from XAML resource dictionaries.
-            foreach (var key in dictionary2.Keys)
+            foreach (var key in source.Keys)
             {
-                var resource = dictionary2[key];
+                var resource = source[key];
 
                 // Merge resource styles if there are more than one for specific element
                 if (resource is List<Style> styles)
@@ -203,22 +203,22 @@ namespace App.Platform.Services.ResourceService
                 Style baseStyle = null;
                 // A new key is added as-is; an existing key is replaced by the incoming resource
                 // after it takes the old style's setters that it does not define itself.
-                if (!dictionary1.ContainsKey(key))
+                if (!target.ContainsKey(key))
                 {
-                    dictionary1.Add(key, resource);
+                    target.Add(key, resource);
                 }
                 else
                 {
                     if (resource is Style style)
                     {
                         newStyle = style;
-                        baseStyle = (Style)dictionary1[key];
+                        baseStyle = (Style)target[key];
                     }
 
                     if (resource is List<Style> list)
                     {
                         newStyle = list.FirstOrDefault();
-                        var firstList = dictionary1[key] as List<Style>;
+                        var firstList = target[key] as List<Style>;
                         baseStyle = firstList?.FirstOrDefault();
                     }
 
@@ -243,7 +243,7 @@ namespace App.Platform.Services.ResourceService
 
                     // The incoming resource always replaces the old one, so non-style values are
                     // overwritten without any merging.
-                    dictionary1[key] = resource;
+                    target[key] = resource;
                 }
 
                 newStyle = null;
