@@ -757,13 +757,13 @@ namespace Member.Base.Pages.Schedule
             public DataTemplate OccurrenceTemplate { get; set; }
             public DataTemplate HeaderTemplate { get; set; } = new DataTemplate(typeof(CollectionTextHeader));
 
-            public TemplateSelector(Func<object, View> action1, Action<object> action2)
+            public TemplateSelector(Func<object, View> actionViewForModel, Action<object> actionViewTapped)
             {
                 OccurrenceTemplate = new DataTemplate(() =>
                 {
                     var cell = Resolver.Resolve<CollectionOccurrenceCell>();
-                    cell.ActionViewForModel = action1;
-                    cell.ActionViewTapped = action2;
+                    cell.ActionViewForModel = actionViewForModel;
+                    cell.ActionViewTapped = actionViewTapped;
                     return cell;
                 });
             }

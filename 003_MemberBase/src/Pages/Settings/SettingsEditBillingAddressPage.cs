@@ -67,13 +67,13 @@ namespace Member.Base.Pages.Settings
             Title = Intent.Type == EditBillingAddressIntentType.Billing ? Localization.SettingsEditBillingAddressPage.BillingTitle : Localization.SettingsEditBillingAddressPage.ShippingTitle;
             // A failed profile fetch ends loading here, leaving Model and the country list unset
             // for this load.
-            ApiProfileShowResponse response2 = await new ProfileController().ShowAsync();
-            if (!response2.IsSuccessStatusCode)
+            ApiProfileShowResponse profileResponse = await new ProfileController().ShowAsync();
+            if (!profileResponse.IsSuccessStatusCode)
             {
                 OnPageFailed();
                 return;
             }
-            Model = response2.User;
+            Model = profileResponse.User;
             // Must run before bindings are set, because the shipping variant binds to
             // Model.ShippingAddress.
             Model.PopulateShippingAddress();
@@ -283,11 +283,11 @@ namespace Member.Base.Pages.Settings
             // Only the first error is shown, even when the server returns several.
             Index index = response.User.Errors[0];
             string value = string.Empty;
-            ErrorLocalization value2;
+            ErrorLocalization fieldErrors;
             // Error text is looked up first by field (On), then by error type; if either is
             // missing or the text is empty, the generic unknown-error message is used.
-            Localization.SettingsProfilePage.Errors.TryGetValue(index.On, out value2);
-            value2?.TryGetValue(index.Type, out value);
+            Localization.SettingsProfilePage.Errors.TryGetValue(index.On, out fieldErrors);
+            fieldErrors?.TryGetValue(index.Type, out value);
             if (string.IsNullOrEmpty(value))
             {
                 value = Localization.SettingsEditBillingAddressPage.UnknownError;

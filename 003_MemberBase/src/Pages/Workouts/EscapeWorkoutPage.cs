@@ -828,20 +828,20 @@ namespace Member.Base.Pages.Workouts
                     var attribute = cell.Attributes("id").FirstOrDefault();
                     if (attribute != null)
                     {
-                        int n1;
+                        int cellNumber;
                         // Cell ids are expected to look like "cell_N". If the suffix does not
-                        // parse, n1 stays 0, so that cell counts as the first one.
-                        int.TryParse(attribute.Value.Substring("cell_".Length), out n1);
+                        // parse, cellNumber stays 0, so that cell counts as the first one.
+                        int.TryParse(attribute.Value.Substring("cell_".Length), out cellNumber);
 
-                        string value = n1 < nOfHighlightedCells ? "#FF000000" : "#80FFFFFF";
+                        string value = cellNumber < nOfHighlightedCells ? "#FF000000" : "#80FFFFFF";
                         // The end state greys every cell whatever the progress, so isEnd overrides
                         // both the lit and the unlit colour.
                         if (isEnd)
                             value = "#FF979797";
-                        var xAttribute2 = cell.Attributes("fill").FirstOrDefault();
-                        if (xAttribute2 != null)
+                        var fillAttribute = cell.Attributes("fill").FirstOrDefault();
+                        if (fillAttribute != null)
                         {
-                            xAttribute2.Value = value;
+                            fillAttribute.Value = value;
                         }
                     }
                 }

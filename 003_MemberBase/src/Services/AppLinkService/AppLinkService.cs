@@ -444,14 +444,14 @@ namespace Member.Base.Services.AppLinkService
             {
                 long.TryParse(serviceCategory.Groups[1].Value, out var serviceCategoryId);
 
-                var scheme1 = serviceCategory.Groups[2].Value;
+                var route = serviceCategory.Groups[2].Value;
 
                 _runtimeSettingsService.ServiceCategories.Current = new ServiceCategoryIndex
                 {
                     Id = serviceCategoryId,
                 };
 
-                switch (scheme1)
+                switch (route)
                 {
                     case "services":
                         Model = typeof(ServicesPage);
@@ -491,9 +491,9 @@ namespace Member.Base.Services.AppLinkService
             }
             else if (directory.Success)
             {
-                var scheme1 = directory.Groups[1].Value;
+                var route = directory.Groups[1].Value;
 
-                switch (scheme1)
+                switch (route)
                 {
                     case "directories/overview":
                         long.TryParse(directory.Groups[2].Value, out var directoryId);
@@ -605,9 +605,9 @@ namespace Member.Base.Services.AppLinkService
             }
             else if (setting.Success)
             {
-                var scheme1 = setting.Groups[1].Value;
+                var route = setting.Groups[1].Value;
 
-                switch (scheme1)
+                switch (route)
                 {
                     case "connections":
                     case "notifications":
@@ -642,9 +642,9 @@ namespace Member.Base.Services.AppLinkService
             }
             else if (video.Success)
             {
-                var scheme1 = video.Groups[1].Value;
+                var route = video.Groups[1].Value;
 
-                switch (scheme1)
+                switch (route)
                 {
                     case "index/workout/":
                         long.TryParse(video.Groups[2].Value, out var workoutId);
@@ -717,16 +717,16 @@ namespace Member.Base.Services.AppLinkService
             }
             else if (announcement.Success)
             {
-                var scheme1 = announcement.Groups[1].Value;
+                var route = announcement.Groups[1].Value;
 
-                switch (scheme1)
+                switch (route)
                 {
                     case "overview/":
                         long.TryParse(announcement.Groups[2].Value, out var categoryId);
 
-                        scheme1 = announcement.Groups[3].Value;
+                        route = announcement.Groups[3].Value;
 
-                        switch (scheme1)
+                        switch (route)
                         {
                             case "announcements/index/show":
                                 long.TryParse(announcement.Groups[4].Value, out var announcementId);
@@ -742,18 +742,18 @@ namespace Member.Base.Services.AppLinkService
 
                                 if (announcements.IsSuccessStatusCode)
                                 {
-                                    var announcement1 = announcements.Announcements.FirstOrDefault(x => x.Id == announcementId);
+                                    var foundAnnouncement = announcements.Announcements.FirstOrDefault(x => x.Id == announcementId);
 
-                                    if (announcement1 != null)
+                                    if (foundAnnouncement != null)
                                     {
-                                        if (announcement1.Kind == Brasalia.Core.Api.Models.Serialize.Announcement.Index.KindEnum.Web)
+                                        if (foundAnnouncement.Kind == Brasalia.Core.Api.Models.Serialize.Announcement.Index.KindEnum.Web)
                                         {
-                                            Intent = announcement1;
+                                            Intent = foundAnnouncement;
                                             Model = typeof(AnnouncementPage);
                                         }
                                         else
                                         {
-                                            var response = await new AnnouncementsController().ShowAsync(announcement1.Id);
+                                            var response = await new AnnouncementsController().ShowAsync(foundAnnouncement.Id);
 
                                             if (response.IsSuccessStatusCode)
                                             {
@@ -791,9 +791,9 @@ namespace Member.Base.Services.AppLinkService
 
                                     if (categories.IsSuccessStatusCode)
                                     {
-                                        var model1 = categories.AnnouncementCategories.FirstOrDefault(x => x.Id == categoryId);
+                                        var foundCategory = categories.AnnouncementCategories.FirstOrDefault(x => x.Id == categoryId);
 
-                                        Intent = model1;
+                                        Intent = foundCategory;
                                         Model = typeof(AnnouncementCategoryPage);
                                     }
                                 }
