@@ -43,16 +43,16 @@ namespace App.Platform.Forms
                                           @"^Brasalia\.Core,",
                                       };
 
-            var tmp = new List<Assembly>();
+            var orderedAssemblies = new List<Assembly>();
             for (int i = 0; i < namesPatterns.Length; i++)
             {
-                var patthern = namesPatterns[i];
+                var pattern = namesPatterns[i];
                 // Only the first loaded assembly that matches a pattern is taken, so at most one
                 // assembly is kept per pattern.
-                var asm = System.AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(x => Regex.IsMatch(x.FullName, patthern));
+                var asm = System.AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(x => Regex.IsMatch(x.FullName, pattern));
                 if (asm != null)
                 {
-                    tmp.Add(asm);
+                    orderedAssemblies.Add(asm);
                     // These indices are tied to the positions in the pattern array: 2 is the base,
                     // 4 is the app, and 5 is the app's platform assembly. Reordering the patterns
                     // changes which assembly fills each role.
@@ -70,7 +70,7 @@ namespace App.Platform.Forms
                     }
                 }
             }
-            AppAssemblies = tmp;
+            AppAssemblies = orderedAssemblies;
         }
     }
 }

@@ -68,13 +68,13 @@ namespace Member.Base.Cells.CollectionCells
         /// </summary>
         protected void UpdateStyles(Index announcement)
         {
-            var b = StarButton;
-            if (b == null)
+            var starButton = StarButton;
+            if (starButton == null)
             {
                 return;
             }
             
-            b.SetStyleClass(announcement.Starred
+            starButton.SetStyleClass(announcement.Starred
                 ? "CollectionViewButtonStarred"
                 : "CollectionViewButtonUnStarred");
         }

@@ -302,16 +302,16 @@ namespace Member.Base.Pages.Club
 		{
 			// Spaces and parentheses are stripped so the number matches the phone pattern in
 			// HandleLink, e.g. "(01) 234 567" becomes "01234567".
-			var num = Intent.SelectedClub?.PhoneNo?.Replace(" ", "").Replace("(", "").Replace(")", "");
+			var phoneNumber = Intent.SelectedClub?.PhoneNo?.Replace(" ", "").Replace("(", "").Replace(")", "");
 
-			HandleLink(num);
+			HandleLink(phoneNumber);
 		}
 
 		void AddressClicked()
 		{
-			var num = Intent.SelectedClub?.Address;
+			var address = Intent.SelectedClub?.Address;
 
-			HandleLink(num);
+			HandleLink(address);
 		}
 
 		void HandleLink(string link)

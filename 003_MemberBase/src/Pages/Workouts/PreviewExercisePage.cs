@@ -306,10 +306,10 @@ namespace Member.Base.Pages.Workouts
         /// </summary>
         protected override async Task LoadPageAsync()
         {
-            var num = Workout.Excercises.IndexOf(Intent);
+            var exerciseIndex = Workout.Excercises.IndexOf(Intent);
             // IndexOf is zero-based, so the tracked number is one-based. The first exercise is
             // sent as 1. An exercise not found in the list gives -1 and is sent as 0.
-            StatsController.TrackWorkoutEvent(TickHash.OperationNameEnum.PreviewExercise, Workout.Id, num + 1);      
+            StatsController.TrackWorkoutEvent(TickHash.OperationNameEnum.PreviewExercise, Workout.Id, exerciseIndex + 1);      
 
             // The history loads after the base data, so it fills in after the exercise details.
             await base.LoadPageAsync();
