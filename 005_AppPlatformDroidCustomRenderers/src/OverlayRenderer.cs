@@ -94,15 +94,15 @@ namespace App.Platform.Droid.CustomRenderers
         protected override void OnLayout(bool changed, int l, int t, int r, int b)
         {
             base.OnLayout(changed, l, t, r, b);
-            var c = global::Xamarin.Essentials.Platform.CurrentActivity;
+            var activity = global::Xamarin.Essentials.Platform.CurrentActivity;
             if (Element.RealHeight != null)
             {
                 // For example, b = 2000 at density 2.5 is 800 units; with RealHeight 200 the strip
                 // starts at y = 600.
-                Element.Layout(new Xamarin.Forms.Rectangle(0, b / c.Resources.DisplayMetrics.Density - (double)Element.RealHeight, (r - l) / c.Resources.DisplayMetrics.Density, (double)Element.RealHeight.Value));
+                Element.Layout(new Xamarin.Forms.Rectangle(0, b / activity.Resources.DisplayMetrics.Density - (double)Element.RealHeight, (r - l) / activity.Resources.DisplayMetrics.Density, (double)Element.RealHeight.Value));
                 return;
             }
-            Element.Layout(new Xamarin.Forms.Rectangle(0, 0, (r - l) / c.Resources.DisplayMetrics.Density, (b - t) / c.Resources.DisplayMetrics.Density));
+            Element.Layout(new Xamarin.Forms.Rectangle(0, 0, (r - l) / activity.Resources.DisplayMetrics.Density, (b - t) / activity.Resources.DisplayMetrics.Density));
         }
     }
 }
