@@ -52,12 +52,12 @@ namespace App.Platform.Ioc
 
         private static IResolver InitializeContainer()
         {
-            var c = new SimpleContainer();
+            var container = new SimpleContainer();
             // The application registers first and the platform second. Because overriding is
             // allowed, the platform's registration wins for the same type.
-            c.InitializeRegistrations(Xamarin.Forms.Application.Current as Forms.Application);
-            c.InitializeRegistrations(PlatformRegistrator);
-            return c;
+            container.InitializeRegistrations(Xamarin.Forms.Application.Current as Forms.Application);
+            container.InitializeRegistrations(PlatformRegistrator);
+            return container;
         }
 
         public static T Resolve<T>() where T : class

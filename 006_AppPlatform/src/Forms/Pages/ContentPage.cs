@@ -225,11 +225,11 @@ namespace App.Platform.Forms.Pages
 
             else if (!IsBottomTabBarEnabled && UseSafeAreaOnPage)
             {
-                var b = new BoxView();
-                b.SetStyleClass("SafeAreaBox");
+                var safeAreaBox = new BoxView();
+                safeAreaBox.SetStyleClass("SafeAreaBox");
 
                 _mainGrid.RowDefinitions[2].Height = safeArea.Bottom;
-                _mainGrid.Children.Add(b, 0, 2);
+                _mainGrid.Children.Add(safeAreaBox, 0, 2);
             }
         }
 
