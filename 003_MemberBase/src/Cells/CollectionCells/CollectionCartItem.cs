@@ -90,7 +90,7 @@ namespace Member.Base.Cells.CollectionCells
             // The logo source binds straight to the item's LogoUrl through the BindingContext.
             _logoImage.SetBinding(Image.SourceProperty, "LogoUrl");
 
-            var _logoIContentView = new ContentView()
+            var logoContentView = new ContentView()
             {
                 StyleClass = new[] { "BorderView" },
                 Content = _logoImage
@@ -109,7 +109,7 @@ namespace Member.Base.Cells.CollectionCells
             _descriptionGrid.Children.Add(InitEditView(), 0, 1);
             
             var _mainLayout = new StackLayout() { StyleClass = new[] { "MainLayout" } };
-            _mainLayout.Children.Add(_logoIContentView);
+            _mainLayout.Children.Add(logoContentView);
             _mainLayout.Children.Add(_descriptionGrid);
 
             Content = _mainLayout;
