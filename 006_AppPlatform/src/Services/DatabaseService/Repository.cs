@@ -30,7 +30,11 @@ namespace App.Platform.Services.DatabaseService
             try
             {
                 var connection = _sqlite.GetSafeConnection<T>();
-                _sqlite.AttemptAndRetry(() => connection.InsertOrReplaceWithChildren(entity, recurcive));
+                // The save runs as a transaction on the shared connection, so it holds the
+                // connection's lock: two saves from different threads would otherwise interleave
+                // their savepoints and can leave a transaction open that nothing commits.
+                using (connection.Lock())
+                    _sqlite.AttemptAndRetry(() => connection.InsertOrReplaceWithChildren(entity, recurcive));
             }
             catch (Exception)
             {
@@ -42,7 +46,8 @@ namespace App.Platform.Services.DatabaseService
             try
             {
                 var connection = _sqlite.GetSafeConnection<T>();
-                _sqlite.AttemptAndRetry(() => connection.InsertOrReplaceAllWithChildren(models, recurcive));
+                using (connection.Lock())
+                    _sqlite.AttemptAndRetry(() => connection.InsertOrReplaceAllWithChildren(models, recurcive));
             }
             catch (SQLiteException)
             {
@@ -59,11 +64,12 @@ namespace App.Platform.Services.DatabaseService
 
             if (recursive)
             {
-                _sqlite.AttemptAndRetry(() =>
-                {
-                    var all = connection.GetAllWithChildren<T>(null, true);
-                    connection.DeleteAll(all, true);
-                });
+                using (connection.Lock())
+                    _sqlite.AttemptAndRetry(() =>
+                    {
+                        var all = connection.GetAllWithChildren<T>(null, true);
+                        connection.DeleteAll(all, true);
+                    });
             }
             else
             {
