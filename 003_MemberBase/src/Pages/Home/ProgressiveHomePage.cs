@@ -148,19 +148,23 @@ namespace Member.Base.Pages.Home
                 Text = Localization.HomePage.BanWarningMessage
             };
 
-            // The Auto middle column holds the separator between two equal star columns, so the
-            // two buttons share the remaining width evenly.
-            BottomLayout = new Grid
-            {
-                ColumnDefinitions = new ColumnDefinitionCollection
-                {
-                    new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) },
-                    new ColumnDefinition { Width = new GridLength(1, GridUnitType.Auto) },
-                    new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) }
-                }
-            };
-
+            BottomLayout = new Grid();
             BottomLayout.SetStyleClass($"ProgressiveBottomLayout{nameof(Grid)}");
+            PlaceBothBottomButtons();
+        }
+
+        /// <summary>
+        /// The Auto middle column holds the separator between two equal star columns, so the
+        /// two buttons share the remaining width evenly.
+        /// </summary>
+        private void PlaceBothBottomButtons()
+        {
+            BottomLayout.ColumnDefinitions = new ColumnDefinitionCollection
+            {
+                new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) },
+                new ColumnDefinition { Width = new GridLength(1, GridUnitType.Auto) },
+                new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) }
+            };
             BottomLayout.Children.Add(LeftButton, 0, 0);
             BottomLayout.Children.Add(BottomSeparator, 1, 0);
             BottomLayout.Children.Add(RightButton, 2, 0);
@@ -440,15 +444,7 @@ namespace Member.Base.Pages.Home
                 // between them, is put back in case an earlier pass left a single button.
                 BottomSeparator.IsVisible = true;
                 BottomLayout.Children.Clear();
-                BottomLayout.ColumnDefinitions = new ColumnDefinitionCollection
-                {
-                    new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) },
-                    new ColumnDefinition { Width = new GridLength(1, GridUnitType.Auto) },
-                    new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) }
-                };
-                BottomLayout.Children.Add(LeftButton, 0, 0);
-                BottomLayout.Children.Add(BottomSeparator, 1, 0);
-                BottomLayout.Children.Add(RightButton, 2, 0);
+                PlaceBothBottomButtons();
             }
         }
     }
