@@ -1,5 +1,8 @@
 using System.Linq;
+using Member.Base.Pages.Payment;
+using Stubs.Platform;
 using Stubs.Server;
+using Xamarin.Forms;
 using Xunit;
 
 namespace Program.Tests.Jobs
@@ -347,6 +350,16 @@ namespace Program.Tests.Jobs
             Assert.Contains($"/pay/paypal/{order["id"]})", phone.Screen.ToString());
             phone.Do("back");
             Assert.Equal("pending", (string)order["status"]);
+
+            // PayPal declines and sends the web view to the failure address: the member is told and is back at the checkout.
+            phone.Do("tap Buy");
+            phone.Do("answer PayPal");
+            var web = Headless.Invoke(() => phone.Screen.CurrentPage.Descendants().OfType<WebView>().Single());
+            Headless.Invoke(() => ((IWebViewController)web).SendNavigating(new WebNavigatingEventArgs(WebNavigationEvent.NewPage, web.Source, WebViewPaymentPage.FailureUrl)));
+            phone.Do("screen");
+            Assert.Contains("Payment failed", phone.Screen.Dialog);
+            phone.Do("answer OK");
+            Assert.Equal("Checkout", phone.Screen.Title);
         }
     }
 }

@@ -51,6 +51,17 @@ namespace Member.Base.Pages.Payment
 
                 Intent.OnSuccess?.Invoke(null);
             }
+            else if (args.Url == FailureUrl)
+            {
+                await DisplayAlert
+                (
+                    Localization.PaymentPage.FailedToPurchaseAlert.Title,
+                    GlobalConfig.ToUpperPopUpIfConfigured(Localization.PaymentPage.FailedToPurchaseAlert.Text),
+                    Localization.PaymentPage.FailedToPurchaseAlert.ConfirmButton
+                );
+
+                await NavigationService.PopAsync(false);
+            }
         }
 
         protected override void SetupLayout()
