@@ -216,6 +216,14 @@ namespace Program.Tests.Jobs
             phone.Do("back");
             phone.Do("tap PERMISSIONS");
             Assert.Equal("Switch: on", phone.Screen[8].Text.Trim());
+
+            // The session has expired: the refused update is told, not shown as saved.
+            lock (_server.Data.Sync)
+                foreach (var token in _server.Data.Sessions.Where(x => x.Value.UserId is 201 or 202).Select(x => x.Key).ToList())
+                    _server.Data.Sessions.Remove(token);
+            phone.Do("pick #8 off");
+            phone.Do("wait 2.5");
+            Assert.Contains("Something went wrong", phone.Screen.ToString());
             ResetSamAndKim();
         }
     }

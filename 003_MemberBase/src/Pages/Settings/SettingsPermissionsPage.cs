@@ -9,6 +9,7 @@ using App.Platform.Forms.Controls;
 using App.Platform.Forms.Pages;
 using App.Platform.Ioc;
 using App.Platform.Providers;
+using App.Platform.Services.Navigation;
 using App.Platform.Services.SettingsService;
 using Brasalia.Core.Api.Models.Serialize.Profile;
 using Member.Base.Api.Controllers.Users;
@@ -150,7 +151,7 @@ namespace Member.Base.Pages.Settings
             {
                 try
                 {
-                    await new ProfileController().PermissionsAsync(new Request
+                    var response = await new ProfileController().PermissionsAsync(new Request
                     {
                         User = new Request.UserHash
                         {
@@ -165,8 +166,14 @@ namespace Member.Base.Pages.Settings
                             }
                         }
                     });
-                    // The session is refreshed only after the permissions call succeeds, so it
-                    // picks up the new permissions.
+                    // A refused update is told to the member, and the session is refreshed only
+                    // after the permissions call succeeds, so it picks up the new permissions.
+                    if (!response.IsSuccessStatusCode)
+                    {
+                        var localization = Resolver.Resolve<Localization>().SettingsEditBillingAddressPage;
+                        await Resolver.Resolve<IDialogService>().PushConfirmationPopup(localization.Error, localization.UnknownError, localization.Ok);
+                        return;
+                    }
                     await Resolver.Resolve<IUserConfigService>().ProceedBackgroundLogin(false);
                 }
                 catch (LogoutException e)
