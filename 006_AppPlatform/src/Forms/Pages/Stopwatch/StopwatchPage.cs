@@ -127,17 +127,17 @@ namespace App.Platform.Forms.Pages.Stopwatch
         /// </summary>
         protected void SessionChanged(Session session, bool withSplit)
         {
-            if (!session.PrepareStateFinished)
-            {
-                StyleClass = new System.Collections.Generic.List<string> { "PrepareState" };
-            }
-            else if (session.State == Session.StopwatchSessionState.Running)
-            {
-                StyleClass = new System.Collections.Generic.List<string> { "RunningState" };
-            }
-                        
             Device.BeginInvokeOnMainThread(() =>
             {
+                if (!session.PrepareStateFinished)
+                {
+                    StyleClass = new System.Collections.Generic.List<string> { "PrepareState" };
+                }
+                else if (session.State == Session.StopwatchSessionState.Running)
+                {
+                    StyleClass = new System.Collections.Generic.List<string> { "RunningState" };
+                }
+
                 if (session.State == Session.StopwatchSessionState.Running
                     && (4 - _session.PrepareTime)*_session.PrepareTime > 0)
                 {
