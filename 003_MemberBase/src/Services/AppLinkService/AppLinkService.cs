@@ -113,7 +113,14 @@ namespace Member.Base.Services.AppLinkService
                         _linkHandler = async () =>
                         {
                             _dialogService.ShowLoadingPopup();
-                            await HandleLink(data.Link);
+                            try
+                            {
+                                await HandleLink(data.Link);
+                            }
+                            catch (Exception e)
+                            {
+                                Resolver.Resolve<ILoggingServiceProvider>().Error(e);
+                            }
                             _dialogService.HideLoadingPopup();
                         };
                     }
